@@ -1,0 +1,10 @@
+namespace Parameters {
+	/// <summary>
+	/// The kinds of gauges: Linear, GradientLinear and Circular.
+	/// </summary>
+	public enum GaugeType {
+		Linear = 0,
+		GradientLinear,
+		Circular
+	};
+}

@@ -1,0 +1,490 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using LogManager;
+using Parameters;
+using ToolInterfaces;
+namespace WorkspaceEditorTool
+{
+	public class Tool:ITool
+	{
+		string DestPath;
+		string ReportsPath;
+		string ModelsPath;
+		string ToolsPath;
+		string RenderersPath;
+		string TypesPath;
+		string ProjectPath;
+		bool RunWorkspace;
+		IProcessContext myContext;
+		string AbsoluteToRelativePath(string p)
+		{
+			string pos;
+			if(p!=null && p.StartsWith(DestPath))
+			{
+				pos=String.Copy(p).Substring(DestPath.Length+1);
+			}
+			else
+			{
+				pos=p;
+			}
+			return pos;
+		}
+		string RelativeToAbsolutePath(string p)
+		{
+			string pos;
+			if(p!=null && !Path.IsPathRooted(p))
+			{
+				pos=DestPath+@"\"+p;
+			}
+			else
+			{
+				pos=p;
+			}
+			return pos;
+		}
+		string RegisterBitmap(string OriginalFile)
+		{
+			string pos=null;
+			string DestFile=null;
+			Exception e=null;
+			FileInfo f=null;
+			pos=RelativeToAbsolutePath(OriginalFile);
+			f=new FileInfo(pos);
+			DestFile=DestPath+@"\Bitmaps\"+f.Name;
+			try
+			{
+				File.Copy(pos,DestFile,true);
+			}
+			catch(Exception e2)
+			{
+				e=e2;
+				myContext.Log.WriteWarning("Couldn't copy file "+pos+" to the bitmaps directory.",null,e.Message);
+			}
+			pos=AbsoluteToRelativePath(DestFile);
+			return pos;
+		}
+		void CopyAttribute(XmlDocument mdl,XmlNode node,XmlAttribute attr)
+		{
+			if(attr!=null)
+				node.Attributes.Append((XmlAttribute)mdl.ImportNode(attr,false));
+		}
+		void BuildAttributeForModel(XmlDocument mdl,XmlNode parent,XmlNode itm)
+		{
+			XmlNode a=null;
+			XmlNode prop=null;
+			XmlNode opt=null;
+			XmlNode grp=null;
+			IEnumerator iter=null;
+			IEnumerator iter2=null;
+			XmlNode o=mdl.ImportNode(itm,false);
+			parent.AppendChild(o);
+			o.Attributes.Remove(o.Attributes["ID"]);
+			if(o.Attributes["TYPE"].Value=="ENUM")
+			{
+				opt=itm.ChildNodes[0];
+				if(opt!=null)
+				{
+					iter=opt.GetEnumerator();
+					while(iter.MoveNext())
+					{
+						prop=(XmlNode)iter.Current;
+						a=mdl.CreateElement("ENUM");
+						o.AppendChild(a);
+						CopyAttribute(mdl,a,prop.Attributes["VALUE"]);
+						CopyAttribute(mdl,a,prop.Attributes["LABEL"]);
+					}
+				}
+			}
+			else if(o.Attributes["TYPE"].Value=="GRP")
+			{
+				grp=itm.ChildNodes[1];
+				if(grp!=null)
+				{
+					iter2=grp.GetEnumerator();
+					while(iter2.MoveNext())
+					{
+						a=(XmlNode)iter2.Current;
+						BuildAttributeForModel(mdl,o,a);
+					}
+				}
+			}
+		}
+		void BuildItemForModel(XmlDocument mdl,XmlNode parent,XmlNode itm)
+		{
+			XmlNode o=null;
+			XmlNode a=null;
+			XmlNode attr=null;
+			XmlNode act=null;
+			XmlNode rule =null;
+			string icon=null;
+			IEnumerator iter=null;
+			IEnumerator iter2=null;
+			IEnumerator iter3=null;
+			IEnumerator iter4=null;
+			o=mdl.ImportNode(itm,false);
+			parent.AppendChild(o);
+			o.Attributes.Remove(o.Attributes["ID"]);
+			o.Attributes.Remove(o.Attributes["TYPE"]);
+			icon=o.Attributes["ICON"]!=null ? o.Attributes["ICON"].Value : null;
+			if(icon!=null && icon!="" && o.Attributes["ICON"]!=null)
+			{
+				icon=RegisterBitmap(icon);
+				o.Attributes["ICON"].Value=icon;
+			}
+			if(o.Name=="FOLDER" && o.Attributes["ICON_OPEN"]!=null)
+			{
+				icon=o.Attributes["ICON_OPEN"].Value;
+				if(icon!=null && icon!="")
+				{
+					icon=RegisterBitmap(icon);
+					o.Attributes["ICON_OPEN"].Value=icon;
+				}
+			}
+			if(o.Name=="ITEM" || o.Name=="FOLDER")
+			{
+				act=itm.ChildNodes[1];
+				if(act!=null)
+				{
+					iter=act.GetEnumerator();
+					while(iter.MoveNext())
+					{
+						attr=(XmlNode)iter.Current;
+						a=mdl.CreateElement("ACTION");
+						o.AppendChild(a);
+						CopyAttribute(mdl,a,attr.Attributes["NAME"]);
+						CopyAttribute(mdl,a,attr.Attributes["DESC"]);
+					}
+				}
+				rule=itm.ChildNodes[2];
+				if(rule!=null)
+				{
+					iter3=rule.GetEnumerator();
+					while(iter3.MoveNext())
+					{
+						XmlNode r;
+						r=(XmlNode)iter3.Current;
+						a=mdl.ImportNode(r,false);
+						a.Attributes.Remove(o.Attributes["ID"]);
+						a.Attributes.Remove(o.Attributes["TYPE"]);
+					}
+				}
+				a=itm.ChildNodes[0];
+				if(a!=null)
+				{
+					iter2=a.GetEnumerator();
+					while(iter2.MoveNext())
+					{
+						XmlNode r;
+						r=(XmlNode)iter2.Current;
+						BuildAttributeForModel(mdl,o,r);
+					}
+				}
+				a=itm.ChildNodes[3];
+				if(a!=null)
+				{
+					iter4=a.GetEnumerator();
+					while(iter4.MoveNext())
+					{
+						XmlNode r;
+						r=(XmlNode)iter4.Current;
+						BuildItemForModel(mdl,o,r);
+					}
+				}
+			}
+		}
+		void BuildXWS()
+		{
+			string location=null,newloc;
+			XmlNode root=null;
+			XmlDeclaration dec=null;
+			XmlNode workspace=null;
+			XmlAttribute attr=null;
+			XmlNode child=null;
+			XmlDocument x=null;
+			string wsname=null;
+			root=(XmlNode)myContext.DataContext.Items[0];
+			x=new XmlDocument();
+			dec=x.CreateXmlDeclaration("1.0","UTF-8",null);
+			x.AppendChild(dec);
+			workspace=x.CreateElement("WORKSPACE");
+			x.AppendChild(workspace);
+			attr=x.CreateAttribute("xmlns");
+			attr.Value="http://tools.example/workspaces";
+			workspace.Attributes.Append(attr);
+			attr=x.CreateAttribute("NAME");
+			attr.Value=root.Attributes["NAME"].Value;
+			wsname=attr.Value;
+			workspace.Attributes.Append(attr);
+			string[] items = new string[13] {"DESCRIPTION","ICON","AUTHOR","BASELINE","HELPFILE","BACKGROUNDIMAGE",
+				"SPLASHSCREEN","MODELSPATH","TOOLSPATH","TYPESPATH","RENDERERSPATH","REPORTSPATH","PROJECTPATH"};
+			foreach (string item in items)
+			{
+				if(root.Attributes[item]!=null)
+				{
+					location=root.Attributes[item].Value;
+					if(location!=null && location!="")
+					{
+						child=x.CreateElement(item);
+						workspace.AppendChild(child);
+						child.InnerText=location;
+						if(item=="PROJECTPATH")
+						{
+							location=RelativeToAbsolutePath(location);
+							ProjectPath=location;
+							
+						}
+						if(item=="MODELSPATH")
+						{
+							location=RelativeToAbsolutePath(location);
+							ModelsPath=location;
+						}
+						if(item=="REPORTSPATH")
+						{
+							location=RelativeToAbsolutePath(location);
+							ReportsPath=location;
+						}
+						if(item=="TOOLSPATH")
+						{
+							location=RelativeToAbsolutePath(location);
+							ToolsPath=location;
+						}
+						if(item=="TYPESPATH")
+						{
+							location=RelativeToAbsolutePath(location);
+							TypesPath=location;
+						}
+						if(item=="RENDERERSPATH")
+						{
+							location=RelativeToAbsolutePath(location);
+							RenderersPath=location;
+						}
+						if(item=="SPLASHSCREEN")
+						{
+							location=RegisterBitmap(location);
+							child.InnerText=location;
+							attr=x.CreateAttribute("DURATION");
+							if(root.Attributes["DURATION"]!=null)
+							{
+								attr.Value=root.Attributes["DURATION"].Value;
+							}
+							else
+							{
+								attr.Value="10";
+							}
+							child.Attributes.Append(attr);
+						}
+						if(item=="BACKGROUNDIMAGE")
+						{
+							location=RegisterBitmap(location);
+							child.InnerText=location;
+							attr=x.CreateAttribute("LAYOUT");
+							if(root.Attributes["LAYOUT"]!=null)
+							{
+								attr.Value=root.Attributes["LAYOUT"].Value;
+							}
+							else
+							{
+								attr.Value="center";
+							}
+							child.Attributes.Append(attr);
+						}
+					}
+				}
+
+			}
+			newloc=DestPath+@"\"+wsname+".xws";
+			x.Save(newloc);
+			myContext.Log.WriteInfo("Built workspace definition file "+newloc);
+			if(root.Attributes["LASTGENERATION"]!=null)
+			{
+				root.Attributes["LASTGENERATION"].Value=DestPath;
+				myContext.CommitTransactions();
+			}
+		}
+		void BuildXPT()
+		{
+			XmlDocument x=null;
+			XmlNode parent=null;
+			XmlNode node=null,prop=null;
+			XmlAttribute attr;
+			XmlNode child=null;
+			string query;
+			IEnumerator iter=null;
+			IEnumerator iter2=null;
+			string rptname=null;
+			string stylesheet=null;
+			string location=null;
+			XmlNode cur=null;
+			ArrayList arr=null;
+			parent=(XmlNode)myContext.DataContext.Items[0];
+			arr=myContext.DataContext.PerformSearch(parent,"//REPORT");
+			if(arr!=null)
+			{
+				iter=arr.GetEnumerator();
+				while(iter.MoveNext())
+				{
+					node=(XmlNode)iter.Current;
+					x=new XmlDocument();
+					parent=x.CreateXmlDeclaration("1.0","UTF-8",null);
+					x.AppendChild(parent);
+					parent=x.CreateElement("REPORT");
+					x.AppendChild(parent);
+					attr=x.CreateAttribute("xmlns");
+					attr.Value="http://tools.example/reports";
+					parent.Attributes.Append(attr);
+					parent.Attributes.Append((XmlAttribute)x.ImportNode(node.Attributes["NAME"],false));
+						
+					rptname=node.Attributes["NAME"].Value;
+					parent.Attributes.Append((XmlAttribute)x.ImportNode(node.Attributes["GROUP"],false));
+					if(node.Attributes["ICON"]!=null)
+					{
+						location=node.Attributes["ICON"].Value;
+						if(location!=null && location!="")
+						{
+							location=RegisterBitmap(location);
+							attr=x.CreateAttribute("ICON");
+							attr.Value=location;
+							parent.Attributes.Append(attr);
+						}
+					}
+					if(node.Attributes["QUERY"]!=null)
+					{
+						query=node.Attributes["QUERY"].Value;
+						if(query!=null && query!="")
+						{
+							prop=x.CreateElement("QUERY");
+							prop.InnerText=query;
+							parent.AppendChild(prop);
+						}
+					}
+					if(node.Attributes["STYLESHEET"]!=null)
+					{
+						stylesheet=node.Attributes["STYLESHEET"].Value;
+						if(stylesheet!=null && stylesheet!="")
+						{
+							prop=x.CreateElement("STYLESHEET");
+							prop.InnerText=stylesheet;
+							parent.AppendChild(prop);
+						}
+					}
+					ArrayList arr2=null;
+					arr2=myContext.DataContext.PerformSearch(node,"//PARAMETER");
+					if(arr2!=null)
+					{
+						iter2=arr2.GetEnumerator();
+						while(iter2.MoveNext())
+						{
+							cur=(XmlNode)iter2.Current;
+							child=x.CreateElement("PARAMETER");
+							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["NAME"],false));
+							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["TYPE"],false));
+							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["OPTIONS"],false));
+							parent.AppendChild(child);
+						}
+					}
+					location=ReportsPath+@"\"+rptname+".xpt";
+					x.Save(location);
+					myContext.Log.WriteInfo("Built report file "+location);
+				}
+			}
+		}
+		void BuildModels()
+		{
+			XmlNode root=null;
+			XmlDeclaration dec=null;
+			XmlNode node=null,parent=null;
+			XmlAttribute attr=null;
+			ArrayList arr=null;
+			XmlDocument x=null;
+			string icon=null;
+			string path=null;
+			IEnumerator iter=null;
+			IEnumerator iter2=null;
+			root=(XmlNode)myContext.DataContext.Items[0];
+			arr=myContext.DataContext.PerformSearch(root,"//MODEL");
+			string modelname=null;
+			if(arr!=null)
+			{
+				iter=arr.GetEnumerator();
+				while(iter.MoveNext())
+				{
+					node=(XmlNode)iter.Current;
+					x=new XmlDocument();
+					dec=x.CreateXmlDeclaration("1.0","UTF-8",null);
+					x.AppendChild(dec);
+					parent=x.CreateElement("DATAMODEL");
+					x.AppendChild(parent);
+					attr=x.CreateAttribute("xmlns");
+					attr.Value="http://tools.example/models";
+					parent.Attributes.Append(attr);
+					CopyAttribute(x,parent,node.Attributes["NAME"]);
+					modelname=node.Attributes["NAME"].Value;
+					CopyAttribute(x,parent,node.Attributes["TITLE"]);
+					CopyAttribute(x,parent,node.Attributes["COLOR"]);
+					if(node.Attributes["ICON"]!=null)
+					{
+						icon=node.Attributes["ICON"].Value;
+						if(icon!=null && icon!="")
+						{
+							icon=RegisterBitmap(icon);
+							attr=x.CreateAttribute("ICON");
+							attr.Value=icon;
+							parent.Attributes.Append(attr);
+						}
+					}
+
+					node=node.ChildNodes[0];
+					if(node!=null)
+					{
+						iter2=node.GetEnumerator();
+						while(iter2.MoveNext())
+						{
+							XmlNode o=(XmlNode)iter2.Current;
+							BuildItemForModel(x,parent,o);
+						}
+					}
+					path=ModelsPath+@"\"+modelname+".xml";
+					x.Save(path);
+					myContext.Log.WriteInfo("Built model file "+path);
+				}
+			}	
+		}
+		public virtual string[] Init(IWorkspace wrk, ILogbookWriter log)
+		{
+			string[] types =
+				{
+					"MODELS",
+					"WORKSPACES",
+					"RENDERERS",
+					"TOOLS",
+					"REPORTS"
+				};
+			return types;
+		}
+		public virtual DataPacket BuildDataPacket(DataObject o)
+		{
+			DataPacket dp=null;
+			return dp;
+		}
+		public virtual void FillDataObject(DataObject o,DataPacket Item)
+		{
+		}
+		public virtual IParameter[] GetConfigSet()
+		{
+			IParameter[] ips=null;
+			
+			return ips;
+		}
+		public virtual IProcessContext RunAfter
+		{
+			get
+			{
+				IProcessContext ipc=null;
+				return ipc;
+			}
+		}
+	}
+}
