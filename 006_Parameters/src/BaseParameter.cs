@@ -662,6 +662,28 @@ namespace Parameters
         #endregion
 
         #region Methods
+        static public Color HTMLToColor (string value)
+        {
+            byte[] tmparray = null;
+            byte r,g,b;
+            System.Text.ASCIIEncoding ae = null;
+            r=0;
+            g=0;
+            b=0;
+            tmparray = new byte[6];
+            ae = new System.Text.ASCIIEncoding();
+            // Reads the six characters after the first one, so the input needs at least seven characters
+            // or GetBytes throws. Each character's position in hexa gives its digit value, so 'A' counts
+            // as 10.
+            int count = ae.GetBytes(value,1,6,tmparray,0);
+            if (count == 6)
+            {
+                r = (byte) (Array.IndexOf(ColorInput.hexa,tmparray[0]) * 16 + Array.IndexOf(ColorInput.hexa,tmparray[1]));
+                g = (byte) (Array.IndexOf(ColorInput.hexa,tmparray[2]) * 16 + Array.IndexOf(ColorInput.hexa,tmparray[3]));
+                b = (byte) (Array.IndexOf(ColorInput.hexa,tmparray[4]) * 16 + Array.IndexOf(ColorInput.hexa,tmparray[5]));
+            }
+            return Color.FromArgb(r,g,b);
+        }
         /// \brief Creates a control to represent the parameter
         ///
         /// The control created by this method should be passed to DataForm when 

@@ -241,28 +241,6 @@ namespace Parameters
       string aa = encode.GetString(tmparray,0,7);
       return aa;
     }
-    static private Color HTMLToColor (string value)
-    {
-      byte[] tmparray = null;
-      byte r,g,b;
-      System.Text.ASCIIEncoding ae = null;
-      r=0;
-      g=0;
-      b=0;
-      tmparray = new byte[6];
-      ae = new System.Text.ASCIIEncoding();
-      // Reads the six characters after the first one, so the input needs at least seven characters
-      // or GetBytes throws. Each character's position in hexa gives its digit value, so 'A' counts
-      // as 10.
-      int count = ae.GetBytes(value,1,6,tmparray,0);
-      if (count == 6)
-      {
-        r = (byte) (Array.IndexOf(hexa,tmparray[0]) * 16 + Array.IndexOf(hexa,tmparray[1]));
-        g = (byte) (Array.IndexOf(hexa,tmparray[2]) * 16 + Array.IndexOf(hexa,tmparray[3]));
-        b = (byte) (Array.IndexOf(hexa,tmparray[4]) * 16 + Array.IndexOf(hexa,tmparray[5]));
-      }
-      return Color.FromArgb(r,g,b);
-    }
     static private bool IsDark(Color col)
     {
       int argb;
@@ -281,7 +259,7 @@ namespace Parameters
       b = (byte) ((argb & 0x000000F0)>>4);
       return (r+g+b < 20);
     }
-    static byte[] hexa;
+    static internal byte[] hexa;
 
     static ColorInput()
     {
