@@ -208,6 +208,14 @@ namespace ToolInterfaces
             }
         }
         /// <summary>
+        /// Returns the renderers of the dataManager in which the packet resides
+        /// </summary>
+        public virtual Hashtable Renderers
+        {
+            get { return myManager.Renderers; }
+        }
+
+        /// <summary>
         /// Returns a reference to the Manager that created this packet
         /// </summary>
         public IDataManager Manager

@@ -10,6 +10,8 @@ namespace ToolInterfaces
 	{
         string ProjectPath { get; }
         IDataModel[] Models { get; }
+        Hashtable Renderers { get; }
+        IBaseline Baseline { get; }
 
         #region Interrogation de la base d'information
         XmlNode ResolveDataLink(XmlNode Link);

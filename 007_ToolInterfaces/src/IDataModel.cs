@@ -31,6 +31,7 @@ namespace ToolInterfaces
         XmlNode GetAttributeDef(XmlNode Node, string attrName);
 
         string GetItemImageKey(XmlNode Item);
+        string GetItemIndex(XmlNode Item);
 
         System.Collections.Hashtable GetAttributesColor(XmlNode Item);
         void SyncItemWithModel(XmlNode Item);

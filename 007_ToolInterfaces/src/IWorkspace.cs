@@ -16,17 +16,24 @@ namespace ToolInterfaces
         public delegate void BaselineEventHandler(object Baseline, BaselineEventArgs e);
         public delegate void AccessRightsEventHandler();
         public delegate void DatabaseEventHandler(object Workspace);
+        public delegate void ProjectReloadedEventHandler(IDataManager Manager, IDataSource Source);
 
         event BaselineEventHandler BaselineChanged;     // provoke le rafraîchissement de tous les panneaux
 		event BaselineEventHandler BaselineReferenceChanged;    // provoque le rafraîchissement de la référence
         event AccessRightsEventHandler AccessRightsChanged;
         event DatabaseEventHandler DatabaseSaved;
+        event ProjectReloadedEventHandler ProjectReloaded;     // une source de données a été relue
 
         /// <summary>
         /// Permet de savoir si le workspace est exécuté en mode commande où s'il nécessite
         /// la présence d'un utilisateur
         /// </summary>
         bool IsInCommandLineMode { get; }
+
+        /// <summary>
+        /// Le workspace est en lecture seule
+        /// </summary>
+        bool IsLocked { get; }
 
         /// <summary>
         /// Retourne la ligne de base courante.

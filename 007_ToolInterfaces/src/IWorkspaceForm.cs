@@ -124,6 +124,9 @@ namespace ToolInterfaces
         System.Windows.Forms.ToolTip Tip { get; }
         IWorkspaceForm.ToolBarItemCollection ToolBarItems { get; }
         System.Windows.Forms.ToolStrip ToolBars { set; }
+        IDatabase Database { get; }
+        XmlNode RootItem { get; }
+        ContextMenuStrip RendererContextMenu { get; }
 
         /// <summary>
         /// 'Utilisé pour faire correspondre 1 contrôle à 1 groupe d'items. 
