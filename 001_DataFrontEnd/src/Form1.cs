@@ -244,7 +244,7 @@ namespace DataFrontEnd
             // Each status text is also written to LogBook at Informational level, so progress
             // messages such as "Done" appear in both places.
             mainStatusLbl.Text = t;
-            LogBook.Add(ErrorLevel.Informational, t);
+            LogBook.Add(ErrorLevel.Info, t);
         }
 		
 		public void GetUserProfile()

@@ -1057,7 +1057,7 @@ namespace DataToolBox
 					}
 					else
 					{
-						LogManager.LogBook.Add(LogManager.ErrorLevel.ERROR,"Couldn't import item");
+						LogManager.LogBook.Add(LogManager.ErrorLevel.Error,"Couldn't import item");
 					}
 				}
 				if (linkTarget!=null)

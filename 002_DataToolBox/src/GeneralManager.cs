@@ -208,7 +208,7 @@ namespace DataToolBox
 		        LogBook.Add(ErrorLevel.Error, e.Message);
 		        break;
 		      default:
-		        LogBook.Add(ErrorLevel.Note, e.Message);
+		        LogBook.Add(ErrorLevel.Info, e.Message);
 		        break;
 		    }
 		  }

@@ -44,7 +44,7 @@ public class WorkspaceDef
         switch (e.Severity)
         {
             case XmlSeverityType.Error:
-                LogManager.LogBook.Add(LogManager.ErrorLevel.Severe, e.Message);
+                LogManager.LogBook.Add(LogManager.ErrorLevel.Error, e.Message);
                 break;
             case XmlSeverityType.Warning:
                 LogManager.LogBook.Add(LogManager.ErrorLevel.Warning, e.Message);

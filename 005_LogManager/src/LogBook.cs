@@ -336,7 +336,7 @@ namespace LogManager
 				// append log
 				
 				foreach(LogMessage m in Messages )
-					SW.WriteLine( this.FormatMessageForDisk(m) );
+					SW.WriteLine( LogBook.FormatMessageForDisk(m) );
 				
 				// close the file
 				
@@ -510,7 +510,7 @@ namespace LogManager
 							switch( this.LogFileFormat )
 							{
 								case FileFormat.Text :
-									toAppend = this.FormatMessageForDisk(m);
+									toAppend = LogBook.FormatMessageForDisk(m);
 									break;
 								default :
 									item = this.FormatMessageForXml(m);

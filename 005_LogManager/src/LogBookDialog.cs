@@ -23,15 +23,15 @@ namespace LogManager
                     this.fldName.Text = lgb.Name;
                     this.fldName.Enabled = false;
                     byte temp;
-                    if ((lgb.Levels & ErrorLevel.Error) != 0) { temp = 1; } else { temp = 0; }
+                    if ((lgb.Levels & (int)ErrorLevel.Error) != 0) { temp = 1; } else { temp = 0; }
                     this.chkError.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & ErrorLevel.Warning) != 0) { temp = 1; } else { temp = 0; }
+                    if ((lgb.Levels & (int)ErrorLevel.Warning) != 0) { temp = 1; } else { temp = 0; }
                     this.chkWarning.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & ErrorLevel.Info) != 0) { temp = 1; } else { temp = 0; }
+                    if ((lgb.Levels & (int)ErrorLevel.Info) != 0) { temp = 1; } else { temp = 0; }
                     this.chkInfo.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & ErrorLevel.Question) != 0) { temp = 1; } else { temp = 0; }
+                    if ((lgb.Levels & (int)ErrorLevel.Question) != 0) { temp = 1; } else { temp = 0; }
                     this.chkQuestion.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & ErrorLevel.Confirmation) != 0) { temp = 1; } else { temp = 0; }
+                    if ((lgb.Levels & (int)ErrorLevel.Confirmation) != 0) { temp = 1; } else { temp = 0; }
                     this.chkConf.Checked = Convert.ToBoolean(temp);
                     if (lgb.DirectToDisk)
                     {
@@ -91,15 +91,15 @@ namespace LogManager
             }
             lgb.Levels = 0;
             if (this.chkError.Checked)
-                lgb.Levels |= ErrorLevel.Error;
+                lgb.Levels |= (int)ErrorLevel.Error;
             if (this.chkWarning.Checked)
-                lgb.Levels |= ErrorLevel.Warning;
+                lgb.Levels |= (int)ErrorLevel.Warning;
             if (this.chkInfo.Checked)
-                lgb.Levels |= ErrorLevel.Info;
+                lgb.Levels |= (int)ErrorLevel.Info;
             if (this.chkQuestion.Checked)
-                lgb.Levels |= ErrorLevel.Question;
+                lgb.Levels |= (int)ErrorLevel.Question;
             if (this.chkConf.Checked)
-                lgb.Levels |= ErrorLevel.Confirmation;
+                lgb.Levels |= (int)ErrorLevel.Confirmation;
             lgb.DetachFromFile();
             if (this.chkDirectToDisk.Checked)
             {
