@@ -35,7 +35,7 @@ namespace DataFrontEnd
         }
         bool FillParameter(IParameter p)
         {
-            if (p.Type == DataToolTypes.Group)
+            if (p.Type == DataToolTypes.CMN_Group)
             {
                 foreach(IParameter sp in ((GroupOfFields)p).Parameters)
                 if (!FillParameter(sp))

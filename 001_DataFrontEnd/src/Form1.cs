@@ -223,7 +223,7 @@ namespace DataFrontEnd
 		{
 			// ReferenceChanged goes to BaselineReferenceChanged subscribers; every other baseline
 			// event type goes to BaselineChanged subscribers.
-			if ( e.Type == BaselineEventType.ReferenceChanged ) {
+			if ( e.Type == BaselineEventType.ChangeReference ) {
 				this.raise_OnBaselineRefChanged(BL,e);
 			} else {
 				this.raise_OnBaselineChanged(BL,e);
@@ -531,7 +531,7 @@ namespace DataFrontEnd
                         }
                     }
                 }
-                if ( BL.State == BaselineState.Readonly && (BLAction == null || !BLAction.ReadOnly) ) {
+                if ( BL.State == BaselineState.Closed && (BLAction == null || !BLAction.ReadOnly) ) {
                     return false;
                 }
             }
@@ -786,7 +786,7 @@ namespace DataFrontEnd
                 // A read-only baseline can only serve as the start of a new one, so Close is
                 // hidden and Start is shown; an editable baseline gets the reverse.
                 // AccessRightsChanged is raised at the end, after the new state is in place.
-                if ( BL.State == BaselineState.Readonly ) {
+                if ( BL.State == BaselineState.Closed ) {
                     menCloseBL.Visible = false;
                     menStartBL.Visible = true;
                     menStartBL.Text = "Start a new baseline from " + BL.Name;

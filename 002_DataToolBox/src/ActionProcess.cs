@@ -542,7 +542,7 @@ namespace DataToolBox
 
 			if (ToolAtWork != null)
 			{
-				Res = ExecutionResult.Aborted;
+				Res = ExecutionResult.Cancelled;
 
 				//performing the action
 				try
@@ -556,7 +556,7 @@ namespace DataToolBox
                     Thread.ResetAbort();
 				}
 
-				if (Res == ExecutionResult.Completed)
+				if (Res == ExecutionResult.Successfull)
 				{
 					CommitTransactions();
 					Complete(ExecutionStatus.Completed);
@@ -656,19 +656,19 @@ namespace DataToolBox
             {
                 prcs.Log.ShowError("MADCAT has catched the following exception produced by the tool : " + e.Message,
                     null, String.Format("Source={0}\r\nStack={1}", e.Source,e.StackTrace));
-                Res = InitResult.Aborted;
+                Res = InitResult.Abort;
             }
-			if (Res == InitResult.Aborted)
+			if (Res == InitResult.Abort)
 			{
 				prcs.Log.WriteInfo("Action is aborted");
 				prcs.Status = ExecutionStatus.Failed;
 			}
-			else if (Res == InitResult.Terminated)
+			else if (Res == InitResult.Stop)
 			{
 				prcs.Log.WriteInfo("Action is terminated");
 				prcs.Status = ExecutionStatus.Cancelled;
 			}
-			else if (Res == InitResult.RunAfter)
+			else if (Res == InitResult.Schedule)
 			{
 				r = (ActionProcess) prcs.ToolAtWork.RunAfter;
 				if (r != null)
@@ -824,7 +824,7 @@ namespace DataToolBox
 				Status = ExecutionStatus.Running;
 				if (!myWorkspace.IsInCommandLineMode) RaiseProcessStatusChanged(this);
                 ExecutionResult Res = ToolAtWork.PerformAction(this);
-                if (Res == ExecutionResult.Completed)
+                if (Res == ExecutionResult.Successfull)
                 {
                     CommitTransactions();
                     Complete(ExecutionStatus.Completed);

@@ -30,6 +30,7 @@ public class Baseline : ToolInterfaces.IBaseline
 	public delegate void BaselineEventHandler (Baseline BL, ToolInterfaces.BaselineEventArgs e);
 	public event BaselineEventHandler BaselineChanged;
 	public ToolInterfaces.BaselineState State;
+	public Image Icon;
 
 	public virtual string Name {
 		set {
@@ -74,7 +75,7 @@ public class Baseline : ToolInterfaces.IBaseline
 	public string Reference {
 		set {
 			ComparedTo = value;
-			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.REFERENCE_BASELINE_CHANGED, null));
+			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.ChangeReference, null));
 		}
 
 		get { return ComparedTo; }
@@ -94,7 +95,7 @@ public class Baseline : ToolInterfaces.IBaseline
 
 	// Constructor
 	public Baseline(string Name, Baseline Parent) {
-		BLName = Name; myDescription = ""; State = ToolInterfaces.BaselineState.OPEN;
+		BLName = Name; myDescription = ""; State = ToolInterfaces.BaselineState.Open;
 		this.Parent = Parent; ComparedTo = null;
 		if (Parent != null) { InheritFromBaseline (Parent); ComparedTo = Parent.Name; }
 		Evolutions = null; BLPath = null;  MyManager = null; IsActivated = false;
@@ -102,7 +103,7 @@ public class Baseline : ToolInterfaces.IBaseline
 	}
 
 	public Baseline(string Name) {
-		BLName = Name; myDescription = ""; State = ToolInterfaces.BaselineState.OPEN;
+		BLName = Name; myDescription = ""; State = ToolInterfaces.BaselineState.Open;
 		Parent = null; Evolutions = null; BLPath = null; IsActivated = false;
 		NotSavedItems = new ArrayList(); MyManager = null; ComparedTo = null;
 	}
@@ -141,7 +142,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		DataManager.OnItemDeleted += OnDelete;
 		DataManager.QueryImageKeySuffix += OnImageQuery;
 		DataManager.QueryAttributesColor += OnColorQuery;
-		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.BASELINE_ACTIVATED, null));
+		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.Open, null));
 	}
 
 	public void Deactivate() {
@@ -163,7 +164,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		if (Container == null) Container = AddNewItem (Item.ParentNode);
 		NotSavedItems.Add (Container.AppendChild (new NodeCreation (Evolutions.Data, Item)));
 		NotSavedItems.Add (Container);
-		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.ITEM_CREATION, Item.ParentNode));
+		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.AddChild, Item.ParentNode));
 	}
 
 	public void EditHandler (XmlNode OldItem, XmlNode NewItem) {
@@ -173,7 +174,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		Container = Evolutions.GetNodeById (OldItem.Attributes["ID"].Value);
 		if (Container == null) Container = AddNewItem (OldItem);
 		NotSavedItems.Add (Container.AppendChild (new NodeEdit (Evolutions.Data, OldItem, NewItem)));
-		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.ITEM_MODIFICATION, OldItem));
+		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.Edit, OldItem));
 	}
 
 	public void DeletionHandler (XmlNode Item, XmlNode RootItem) {
@@ -188,7 +189,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		else Container = Evolutions.Data.DocumentElement;
 		NotSavedItems.Add (Container.AppendChild (new NodeDeletion (Evolutions.Data, Item, RootItem)));
 		NotSavedItems.Add (Container);
-		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.ITEM_DELETION, Item.ParentNode));
+		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.DeleteChild, Item.ParentNode));
 	}
 
 	public void InitImageLists (DataManager dm) {
@@ -246,7 +247,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		res = new Baseline ("");
 		f = new BaselineProp (res);
 		if (f.ShowDialog () == DialogResult.OK) {
-			State = ToolInterfaces.BaselineState.CLOSED;
+			State = ToolInterfaces.BaselineState.Closed;
 			if (Evolutions != null) {
 				Evolutions.Data.DocumentElement.Attributes["STATE"].Value = "CLOSED";
 				Att = Evolutions.Data.CreateAttribute ("CLOSED_ON");
@@ -254,7 +255,7 @@ public class Baseline : ToolInterfaces.IBaseline
 				Evolutions.Data.DocumentElement.Attributes.Append (Att);
 			}
 			Save ();
-			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.BASELINE_CLOSED, null));
+			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.Close, null));
 			Deactivate ();
 			res.InheritFromBaseline (this);
 		}
@@ -365,7 +366,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		Evolutions.Data.DocumentElement.Attributes["NAME"].Value = BLName;
 		Node = Evolutions.GetNodeByName ("DESCRIPTION");
 		if (Node != null) myDescription = Node.InnerText;
-		State = (Evolutions.Data.DocumentElement.Attributes["STATE"].Value == "OPEN") ? ToolInterfaces.BaselineState.OPEN : ToolInterfaces.BaselineState.CLOSED;
+		State = (Evolutions.Data.DocumentElement.Attributes["STATE"].Value == "OPEN") ? ToolInterfaces.BaselineState.Open : ToolInterfaces.BaselineState.Closed;
 		Root = Evolutions.GetNodeByName ("EVOLUTIONS");
 		InheritedFrom = Evolutions.Data.DocumentElement.Attributes["PARENT"].Value;
 		if (!String.IsNullOrEmpty (InheritedFrom)) {
@@ -397,7 +398,7 @@ public class Baseline : ToolInterfaces.IBaseline
 			if (desc != null) desc.InnerText = myDescription;
 			Evolutions.WriteDataToDisk();
 			NotSavedItems.Clear();
-			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.BASELINE_SAVED, null));
+			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.Save, null));
 		}
 	}
 
@@ -620,7 +621,7 @@ public class Baseline : ToolInterfaces.IBaseline
 			}
 			Grand = Deletion.ParentNode;
 			Grand.RemoveChild (Deletion);
-			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.ITEM_RESTORED, ItemContainer));
+			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.UndeleteChild, ItemContainer));
 			Activate (null);
 		}
 	}
@@ -640,7 +641,7 @@ public class Baseline : ToolInterfaces.IBaseline
 			if (Manager != null) Manager.DeleteItem (Item);
 			Grand = Creation.ParentNode;
 			Grand.RemoveChild (Creation);
-			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.ITEM_DELETION, Container));
+			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.DeleteChild, Container));
 			Activate (null);
 		}
 	}
@@ -670,7 +671,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		}
 		Edit.RemoveChild (attr);
 		if (!Edit.HasChildNodes) Edit.ParentNode.RemoveChild (Edit);
-		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.ITEM_MODIFICATION, Item));
+		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.Edit, Item));
 		Activate (null);
 	}
 	#endregion

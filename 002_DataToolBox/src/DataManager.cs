@@ -65,6 +65,7 @@ namespace DataToolBox
 			NamespaceManager=new XmlNamespaceManager(new NameTable());
 			NamespaceManager.AddNamespace(String.Empty,"http://models.example/models");
 			NamespaceManager.AddNamespace("zenrovex","http://models.example/models");
+			NamespaceManager.AddNamespace("madcat","http://models.example/models");
 
 			}
 		
@@ -339,7 +340,7 @@ namespace DataToolBox
 				}
 			else
 				{
-				if ((Node==null)||(Node==DB.Data.DocumentElement))
+				if ((Node==null)||(Node==GetSource(Node).Data.DocumentElement))
 					{
 					Template=Model.DocumentElement;
 					}
@@ -507,6 +508,7 @@ namespace DataToolBox
 					{
 					search="//zenrovex:"+"ITEM"+"[@"+"NODENAME"+"='"+name+"']";
 					search=search+"|"+"//zenrovex:"+"FOLDER"+"[@"+"NODENAME"+"='"+name+"']";
+					search=search+"|"+"//zenrovex:"+"SERIES"+"[@"+"NODENAME"+"='"+name+"']";
 					}
 				found=Model.DocumentElement.SelectSingleNode(search,NamespaceManager);
 				return found;
@@ -528,10 +530,10 @@ namespace DataToolBox
 				}
 			switch(GetNodeType(itm))
 				{
-				case (DataToolTypes.ITEM):
-				case (DataToolTypes.LINK):
+				case (DataToolTypes.DTT_Item):
+				case (DataToolTypes.DTT_Link):
 					return true;
-				case (DataToolTypes.FOLDER):
+				case (DataToolTypes.DTT_Folder):
 					{
 					XmlNode nod=GetModelNode(itm);
 					if (nod==null)
@@ -568,6 +570,7 @@ namespace DataToolBox
 			if ((ModelName!=null)&&(File.Exists(ModelName)))
 				{
 				ModelIsValid=true;
+				DefinitionFile=ModelName;
 				Model.Load(ModelName);
 				try 
 					{
@@ -893,6 +896,11 @@ namespace DataToolBox
 
 		public XmlNode InitItem(XmlNode Template)
 			{
+			return InitItem(Template,DB);
+			}
+
+		public XmlNode InitItem(XmlNode Template,DataSource Source)
+			{
 			string model=null;
 			XmlNode Item=null;
 
@@ -902,7 +910,7 @@ namespace DataToolBox
 				model=Template.Attributes["NODENAME"].Value;
 				if (!String.IsNullOrEmpty(model))
 					{
-					Item=DB.Data.CreateElement(model);
+					Item=Source.Data.CreateElement(model);
 					SetupAttributes(Item,Template);
 					SetItemAttributeValue(Item,"ID",0.ToString()+char.ToString(',')+Name);
 					}

@@ -3,12 +3,35 @@ using System.Xml;
 using System.IO;
 
 namespace DataToolBox {
-  public class DataSource {
+  public class DataSource : ToolInterfaces.IDataSource {
 
     private string DataSourceName;
     public XmlDocument Data;
     public string ModelName;
     public bool  DataChanged;
+    public ToolInterfaces.ProjectHandler OwnerProject; // null for the sources of the workspace's project
+    public Baseline Baseline;                          // the baseline this source was opened on
+    internal DateTime LastWrite;                       // time of the file when last read or written
+
+    public string FileName {
+      get { return DataSourceName; }
+    }
+
+    public string Name {
+      get { return Path.GetFileNameWithoutExtension(DataSourceName); }
+    }
+
+    public string Title {
+      get { return GetAttrValue(Data.DocumentElement, "TITLE"); }
+    }
+
+    // a source of a closed baseline, or a read-only file, can't be changed
+    public bool IsReadOnly {
+      get {
+        return (Baseline != null && Baseline.State == ToolInterfaces.BaselineState.Closed)
+          || (File.Exists(DataSourceName) && new FileInfo(DataSourceName).IsReadOnly);
+      }
+    }
 
     public DataSource(string sourceOfData) {
       Data = new XmlDocument();
@@ -40,6 +63,7 @@ namespace DataToolBox {
       if (DataSourceName != null && File.Exists(DataSourceName)) {
         Data.XmlResolver = null;
         Data.Load(DataSourceName);
+        LastWrite = File.GetLastWriteTime(DataSourceName);
         if (Data.DocumentElement.Attributes["MODEL"] != null) {
           ModelName = Data.DocumentElement.Attributes["MODEL"].Value;
         }
@@ -49,8 +73,14 @@ namespace DataToolBox {
     public void WriteDataToDisk() {
       if (DataSourceName != null) {
         Data.Save(DataSourceName);
+        LastWrite = File.GetLastWriteTime(DataSourceName);
         DataChanged = false;
       }
+    }
+
+    public void ReloadData() {
+      ReadDataFromSource();
+      DataChanged = false;
     }
 
     public string BuildPath(XmlNode Item, string Path) {

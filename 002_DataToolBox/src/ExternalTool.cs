@@ -43,11 +43,44 @@ namespace DataToolBox {
       RunExec R = null;
 
       ToolPath = DataSource.GetAttrValue(ToolDef, "CLASS");
+      Commands = new Hashtable();
       RunDef = ToolDef.ChildNodes.GetEnumerator();
       while (RunDef.MoveNext()) {
         RunNode = (XmlNode)RunDef.Current;
         R = new RunExec(RunNode);
+        if (DataSource.GetAttrValue(RunNode, "NAME") != null) Commands[DataSource.GetAttrValue(RunNode, "NAME")] = R;
       }
+    }
+
+    // The ARG values of the action are asked through the wizard
+    public virtual InitResult InitializeAction(IProcessContext Context) {
+      RunExec R = (RunExec)Commands[Context.ActionToPerform];
+      IParameter[] Args = null;
+
+      if (R == null) return InitResult.Abort;
+      if (R.CommandLineArgs.Count == 0) return InitResult.Continue;
+      Args = new IParameter[R.CommandLineArgs.Count];
+      for (int i = 0; i < Args.Length; i++) Args[i] = (IParameter)R.ArgsValues[R.CommandLineArgs[i]];
+      Context.GetUserConfig(Args);
+      if (Context.RunWizard(Context.ProcessTitle, Args) != DialogResult.OK) return InitResult.Stop;
+      Context.SetUserConfig(Args);
+      return InitResult.Continue;
+    }
+
+    // The program runs with the ARG values as its command line; its exit code gives the result
+    public virtual ExecutionResult PerformAction(IProcessContext Context) {
+      RunExec R = (RunExec)Commands[Context.ActionToPerform];
+      System.Diagnostics.Process P = null;
+      string Line = "";
+
+      foreach (string a in R.CommandLineArgs) {
+        Line += (Line == "" ? "" : " ") + "\"" + ((IParameter)R.ArgsValues[a]).Value + "\"";
+      }
+      Context.Log.WriteInfo("Running " + ToolPath + " " + Line);
+      P = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ToolPath, Line) { UseShellExecute = false });
+      P.WaitForExit();
+      Context.Log.WriteInfo("Exit code is " + P.ExitCode.ToString());
+      return (P.ExitCode == 0) ? ExecutionResult.Successfull : ExecutionResult.Failed;
     }
 
     public virtual string[] Init(IWorkspace wrk, ILogbookWriter log) {
@@ -92,6 +125,10 @@ namespace DataToolBox {
     public ArrayList GlobalIncompatibilities;
     public ArrayList LocalIncompatibilities;
     public Tool Owner;
+
+    // an action built by the program itself; its fields are set by its creator
+    public Action(Tool t) : this(t, null) {
+    }
 
     public Action(Tool t, XmlNode ActionDef) {
       string[] Pars;
@@ -176,16 +213,33 @@ namespace DataToolBox {
     }
   }
 
-  public class Tool:IDisposable {
+  public class Tool:BaseWorkspaceElement,IDisposable {
 
     Assembly Asm;
     XmlNode  myDef;
+    string   ClassName = "Tool";
 
     public Hashtable Actions;
     public string Name;
     public string Label;
     public string Description;
     public Image Icon;
+
+    public string ContentDescription {
+      get { return Description; }
+      set { Description = value; }
+    }
+
+    // a tool of the program itself: its class of that name in this assembly
+    public Tool(string ToolClass) {
+      Asm = Assembly.GetExecutingAssembly();
+      ClassName = ToolClass;
+      Actions = new Hashtable();
+    }
+
+    public void AddAction(Action Act) {
+      Actions.Add(Act.Name, Act);
+    }
 
     public Tool(XmlNode ToolDef) {
       IEnumerator ActionDefs = null;
@@ -233,7 +287,7 @@ namespace DataToolBox {
       o = null;
       Plugins = Asm.GetTypes();
       foreach (Type C in Plugins) {
-        if (C.Name == "Tool") {
+        if (C.Name == ClassName) {
           o = (ITool)Asm.CreateInstance(C.FullName);
           return(o);
         }
@@ -265,14 +319,20 @@ namespace DataToolBox {
     }
   }
 
-  public class RendererHandler {
+  public class RendererHandler:BaseWorkspaceElement {
 
     Assembly myDLL;
     Type     RendererClass;
     public string Name;
+    public string Label;
     public string Description;
     public Image Icon;
     public ArrayList Modes;
+
+    public string ContentDescription {
+      get { return Description; }
+      set { Description = value; }
+    }
 
     void GetRenderer() {
       Type[] Cl=myDLL.GetTypes();
@@ -302,6 +362,7 @@ namespace DataToolBox {
       Modes = new ArrayList();
       Path = DataSource.GetAttrValue(Def, "PATH");
       Name = DataSource.GetAttrValue(Def, "NAME");
+      Label = DataSource.GetAttrValue(Def, "LABEL");
       Description = DataSource.GetAttrValue(Def, "DESC");
       Icon = DataSource.GetAttrValue(Def, "ICON");
       if (File.Exists(Path)) {

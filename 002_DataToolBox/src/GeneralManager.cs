@@ -17,6 +17,8 @@ namespace DataToolBox
 		public event OperationEventHandler OperationRecorded;
 		public event OperationEventHandler OperationUndone;
 		public event OperationEventHandler OperationRedone;
+		public delegate void SourceChangedEventHandler (GeneralManager manager, DataSource Source);
+		public event SourceChangedEventHandler SourceChanged;
 
 		private AppDomain AppDom;
 		private string myProjectPath;
@@ -29,10 +31,30 @@ namespace DataToolBox
 		private UserOperation CurrentOperation;
 		public System.Collections.ArrayList DataManagers;
 		public System.Collections.ArrayList Tools;
-		public System.Collections.Hashtable Renderers;
+		public System.Collections.Hashtable Renderers { get; private set; }
 		public System.Collections.ArrayList Reports;
 		public LogBook SystemLogBook;
 		public IWorkspace Container;
+		public System.Collections.ArrayList Projects = new System.Collections.ArrayList();
+		private Baseline myBaseline;
+		private System.Collections.Hashtable Watchers = new System.Collections.Hashtable();
+
+		public IBaseline Baseline {
+		  get {
+		    return this.myBaseline;
+		  }
+		}
+		public System.Collections.ArrayList Databases {
+		  get {
+		    System.Collections.ArrayList result = new System.Collections.ArrayList();
+		    foreach (DataManager dm in this.DataManagers) {
+		      foreach (DataSource ds in dm.Databases) {
+		        result.Add(new DatabaseHandler(dm, ds));
+		      }
+		    }
+		    return result;
+		  }
+		}
 		
 		public virtual string ProjectPath {
 		  get {
@@ -107,6 +129,7 @@ namespace DataToolBox
 		  }
 		  if (this.XmlIsValid) {
 		    Tool tNew = new Tool(xParse.DocumentElement);
+		    tNew.DefinitionFile = ToolDefFile;
 		    if (this.CheckToolCompatibility(tNew)) {
 		      this.Tools.Add(tNew);
 		    }
@@ -164,6 +187,7 @@ namespace DataToolBox
 		  }
 		  if (this.XmlIsValid & (xParse.DocumentElement != null)) {
 		    RendererHandler newRenderer = new RendererHandler(xParse.DocumentElement);
+		    newRenderer.DefinitionFile = DefFile;
 		    if ((newRenderer.Name != null)) {
 		      this.Renderers.Add(newRenderer.Name, newRenderer);
 		    }
@@ -255,7 +279,12 @@ namespace DataToolBox
 		  if ((parts.Length == 2)) {
 		    DataManager dm = this.GetDataManagerByName(parts[1]);
 		    if ((dm != null)) {
-		      return dm.DB.GetNodeById(NodeID);
+		      foreach (DataSource ds in dm.Databases) {
+		        XmlNode n = ds.GetNodeById(NodeID);
+		        if ((n != null)) {
+		          return n;
+		        }
+		      }
 		    }
 		  }
 		  return null;
@@ -297,7 +326,8 @@ namespace DataToolBox
 		    try {
 		      while (myEnum2.MoveNext()) {
 		        fem = ((DataManager)(myEnum2.Current));
-		        XNL = fem.DB.Data.DocumentElement.SelectNodes(XQuery);
+		        foreach (DataSource ds in fem.Databases) {
+		        XNL = ds.Data.DocumentElement.SelectNodes(XQuery);
 		        if ((XNL != null)) {
 		          if ((result == null)) {
 		            result = new System.Collections.ArrayList();
@@ -314,6 +344,7 @@ namespace DataToolBox
 		              ((System.IDisposable)(myEnum)).Dispose();
 		            }
 		          }
+		        }
 		        }
 		      }
 		    }
@@ -437,6 +468,8 @@ namespace DataToolBox
 		      DataManager fem = this.GetDataManagerByName(db.ModelName);
 		      if ((fem != null)) {
 		        fem.DB = db;
+		        fem.Databases.Add(db);
+		        this.WatchSource(db);
 		        fem.InitDatabase();
 		      }
 		    }
@@ -448,6 +481,7 @@ namespace DataToolBox
 		        if ((fem.DB == null)) {
 		          fem.DB = new DataSource();
 		          fem.DB.InitNewDataSource((ProjectPath + ("\\" + (fem.Name + ("DB" + ".XML")))), fem.Name, fem.Title);
+		          fem.Databases.Add(fem.DB);
 		          fem.InitDatabase();
 		        }
 		      }
@@ -526,6 +560,8 @@ namespace DataToolBox
 		  try {
 		    while (myEnum.MoveNext()) {
 		      dm = ((DataManager)(myEnum.Current));
+		      dm.Databases.Remove(dm.DB);
+		      this.UnwatchSource(dm.DB);
 		      if ((dm.DB != null)) {
 		        if ((dm.DB is System.IDisposable)) {
 		          ((System.IDisposable)(dm.DB)).Dispose();
@@ -538,6 +574,92 @@ namespace DataToolBox
 		    if ((myEnum is System.IDisposable)) {
 		      ((System.IDisposable)(myEnum)).Dispose();
 		    }
+		  }
+		}
+		public System.Collections.ArrayList LoadOneProject(ProjectHandler Project)
+		{
+		  System.Collections.ArrayList result = new System.Collections.ArrayList();
+		  string dir = Project.Path;
+		  Baseline bl = null;
+		  if (!string.IsNullOrEmpty(Project.BaselineName)) {
+		    dir = Project.Path + "\\" + Project.BaselineName;
+		    bl = new Baseline(Project.BaselineName);
+		    bl.Load(Project.Path);
+		    bl.Manager = this;
+		  }
+		  if (!Directory.Exists(dir)) {
+		    LogBook.Add(ErrorLevel.Error, "Data source folder not found : " + dir);
+		    return null;
+		  }
+		  foreach (string f in Directory.GetFiles(dir)) {
+		    DataSource db = new DataSource(f);
+		    DataManager fem = this.GetDataManagerByName(db.ModelName);
+		    if ((fem != null)) {
+		      db.OwnerProject = Project;
+		      db.Baseline = bl;
+		      fem.Databases.Add(db);
+		      db.Data.NodeChanged += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
+		      db.Data.NodeInserted += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
+		      db.Data.NodeRemoved += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
+		      this.WatchSource(db);
+		      result.Add(new DatabaseHandler(fem, db));
+		    }
+		  }
+		  this.Projects.Add(Project);
+		  return result;
+		}
+		public DatabaseHandler GetDatabase(XmlNode Item)
+		{
+		  DataManager dm = this.GetItemSource(Item);
+		  if ((dm == null)) {
+		    return null;
+		  }
+		  return new DatabaseHandler(dm, dm.GetSource(Item));
+		}
+		public void SwitchToBaseline(Baseline BL)
+		{
+		  if ((this.myBaseline != null)) {
+		    this.myBaseline.Deactivate();
+		  }
+		  this.myBaseline = BL;
+		  if ((BL.Path == null) && !BL.Load(this.myProjectPath)) {
+		    BL.Create();
+		    BL.Save();
+		  }
+		  BL.Manager = this;
+		  BL.Activate(this);
+		  foreach (DataManager dm in this.DataManagers) {
+		    BL.InitImageLists(dm);
+		    foreach (DataSource ds in dm.Databases) {
+		      if ((ds.OwnerProject == null)) {
+		        ds.Baseline = BL;
+		      }
+		    }
+		  }
+		}
+		// A data file changed by another program raises SourceChanged; the program's own
+		// writes are told apart by the file time the source keeps.
+		private void WatchSource(DataSource ds)
+		{
+		  if ((ds.FileName == null) || !File.Exists(ds.FileName)) {
+		    return;
+		  }
+		  FileSystemWatcher w = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(ds.FileName)), Path.GetFileName(ds.FileName));
+		  w.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size;
+		  w.Changed += delegate(object sender, FileSystemEventArgs e) {
+		    if ((this.SourceChanged != null) && File.Exists(ds.FileName) && (File.GetLastWriteTime(ds.FileName) != ds.LastWrite)) {
+		      ds.LastWrite = File.GetLastWriteTime(ds.FileName);
+		      this.SourceChanged(this, ds);
+		    }
+		  };
+		  w.EnableRaisingEvents = true;
+		  this.Watchers[ds] = w;
+		}
+		private void UnwatchSource(DataSource ds)
+		{
+		  if ((ds != null) && this.Watchers.ContainsKey(ds)) {
+		    ((FileSystemWatcher)this.Watchers[ds]).Dispose();
+		    this.Watchers.Remove(ds);
 		  }
 		}
 		public void ClearAll()
@@ -554,8 +676,10 @@ namespace DataToolBox
 		  try {
 		    while (myEnum.MoveNext()) {
 		      DataManager dm = ((DataManager)(myEnum.Current));
-		      if (dm.DB.DataChanged) {
-		        dm.DB.WriteDataToDisk();
+		      foreach (DataSource ds in dm.Databases) {
+		      if (ds.DataChanged) {
+		        ds.WriteDataToDisk();
+		      }
 		      }
 		    }
 		  }

@@ -45,7 +45,7 @@ namespace DataToolBox
             ItemBL = BL;
             myItem = Item;
             OnBaselineChanged = UpdateHistory;
-            if (BL.State == BaselineState.BASELINE_WITH_DIFF)
+            if (BL.State == BaselineState.Closed)
                 btnRestore.Visible = false;
             FillList(Item);
         }

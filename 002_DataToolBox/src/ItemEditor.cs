@@ -97,7 +97,7 @@ namespace DataToolBox
 
                 p.RestoreValueFromItem(CurrentItem);
 
-                if (p.Type == DataToolTypes.PTYPE_RESOURCE || p.Type == DataToolTypes.PTYPE_IMPORT || p.Type == DataToolTypes.PTYPE_EXPORT)
+                if (p.Type == DataToolTypes.CMN_Bitmap || p.Type == DataToolTypes.CMN_File || p.Type == DataToolTypes.CMN_Directory)
                 {
                     sValue = p.Value;
                     if (!string.IsNullOrEmpty(sValue))
@@ -187,7 +187,7 @@ namespace DataToolBox
 
                 parm.RestoreValueFromItem(CurrentItem);
 
-                if (parm.Type == DataToolTypes.PTYPE_RESOURCE || parm.Type == DataToolTypes.PTYPE_IMPORT || parm.Type == DataToolTypes.PTYPE_EXPORT)
+                if (parm.Type == DataToolTypes.CMN_Bitmap || parm.Type == DataToolTypes.CMN_File || parm.Type == DataToolTypes.CMN_Directory)
                 {
                     sValue = parm.Value;
                     if (!string.IsNullOrEmpty(sValue))
@@ -679,7 +679,7 @@ namespace DataToolBox
                     continue;
 
                 //Save parameter in item
-                if (parm.Type == DataToolTypes.PTYPE_RESOURCE || parm.Type == DataToolTypes.PTYPE_IMPORT || parm.Type == DataToolTypes.PTYPE_EXPORT)
+                if (parm.Type == DataToolTypes.CMN_Bitmap || parm.Type == DataToolTypes.CMN_File || parm.Type == DataToolTypes.CMN_Directory)
                     parm.Value = WorkspaceDef.AbsoluteToRelativePath(parm.Value);
 
                 Man.StartUserOperation("Edit selection from List View Renderer");

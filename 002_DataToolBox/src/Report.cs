@@ -353,7 +353,7 @@ namespace DataToolBox
 		}
 		public string Build(GeneralManager GMan,[MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
 		{	
-			return Build(GMan,null,ShowXMLOnly);
+			return Build(GMan,(string)null,ShowXMLOnly);
 		}
 	}
 }

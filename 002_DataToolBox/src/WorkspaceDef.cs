@@ -4,8 +4,11 @@ using System.Xml.Schema;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
+using System.Collections;
 
-public class WorkspaceDef
+namespace DataToolBox;
+
+public class WorkspaceDef : ICloneable
 {
     private XmlDocument FileData;
     private string File;
@@ -37,6 +40,21 @@ public class WorkspaceDef
     public static ToolInterfaces.IDataManager DataManager;
     public static ToolInterfaces.IWorkspace Workspace;
     public string BaselineName;
+    public ArrayList ProjectsDataPath = new ArrayList(); // the other data-source folders (ProjectHandler), DATASOURCE elements
+
+    public string ID
+    {
+        get {
+            return (FileData.DocumentElement != null && FileData.DocumentElement.Attributes["ID"] != null) ? FileData.DocumentElement.Attributes["ID"].Value : Name;
+        }
+    }
+
+    public bool Locked
+    {
+        get {
+            return FileData.DocumentElement != null && FileData.DocumentElement.Attributes["LOCKED"] != null && FileData.DocumentElement.Attributes["LOCKED"].Value == "YES";
+        }
+    }
 
     private void XsdValidationEventHandler(object sender, ValidationEventArgs e)
     {
@@ -241,6 +259,7 @@ Term:
             this.RenderersPath = RelativeToAbsolutePath("Renderers");
             this.ReportsPath = RelativeToAbsolutePath("Reports");
             this.TypesPath = RelativeToAbsolutePath("Types");
+            this.ProjectsDataPath.Clear();
 
             foreach(XmlNode node in FileData.DocumentElement.ChildNodes)
             {
@@ -267,6 +286,9 @@ Term:
 
                 if(WrkspcValue.Name == "BASELINE")
                     this.BaselineName = StrVal;
+
+                if(WrkspcValue.Name == "DATASOURCE")
+                    this.ProjectsDataPath.Add(new ToolInterfaces.ProjectHandler(RelativeToAbsolutePath(StrVal), (WrkspcValue.Attributes["BASELINE"] != null) ? WrkspcValue.Attributes["BASELINE"].Value : ""));
 
                 if(WrkspcValue.Name == "DESCRIPTION")
                     this.AboutText = StrVal;
@@ -347,14 +369,25 @@ EndFunc:
     public void SaveWorkspaceFile()
     {
         XmlNode WrkspcValue = null;
+        XmlElement Src = null;
 
         if(this.FileData != null && this.FileData.DocumentElement != null)
         {
+            foreach(XmlNode node in FileData.DocumentElement.SelectNodes("*[local-name()='DATASOURCE']"))
+                FileData.DocumentElement.RemoveChild(node);
             foreach(XmlNode node in FileData.DocumentElement.ChildNodes)
             {
                 WrkspcValue = node;
                 if(WrkspcValue.Name == "BASELINE")
                     WrkspcValue.InnerText = this.BaselineName;
+            }
+            foreach(ToolInterfaces.ProjectHandler Prj in this.ProjectsDataPath)
+            {
+                Src = FileData.CreateElement("DATASOURCE", FileData.DocumentElement.NamespaceURI);
+                Src.InnerText = AbsoluteToRelativePath(Prj.Path);
+                if(!string.IsNullOrEmpty(Prj.BaselineName))
+                    Src.SetAttribute("BASELINE", Prj.BaselineName);
+                FileData.DocumentElement.AppendChild(Src);
             }
             FileData.Save(this.File);
         }
@@ -362,6 +395,79 @@ EndFunc:
 
     static WorkspaceDef()
     {
+    }
+
+    public object Clone()
+    {
+        WorkspaceDef Copy = (WorkspaceDef)this.MemberwiseClone();
+        Copy.FileData = (XmlDocument)this.FileData.Clone();
+        Copy.ProjectsDataPath = new ArrayList(this.ProjectsDataPath);
+        return Copy;
+    }
+
+    /// <summary>
+    /// Asks definition files of the given kind, copies them into the workspace's folder for
+    /// that kind and returns the elements read from them (null when nothing is chosen).
+    /// </summary>
+    public static BaseWorkspaceElement[] AddElementsFromRepository(WorkspaceDef Wrk, WorkspaceElementType Type)
+    {
+        OpenFileDialog Dlg = new OpenFileDialog();
+        string Dest = null;
+        ArrayList Elements = new ArrayList();
+        XmlDocument Def = null;
+        BaseWorkspaceElement Elt = null;
+
+        Dlg.Multiselect = true;
+        Dlg.CheckFileExists = true;
+        switch(Type)
+        {
+            case WorkspaceElementType.Tool:
+                Dlg.Filter = "Tool definition (*.xtl)|*.xtl";
+                Dest = Wrk.ToolsPath;
+                break;
+            case WorkspaceElementType.Renderer:
+                Dlg.Filter = "Renderer definition (*.xrd)|*.xrd";
+                Dest = Wrk.RenderersPath;
+                break;
+            default:
+                Dlg.Filter = "Data model (*.xml)|*.xml";
+                Dest = Wrk.ModelsPath;
+                break;
+        }
+        Dlg.Title = "Add to the workspace";
+        if(Dlg.ShowDialog() != DialogResult.OK)
+            return null;
+        if(!Directory.Exists(Dest))
+            Directory.CreateDirectory(Dest);
+        foreach(string f in Dlg.FileNames)
+        {
+            string Copy = System.IO.Path.Combine(Dest, System.IO.Path.GetFileName(f));
+            if(System.IO.Path.GetFullPath(f) != System.IO.Path.GetFullPath(Copy))
+                System.IO.File.Copy(f, Copy, true);
+            if(Type == WorkspaceElementType.DataManager)
+                Elt = new DataManager(Copy);
+            else
+            {
+                Def = new XmlDocument();
+                Def.Load(Copy);
+                if(Type == WorkspaceElementType.Tool)
+                    Elt = new Tool(Def.DocumentElement);
+                else
+                    Elt = new RendererHandler(Def.DocumentElement);
+            }
+            Elt.DefinitionFile = Copy;
+            Elements.Add(Elt);
+        }
+        return (BaseWorkspaceElement[])Elements.ToArray(typeof(BaseWorkspaceElement));
+    }
+
+    /// <summary>
+    /// Removes an element from the workspace: its definition file is deleted.
+    /// </summary>
+    public void RemoveElement(BaseWorkspaceElement Elt)
+    {
+        if(Elt.DefinitionFile != null && System.IO.File.Exists(Elt.DefinitionFile))
+            System.IO.File.Delete(Elt.DefinitionFile);
     }
 
     public static string AbsoluteToRelativePath(string p)

@@ -93,7 +93,8 @@ namespace Parameters {
 		CMN_Bitmap,
 		CMN_Enumerate,
 		CMN_String,
-		External
+		External,
+		DTT_Series
 	};
 
 	/// <summary>

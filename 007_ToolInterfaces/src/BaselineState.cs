@@ -29,13 +29,5 @@ namespace ToolInterfaces
         /// soit fermé
         /// </summary>
         Closed = 1,
-        /// <summary>
-        /// soit en lecture seule (on ne peut qu'en démarrer une nouvelle)
-        /// </summary>
-        Readonly = 2,
-        /// <summary>
-        /// soit affichée en différence avec une référence (on ne peut rien restaurer)
-        /// </summary>
-        BASELINE_WITH_DIFF = 3,
 	}
 }
