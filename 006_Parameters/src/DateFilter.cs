@@ -156,7 +156,7 @@ namespace Parameters
                 case DateFilterMode.LastWeek:
                 {
                     day = (int)DateTime.Now.DayOfWeek;
-                    TimeSpan delay1 = new TimeSpan(7 - day, 0, 0, 0);
+                    TimeSpan delay1 = new TimeSpan(day + 7, 0, 0, 0);
                     cur_date1 = DateTime.Now - delay1;
                     TimeSpan delay2 = new TimeSpan(6, 0, 0, 0);
                     cur_date2 = cur_date1 + delay2;
@@ -172,14 +172,14 @@ namespace Parameters
                     }
                     else
                     {
-                        ret = ( date.Month == (DateTime.Now.Month+1) );
+                        ret = ( date.Month == (DateTime.Now.Month+1) && date.Year == DateTime.Now.Year );
                     }
                 }
                 break;
                 
                 case DateFilterMode.ThisMonth:
                 {
-                    ret = ( date.Month == DateTime.Now.Month );
+                    ret = ( date.Month == DateTime.Now.Month && date.Year == DateTime.Now.Year );
                 }
                 break;
 
@@ -191,7 +191,7 @@ namespace Parameters
                     }
                     else
                     {
-                        ret = ( date.Month == (DateTime.Now.Month-1) );
+                        ret = ( date.Month == (DateTime.Now.Month-1) && date.Year == DateTime.Now.Year );
                     }
                 }
                 break;

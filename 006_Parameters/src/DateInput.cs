@@ -29,7 +29,7 @@ namespace Parameters
 			dtpick = new DateTimePicker();
 			dtpick.Format = DateTimePickerFormat.Custom;
 			dtpick.CustomFormat = "dd/MM/yyyy HH:mm:ss";
-			dtpick.MinDate = new DateTime(0);
+			dtpick.MinDate = DateTimePicker.MinimumDateTime;
 			dtpick.Visible = true;
 			dtpick.Size = new Size(200, 20);
 

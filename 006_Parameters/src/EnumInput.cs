@@ -84,8 +84,7 @@ namespace Parameters
 		/// <summary>
 		/// Applies val through the Value setter, which rebuilds display_txt from the labels of
 		/// matching items, and returns those labels. With items a=Alpha and b=Beta in multiselect
-		/// mode, "a,b" gives "Alpha,Beta"; a value matching nothing gives "" there, while single
-		/// mode returns whatever display_txt held before.
+		/// mode, "a,b" gives "Alpha,Beta"; a value matching nothing gives "".
 		/// </summary>
 		string StringMaker (String val)
 		{
@@ -433,6 +432,7 @@ namespace Parameters
 					// The first item whose value equals value wins: it sets the combo text and
 					// display label and checks its radio button, and the loop stops there.
 					i=0;
+					display_txt="";
 					foreach (EnumValue ev in Values)
 					{
 						if (ev.Value == value) 

@@ -359,9 +359,6 @@ namespace Parameters {
 					if (value.Attributes["DESC"] != null) {
 						myDescr    = value.Attributes["DESC"].Value;
 					}
-					if (value.Attributes["DEFAULT_VALUE"] != null) {
-						Value      = value.Attributes["DEFAULT_VALUE"].Value;
-					}
 					if (value.Attributes["HELP"] != null) {
 						myHint     = value.Attributes["HELP"].Value;
 					}
@@ -381,6 +378,9 @@ namespace Parameters {
 							}
 						}
 						Array.Resize(ref myParameters,i);
+					}
+					if (value.Attributes["DEFAULT_VALUE"] != null) {
+						Value      = value.Attributes["DEFAULT_VALUE"].Value;
 					}
 					BuildControl();
 				}
@@ -522,7 +522,7 @@ namespace Parameters {
 			newParameter.Undefined = Undefined;
 			newParameter.DisplayOnly = IsReadOnly;
 			newParameter.Mandatory = Mandatory;
-			newParameter.Value = this.myField.Text;
+			newParameter.Value = this.Value;
 		
 			if (myName != null)
 				newParameter.myName = (string)myName.Clone();
