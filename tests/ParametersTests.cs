@@ -278,7 +278,7 @@ public class ParametersTests
 			if (c is ComboBox cb)
 			{
 				cb.SelectedIndex = (int)DateFilterMode.LastDays;
-				Find<NumericUpDown>(form, "numDays").Value = 10000;
+				Find<NumericUpDown>(form, "numDays").Value = 36500;
 			}
 			else
 				((RadioButton)c).Checked = true;

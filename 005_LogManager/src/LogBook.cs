@@ -299,7 +299,7 @@ namespace LogManager
 				
 				SW.WriteLine( String.Format("<LOGBOOK NAME='{0}'>\n<DESCRIPTION>{1}</DESCRIPTION>", this.Name, this.GetDescription() ) );
 									
-				foreach(LogMessage m in Messages )
+				foreach(LogMessage m in this.CapturedMessages ?? new ArrayList() )
 				{
 					XmlNode item = this.FormatMessageForXml(m);
 		
@@ -335,7 +335,7 @@ namespace LogManager
 					
 				// append log
 				
-				foreach(LogMessage m in Messages )
+				foreach(LogMessage m in this.CapturedMessages ?? new ArrayList() )
 					SW.WriteLine( LogBook.FormatMessageForDisk(m) );
 				
 				// close the file
@@ -367,12 +367,12 @@ namespace LogManager
 			
 			if( this.DirectToDisk )
 			{
+				if( this.LogStream.Length > 0 )
+					this.LogStream.SetLength(0);
+			
 				DetachFromFile();
 			
 				this.AttachToFile( this.LogFile );
-			
-				if( this.LogStream.Length > 0 )
-					this.LogStream.SetLength(0);
 			}
 		}
 		
@@ -404,6 +404,8 @@ namespace LogManager
 				
 				this.LogStream.Seek( -(toReplace.Length+1), SeekOrigin.End);
 			}
+			else
+				this.LogStream.Seek( 0, SeekOrigin.End );
 			
 			this.LogFile = fileName;
 			this.Writer = new StreamWriter( this.LogStream );

@@ -60,10 +60,6 @@ namespace LogManager
 				}
 				MessageBox.Show(m.Text, m.LoggedBy, MessageBoxButtons.OK, Ic);
 			}
-			if (OutputToConsole)
-			{
-				Console.WriteLine(LogBook.FormatMessageForDisk(m));
-			}
 		}
 		
 		private void Save(LogMessage m)
