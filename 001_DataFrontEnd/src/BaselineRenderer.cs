@@ -8,6 +8,7 @@ namespace DataFrontEnd
   using System.Windows.Forms;
   using System.Xml;
   using DataToolBox;
+  using Parameters;
   using RendererInterfaces;
   using ToolInterfaces;
 
@@ -418,8 +419,8 @@ namespace DataFrontEnd
     private void SetItemColor(ListViewItem l, XmlNode i)
     {
       DataToolTypes ttp = myDataModel.GetNodeType(i);
-      if (ttp == DataToolTypes.BaseObject
-         || ttp == DataToolTypes.Data)
+      if (ttp == DataToolTypes.DTT_Folder
+         || ttp == DataToolTypes.DTT_Item)
       {
         Hashtable tmpHT;
         tmpHT = myDataModel.GetAttributesColor(i);
@@ -521,7 +522,7 @@ namespace DataFrontEnd
           b = b.ParentBaseline;
           if (b != null)
           {
-            d.SwitchToBaseline(b);
+            d.SwitchToBaseline(b.Name);
           }
         }
       }

@@ -178,6 +178,11 @@ namespace DataFrontEnd
 			}
 		}
 		protected event IWorkspaceForm.DisplayEventHandler OnRootChanged;
+		protected void raise_OnRootChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+		{
+			if (OnRootChanged != null)
+				OnRootChanged(value0, value1);
+		}
 		#endregion
 		#region Open event [OnSelectionChanged]
 		public virtual event IWorkspaceForm.SelectionEventHandler SelectionChanged
@@ -192,6 +197,11 @@ namespace DataFrontEnd
 			}
 		}
 		protected event IWorkspaceForm.SelectionEventHandler OnSelectionChanged;
+		protected void raise_OnSelectionChanged(object value0, IWorkspaceForm.SelectionEventArgs value1)
+		{
+			if (OnSelectionChanged != null)
+				OnSelectionChanged(value0, value1);
+		}
 		#endregion
 		#region Open event [OnClipboardChanged]
 		public virtual event IWorkspaceForm.SelectionEventHandler ClipboardChanged
@@ -800,7 +810,7 @@ namespace DataFrontEnd
 		}
 		protected void Hdl_RootItem(object sender, IWorkspaceForm.DisplayEventArgs e)
 		{
-			if ( Manager.GetNodeType( e.ParentItem ) == DataToolTypes.NODE_LINK )
+			if ( Manager.GetNodeType( e.ParentItem ) == DataToolTypes.DTT_Link )
 			{
 				XmlNode resolved_item = GMan.ResolveDataLink( (XmlNode) e.ParentItem );
 				if ( resolved_item != null )
@@ -1122,7 +1132,7 @@ namespace DataFrontEnd
 			{
 				site = (XmlNode) UserSelection[0];
 				bef_edit = site.Clone();
-				if ( Manager.GetNodeType( site ) == DataToolTypes.NODE_LINK )
+				if ( Manager.GetNodeType( site ) == DataToolTypes.DTT_Link )
 				{
 					source_m = this.GMan.GetDataLinkSource( site );
 					site = GMan.ResolveDataLink( site );
@@ -1145,7 +1155,7 @@ namespace DataFrontEnd
 				{
 					switch (itemtype)
 					{
-						case DataToolTypes.NODE_FOLDER:
+						case DataToolTypes.DTT_Folder:
 
 							//
 							// we may start an operation here
@@ -1159,7 +1169,7 @@ namespace DataFrontEnd
 
 							break;
 
-						case DataToolTypes.NODE_SERIES:
+						case DataToolTypes.DTT_Series:
 
 							SeriesProperties series = new SeriesProperties( site , GMan , FormModes.EDIT );
 							series.ShowDialog( this.MdiParent );

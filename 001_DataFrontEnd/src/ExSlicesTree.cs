@@ -176,6 +176,10 @@ namespace DataFrontEnd
 
         public override Control BindToWorkspaceForm(IWorkspaceForm frm)
         {
+            pnl = new SlicesControl();
+            pnl.Dock = DockStyle.Fill;
+            pnl.SliceClicked += new SlicesControl.SliceClickedHandler(OnSliceClicked);
+            myControl = pnl;
             base.BindToWorkspaceForm(frm);
 
             NodeCreationHandler = new ExplorerTreeBase.TreeAddItemHandler(AddItem);

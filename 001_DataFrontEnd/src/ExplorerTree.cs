@@ -443,6 +443,18 @@ namespace DataFrontEnd
        XmlNode DropNode;
        public override System.Windows.Forms.Control BindToWorkspaceForm(ToolInterfaces.IWorkspaceForm frm)
        {
+           treeDB = new ExTreeView();
+           treeDB.Dock = DockStyle.Fill;
+           treeDB.AllowDrop = true;
+           treeDB.HideSelection = false;
+           treeDB.DragOver += new DragEventHandler(treeDB_DragOver);
+           treeDB.DragEnter += new DragEventHandler(treeDB_DragEnter);
+           treeDB.DragDrop += new DragEventHandler(treeDB_DragDrop);
+           treeDB.ItemDrag += new ItemDragEventHandler(treeDB_ItemDrag);
+           treeDB.KeyPress += new KeyPressEventHandler(treeDB_KeyPress);
+           treeDB.BeforeExpand += new TreeViewCancelEventHandler(treeDB_NodeOpen);
+           treeDB.NodeMouseClick += new TreeNodeMouseClickEventHandler(treeDB_NodeMouseClick);
+           myControl = treeDB;
            base.BindToWorkspaceForm(frm);
            Container = frm;
            Manager = (DatabaseHandler)frm.Database;

@@ -18,7 +18,6 @@ using System.Data.OleDb;
 
 using LogManager;
 using Parameters;
-using ZenrovexControls;
 using ToolInterfaces;
 using ItemTypeHandler;
 
@@ -225,6 +224,30 @@ namespace DataFrontEnd
 		/// Raised when an item is dragged
 		/// </summary>
 		public virtual event IWorkspaceForm.DragDropEventHandler ItemDrag;
+
+		protected void raise_RootItemChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+		{
+			if (RootItemChanged != null)
+				RootItemChanged(value0, value1);
+		}
+
+		protected void raise_DragOver(object value0, IWorkspaceForm.DragDropEventArgs value1)
+		{
+			if (DragOver != null)
+				DragOver(value0, value1);
+		}
+
+		protected void raise_Drop(object value0, IWorkspaceForm.DragDropEventArgs value1)
+		{
+			if (Drop != null)
+				Drop(value0, value1);
+		}
+
+		protected void raise_ItemDrag(object value0, IWorkspaceForm.DragDropEventArgs value1)
+		{
+			if (ItemDrag != null)
+				ItemDrag(value0, value1);
+		}
 
 		#endregion
 

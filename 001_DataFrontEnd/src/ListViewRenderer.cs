@@ -1053,7 +1053,7 @@ namespace DataFrontEnd
 
             switch (myDataModel.GetNodeType(i))
             {
-                case Parameters.DataToolTypes.Link:
+                case Parameters.DataToolTypes.DTT_Link:
                     System.Xml.XmlNode tn = myContext.DataContext.ResolveDataLink(i);
 
                     listDB.SetCellValue(l.Index, "__INFO__", DataToolBox.DataManager.GetFullPath(tn));
@@ -1064,13 +1064,13 @@ namespace DataFrontEnd
                         txt = i.Attributes["TARGETNODE"].Value;
                     break;
 
-                case Parameters.DataToolTypes.Node:
-                case Parameters.DataToolTypes.Serie:
+                case Parameters.DataToolTypes.DTT_Item:
+                case Parameters.DataToolTypes.DTT_Series:
                     System.Windows.Forms.ListViewItem.ListViewSubItem cell;
                     System.Collections.Hashtable colors = myDataModel.GetAttributesColor(i);
                     bool IsFirst = true;
                     int k = 0;
-                    if (myDataModel.GetNodeType(i) == Parameters.DataToolTypes.Serie)
+                    if (myDataModel.GetNodeType(i) == Parameters.DataToolTypes.DTT_Series)
                     {
                         txt = myDataModel.GetItemIndex(i);
                         IsFirst = false;
@@ -1182,6 +1182,16 @@ namespace DataFrontEnd
             }
 
             ((ColumnsSettingsHandler)ColumnsSettings[key]).ColumnsPreferences = listDB.UserSettings;
+        }
+
+        /// <summary>Remplit le formulaire avec la sélection, ou avec le noeud parent affiché</summary>
+        private void BuildForm()
+        {
+            if (Selection.Count == 0)
+                DTBForm.Item = CurrentParent;
+            else
+                DTBForm.Items = Selection;
+            btnSave.Enabled = (DTBForm.Item != null);
         }
 
         /// <summary>Mise à jour complète de la grille</summary>

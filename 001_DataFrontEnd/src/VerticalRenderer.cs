@@ -344,15 +344,15 @@ namespace DataFrontEnd
         {
             string itemName = null;
             DataToolTypes type = myDataModel.GetNodeType(Item);
-            if (type== DataToolTypes.PARTITION)
+            if (type== DataToolTypes.DTT_Folder)
             {
                 itemName = "Folder";
             }
-            else if (type == DataToolTypes.LINK)
+            else if (type == DataToolTypes.DTT_Link)
             {
                 itemName = "Link";
             }
-            else if (type==DataToolTypes.ITEM && 
+            else if (type==DataToolTypes.DTT_Item && 
                 myDataModel.GetModelNode(Item) != null)
             {
                 itemName = Item.Attributes[0].Value;
@@ -419,8 +419,8 @@ namespace DataFrontEnd
         private void SetItemColor(ListViewItem l,XmlNode i)
         {
             DataToolTypes type=myDataModel.GetNodeType(i);
-            if (type==DataToolTypes.PARTITION ||
-                type==DataToolTypes.ITEM)
+            if (type==DataToolTypes.DTT_Folder ||
+                type==DataToolTypes.DTT_Item)
             {
                 Hashtable attributeColors = myDataModel.GetAttributesColor(i);
                 if (attributeColors!=null)
