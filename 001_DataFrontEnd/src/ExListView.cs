@@ -278,7 +278,8 @@ namespace DataFrontEnd
 		/// </summary>
 		protected override void WndProc(ref Message m)
 		{
-			if (m.Msg == WM_CONTEXTMENU && m.WParam != Handle && View == View.Details)
+			int header = (TopItem != null) ? TopItem.Bounds.Top : Font.Height + 8;
+			if (m.Msg == WM_CONTEXTMENU && View == View.Details && PointToClient(Cursor.Position).Y < header)
 			{
 				ContextMenuStrip menu = myHeaderMenu;
 				if (menu == null && myDefaultHeaderMenu) menu = BuildHeaderMenu(GetColumnAt(PointToClient(Cursor.Position).X));
