@@ -167,8 +167,9 @@ namespace WorkspaceEditorTool
 						XmlNode r;
 						r=(XmlNode)iter3.Current;
 						a=mdl.ImportNode(r,false);
-						a.Attributes.Remove(o.Attributes["ID"]);
-						a.Attributes.Remove(o.Attributes["TYPE"]);
+						o.AppendChild(a);
+						a.Attributes.Remove(a.Attributes["ID"]);
+						a.Attributes.Remove(a.Attributes["TYPE"]);
 					}
 				}
 				a=itm.ChildNodes[0];
@@ -212,7 +213,7 @@ namespace WorkspaceEditorTool
 			workspace=x.CreateElement("WORKSPACE");
 			x.AppendChild(workspace);
 			attr=x.CreateAttribute("xmlns");
-			attr.Value="http://tools.example/workspaces";
+			attr.Value="http://the.zenrovex.example/workspaces";
 			workspace.Attributes.Append(attr);
 			attr=x.CreateAttribute("NAME");
 			attr.Value=root.Attributes["NAME"].Value;
@@ -333,7 +334,7 @@ namespace WorkspaceEditorTool
 					parent=x.CreateElement("REPORT");
 					x.AppendChild(parent);
 					attr=x.CreateAttribute("xmlns");
-					attr.Value="http://tools.example/reports";
+					attr.Value="http://schemas.example/reports";
 					parent.Attributes.Append(attr);
 					parent.Attributes.Append((XmlAttribute)x.ImportNode(node.Attributes["NAME"],false));
 						
@@ -418,7 +419,7 @@ namespace WorkspaceEditorTool
 					parent=x.CreateElement("DATAMODEL");
 					x.AppendChild(parent);
 					attr=x.CreateAttribute("xmlns");
-					attr.Value="http://tools.example/models";
+					attr.Value="http://models.example/models";
 					parent.Attributes.Append(attr);
 					CopyAttribute(x,parent,node.Attributes["NAME"]);
 					modelname=node.Attributes["NAME"].Value;
@@ -464,10 +465,42 @@ namespace WorkspaceEditorTool
 				};
 			return types;
 		}
-		public virtual DataPacket BuildDataPacket(DataObject o)
+		public virtual InitResult InitializeAction(IProcessContext Context)
 		{
-			DataPacket dp=null;
-			return dp;
+			DirectoryInput dest=new DirectoryInput();
+			IParameter[] pars={dest};
+			dest.Name="DESTPATH";
+			dest.Description="Folder of the generated workspace";
+			myContext=Context;
+			Context.GetUserConfig(pars);
+			if(Context.RunWizard(Context.ProcessTitle,pars)!=DialogResult.OK)
+				return InitResult.Stop;
+			Context.SetUserConfig(pars);
+			DestPath=dest.Value;
+			return InitResult.Continue;
+		}
+		public virtual ExecutionResult PerformAction(IProcessContext Context)
+		{
+			myContext=Context;
+			try
+			{
+				Directory.CreateDirectory(DestPath+@"\Bitmaps");
+				BuildXWS();
+				foreach(string p in new string[] {ModelsPath,ReportsPath,ProjectPath,ToolsPath,TypesPath,RenderersPath})
+					if(p!=null)
+						Directory.CreateDirectory(p);
+				BuildModels();
+				BuildXPT();
+			}
+			catch(Exception e)
+			{
+				Context.Log.ShowError("The workspace couldn't be generated in "+DestPath+".",null,e.Message);
+				return ExecutionResult.Failed;
+			}
+			return ExecutionResult.Successfull;
+		}
+		public virtual void BuildDataPacket(DataPacket pkt,DataObject o)
+		{
 		}
 		public virtual void FillDataObject(DataObject o,DataPacket Item)
 		{
