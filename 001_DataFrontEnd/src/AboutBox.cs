@@ -57,7 +57,7 @@ namespace DataFrontEnd
             this.imgIcon = new PictureBox();
             this.fldAuthor = new TextBox();
             this.label1 = new Label();
-            this.imgIcon.BeginInit();
+            ((ISupportInitialize)this.imgIcon).BeginInit();
             base.SuspendLayout();
             this.btnOK.Location = new Point(0x1b4, 0xde);
             this.btnOK.Name = "btnOK";
@@ -117,7 +117,7 @@ namespace DataFrontEnd
             base.ShowIcon = false;
             base.ShowInTaskbar = false;
             this.Text = "AboutBox";
-            this.imgIcon.EndInit();
+            ((ISupportInitialize)this.imgIcon).EndInit();
             base.ResumeLayout(false);
             base.PerformLayout();
         }

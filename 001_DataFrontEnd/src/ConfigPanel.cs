@@ -208,6 +208,72 @@ namespace DataFrontEnd
 
         delegate void WorkspaceModifier();
 
+        /// <summary>
+        /// Lists a data manager, tool or renderer in its group, named after it so that it can be
+        /// removed, with its icon or the default one of its kind.
+        /// </summary>
+        private void AddElementInList(DataToolBox.BaseWorkspaceElement elt)
+        {
+            string grp, kind;
+            if (elt is DataToolBox.DataManager)
+            {
+                grp = "MODELS"; kind = "database";
+            }
+            else if (elt is DataToolBox.Tool)
+            {
+                grp = "TOOLS"; kind = "tool";
+            }
+            else
+            {
+                grp = "RENDERERS"; kind = "renderer";
+            }
+            string key = grp + "_" + elt.Name;
+            if (!this.lstBigImages.Images.ContainsKey(key))
+            {
+                Image img = elt.Icon;
+                if (img == null)
+                    img = (Image)new ComponentResourceManager(typeof(ConfigPanel)).GetObject("default_" + kind);
+                this.lstBigImages.Images.Add(key, img);
+                this.lstSmallImages.Images.Add(key, img);
+            }
+
+            ListViewItem lst = this.lstCfgGroup.Items.Add(string.IsNullOrEmpty(elt.Label) ? elt.Name : elt.Label);
+            this.lstCfgGroup.Groups[grp].Items.Add(lst);
+            lst.Name = elt.Name;
+            lst.Tag = elt;
+            lst.ToolTipText = elt.ContentDescription;
+            lst.ImageKey = key;
+        }
+
+        /// <summary>
+        /// An "Add a new ..." entry runs its modifier; a data manager or a tool gets its settings
+        /// edited in the wizard and kept in the user profile.
+        /// </summary>
+        private void lstCfgGroup_DoubleClick(object sender, EventArgs e)
+        {
+            if (this.lstCfgGroup.SelectedItems.Count == 0)
+                return;
+            object tag = this.lstCfgGroup.SelectedItems[0].Tag;
+            if (tag is WorkspaceModifier)
+            {
+                ((WorkspaceModifier)tag)();
+                return;
+            }
+            ToolInterfaces.IWorkspace wksp = (ToolInterfaces.IWorkspace)this.Owner;
+            Parameters.IParameter[] cfgset = null;
+            if (tag is DataToolBox.DataManager)
+                cfgset = ((DataToolBox.DataManager)tag).GetConfigSet(wksp);
+            else if (tag is DataToolBox.Tool)
+                cfgset = ((DataToolBox.Tool)tag).CreateInstance().GetConfigSet();
+            if (cfgset == null || cfgset.Length == 0)
+                return;
+            DataToolBox.BaseWorkspaceElement elt = (DataToolBox.BaseWorkspaceElement)tag;
+            Hashtable cfg = (Hashtable)wksp.UserProfileForTools[elt.Name];
+            Parameters.ParametersManager.RestoreParameterValue(cfgset, cfg);
+            if (wksp.RunActionWizard(this.lstCfgGroup.SelectedItems[0].Text, new ArrayList(cfgset)) == DialogResult.OK)
+                Parameters.ParametersManager.BackupParameterValue(cfgset, cfg);
+        }
+
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();

@@ -75,6 +75,15 @@ namespace DataFrontEnd
             // 
             // menuStrip1
             // 
+            this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.menFile,
+            this.editToolStripMenuItem,
+            this.menBaselines,
+            this.actionsToolStripMenuItem,
+            this.reportsToolStripMenuItem,
+            this.optionsToolStripMenuItem,
+            this.windowsToolStripMenuItem,
+            this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.MdiWindowListItem = this.windowsToolStripMenuItem;
             this.menuStrip1.Name = "menuStrip1";

@@ -256,6 +256,132 @@ namespace DataFrontEnd
 			}
 		}
 
+        /// <summary>
+        /// Ends the open workspace, then loads WrkSpc: its models, tools, renderers, reports and
+        /// data sources, its baseline, the action strips and menus, and a button per data source.
+        /// Returns false, leaving the open workspace as it is, when WrkSpc is not a valid definition.
+        /// </summary>
+        public bool StartWorkspace(WorkspaceDef WrkSpc)
+        {
+            if ( WrkSpc == null || !WrkSpc.IsValid ) {
+                return false;
+            }
+            this.EndWorkspace();
+            Workspace = WrkSpc;
+            WorkspaceDef.Workspace = this;
+            WorkspaceDef.DataManager = Manager;
+            FileInput.WorkspaceDirectory = Workspace.RootPath;
+            GetUserProfile();
+            ToolStripPrefs = (ToolStripLayoutCollection)this.RestoreFormLayout("_MAINFORM_", this);
+            if ( ToolStripPrefs == null ) {
+                ToolStripPrefs = new ToolStripLayoutCollection();
+            }
+
+            this.SetFormStatus("Loading workspace " + Workspace.Name);
+            ParametersManager.LoadExternalTypes(Workspace.TypesPath);
+            Manager.LoadDataModels(Workspace.ModelsPath);
+            Manager.LoadTools(Workspace.ToolsPath);
+            Manager.LoadRenderers(Workspace.RenderersPath);
+            Manager.LoadReports(Workspace.ReportsPath);
+            Manager.LoadProject(Workspace.ProjectDataPath);
+
+            // The baseline named in the definition, when it can be loaded from the project
+            if ( !String.IsNullOrEmpty(Workspace.BaselineName) ) {
+                Baseline NewBL = new Baseline(Workspace.BaselineName);
+                if ( NewBL.Load(Workspace.ProjectDataPath) ) {
+                    SetBaseline(NewBL);
+                    ActivateBaseline();
+                }
+            }
+            RegisterDefaultRenderer();
+
+            foreach ( Tool t in Manager.Tools ) {
+                foreach ( Action Act in t.Actions.Values ) {
+                    if ( !Act.TriggerOnly ) {
+                        RegisterAction(Act);
+                    }
+                }
+            }
+            foreach ( DataManager Dm in Manager.DataManagers ) {
+                foreach ( XmlNode trigger in Dm.Model.SelectNodes("//zenrovex:TRIGGER[@EVENT='DROP']", DataManager.NamespaceManager) ) {
+                    RegisterDropTrigger(Dm, trigger);
+                }
+                AddDataButton(toolStripDataSources, Dm);
+            }
+            foreach ( ToolStrip TS in ToolStrips.Values ) {
+                InitializeToolStrip(TS);
+            }
+
+            if ( Workspace.WorkspaceFile != null ) {
+                Startup.AddRecentWorkspace(Workspace.WorkspaceFile);
+            }
+            AppendRecentFiles();
+            menBaselines.Visible = (BL != null);
+            this.SetFormTitle();
+            this.SetFormStatus("Done");
+            return true;
+        }
+
+        /// <summary>
+        /// Closes the explorers and removes what StartWorkspace added: action strips, Actions
+        /// menu entries, data-source buttons, the baseline and the manager's contents. The
+        /// profile of the workspace is saved.
+        /// </summary>
+        public void EndWorkspace()
+        {
+            foreach ( Form frm in this.MdiChildren ) {
+                frm.Close();
+            }
+            foreach ( ToolStrip TS in ToolStrips.Values ) {
+                TopToolStripPanel.Controls.Remove(TS);
+                TS.Dispose();
+            }
+            ToolStrips.Clear();
+            ToolsContextMenu.Items.Clear();
+            ActionMenuItems.Clear();
+            actionsToolStripMenuItem.DropDownItems.Clear();
+            toolStripDataSources.Items.Clear();
+            if ( BL != null ) {
+                BL.BaselineChanged -= BLEventHandler;
+                BL = null;
+            }
+            Manager.ClearAll();
+            if ( Workspace != null && Profile != null ) {
+                Profile.Save(Workspace);
+            }
+            Workspace = null;
+        }
+
+        /// <summary>
+        /// Keeps the form's bounds and window state, with any preferences of its own, in the
+        /// profile under id.
+        /// </summary>
+        public virtual void SaveFormLayout(string id, Form frm, object userDefinedPrefs)
+        {
+            UserProfile.FormLayout Layout = new UserProfile.FormLayout();
+            Layout.Bounds = (frm.WindowState == FormWindowState.Normal) ? frm.Bounds : frm.RestoreBounds;
+            Layout.State = frm.WindowState;
+            Layout.Prefs = userDefinedPrefs;
+            Profile.FormLayouts[id] = Layout;
+            Profile.Save(Workspace);
+        }
+
+        /// <summary>
+        /// Puts the form back where SaveFormLayout left it and returns the preferences saved with
+        /// it, or null when nothing was saved under id.
+        /// </summary>
+        public virtual object RestoreFormLayout(string id, Form frm)
+        {
+            UserProfile.FormLayout Layout = (UserProfile.FormLayout)Profile.FormLayouts[id];
+            if ( Layout == null ) {
+                return null;
+            }
+            frm.StartPosition = FormStartPosition.Manual;
+            frm.Bounds = Layout.Bounds;
+            frm.WindowState = Layout.State;
+            return Layout.Prefs;
+        }
+
         public DBExplorer CreateExplorer(DatabaseHandler DataHdl, XmlNode Item)
         {
             // Create the explorer
