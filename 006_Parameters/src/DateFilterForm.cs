@@ -153,7 +153,7 @@ namespace Parameters
       this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.CancelButton = this.btnCancel;
-      this.ClientSize = new System.Drawing.Size(292, 186);
+      this.ClientSize = new System.Drawing.Size(292, 200);
       this.ControlBox = false;
       this.Controls.Add(this.btnCancel);
       this.Controls.Add(this.btnOK);
