@@ -214,34 +214,37 @@ namespace DataFrontEnd
         /// </summary>
         private void AddElementInList(DataToolBox.BaseWorkspaceElement elt)
         {
-            string grp, kind;
+            string grp, kind, name, label, desc;
+            Image img;
             if (elt is DataToolBox.DataManager)
             {
-                grp = "MODELS"; kind = "database";
+                DataToolBox.DataManager dm = (DataToolBox.DataManager)elt;
+                grp = "MODELS"; kind = "database"; name = dm.Name; label = dm.Label; desc = dm.Title; img = dm.Icon;
             }
             else if (elt is DataToolBox.Tool)
             {
-                grp = "TOOLS"; kind = "tool";
+                DataToolBox.Tool tl = (DataToolBox.Tool)elt;
+                grp = "TOOLS"; kind = "tool"; name = tl.Name; label = tl.Label; desc = tl.Description; img = tl.Icon;
             }
             else
             {
-                grp = "RENDERERS"; kind = "renderer";
+                DataToolBox.RendererHandler rnd = (DataToolBox.RendererHandler)elt;
+                grp = "RENDERERS"; kind = "renderer"; name = rnd.Name; label = rnd.Label; desc = rnd.ContentDescription; img = rnd.Icon;
             }
-            string key = grp + "_" + elt.Name;
+            string key = grp + "_" + name;
             if (!this.lstBigImages.Images.ContainsKey(key))
             {
-                Image img = elt.Icon;
                 if (img == null)
                     img = (Image)new ComponentResourceManager(typeof(ConfigPanel)).GetObject("default_" + kind);
                 this.lstBigImages.Images.Add(key, img);
                 this.lstSmallImages.Images.Add(key, img);
             }
 
-            ListViewItem lst = this.lstCfgGroup.Items.Add(string.IsNullOrEmpty(elt.Label) ? elt.Name : elt.Label);
+            ListViewItem lst = this.lstCfgGroup.Items.Add(string.IsNullOrEmpty(label) ? name : label);
             this.lstCfgGroup.Groups[grp].Items.Add(lst);
-            lst.Name = elt.Name;
+            lst.Name = name;
             lst.Tag = elt;
-            lst.ToolTipText = elt.ContentDescription;
+            lst.ToolTipText = desc;
             lst.ImageKey = key;
         }
 
@@ -267,8 +270,7 @@ namespace DataFrontEnd
                 cfgset = ((DataToolBox.Tool)tag).CreateInstance().GetConfigSet();
             if (cfgset == null || cfgset.Length == 0)
                 return;
-            DataToolBox.BaseWorkspaceElement elt = (DataToolBox.BaseWorkspaceElement)tag;
-            Hashtable cfg = (Hashtable)wksp.UserProfileForTools[elt.Name];
+            Hashtable cfg = (Hashtable)wksp.UserProfileForTools[this.lstCfgGroup.SelectedItems[0].Name];
             Parameters.ParametersManager.RestoreParameterValue(cfgset, cfg);
             if (wksp.RunActionWizard(this.lstCfgGroup.SelectedItems[0].Text, new ArrayList(cfgset)) == DialogResult.OK)
                 Parameters.ParametersManager.BackupParameterValue(cfgset, cfg);

@@ -284,6 +284,9 @@ namespace DataFrontEnd
             Manager.LoadRenderers(Workspace.RenderersPath);
             Manager.LoadReports(Workspace.ReportsPath);
             Manager.LoadProject(Workspace.ProjectDataPath);
+            foreach ( ProjectHandler Prj in Workspace.ProjectsDataPath ) {
+                Manager.LoadOneProject(Prj);
+            }
 
             // The baseline named in the definition, when it can be loaded from the project
             if ( !String.IsNullOrEmpty(Workspace.BaselineName) ) {
