@@ -208,6 +208,74 @@ namespace DataFrontEnd
 
         delegate void WorkspaceModifier();
 
+        /// <summary>
+        /// Lists a data manager, tool or renderer in its group, named after it so that it can be
+        /// removed, with its icon or the default one of its kind.
+        /// </summary>
+        private void AddElementInList(DataToolBox.BaseWorkspaceElement elt)
+        {
+            string grp, kind, name, label, desc;
+            Image img;
+            if (elt is DataToolBox.DataManager)
+            {
+                DataToolBox.DataManager dm = (DataToolBox.DataManager)elt;
+                grp = "MODELS"; kind = "database"; name = dm.Name; label = dm.Label; desc = dm.Title; img = dm.Icon;
+            }
+            else if (elt is DataToolBox.Tool)
+            {
+                DataToolBox.Tool tl = (DataToolBox.Tool)elt;
+                grp = "TOOLS"; kind = "tool"; name = tl.Name; label = tl.Label; desc = tl.Description; img = tl.Icon;
+            }
+            else
+            {
+                DataToolBox.RendererHandler rnd = (DataToolBox.RendererHandler)elt;
+                grp = "RENDERERS"; kind = "renderer"; name = rnd.Name; label = rnd.Label; desc = rnd.ContentDescription; img = rnd.Icon;
+            }
+            string key = grp + "_" + name;
+            if (!this.lstBigImages.Images.ContainsKey(key))
+            {
+                if (img == null)
+                    img = (Image)new ComponentResourceManager(typeof(ConfigPanel)).GetObject("default_" + kind);
+                this.lstBigImages.Images.Add(key, img);
+                this.lstSmallImages.Images.Add(key, img);
+            }
+
+            ListViewItem lst = this.lstCfgGroup.Items.Add(string.IsNullOrEmpty(label) ? name : label);
+            this.lstCfgGroup.Groups[grp].Items.Add(lst);
+            lst.Name = name;
+            lst.Tag = elt;
+            lst.ToolTipText = desc;
+            lst.ImageKey = key;
+        }
+
+        /// <summary>
+        /// An "Add a new ..." entry runs its modifier; a data manager or a tool gets its settings
+        /// edited in the wizard and kept in the user profile.
+        /// </summary>
+        private void lstCfgGroup_DoubleClick(object sender, EventArgs e)
+        {
+            if (this.lstCfgGroup.SelectedItems.Count == 0)
+                return;
+            object tag = this.lstCfgGroup.SelectedItems[0].Tag;
+            if (tag is WorkspaceModifier)
+            {
+                ((WorkspaceModifier)tag)();
+                return;
+            }
+            ToolInterfaces.IWorkspace wksp = (ToolInterfaces.IWorkspace)this.Owner;
+            Parameters.IParameter[] cfgset = null;
+            if (tag is DataToolBox.DataManager)
+                cfgset = ((DataToolBox.DataManager)tag).GetConfigSet(wksp);
+            else if (tag is DataToolBox.Tool)
+                cfgset = ((DataToolBox.Tool)tag).CreateInstance().GetConfigSet();
+            if (cfgset == null || cfgset.Length == 0)
+                return;
+            Hashtable cfg = (Hashtable)wksp.UserProfileForTools[this.lstCfgGroup.SelectedItems[0].Name];
+            Parameters.ParametersManager.RestoreParameterValue(cfgset, cfg);
+            if (wksp.RunActionWizard(this.lstCfgGroup.SelectedItems[0].Text, new ArrayList(cfgset)) == DialogResult.OK)
+                Parameters.ParametersManager.BackupParameterValue(cfgset, cfg);
+        }
+
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
