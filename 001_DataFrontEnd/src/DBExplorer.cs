@@ -895,7 +895,7 @@ namespace DataFrontEnd
 			// when coming back from elsewhere, check the clipboard and selection statuses
 			//
 			IDataObject da = Clipboard.GetDataObject();
-			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
+			DataPacket pkt = ( da != null ) ? GMan.QueryToolsForDataPacket( (DataObject) da ) : null;
 			IWorkspaceForm.SelectionEventArgs e_clip;
 			if ( pkt != null )
 			{

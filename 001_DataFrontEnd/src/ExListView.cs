@@ -278,8 +278,8 @@ namespace DataFrontEnd
 		/// </summary>
 		protected override void WndProc(ref Message m)
 		{
-			int header = (TopItem != null) ? TopItem.Bounds.Top : Font.Height + 8;
-			if (m.Msg == WM_CONTEXTMENU && View == View.Details && PointToClient(Cursor.Position).Y < header)
+			if (m.Msg == WM_CONTEXTMENU && View == View.Details
+				&& PointToClient(Cursor.Position).Y < ((TopItem != null) ? TopItem.Bounds.Top : Font.Height + 8))
 			{
 				ContextMenuStrip menu = myHeaderMenu;
 				if (menu == null && myDefaultHeaderMenu) menu = BuildHeaderMenu(GetColumnAt(PointToClient(Cursor.Position).X));

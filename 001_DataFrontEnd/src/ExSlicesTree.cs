@@ -174,12 +174,16 @@ namespace DataFrontEnd
 
         DataManager Manager;
 
-        public override Control BindToWorkspaceForm(IWorkspaceForm frm)
+        public ExSlicesTree()
         {
             pnl = new SlicesControl();
             pnl.Dock = DockStyle.Fill;
             pnl.SliceClicked += new SlicesControl.SliceClickedHandler(OnSliceClicked);
             myControl = pnl;
+        }
+
+        public override Control BindToWorkspaceForm(IWorkspaceForm frm)
+        {
             base.BindToWorkspaceForm(frm);
 
             NodeCreationHandler = new ExplorerTreeBase.TreeAddItemHandler(AddItem);

@@ -441,7 +441,7 @@ namespace DataFrontEnd
        
        #endregion
        XmlNode DropNode;
-       public override System.Windows.Forms.Control BindToWorkspaceForm(ToolInterfaces.IWorkspaceForm frm)
+       public ExplorerTree()
        {
            treeDB = new ExTreeView();
            treeDB.Dock = DockStyle.Fill;
@@ -455,6 +455,10 @@ namespace DataFrontEnd
            treeDB.BeforeExpand += new TreeViewCancelEventHandler(treeDB_NodeOpen);
            treeDB.NodeMouseClick += new TreeNodeMouseClickEventHandler(treeDB_NodeMouseClick);
            myControl = treeDB;
+       }
+
+       public override System.Windows.Forms.Control BindToWorkspaceForm(ToolInterfaces.IWorkspaceForm frm)
+       {
            base.BindToWorkspaceForm(frm);
            Container = frm;
            Manager = (DatabaseHandler)frm.Database;
