@@ -605,7 +605,8 @@ namespace DataFrontEnd
 			//
 			if ( UserSelection.Count == 1 )
 			{
-				ArrayList triggers = Manager.GetTriggersList( (XmlNode) UserSelection[0] , "SELECT" + "|" + "TIMER" );
+				ArrayList triggers = Manager.GetTriggersList( (XmlNode) UserSelection[0] , "SELECT" );
+				if ( triggers != null ) triggers.AddRange( Manager.GetTriggersList( (XmlNode) UserSelection[0] , "TIMER" ) );
 				if ( triggers != null )
 				{
 					foreach ( XmlNode trg in triggers )
@@ -744,7 +745,7 @@ namespace DataFrontEnd
 			if ( e.DragArgs.Data != null )
 			{
 				DataObject da = (DataObject) e.DragArgs.Data;
-				DataPacket pkt = da.GetData( "ToolInterfaces.DataPacket" ) as DataPacket;
+				DataPacket pkt = da.GetDataPresent( "ToolInterfaces.DataPacket" ) ? GMan.QueryToolsForDataPacket( da ) : null;
 				if ( pkt == null )
 				{
 					pkt = GMan.QueryToolsForDataPacket( da );
@@ -783,7 +784,7 @@ namespace DataFrontEnd
 			if ( e.DragArgs.Data != null && e.TargetNode != null )
 			{
 				DataObject da = (DataObject) e.DragArgs.Data;
-				DataPacket pkt = da.GetData( "ToolInterfaces.DataPacket" ) as DataPacket;
+				DataPacket pkt = da.GetDataPresent( "ToolInterfaces.DataPacket" ) ? GMan.QueryToolsForDataPacket( da ) : null;
 				if ( pkt == null )
 				{
 					pkt = GMan.QueryToolsForDataPacket( da );
@@ -1039,11 +1040,11 @@ namespace DataFrontEnd
 		private void Hdl_ContextMenu_Trigger(object sender, System.EventArgs e)
 		{
 			ToolStripItem m = (ToolStripItem) sender;
-			DataToolBox.Action act = (DataToolBox.Action) m.Tag;
+			string act = (string) m.Tag;
 			if ( act != null ) 
 			{
 				DataPacket dpkt = new DataPacket( this.GMan , this.UserSelection );
-				this.GMan.PerformAction( act , null , dpkt );
+				this.GMan.PerformTrigger( act , null , dpkt );
 			}
 		}
 
