@@ -271,7 +271,7 @@ namespace DataFrontEnd
 		/// </summary>
 		public virtual bool TreeVisible 
 		{
-			get { return Tree.Visible; }
+			get { return !splitContainer1.Panel1Collapsed; }
 			set 
 			{
 				Tree.Visible = value;
