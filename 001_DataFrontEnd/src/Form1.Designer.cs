@@ -382,7 +382,7 @@ namespace DataFrontEnd
             // 
             // toolStripDataSources
             // 
-            this.toolStripDataSources.Dock = System.Windows.Forms.DockStyle.None;
+            this.toolStripDataSources.Dock = System.Windows.Forms.DockStyle.Top;
             this.toolStripDataSources.Location = new System.Drawing.Point(0, 24);
             this.toolStripDataSources.Name = "toolStripDataSources";
             this.toolStripDataSources.Size = new System.Drawing.Size(111, 25);
@@ -452,7 +452,7 @@ namespace DataFrontEnd
             // 
             // toolStripMainForm
             // 
-            this.toolStripMainForm.Dock = System.Windows.Forms.DockStyle.None;
+            this.toolStripMainForm.Dock = System.Windows.Forms.DockStyle.Top;
             this.toolStripMainForm.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.btnOpenWrkspc,
             this.btnSwitchWorkspace,
@@ -609,8 +609,8 @@ namespace DataFrontEnd
             this.Controls.Add(this.toolStripMainForm);
             this.Controls.Add(this.LeftToolStripPanel);
             this.Controls.Add(this.statusStrip1);
-            this.Controls.Add(this.menuStrip1);
             this.Controls.Add(this.toolStripDataSources);
+            this.Controls.Add(this.menuStrip1);
             this.DoubleBuffered = true;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.IsMdiContainer = true;
