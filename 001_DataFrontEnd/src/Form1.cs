@@ -1465,10 +1465,10 @@ namespace DataFrontEnd
         {
             WorkspaceDef Workspace;
             // The local Workspace shadows the field, which is not assigned here. With a profile
-            // loaded, the file dialog starts at the last used definition path, and the chosen file
-            // is stored back as the new last path.
+            // loaded, the file dialog starts in the folder of the last used definition, and the
+            // chosen file is stored back as the new last path.
             if ( Profile != null ) {
-                Workspace = WorkspaceDef.SelectWorkspaceFile(Startup.LastWorkspaceDefPath);
+                Workspace = WorkspaceDef.SelectWorkspaceFile(Path.GetDirectoryName(Startup.LastWorkspaceDefPath));
             } else {
                 Workspace = WorkspaceDef.SelectWorkspaceFile(null);
             }
@@ -1869,7 +1869,7 @@ namespace DataFrontEnd
             TilesMode.Description = "Show tiles";
             TilesMode.Icon = (System.Drawing.Image)(resourceManager.GetObject("view_tiles"));
             ListViewer.Modes.Add(TilesMode);
-            ListViewer.SetClass(Assembly.GetEntryAssembly(), "ListViewRenderer");
+            ListViewer.SetClass(Assembly.GetExecutingAssembly(), "ListViewRenderer");
             Manager.Renderers.Add(ListViewer.Name, ListViewer);
 
             RendererHandler VerticalViewer = new RendererHandler();
@@ -1882,7 +1882,7 @@ namespace DataFrontEnd
             VertMode.Name = "Vertical";
             VertMode.Description = "Show details in vertical mode";
             VerticalViewer.Modes.Add(VertMode);
-            VerticalViewer.SetClass(Assembly.GetEntryAssembly(), "VerticalRenderer");
+            VerticalViewer.SetClass(Assembly.GetExecutingAssembly(), "VerticalRenderer");
             Manager.Renderers.Add(VerticalViewer.Name, VerticalViewer);
 
             if ( BL != null ) {
@@ -1896,7 +1896,7 @@ namespace DataFrontEnd
                 EvolMode.Name = "Evolution";
                 EvolMode.Description = "Show all baselines";
                 BaselineViewer.Modes.Add(EvolMode);
-                BaselineViewer.SetClass(Assembly.GetEntryAssembly(), "BaselineRenderer");
+                BaselineViewer.SetClass(Assembly.GetExecutingAssembly(), "BaselineRenderer");
                 Manager.Renderers.Add(BaselineViewer.Name, BaselineViewer);
             }
         }

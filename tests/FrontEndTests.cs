@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using System.Xml;
+using DataFrontEnd;
+using DataToolBox;
+using Xunit;
+
+// The main window as Startup builds it on a copy of the example workspace, driven through its
+// menus and toolbar buttons; the modal dialogs it opens are answered by a timer.
+[Collection("WinForms")]
+public class FrontEndTests : IDisposable
+{
+	static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+	readonly string dir = Path.Combine(Path.GetTempPath(), "fe" + Guid.NewGuid().ToString("N"));
+	Form1 main;
+
+	public FrontEndTests()
+	{
+		Copy(Path.Combine(Bin, "Example"), dir);
+		Directory.CreateDirectory(Path.Combine(dir, "Types"));
+		File.Copy(Path.Combine(Bin, "FolderTypeHandler.dll"), Path.Combine(dir, "Types", "FOLDER.dll"));
+		File.Copy(Path.Combine(Bin, "ItemTypeHandler.dll"), Path.Combine(dir, "Types", "ITEM.dll"));
+		SetXws(dir, "ID", Path.GetFileName(dir));
+		// the schemas ship beside the program's exe; here the exe is the SDK's test host
+		foreach (string x in Directory.GetFiles(Bin, "*.xsd"))
+			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
+				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
+	}
+
+	public void Dispose()
+	{
+		if (main != null && !main.IsDisposed)
+		{
+			foreach (DataSource ds in Manager.DataManagers.Cast<DataManager>().SelectMany(m => m.Databases.Cast<DataSource>()))
+				ds.DataChanged = false;
+			main.Close();
+		}
+		Directory.Delete(dir, true);
+		File.Delete(Path.Combine(UserProfile.ProfilesPath, Path.GetFileName(dir) + ".profile"));
+	}
+
+	// each test's workspace has an ID of its own, so a profile of its own
+	static void SetXws(string d, string attr, string value)
+	{
+		XmlDocument x = new XmlDocument();
+		x.Load(Path.Combine(d, "Example.xws"));
+		x.DocumentElement.SetAttribute(attr, value);
+		x.Save(Path.Combine(d, "Example.xws"));
+	}
+
+	static void Copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (string f in Directory.GetFiles(from))
+			File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+		foreach (string d in Directory.GetDirectories(from))
+			Copy(d, Path.Combine(to, Path.GetFileName(d)));
+	}
+
+	Form1 Start(params string[] args)
+	{
+		main = Startup.CreateMainForm(args);
+		main.Show();
+		Application.DoEvents();
+		return main;
+	}
+
+	T Get<T>(string name)
+	{
+		return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+	}
+
+	GeneralManager Manager { get { return Get<GeneralManager>("Manager"); } }
+	ToolStripMenuItem Menu(string name) { return Get<ToolStripMenuItem>(name); }
+	string Xws(string d) { return Path.Combine(d, "Example.xws"); }
+
+	// a second workspace beside the first, named "Library 2"
+	string Second()
+	{
+		string d2 = dir + "b";
+		Copy(dir, d2);
+		SetXws(d2, "NAME", "Library 2");
+		SetXws(d2, "ID", Path.GetFileName(d2));
+		return d2;
+	}
+
+	static IEnumerable<Control> All(Control c)
+	{
+		foreach (Control x in c.Controls)
+		{
+			yield return x;
+			foreach (Control y in All(x))
+				yield return y;
+		}
+	}
+
+	// a modal dialog runs its own message loop: a timer on this thread acts on the next one shown
+	static void WhenShown(Action<Form> act)
+	{
+		var t = new Timer { Interval = 100 };
+		t.Tick += (s, e) =>
+		{
+			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Modal);
+			if (f == null)
+				return;
+			t.Stop();
+			act(f);
+		};
+		t.Start();
+	}
+
+	static void Press(Form f, string text)
+	{
+		All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
+	}
+
+	// answers the open-file dialog with a file
+	static void OpenFile(string file, List<string> startDir = null)
+	{
+		WhenShown(f =>
+		{
+			if (startDir != null)
+				startDir.Add(All(f).First(c => c.GetType().Name == "DirComboBox").Text);
+			All(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+			Press(f, "Open");
+		});
+	}
+
+	// answers the folder browser with a folder
+	static void OpenFolder(string folder)
+	{
+		WhenShown(f =>
+		{
+			Control tree = All(f).First(c => c.GetType().Name == "FolderBrowserTreeView");
+			((FolderBrowserDialog)tree.GetType().GetField("parentDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tree)).SelectedPath = folder;
+			Press(f, "OK");
+		});
+	}
+
+	[Fact]
+	public void Start_OpensTheExampleWithTitleSourcesActionStripsMenuAndStatus()
+	{
+		Start(dir);
+		Assert.Equal("Library", main.Text);
+		Assert.Equal(new[] { "AUTHORSDB", "BOOKSDB" }, Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>().Select(i => i.Text).OrderBy(s => s));
+		ToolStrip actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		Assert.Equal("SHOW_NAME", actions.Items[0].Name);
+		Assert.Equal("Show the name", Menu("actionsToolStripMenuItem").DropDownItems[0].Text);
+		Assert.Equal(8, Get<MenuStrip>("menuStrip1").Items.Count);
+		Assert.False(Menu("menBaselines").Available);
+		Assert.Equal("Done", Get<ToolStripStatusLabel>("mainStatusLbl").Text);
+		Assert.Equal(Xws(dir), Startup.RecentWorkspaces[0]);
+	}
+
+	[Fact]
+	public void Start_WithoutArgumentReopensTheLastWorkspace_AndAnXwsArgumentOpensIt()
+	{
+		string d2 = Second();
+		try
+		{
+			Start(Xws(d2)).Close();
+			Start();
+			Assert.Equal("Library 2", main.Text);
+		}
+		finally
+		{
+			main.Close();
+			Directory.Delete(d2, true);
+		}
+	}
+
+	[Fact]
+	public void OpenSwitchAndReopenRecentWorkspaces()
+	{
+		string d2 = Second();
+		try
+		{
+			Start(dir);
+			OpenFile(Xws(d2));
+			Get<ToolStripButton>("btnOpenWrkspc").PerformClick();
+			Assert.Equal("Library 2", main.Text);
+			Assert.Equal(2, Get<ToolStrip>("toolStripDataSources").Items.Count);
+			Assert.Equal(Xws(d2), Startup.LastWorkspaceDefPath);
+
+			OpenFolder(dir);
+			Menu("menSwitchWrkSpc").PerformClick();
+			Assert.Equal("Library", main.Text);
+
+			// the File menu lists the other workspace after its nine fixed entries and a separator
+			ToolStripItem recent = Menu("menFile").DropDownItems[10];
+			Assert.Equal(Xws(d2), recent.Text);
+			recent.PerformClick();
+			Assert.Equal("Library 2", main.Text);
+			Get<ToolStripSplitButton>("btnSwitchWorkspace").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == Xws(dir)).PerformClick();
+			Assert.Equal("Library", main.Text);
+		}
+		finally
+		{
+			main.Close();
+			Directory.Delete(d2, true);
+		}
+	}
+
+	[Fact]
+	public void OpenWorkspaceDialog_StartsInTheFolderOfTheLastDefinitionOpened()
+	{
+		Start(dir);
+		var seen = new List<string>();
+		OpenFile(Xws(dir), seen);
+		Menu("toolStripMenuItem2").PerformClick();
+		OpenFile(Xws(dir), seen);
+		Menu("toolStripMenuItem2").PerformClick();
+		Assert.Equal(Path.GetFileName(dir), seen[1]);
+	}
+
+	[Fact]
+	public void DataSourceButton_OpensThatSourcesExplorer()
+	{
+		Start(dir);
+		Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>().Single(i => i.Text == "BOOKSDB").PerformClick();
+		DBExplorer ex = (DBExplorer)main.MdiChildren.Single();
+		Assert.Equal("Books", ex.Text);
+		Assert.Equal("BOOKS", ((DataManager)ex.Database.Manager).Name);
+	}
+
+	[Fact]
+	public void Save_WritesChangedData_AndQuittingAsksToSaveThenToStopProcesses()
+	{
+		Start(dir);
+		// the data layer's file watcher may take these writes for another program's (see the report)
+		typeof(GeneralManager).GetField("SourceChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Manager, null);
+		XmlNode book = Manager.GetNodeById("3,BOOKS");
+		DataSource books = Manager.GetDatabase(book).SourceHandler;
+		book.Attributes["NAME"].Value = "Saved by the menu";
+		books.DataChanged = true;
+		Menu("menSave").PerformClick();
+		Assert.Contains("Saved by the menu", File.ReadAllText(Path.Combine(dir, "Project", "BOOKSDB.XML")));
+		book.Attributes["NAME"].Value = "Saved by the button";
+		books.DataChanged = true;
+		Get<ToolStripButton>("btnSaveProject").PerformClick();
+		Assert.Contains("Saved by the button", File.ReadAllText(Path.Combine(dir, "Project", "BOOKSDB.XML")));
+
+		book.Attributes["NAME"].Value = "Not saved";
+		books.DataChanged = true;
+		WhenShown(f => Press(f, "Cancel"));
+		main.Close();
+		Assert.False(main.IsDisposed);
+
+		// a running process: Cancel keeps the window, OK lets it close after saving nothing
+		ActionProcess running = (ActionProcess)FormatterServices.GetUninitializedObject(typeof(ActionProcess));
+		running.Status = ExecutionStatus.Running;
+		ActionProcess.Processes.Add(running);
+		try
+		{
+			WhenShown(f => { Press(f, "No"); WhenShown(g => Press(g, "Cancel")); });
+			main.Close();
+			Assert.False(main.IsDisposed);
+			WhenShown(f => { Press(f, "No"); WhenShown(g => Press(g, "OK")); });
+			main.Close();
+			Assert.True(main.IsDisposed);
+		}
+		finally
+		{
+			ActionProcess.Processes.Remove(running);
+		}
+		Assert.DoesNotContain("Not saved", File.ReadAllText(Path.Combine(dir, "Project", "BOOKSDB.XML")));
+	}
+
+	[Fact]
+	public void UndoAndRedo_FromTheEditMenuTheButtonsAndTheirLists()
+	{
+		Start(dir);
+		XmlNode book = Manager.GetNodeById("3,BOOKS");
+		foreach (string name in new[] { "First", "Second" })
+		{
+			Manager.StartUserOperation("Rename to " + name);
+			book.Attributes["NAME"].Value = name;
+			Manager.EndUserOperation();
+		}
+		ListBox undo = Get<ListBox>("lstUndo"), redo = Get<ListBox>("lstRedo");
+		Assert.Equal(new object[] { "Rename to Second", "Rename to First" }, undo.Items.Cast<object>());
+
+		Menu("undoToolStripMenuItem").PerformClick();
+		Assert.Equal("First", book.Attributes["NAME"].Value);
+		Get<ToolStripSplitButton>("btnRedo").PerformButtonClick();
+		Assert.Equal("Second", book.Attributes["NAME"].Value);
+
+		// the second entry of the undo list undoes both operations
+		undo.SelectedIndex = 1;
+		typeof(Form1).GetMethod("lstUndo_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { undo, EventArgs.Empty });
+		Assert.Equal("Notes on the engine", book.Attributes["NAME"].Value);
+		Assert.False(Get<ToolStripSplitButton>("btnUndo").Enabled);
+		Assert.Equal(2, redo.Items.Count);
+		Menu("redoToolStripMenuItem").PerformClick();
+		Assert.Equal("First", book.Attributes["NAME"].Value);
+	}
+
+	[Fact]
+	public void Help_About_WindowArrangement_AndToolstripLook()
+	{
+		Start(dir);
+		// Help.ShowHelp is given the workspace's HELPFILE; without one an error box says so
+		Assert.Equal(Path.Combine(dir, "Help.html"), Path.GetFullPath(Get<WorkspaceDef>("Workspace").HelpFile));
+		Get<WorkspaceDef>("Workspace").HelpFile = null;
+		string shown = null;
+		WhenShown(f => { shown = f.Text; Press(f, "OK"); });
+		Menu("helpContextToolStripMenuItem").PerformClick();
+		Assert.Equal("No Help File", shown);
+
+		WhenShown(f => { shown = f.Controls.Find("fldName", true)[0].Text; Press(f, "Ok"); });
+		Menu("aboutToolStripMenuItem").PerformClick();
+		Assert.Equal("Library", shown);
+
+		ToolStrip sources = Get<ToolStrip>("toolStripDataSources");
+		sources.Items[0].PerformClick();
+		sources.Items[1].PerformClick();
+		Menu("tileVerticalyToolStripMenuItem").PerformClick();
+		Assert.Equal(main.MdiChildren[0].Top, main.MdiChildren[1].Top);
+		Assert.NotEqual(main.MdiChildren[0].Left, main.MdiChildren[1].Left);
+		Menu("cascadeToolStripMenuItem").PerformClick();
+		Assert.NotEqual(main.MdiChildren[0].Top, main.MdiChildren[1].Top);
+		Menu("minimizeAllToolStripMenuItem").PerformClick();
+		Assert.All(main.MdiChildren, c => Assert.Equal(FormWindowState.Minimized, c.WindowState));
+
+		// the strip's style menu and the strips menu of the toolstrip panel
+		ToolStrip actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		actions.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Text only").PerformClick();
+		Assert.Equal(ToolStripItemDisplayStyle.Text, actions.Items[0].DisplayStyle);
+		ContextMenuStrip strips = Get<ContextMenuStrip>("ToolsContextMenu");
+		ToolStripMenuItem entry = (ToolStripMenuItem)strips.Items.Cast<ToolStripItem>().Single(i => i.Text == "Library tools");
+		entry.PerformClick();
+		Assert.False(actions.Visible);
+	}
+
+	[Fact]
+	public void ToolstripLook_IsKeptInTheProfileForTheNextStart()
+	{
+		Start(dir);
+		ToolStrip actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		actions.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Icon only").PerformClick();
+		main.Close();
+
+		Start(dir);
+		actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		Assert.Equal(ToolStripItemDisplayStyle.Image, actions.Items[0].DisplayStyle);
+	}
+}
