@@ -1032,6 +1032,7 @@ namespace DataToolBox
 			newnode=Parent.AppendChild(newnode);
 			if (OnItemAdded!=null)
 				OnItemAdded(newnode);
+			GetSource(Parent).DataChanged=true;
 			return newnode;
 			}
 

@@ -1092,6 +1092,7 @@ namespace DataToolBox
 		{
 		  if ((this.CurrentOperation != null)) {
 		    this.UndoStack.Push(this.CurrentOperation);
+		    this.RedoStack.Clear();
 		    if ((this.OperationRecorded != null)) {
 		      this.OperationRecorded(this, this.CurrentOperation, null);
 		    }

@@ -71,9 +71,9 @@ namespace DataToolBox
 					foreach(XmlNode N2 in ReportDef.ChildNodes)
 					{
 						if(N2.Name == "QUERY")
-							XPath = N2.InnerXml;
+							XPath = N2.InnerText;
 						if(N2.Name == "STYLESHEET")
-							StyleSheet = WorkspaceDef.RelativeToAbsolutePath(N2.InnerXml);
+							StyleSheet = WorkspaceDef.RelativeToAbsolutePath(N2.InnerText);
 						if(N2.Name == "PARAMETER")
 						{
 							P = ParametersManager.BuildParameter(N2);
@@ -309,6 +309,7 @@ namespace DataToolBox
 				foreach(DataManager Src in GMan.DataManagers)
 				{
 					//1st add DATA nodes to TmpDoc
+					TransformDoc = new XmlDocument();
 					if(Src.DB.Data.DocumentElement == null) continue;
 					GMan.ExportItem(TransformDoc,TransformDoc.DocumentElement,Src.DB.Data.DocumentElement);
 					XmlNodeList NL = TransformDoc.DocumentElement.SelectNodes(RealXPath);

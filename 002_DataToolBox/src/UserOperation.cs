@@ -111,8 +111,8 @@ namespace DataToolBox {
         return;
       }
 
-      index = 0;
-      while (index < Transactions.Length) {
+      index = Transactions.Length - 1;
+      while (index >= 0) {
         Transaction = Transactions[index];
         switch (Transaction.Action) {
           case XmlNodeChangedAction.Insert: {
@@ -124,8 +124,7 @@ namespace DataToolBox {
             else {
               Transaction.NewParent.RemoveChild(Transaction.Node);
             }
-            index =
-              SkipTransactions(Transaction.Node, index + 1);
+            index = index - 1;
             break;
           }
           case XmlNodeChangedAction.Remove: {
@@ -137,12 +136,12 @@ namespace DataToolBox {
             else {
               Transaction.OldParent.AppendChild(Transaction.Node);
             }
-            index = index + 1;
+            index = index - 1;
             break;
           }
           case XmlNodeChangedAction.Change: {
             Transaction.Node.Value = Transaction.OldValue;
-            index = index + 1;
+            index = index - 1;
             break;
           }
         }

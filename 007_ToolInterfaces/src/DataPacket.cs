@@ -342,8 +342,8 @@ namespace ToolInterfaces
 
 
 
-            //Select for each of the child nodes of item
-            foreach (XmlNode item in Items)
+            //Select for each of the child nodes of item, or under root only when given
+            foreach (XmlNode item in (root != null ? new ArrayList { root } : Items))
             {
 
                 //Perform the search on this node
