@@ -117,7 +117,7 @@ namespace LogManager
 				
 		private void ClearList()
 		{
-			this.List.Items.Clear();
+			this.List.VirtualListSize = 0;
 		}
 		
 		private void ListViewItemProvider( object sender, RetrieveVirtualItemEventArgs e )
