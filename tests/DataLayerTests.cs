@@ -217,4 +217,182 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("done", d.DocumentElement.GetAttribute("STATE"));
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
 	}
+
+	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
+	static void WhenShown(string formType, Action<Form> act)
+	{
+		var t = new Timer { Interval = 100 };
+		t.Tick += (s, e) =>
+		{
+			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
+			if (f == null)
+				return;
+			t.Stop();
+			act(f);
+		};
+		t.Start();
+	}
+
+	[Fact]
+	public void Baselines_RecordEvolutions_Close_CompareWithAReference_AndCancelAnEvolution()
+	{
+		Load();
+		var parent = new Baseline("BASE");
+		gm.SwitchToBaseline(parent);
+		// Start a new baseline: BaselineProp names it, then it inherits from the current one
+		var bl = new Baseline("");
+		bl.Name = "B2";
+		bl.InheritFromBaseline(parent);
+		gm.SwitchToBaseline(bl);
+		Assert.Equal(Path.Combine(dir, "Project", "B2"), gm.ProjectPath.Replace('\\', '/'));
+
+		XmlNode build = Node("3,PRJ");
+		XmlNode task = Prj.InitItem(Prj.GetModelByName("TASK"), Prj.DB);
+		Prj.AddItem(build, task);
+		XmlNode before = build.Clone();
+		build.Attributes["STATE"].Value = "done";
+		Prj.EditItem(build, before);
+		before = task.Clone();
+		task.Attributes["NAME"].Value = "New";
+		Prj.EditItem(task, before);
+		Prj.DeleteItem(Node("4,PRJ"));
+		gm.SaveAll();
+		bl.Save();
+		var xbl = new XmlDocument();
+		xbl.Load(Path.Combine(dir, "Project", "B2.xbl"));
+		Assert.Equal("BASE", xbl.DocumentElement.GetAttribute("PARENT"));
+		XmlNode buildEvol = xbl.SelectSingleNode("//*[@ID='3,PRJ']");
+		Assert.Equal("CREATION,EDIT,DELETION", string.Join(",", buildEvol.ChildNodes.Cast<XmlNode>().Select(n => n.Name)));
+		Assert.Equal("STATE open done", string.Join(" ", buildEvol.SelectSingleNode("EDIT/ATTRIBUTE").Attributes.Cast<XmlAttribute>().Select(a => a.Value)));
+
+		// the edit of Build is cancelled: its value comes back and the evolution goes
+		Assert.True(bl.CancelEvolution(bl.GetItemEvolutions(build)[1].FirstChild));
+		Assert.Equal("open", build.Attributes["STATE"].Value);
+		Assert.Equal("CREATION,DELETION", string.Join(",", bl.GetItemEvolutions(build).Cast<XmlNode>().Select(n => n.Name)));
+
+		WhenShown("BaselineProp", f =>
+		{
+			f.Controls.Find("txtName", true)[0].Text = "B3";
+			((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+		});
+		Baseline next = bl.Close();
+		Assert.Equal(BaselineState.Closed, bl.State);
+		xbl.Load(Path.Combine(dir, "Project", "B2.xbl"));
+		Assert.Equal("CLOSED", xbl.DocumentElement.GetAttribute("STATE"));
+		Assert.True(gm.GetDatabase(task).SourceHandler.IsReadOnly);
+		Assert.Equal("B2", next.ParentBaseline.Name);
+		Assert.True(File.Exists(Path.Combine(dir, "Project", "B3", "PRJDB.XML")));
+
+		// seen from B3, the item edited in B2 is unchanged against B2 and changed against BASE
+		gm.SwitchToBaseline(next);
+		XmlNode newTask = Node(task.Attributes["ID"].Value);
+		Assert.Equal(System.Drawing.Color.LightGreen, Prj.GetAttributesColor(newTask)["NAME"]);
+		next.Reference = "BASE";
+		Assert.Equal(System.Drawing.Color.LightYellow, Prj.GetAttributesColor(newTask)["NAME"]);
+	}
+
+	[Fact]
+	public void ADataFileChangedOnDisk_RaisesSourceChanged_AndReloadDataReadsItAgain()
+	{
+		Load();
+		DataSource src = gm.GetDatabase(Node("3,PRJ")).SourceHandler;
+		var changed = new System.Threading.ManualResetEvent(false);
+		DataSource seen = null;
+		gm.SourceChanged += (m, ds) => { seen = ds; changed.Set(); };
+		// the program's own save is no outside change
+		Node("3,PRJ").Attributes["STATE"].Value = "saved";
+		src.DataChanged = true;
+		gm.SaveAll();
+		Assert.False(changed.WaitOne(2000));
+		File.WriteAllText(src.FileName, File.ReadAllText(src.FileName).Replace("saved", "changed"));
+		Assert.True(changed.WaitOne(5000));
+		Assert.Same(src, seen);
+		src.ReloadData();
+		Assert.Equal("changed", Node("3,PRJ").Attributes["STATE"].Value);
+		Assert.False(src.DataChanged);
+	}
+
+	// The workspace the program gives to actions: it grants every right but deleting.
+	class App : IWorkspace
+	{
+		public GeneralManager Man;
+		public event IWorkspace.BaselineEventHandler BaselineChanged, BaselineReferenceChanged;
+		public event IWorkspace.AccessRightsEventHandler AccessRightsChanged;
+		public event IWorkspace.DatabaseEventHandler DatabaseSaved;
+		public event IWorkspace.ProjectReloadedEventHandler ProjectReloaded;
+		public bool IsInCommandLineMode => true;
+		public bool IsLocked => false;
+		public IBaseline Baseline => null;
+		public IDataManager DatabaseManager => Man;
+		public Hashtable UserProfileForTools { get; } = new Hashtable();
+		public Hashtable UserProfileForRenderers => null;
+		public Hashtable UserProfileForAttributes => null;
+		public bool IsAccessGranted(string Action) => true;
+		public bool IsAccessGranted(string Action, string ItemName) => Action != "DELETE";
+		public void RefreshAll() { }
+		public void SetActionsState(XmlNode n) => throw new NotImplementedException();
+		public void AppendActions(ToolStripItemCollection MenuItems, EventHandler Hdl) => throw new NotImplementedException();
+		public DialogResult RunActionWizard(string Title, ArrayList Parameters) => throw new NotImplementedException();
+		public void InitializeToolStrip(ToolStrip ts) => throw new NotImplementedException();
+		public void SaveFormLayout(string id, Form frm, object userDefinedPrefs) => throw new NotImplementedException();
+		public void SaveFormLayout(string id, Form frm) => throw new NotImplementedException();
+		public object RestoreFormLayout(string id, Form frm) => throw new NotImplementedException();
+		public void ShowItem(XmlNode Item) => throw new NotImplementedException();
+		public DataPacket PerformSearch(XmlNode root, string XQuery) => throw new NotImplementedException();
+		public string GetItemSource(XmlNode Item) => throw new NotImplementedException();
+		public string GetItemTypeDescription(XmlNode Item) => throw new NotImplementedException();
+		public void SetFormTitle() => throw new NotImplementedException();
+		public void SetFormTitle(string Info) => throw new NotImplementedException();
+		public string AbsoluteToRelativePath(string p) => throw new NotImplementedException();
+		public string RelativeToAbsolutePath(string p) => throw new NotImplementedException();
+		public void RunWorkspace(string WorkspacePath) => throw new NotImplementedException();
+	}
+
+	[Fact]
+	public void ActionChanges_AreCommittedByTheTransactionManagerWithinTheRights_AndUndoneAsOneOperation()
+	{
+		var app = new App();
+		Load(app);
+		app.Man = gm;
+		var def = new XmlDocument();
+		def.LoadXml("<TOOL NAME='T' PATH='" + typeof(DataLayerTool.Tool).Assembly.Location + "'><ACTION NAME='CLOSE' DESC='Close' OPTIONS='BACKGROUND=NO'/></TOOL>");
+		var act = (DataToolBox.Action)new Tool(def.DocumentElement).Actions["CLOSE"];
+		// as Form1.Action_Click does: the selection is exported, each node in its own document
+		var export = new XmlDocument();
+		gm.ExportItem(export, null, Node("3,PRJ"));
+		ActionProcess p = gm.PerformAction(act, null, new DataPacket(gm, new ArrayList { export.DocumentElement }));
+
+		Assert.Equal(ExecutionStatus.Completed, p.Status);
+		XmlNode build = Node("3,PRJ");
+		Assert.Equal("done", build.Attributes["STATE"].Value);
+		Assert.Null(build.Attributes["TYPE"]);
+		Assert.NotNull(Node("4,PRJ"));
+		Assert.Equal(new[] { "Edit attribute value", "Remove attribute" }, p.Transactions.Select(t => t.Type));
+		gm.Undo();
+		Assert.Equal("open", build.Attributes["STATE"].Value);
+		Assert.NotNull(build.Attributes["TYPE"]);
+	}
+}
+
+namespace DataLayerTool
+{
+	// A tool plug-in (its class must be named Tool): it closes the task it is given and deletes its children.
+	public class Tool : ITool
+	{
+		public IProcessContext RunAfter => null;
+		public string[] Init(IWorkspace wrk, ILogbookWriter log) => null;
+		public void BuildDataPacket(DataPacket pkt, DataObject o) { }
+		public void FillDataObject(DataObject obj, DataPacket Item) { }
+		public Parameters.IParameter[] GetConfigSet() => null;
+		public InitResult InitializeAction(IProcessContext Context) => InitResult.Continue;
+
+		public ExecutionResult PerformAction(IProcessContext Context)
+		{
+			XmlNode task = (XmlNode)Context.DataContext.Items[0];
+			task.Attributes["STATE"].Value = "done";
+			task.Attributes.RemoveNamedItem("TYPE");
+			task.RemoveChild(task.FirstChild);
+			return ExecutionResult.Successfull;
+		}
+	}
 }

@@ -214,7 +214,7 @@ namespace DataToolBox {
 
 			if (e.Node.NodeType == XmlNodeType.Attribute) {
 				ChangedAttribute	= (XmlAttribute) e.Node;
-				ChangedNode		= ChangedAttribute.OwnerElement;
+				ChangedNode		= e.OldParent;
 				
 				if ((ChangedNode != null) && (ChangedNode.Attributes["ID"] != null)) {
 					nodeID = ChangedNode.Attributes["ID"].Value;
