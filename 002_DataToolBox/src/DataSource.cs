@@ -72,8 +72,10 @@ namespace DataToolBox {
 
     public void WriteDataToDisk() {
       if (DataSourceName != null) {
-        Data.Save(DataSourceName);
-        LastWrite = File.GetLastWriteTime(DataSourceName);
+        lock (this) { // the file watcher waits for the new time
+          Data.Save(DataSourceName);
+          LastWrite = File.GetLastWriteTime(DataSourceName);
+        }
         DataChanged = false;
       }
     }

@@ -647,8 +647,14 @@ namespace DataToolBox
 		  FileSystemWatcher w = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(ds.FileName)), Path.GetFileName(ds.FileName));
 		  w.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size;
 		  w.Changed += delegate(object sender, FileSystemEventArgs e) {
-		    if ((this.SourceChanged != null) && File.Exists(ds.FileName) && (File.GetLastWriteTime(ds.FileName) != ds.LastWrite)) {
-		      ds.LastWrite = File.GetLastWriteTime(ds.FileName);
+		    bool outside = false;
+		    lock (ds) {
+		      if (File.Exists(ds.FileName) && (File.GetLastWriteTime(ds.FileName) != ds.LastWrite)) {
+		        ds.LastWrite = File.GetLastWriteTime(ds.FileName);
+		        outside = true;
+		      }
+		    }
+		    if (outside && (this.SourceChanged != null)) {
 		      this.SourceChanged(this, ds);
 		    }
 		  };
