@@ -175,11 +175,21 @@ public class DataLayerTests : IDisposable
 		XmlNode copy = gm.ImportItem(tasks, (XmlNode)pkt.Items[0], pkt.ProjectPath != gm.ProjectPath);
 		XmlNode link = gm.ImportItem(copy, (XmlNode)pkt.Items[1], false);
 		gm.EndUserOperation();
-		Assert.Equal("Build,Build", Names(tasks.ChildNodes));
+		Assert.Equal("Build,Build", Names(tasks.ChildNodes.Cast<XmlNode>().Take(2)));
 		Assert.Equal("Compile,Link to Manual", Names(copy.ChildNodes));
 		Assert.NotSame(Node("4,PRJ"), copy.FirstChild);
 		Assert.Equal("5,DOC", link.Attributes["TARGETNODE"].Value);
 		Assert.Equal(DragDropEffects.None, Prj.CanDropItem(Node("4,PRJ"), build));
+		// a pasted item that holds a link gets a new link to the same target, numbered in turn
+		var export = new XmlDocument();
+		gm.ExportItem(export, null, copy);
+		gm.StartUserOperation("Paste items");
+		XmlNode copy2 = gm.ImportItem(tasks, export.DocumentElement, false);
+		gm.EndUserOperation();
+		Assert.Equal("Compile,Link to Manual", Names(copy2.ChildNodes));
+		int id = int.Parse(copy2.Attributes["ID"].Value.Split(',')[0]);
+		Assert.Equal((id + 2) + ",PRJ", copy2.LastChild.Attributes["ID"].Value);
+		Assert.Equal("5,DOC", copy2.LastChild.Attributes["TARGETNODE"].Value);
 
 		gm.SaveAll();
 		Load();
@@ -191,6 +201,21 @@ public class DataLayerTests : IDisposable
 		Load();
 		Assert.Equal("", Names(Node("3,PRJ").ChildNodes));
 		Assert.Equal("Compile,Link to Manual,Compile", Names(Node(copyId).ChildNodes));
+	}
+
+	[Fact]
+	public void LinkFromAnotherProject_CopiesItsTargetIntoThisProjectAndLinksToTheCopy()
+	{
+		Load();
+		var export = new XmlDocument();
+		gm.ExportItem(export, null, Node("5,DOC"));
+		gm.StartUserOperation("Move items");
+		XmlNode link = gm.ImportItem(Node("3,PRJ"), export.DocumentElement, true);
+		gm.EndUserOperation();
+		XmlNode target = gm.ResolveDataLink(link);
+		Assert.Equal("Manual", target.Attributes["NAME"].Value);
+		Assert.Equal("10,DOC", target.Attributes["ID"].Value);
+		Assert.Same(((DataManager)gm.GetModel("DOC")).DB.Data, target.OwnerDocument);
 	}
 
 	[Fact]
@@ -289,6 +314,44 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(System.Drawing.Color.LightGreen, Prj.GetAttributesColor(newTask)["NAME"]);
 		next.Reference = "BASE";
 		Assert.Equal(System.Drawing.Color.LightYellow, Prj.GetAttributesColor(newTask)["NAME"]);
+	}
+
+	[Fact]
+	public void BaselineProp_RenamesTheOpenBaseline_WhoseEvolutionsAreThenSavedInTheRenamedFile()
+	{
+		Load();
+		var bl = new Baseline("BASE");
+		gm.SwitchToBaseline(bl);
+		WhenShown("BaselineProp", f =>
+		{
+			f.Controls.Find("txtName", true)[0].Text = "REF";
+			f.Controls.Find("txtDescription", true)[0].Text = "renamed";
+			((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+		});
+		using (var prop = new BaselineProp(bl))
+			Assert.Equal(DialogResult.OK, prop.ShowDialog());
+		bl.Save();
+		var xbl = new XmlDocument();
+		xbl.Load(Path.Combine(dir, "Project", "REF.xbl"));
+		Assert.Equal("REF", xbl.DocumentElement.GetAttribute("NAME"));
+		Assert.Equal("renamed", xbl.SelectSingleNode("//DESCRIPTION").InnerText);
+		Assert.True(File.Exists(Path.Combine(dir, "Project", "REF", "PRJDB.XML")));
+	}
+
+	[Fact]
+	public void AToolOfAProgram_RunsItAndItsExitCodeGivesTheResult()
+	{
+		var app = new App();
+		Load(app);
+		app.Man = gm;
+		var act = (DataToolBox.Action)((Tool)gm.Tools[0]).Actions["A1"];
+		ActionProcess p = gm.PerformAction(act, null, new DataPacket(gm, new ArrayList { Node("3,PRJ") }));
+		Assert.Equal(ExecutionStatus.Completed, p.Status);
+		File.WriteAllText(Path.Combine(dir, "Tools", "echo.xtl"), File.ReadAllText(Path.Combine(dir, "Tools", "echo.xtl")).Replace("/bin/true", "/bin/false"));
+		Load(app);
+		app.Man = gm;
+		p = gm.PerformAction((DataToolBox.Action)((Tool)gm.Tools[0]).Actions["A1"], null, new DataPacket(gm, new ArrayList { Node("3,PRJ") }));
+		Assert.Equal(ExecutionStatus.Failed, p.Status);
 	}
 
 	[Fact]

@@ -1071,7 +1071,7 @@ namespace DataToolBox
 				}
 				if (linkTarget!=null)
 				{
-					newnode=AddLink(Parent,linkTarget);
+					return AddLink(Parent,linkTarget);
 				}
 			}
 			else

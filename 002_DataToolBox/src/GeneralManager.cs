@@ -994,7 +994,7 @@ namespace DataToolBox
 		        if (forceCopyLinkTargets) {
 		          s = db2.FindANest(Item);
 		          s = db2.ImportItem(s, Item);
-		          newNode = db.AddLink(TargetNode, this.ImportItem(s, Item, forceCopyLinkTargets));
+		          newNode = db.AddLink(TargetNode, s);
 		        }
 		        else {
 		          newNode = db.AddLink(TargetNode, Item);
