@@ -35,13 +35,10 @@ namespace FolderTypeHandler
             // 
             this.tree.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.tree.HideSelection = false;
-            this.tree.LabelEdit = true;
             this.tree.Location = new System.Drawing.Point(12, 12);
             this.tree.Name = "tree";
             this.tree.Size = new System.Drawing.Size(300, 300);
             this.tree.TabIndex = 0;
-            this.tree.BeforeLabelEdit += new NodeLabelEditEventHandler(this.tree_BeforeLabelEdit);
-            this.tree.AfterLabelEdit += new NodeLabelEditEventHandler(this.tree_AfterLabelEdit);
             // 
             // btnNew
             // 
@@ -198,26 +195,7 @@ namespace FolderTypeHandler
                 tn = NewNode(created);
                 tree.SelectedNode.Nodes.Add(tn);
                 tree.SelectedNode = tn;
-                tn.BeginEdit();
             }
-        }
-
-        private void tree_BeforeLabelEdit(object sender, NodeLabelEditEventArgs e)
-        {
-            // only folders are renamed here, not data sources nor items
-            e.CancelEdit = !btnNew.Visible || e.Node.Parent == null || !IsPlace((XmlNode)e.Node.Tag);
-        }
-
-        private void tree_AfterLabelEdit(object sender, NodeLabelEditEventArgs e)
-        {
-            XmlNode n = (XmlNode)e.Node.Tag;
-            GeneralManager mgr = (GeneralManager)WorkspaceDef.DataManager;
-
-            if (String.IsNullOrEmpty(e.Label))
-                return;
-            mgr.StartUserOperation("Rename folder");
-            mgr.GetItemSource(n).SetItemAttributeValue(n, "NAME", e.Label);
-            mgr.EndUserOperation();
         }
 
         private void btnOK_Click(object sender, EventArgs e)
