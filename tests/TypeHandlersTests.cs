@@ -134,6 +134,10 @@ public class TypeHandlersTests
 	{
 		IParameter p = Field("WRITERS");
 		Assert.Equal("ItemTypeHandler.Parameter", p.GetType().FullName);
+		// on a shown form, as in the item editor: Mono's list selects items only there
+		using var form = new Form();
+		form.Controls.Add(p.FormControl);
+		form.Show();
 		ListView lst = p.FormControl.Controls.OfType<ListView>().Single();
 		Assert.Equal(@"\\Library\Shelf\Ada", lst.Items[0].Text);
 		// with several items allowed and none selected, there is no item to open

@@ -109,6 +109,8 @@ namespace FolderTypeHandler
                     myField.Text = DataManager.GetFullPath(folder);
                     display_str = myField.Text;
                 }
+                else
+                    myField.Text = display_str = "";
             }
         }
 

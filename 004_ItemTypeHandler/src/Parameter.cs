@@ -71,7 +71,7 @@ namespace ItemTypeHandler
 				//Check the buttons
 				if (lst.Items.Count > 0)
 				{
-					btnOpen.Enabled = true;
+					btnOpen.Enabled = (multiselect == false);
 					btnRemove.Enabled = true;
 				}
 				else
@@ -295,6 +295,7 @@ namespace ItemTypeHandler
 						}//end all items
 						if (index > 0)
 						{ //finish making the array and hand it to the dialog
+							Array.Resize(ref defaults, index);
 							dlg.RecentSelections = defaults;
 						}
 					}
@@ -395,7 +396,7 @@ namespace ItemTypeHandler
 				myField.Text = value;
 				if (lst.Items.Count > 0)
 				{
-					btnOpen.Enabled = true;
+					btnOpen.Enabled = (multiselect == false);
 					btnRemove.Enabled = true;
 				}
 				else
