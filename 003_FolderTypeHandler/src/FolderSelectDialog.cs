@@ -115,13 +115,14 @@ namespace FolderTypeHandler
             tree.Nodes.Clear();
             foreach (DataManager m in mgr.DataManagers)
             {
-                if (m.DB == null)
-                    continue;
-                root = AddNode(m, m.DB.Data.DocumentElement);
-                if (root == null)
-                    root = NewNode(m.DB.Data.DocumentElement);
-                root.Text = m.Title;
-                tree.Nodes.Add(root);
+                foreach (DataSource ds in m.Databases)
+                {
+                    root = AddNode(m, ds.Data.DocumentElement);
+                    if (root == null)
+                        root = NewNode(ds.Data.DocumentElement);
+                    root.Text = ds.Title;
+                    tree.Nodes.Add(root);
+                }
             }
             if (selection != null)
             {

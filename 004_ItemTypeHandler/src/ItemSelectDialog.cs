@@ -236,14 +236,16 @@ namespace ItemTypeHandler
 				return;
 			}
 			tree.ImageList = m.Icons;
-			root = AddNode(m, m.DB.Data.DocumentElement);
-			if (root == null)
-			{
-				return;
+			foreach (DataSource ds in m.Databases)
+			{ //one root for each data source of the model
+				root = AddNode(m, ds.Data.DocumentElement);
+				if (root != null)
+				{
+					root.Text = ds.Title;
+					tree.Nodes.Add(root);
+					root.Expand();
+				}
 			}
-			root.Text = m.Title;
-			tree.Nodes.Add(root);
-			root.Expand();
 			if (defPath != null)
 			{ //show the default path
 				TreeNode[] found = tree.Nodes.Find(defPath, true);
