@@ -180,6 +180,7 @@ public class FrontEndTests : IDisposable
 		string d2 = Second();
 		try
 		{
+			Startup.LastWorkspaceDefPath = null;
 			Start(dir);
 			OpenFile(Xws(d2));
 			Get<ToolStripButton>("btnOpenWrkspc").PerformClick();
@@ -209,6 +210,7 @@ public class FrontEndTests : IDisposable
 	[Fact]
 	public void OpenWorkspaceDialog_StartsInTheFolderOfTheLastDefinitionOpened()
 	{
+		Startup.LastWorkspaceDefPath = null;
 		Start(dir);
 		var seen = new List<string>();
 		OpenFile(Xws(dir), seen);
@@ -232,8 +234,6 @@ public class FrontEndTests : IDisposable
 	public void Save_WritesChangedData_AndQuittingAsksToSaveThenToStopProcesses()
 	{
 		Start(dir);
-		// the data layer's file watcher may take these writes for another program's (see the report)
-		typeof(GeneralManager).GetField("SourceChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Manager, null);
 		XmlNode book = Manager.GetNodeById("3,BOOKS");
 		DataSource books = Manager.GetDatabase(book).SourceHandler;
 		book.Attributes["NAME"].Value = "Saved by the menu";
