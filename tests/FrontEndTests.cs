@@ -78,6 +78,7 @@ public class FrontEndTests : IDisposable
 	GeneralManager Manager { get { return Get<GeneralManager>("Manager"); } }
 	ToolStripMenuItem Menu(string name) { return Get<ToolStripMenuItem>(name); }
 	string Xws(string d) { return Path.Combine(d, "Example.xws"); }
+	ToolStrip ActionStrip() { return ActionStrip(); }
 
 	// a second workspace beside the first, named "Library 2"
 	string Second()
@@ -148,7 +149,7 @@ public class FrontEndTests : IDisposable
 		Start(dir);
 		Assert.Equal("Library", main.Text);
 		Assert.Equal(new[] { "AUTHORSDB", "BOOKSDB" }, Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>().Select(i => i.Text).OrderBy(s => s));
-		ToolStrip actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		ToolStrip actions = ActionStrip();
 		Assert.Equal("SHOW_NAME", actions.Items[0].Name);
 		Assert.Equal("Show the name", Menu("actionsToolStripMenuItem").DropDownItems[0].Text);
 		Assert.Equal(8, Get<MenuStrip>("menuStrip1").Items.Count);
@@ -186,6 +187,7 @@ public class FrontEndTests : IDisposable
 			Get<ToolStripButton>("btnOpenWrkspc").PerformClick();
 			Assert.Equal("Library 2", main.Text);
 			Assert.Equal(2, Get<ToolStrip>("toolStripDataSources").Items.Count);
+			Assert.True(ActionStrip().Items[0].Visible);
 			Assert.Equal(Xws(d2), Startup.LastWorkspaceDefPath);
 
 			OpenFolder(dir);
@@ -304,8 +306,15 @@ public class FrontEndTests : IDisposable
 	public void Help_About_WindowArrangement_AndToolstripLook()
 	{
 		Start(dir);
-		// Help.ShowHelp is given the workspace's HELPFILE; without one an error box says so
-		Assert.Equal(Path.Combine(dir, "Help.html"), Path.GetFullPath(Get<WorkspaceDef>("Workspace").HelpFile));
+		// Mono's Help.ShowHelp runs MONO_HELP_VIEWER on the workspace's HELPFILE; without one an error box says so
+		string viewer = Path.Combine(dir, "viewer.sh"), seen = Path.Combine(dir, "seen.txt");
+		File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + seen + "\n");
+		System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
+		Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+		Menu("helpContextToolStripMenuItem").PerformClick();
+		for (int i = 0; i < 100 && !File.Exists(seen); i++)
+			System.Threading.Thread.Sleep(50);
+		Assert.Equal(Path.Combine(dir, "Help.html"), Path.GetFullPath(File.ReadAllText(seen).Trim()));
 		Get<WorkspaceDef>("Workspace").HelpFile = null;
 		string shown = null;
 		WhenShown(f => { shown = f.Text; Press(f, "OK"); });
@@ -328,7 +337,7 @@ public class FrontEndTests : IDisposable
 		Assert.All(main.MdiChildren, c => Assert.Equal(FormWindowState.Minimized, c.WindowState));
 
 		// the strip's style menu and the strips menu of the toolstrip panel
-		ToolStrip actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		ToolStrip actions = ActionStrip();
 		actions.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Text only").PerformClick();
 		Assert.Equal(ToolStripItemDisplayStyle.Text, actions.Items[0].DisplayStyle);
 		ContextMenuStrip strips = Get<ContextMenuStrip>("ToolsContextMenu");
@@ -341,12 +350,12 @@ public class FrontEndTests : IDisposable
 	public void ToolstripLook_IsKeptInTheProfileForTheNextStart()
 	{
 		Start(dir);
-		ToolStrip actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		ToolStrip actions = ActionStrip();
 		actions.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Icon only").PerformClick();
 		main.Close();
 
 		Start(dir);
-		actions = Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools");
+		actions = ActionStrip();
 		Assert.Equal(ToolStripItemDisplayStyle.Image, actions.Items[0].DisplayStyle);
 	}
 }

@@ -313,6 +313,8 @@ namespace DataFrontEnd
             }
             foreach ( ToolStrip TS in ToolStrips.Values ) {
                 InitializeToolStrip(TS);
+                // A strip joined to the panel while still empty keeps the width of its grip
+                TS.Size = TS.GetPreferredSize(Size.Empty);
             }
 
             if ( Workspace.WorkspaceFile != null ) {

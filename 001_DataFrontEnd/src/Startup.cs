@@ -96,6 +96,8 @@ namespace DataFrontEnd
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(CreateMainForm(args));
+			// The system logbook's capture thread ends with it, and its file is closed
+			WorkspaceDef.SystemLogbook.Dispose();
 		}
 	}
 }
