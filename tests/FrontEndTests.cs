@@ -78,7 +78,7 @@ public class FrontEndTests : IDisposable
 	GeneralManager Manager { get { return Get<GeneralManager>("Manager"); } }
 	ToolStripMenuItem Menu(string name) { return Get<ToolStripMenuItem>(name); }
 	string Xws(string d) { return Path.Combine(d, "Example.xws"); }
-	ToolStrip ActionStrip() { return ActionStrip(); }
+	ToolStrip ActionStrip() { return Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools"); }
 
 	// a second workspace beside the first, named "Library 2"
 	string Second()
