@@ -354,7 +354,6 @@ namespace DataFrontEnd
             if ( Workspace != null && Profile != null ) {
                 Profile.Save(Workspace);
             }
-            Workspace = null;
         }
 
         /// <summary>
