@@ -19,6 +19,12 @@ public class FrontEndTests : IDisposable
 	readonly string dir = Path.Combine(Path.GetTempPath(), "fe" + Guid.NewGuid().ToString("N"));
 	Form1 main;
 
+	// the profiles and recent workspaces of the tests are kept apart from the user's (Mono's ApplicationData)
+	static FrontEndTests()
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "frontend-tests"));
+	}
+
 	public FrontEndTests()
 	{
 		Copy(Path.Combine(Bin, "Example"), dir);
