@@ -140,7 +140,7 @@ public class WorkspaceEditorTests : IDisposable
 		// the item's rule is kept, without the editor's ID and TYPE
 		XmlNode query = recipe.SelectSingleNode("zenrovex:QUERY", DataManager.NamespaceManager);
 		Assert.Equal("//RECIPE[@COURSE='DESSERT']", query.Attributes["XPATH"].Value);
-		Assert.Null(recipe.Attributes["TYPE"]);
+		Assert.Null(query.Attributes["TYPE"]);
 		Report report = Manager.Reports.Cast<Report>().Single();
 		Assert.Equal("Recipes by course", report.Name);
 		Assert.Equal("//RECIPE[@COURSE='%%COURSE%%']", report.Query);
