@@ -17,8 +17,8 @@ namespace DataToolBox
         private System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.ToolTip toolTip1;
         private System.ComponentModel.IContainer components;
-        private ArrayList myParameters;
-        private ArrayList InitialValues;
+        protected ArrayList myParameters;
+        protected ArrayList InitialValues;
 
         public ActionWizard(string Title, ArrayList Parameters)
         {

@@ -7,151 +7,53 @@ using Parameters;
 namespace DataToolBox
 {
     /// <summary>
-    /// The properties of a new or an existing item: one field for each ATTRIBUTE of its model
-    /// ITEM. OK writes the changed values into the item; Cancel leaves it as it was. The caller
-    /// runs the triggers, adds or edits the item and ends the user operation.
+    /// The properties of a new or an existing item: the action wizard on one field for each
+    /// ATTRIBUTE of its model ITEM. OK writes the changed values into the item; Cancel leaves it
+    /// as it was. The caller runs the triggers, adds or edits the item and ends the user operation.
     /// </summary>
-    public class ItemProperties : Form
+    public class ItemProperties : ActionWizard
     {
-        private System.Windows.Forms.TableLayoutPanel pnlFields;
-        private System.Windows.Forms.GroupBox groupBox1;
-        private System.Windows.Forms.Button btnOK;
-        private System.Windows.Forms.Button btnCancel;
-        private System.Windows.Forms.ToolTip toolTip1;
-        private System.ComponentModel.IContainer components;
         private XmlNode myItem;
-        private IParameter[] myParameters;
-        private ArrayList InitialValues;
 
         public ItemProperties(XmlNode Item, GeneralManager GMan, FormModes Mode)
+            : base(Title(Item, GMan, Mode), ItemParameters(Item, GMan))
+        {
+            myItem = Item;
+        }
+
+        /// <summary>
+        /// The title of an item's or a series' properties
+        /// </summary>
+        internal static string Title(XmlNode Item, GeneralManager GMan, FormModes Mode)
         {
             DataManager dm = GMan.GetItemSource(Item);
-            Control label;
 
-            InitializeComponent();
-            myItem = Item;
             if (Mode == FormModes.NEW)
-                this.Text = "New " + dm.GetNodeTypeDescription(Item);
-            else
-                this.Text = "Properties of " + dm.GetNodeDescription(Item);
-            InitialValues = new ArrayList();
-            myParameters = ParametersManager.BuildAllParameters(dm.GetModelNode(Item)) ?? new IParameter[0];
-            foreach (IParameter p in myParameters)
-            {
-                p.Tip = toolTip1;
-                label = p.BuildLabel("Microsoft Sans Serif", System.Drawing.FontStyle.Bold, 8);
-                label.Dock = DockStyle.Fill;
-                if (p.IsMandatory) label.ForeColor = System.Drawing.Color.Red;
-                pnlFields.Controls.Add(label);
+                return "New " + dm.GetNodeTypeDescription(Item);
+            return "Properties of " + dm.GetNodeDescription(Item);
+        }
+
+        private static ArrayList ItemParameters(XmlNode Item, GeneralManager GMan)
+        {
+            ArrayList parms = new ArrayList(ParametersManager.BuildAllParameters(GMan.GetItemSource(Item).GetModelNode(Item)) ?? new IParameter[0]);
+
+            foreach (IParameter p in parms)
                 p.RestoreValueFromItem(Item);
-                InitialValues.Add(p.Value);
-                p.FormControl.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-                pnlFields.Controls.Add(p.FormControl);
-            }
+            return parms;
         }
 
-        protected override void Dispose(bool disposing)
+        protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            if (disposing && components != null)
-                components.Dispose();
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
-        {
-            this.components = new System.ComponentModel.Container();
-            this.pnlFields = new System.Windows.Forms.TableLayoutPanel();
-            this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.btnOK = new System.Windows.Forms.Button();
-            this.btnCancel = new System.Windows.Forms.Button();
-            this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
-            this.SuspendLayout();
-            // 
-            // pnlFields
-            // 
-            this.pnlFields.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-            this.pnlFields.AutoScroll = true;
-            this.pnlFields.ColumnCount = 2;
-            this.pnlFields.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 35F));
-            this.pnlFields.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 65F));
-            this.pnlFields.GrowStyle = System.Windows.Forms.TableLayoutPanelGrowStyle.AddRows;
-            this.pnlFields.Location = new System.Drawing.Point(12, 12);
-            this.pnlFields.Name = "pnlFields";
-            this.pnlFields.Size = new System.Drawing.Size(460, 330);
-            this.pnlFields.TabIndex = 0;
-            // 
-            // groupBox1
-            // 
-            this.groupBox1.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-            this.groupBox1.Location = new System.Drawing.Point(12, 348);
-            this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(460, 10);
-            this.groupBox1.TabIndex = 1;
-            this.groupBox1.TabStop = false;
-            // 
-            // btnOK
-            // 
-            this.btnOK.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
-            this.btnOK.Location = new System.Drawing.Point(294, 366);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new System.Drawing.Size(86, 29);
-            this.btnOK.TabIndex = 2;
-            this.btnOK.Text = "OK";
-            this.btnOK.UseVisualStyleBackColor = true;
-            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
-            // 
-            // btnCancel
-            // 
-            this.btnCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
-            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.btnCancel.Location = new System.Drawing.Point(386, 366);
-            this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new System.Drawing.Size(86, 29);
-            this.btnCancel.TabIndex = 3;
-            this.btnCancel.Text = "Cancel";
-            this.btnCancel.UseVisualStyleBackColor = true;
-            // 
-            // ItemProperties
-            // 
-            this.AcceptButton = this.btnOK;
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(484, 407);
-            this.Controls.Add(this.btnCancel);
-            this.Controls.Add(this.btnOK);
-            this.Controls.Add(this.groupBox1);
-            this.Controls.Add(this.pnlFields);
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "ItemProperties";
-            this.ShowIcon = false;
-            this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = "Item properties";
-            this.ResumeLayout(false);
-        }
-
-        private void btnOK_Click(object sender, EventArgs e)
-        {
-            // check for filled mandatory parameters
-            foreach (IParameter p in myParameters)
+            //Do not save unchanged data
+            if (DialogResult == DialogResult.OK)
             {
-                if (p.IsMandatory && p.IsUndefined)
+                for (int i = 0; i < myParameters.Count; i++)
                 {
-                    MessageBox.Show(String.Format("Please fill parameter {0}. This parameter is mandatory.", p.Name), "Missing value", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    p.FormControl.Focus();
-                    return;
+                    if (((IParameter)myParameters[i]).Value != (string)InitialValues[i])
+                        ((IParameter)myParameters[i]).SaveValueInItem(myItem);
                 }
             }
-            //Do not save unchanged data
-            for (int i = 0; i < myParameters.Length; i++)
-            {
-                if (myParameters[i].Value != (string)InitialValues[i])
-                    myParameters[i].SaveValueInItem(myItem);
-            }
-            DialogResult = DialogResult.OK;
-            this.Close();
+            base.OnFormClosed(e);
         }
     }
 }

@@ -17,13 +17,8 @@ namespace DataToolBox
 
         public SeriesProperties(XmlNode Series, GeneralManager GMan, FormModes Mode)
         {
-            DataManager dm = GMan.GetItemSource(Series);
-
             InitializeComponent(GMan);
-            if (Mode == FormModes.NEW)
-                this.Text = "New " + dm.GetNodeTypeDescription(Series);
-            else
-                this.Text = "Properties of " + dm.GetNodeDescription(Series);
+            this.Text = ItemProperties.Title(Series, GMan, Mode);
             SeriesEditForm.Series = Series;
         }
 
