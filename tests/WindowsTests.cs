@@ -275,7 +275,9 @@ public class WindowsTests : MainWindowTest
 		ListView found = Search("//*[@STATE='done']");
 		found.Items.Cast<ListViewItem>().First(i => i.Text == "Draft").Selected = true;
 		typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(found, new object[] { EventArgs.Empty });
-		Assert.Equal("9,DOC", main.MdiChildren.OfType<DBExplorer>().Single().RootItem.Attributes["ID"].Value);
+		// the explorer opens on the item's parent, the item selected
+		Assert.Equal("1,DOC", main.MdiChildren.OfType<DBExplorer>().Single().RootItem.Attributes["ID"].Value);
+		Assert.Equal("9,DOC", Get<ArrayList>("UserSelection").Cast<XmlNode>().Single().Attributes["ID"].Value);
 	}
 
 	[Fact]
