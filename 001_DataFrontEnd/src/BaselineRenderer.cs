@@ -656,8 +656,8 @@ namespace DataFrontEnd
       this.btnSave.Text = "Apply changes";
       this.btnSave.UseVisualStyleBackColor = true;
       this.btnSave.Click += Form_btnSaveClick;
-      DBExplorer UsedDBExplorer = (DBExplorer)myContext.ParentForm;
-      UsedDBExplorer.AcceptButton = this.btnSave;
+      IWorkspaceForm UsedDBExplorer = myContext.ParentForm;
+      ((Form)UsedDBExplorer).AcceptButton = this.btnSave;
       this.pnlForm.Controls.Add(this.btnSave, 1, 0);
       DTBForm.ToolTip = UsedDBExplorer.Tip; 
 

@@ -648,7 +648,7 @@ namespace DataFrontEnd
 
 		public void RefreshItems()
 		{
-			this.BuildRendererContext( this.RootItem );
+			if ( RenderingContext != null ) this.BuildRendererContext( this.RootItem );
 			if ( this.OnRefresh != null ) this.OnRefresh( this );
 		}
 
@@ -1001,7 +1001,7 @@ namespace DataFrontEnd
 			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
 			if ( pkt != null ) 
 			{
-				this.PasteData( RenderingContext.renderer.ParentItem , pkt );
+				this.PasteData( this.myRootItem , pkt );
 			}
 		}
 		private void Hdl_ExplorerToolBars_WhereUsedQuery(object sender, System.EventArgs e)

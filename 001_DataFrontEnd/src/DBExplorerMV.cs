@@ -250,10 +250,10 @@ namespace DataFrontEnd
 			base.Hdl_DBExplorer_Shown(sender, e);
 			{
 				Hashtable layout = (Hashtable)this.myWorkspace.RestoreFormLayout("_DBEXPLORER_" + "MV" + this.Manager.Name, this);
-				this.DockForms = layout;
 
 				if (layout != null)
 				{
+					this.DockForms = layout;
 					try
 					{
 						serializer.Load(true, FormFactory);
@@ -262,8 +262,6 @@ namespace DataFrontEnd
 					{
 					}
 				}
-				else
-					DockForms = new Hashtable();
 					
 			}
 
@@ -303,6 +301,7 @@ namespace DataFrontEnd
 				this.RendererItems = new IWorkspaceForm.ToolBarItemCollection();
 				this.GMan = (GeneralManager)this.Manager.Container;
 				this.UserSelection = new ArrayList ();
+				this.DockForms = new Hashtable();
 
 				InitializeComponent();
 				InitializeAdditionalComponent();

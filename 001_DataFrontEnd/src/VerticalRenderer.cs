@@ -722,8 +722,8 @@ namespace DataFrontEnd
 			btnSave.UseVisualStyleBackColor=true;
 			btnSave.Click += new System.EventHandler(this.Form_btnSaveClick);
 			// Define Save as default button
-			DBExplorer frm = (DBExplorer) myContext.ParentForm;
-			frm.AcceptButton = btnSave;
+			IWorkspaceForm frm = myContext.ParentForm;
+			((Form) frm).AcceptButton = btnSave;
 			pnlForm.Controls.Add(btnSave,1,0);
 			DTBForm.ToolTip = frm.Tip;
 			Color temp = myDataModel.ModelColor;
