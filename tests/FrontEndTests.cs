@@ -238,7 +238,7 @@ public class FrontEndTests : IDisposable
 		Assert.Equal(Path.GetFileName(dir), seen[1]);
 	}
 
-	[Fact(Skip = "needs the explorer's tree (frontviews)")]
+	[Fact]
 	public void DataSourceButton_OpensThatSourcesExplorer()
 	{
 		Start(dir);
@@ -352,7 +352,7 @@ public class FrontEndTests : IDisposable
 		Assert.False(actions.Visible);
 	}
 
-	[Fact(Skip = "needs the explorer's tree (frontviews)")]
+	[Fact]
 	public void WindowArrangement_TileCascadeMinimizeAll()
 	{
 		Start(dir);
