@@ -605,7 +605,8 @@ namespace DataFrontEnd
 			//
 			if ( UserSelection.Count == 1 )
 			{
-				ArrayList triggers = Manager.GetTriggersList( (XmlNode) UserSelection[0] , "SELECT" + "|" + "TIMER" );
+				ArrayList triggers = Manager.GetTriggersList( (XmlNode) UserSelection[0] , "SELECT" );
+				if ( triggers != null ) triggers.AddRange( Manager.GetTriggersList( (XmlNode) UserSelection[0] , "TIMER" ) );
 				if ( triggers != null )
 				{
 					foreach ( XmlNode trg in triggers )
@@ -648,7 +649,7 @@ namespace DataFrontEnd
 
 		public void RefreshItems()
 		{
-			this.BuildRendererContext( this.RootItem );
+			if ( RenderingContext != null ) this.BuildRendererContext( this.RootItem );
 			if ( this.OnRefresh != null ) this.OnRefresh( this );
 		}
 
@@ -744,7 +745,7 @@ namespace DataFrontEnd
 			if ( e.DragArgs.Data != null )
 			{
 				DataObject da = (DataObject) e.DragArgs.Data;
-				DataPacket pkt = da.GetData( "ToolInterfaces.DataPacket" ) as DataPacket;
+				DataPacket pkt = da.GetDataPresent( "ToolInterfaces.DataPacket" ) ? GMan.QueryToolsForDataPacket( da ) : null;
 				if ( pkt == null )
 				{
 					pkt = GMan.QueryToolsForDataPacket( da );
@@ -783,7 +784,7 @@ namespace DataFrontEnd
 			if ( e.DragArgs.Data != null && e.TargetNode != null )
 			{
 				DataObject da = (DataObject) e.DragArgs.Data;
-				DataPacket pkt = da.GetData( "ToolInterfaces.DataPacket" ) as DataPacket;
+				DataPacket pkt = da.GetDataPresent( "ToolInterfaces.DataPacket" ) ? GMan.QueryToolsForDataPacket( da ) : null;
 				if ( pkt == null )
 				{
 					pkt = GMan.QueryToolsForDataPacket( da );
@@ -895,7 +896,7 @@ namespace DataFrontEnd
 			// when coming back from elsewhere, check the clipboard and selection statuses
 			//
 			IDataObject da = Clipboard.GetDataObject();
-			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
+			DataPacket pkt = ( da != null ) ? GMan.QueryToolsForDataPacket( (DataObject) da ) : null;
 			IWorkspaceForm.SelectionEventArgs e_clip;
 			if ( pkt != null )
 			{
@@ -1001,7 +1002,7 @@ namespace DataFrontEnd
 			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
 			if ( pkt != null ) 
 			{
-				this.PasteData( RenderingContext.renderer.ParentItem , pkt );
+				this.PasteData( this.myRootItem , pkt );
 			}
 		}
 		private void Hdl_ExplorerToolBars_WhereUsedQuery(object sender, System.EventArgs e)
@@ -1039,11 +1040,11 @@ namespace DataFrontEnd
 		private void Hdl_ContextMenu_Trigger(object sender, System.EventArgs e)
 		{
 			ToolStripItem m = (ToolStripItem) sender;
-			DataToolBox.Action act = (DataToolBox.Action) m.Tag;
+			string act = (string) m.Tag;
 			if ( act != null ) 
 			{
 				DataPacket dpkt = new DataPacket( this.GMan , this.UserSelection );
-				this.GMan.PerformAction( act , null , dpkt );
+				this.GMan.PerformTrigger( act , null , dpkt );
 			}
 		}
 
