@@ -269,7 +269,7 @@ public class WindowsTests : MainWindowTest
 		Assert.Equal("Build", Find<ListView>(used, "lstResults").Items.Cast<ListViewItem>().Single().Text);
 	}
 
-	[Fact(Skip = "needs the explorer's tree (frontviews)")]
+	[Fact]
 	public void SearchForm_ShowsTheItemDoubleClickedInAnExplorer()
 	{
 		ListView found = Search("//*[@STATE='done']");
