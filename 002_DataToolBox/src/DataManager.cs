@@ -1032,6 +1032,7 @@ namespace DataToolBox
 			newnode=Parent.AppendChild(newnode);
 			if (OnItemAdded!=null)
 				OnItemAdded(newnode);
+			GetSource(Parent).DataChanged=true;
 			return newnode;
 			}
 
@@ -1070,7 +1071,7 @@ namespace DataToolBox
 				}
 				if (linkTarget!=null)
 				{
-					newnode=AddLink(Parent,linkTarget);
+					return AddLink(Parent,linkTarget);
 				}
 			}
 			else
