@@ -1,0 +1,393 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using DataFrontEnd;
+using DataToolBox;
+using ToolInterfaces;
+using Xunit;
+
+// The explorer window (DBExplorer) as Form1 opens it from a data-source button, on a copy of the example workspace.
+[Collection("WinForms")]
+public class ExplorerTests : MainWindowTest
+{
+	DBExplorer exp;
+	static Exception failure;
+	static readonly ThreadExceptionEventHandler onFailure = (s, e) => failure = e.Exception;
+
+	public ExplorerTests() : base(Path.Combine(Bin, "Example"), "Example.xws")
+	{
+		Directory.CreateDirectory(Path.Combine(dir, "Types"));
+		File.Copy(Path.Combine(Bin, "FolderTypeHandler.dll"), Path.Combine(dir, "Types", "FOLDER.dll"));
+		File.Copy(Path.Combine(Bin, "ItemTypeHandler.dll"), Path.Combine(dir, "Types", "ITEM.dll"));
+		failure = null;
+		Application.ThreadException += onFailure;
+	}
+
+	public override void Dispose()
+	{
+		Application.ThreadException -= onFailure;
+		base.Dispose();
+	}
+
+	// changes the copied model before the workspace is opened
+	void Model(string name, string xml)
+	{
+		string f = Path.Combine(dir, "Models", name + ".xml");
+		File.WriteAllText(f, File.ReadAllText(f).Replace("</DATAMODEL>", xml + "</DATAMODEL>"));
+	}
+
+	void ModelAttr(string name, string attr)
+	{
+		string f = Path.Combine(dir, "Models", name + ".xml");
+		File.WriteAllText(f, File.ReadAllText(f).Replace("<DATAMODEL ", "<DATAMODEL " + attr + " "));
+	}
+
+	// the workspace as Startup opens it, then the source's data-source button
+	DBExplorer Open(string source = "BOOKS")
+	{
+		Start();
+		Pump();
+		ToolStripItem btn = Strips(main).SelectMany(s => s.Items.Cast<ToolStripItem>())
+			.First(b => b.Tag is DatabaseHandler && ((DatabaseHandler)b.Tag).Model.Name == source);
+		btn.PerformClick();
+		Pump();
+		exp = main.MdiChildren.OfType<DBExplorer>().Last();
+		return exp;
+	}
+
+	static void Pump()
+	{
+		for (int i = 0; i < 20; i++)
+		{
+			Application.DoEvents();
+			Thread.Sleep(5);
+		}
+		// an exception in an event handler comes here through Application.ThreadException
+		if (failure != null)
+			throw new Exception("event handler failed", failure);
+	}
+
+	static System.Collections.Generic.IEnumerable<T> All<T>(Control c) where T : Control
+	{
+		foreach (Control k in c.Controls)
+		{
+			if (k is T) yield return (T)k;
+			foreach (T t in All<T>(k)) yield return t;
+		}
+	}
+
+	static System.Collections.Generic.IEnumerable<ToolStrip> Strips(Control c)
+	{
+		return All<ToolStrip>(c);
+	}
+
+	ToolStripItem Button(string name)
+	{
+		return Strips(exp).SelectMany(s => s.Items.Cast<ToolStripItem>()).First(b => b.Name == name);
+	}
+
+	ExListView List { get { return All<ExListView>(exp).First(); } }
+
+	string[] Texts { get { return List.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); } }
+
+	string Status { get { return All<StatusStrip>(exp).First().Items[0].Text; } }
+
+	XmlNode Node(string xpath)
+	{
+		return exp.RootItem.OwnerDocument.SelectSingleNode(xpath);
+	}
+
+	// calls a protected On... method, as the control does on the user's act
+	static void Raise(object o, string method, EventArgs e)
+	{
+		MethodInfo m = o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+			.First(x => x.Name == method && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(e));
+		m.Invoke(o, new object[] { e });
+		Pump();
+	}
+
+	void Select(params string[] texts)
+	{
+		List.SelectedItems.Clear();
+		foreach (ListViewItem i in List.Items)
+			if (texts.Contains(i.Text)) i.Selected = true;
+		Pump();
+	}
+
+	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
+	static void WhenShownOf(string formType, Action<Form> act)
+	{
+		var t = new System.Windows.Forms.Timer { Interval = 100 };
+		t.Tick += (s, e) =>
+		{
+			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
+			if (f == null)
+				return;
+			t.Stop();
+			act(f);
+		};
+		t.Start();
+	}
+
+	static void Answer(string formType, DialogResult r)
+	{
+		WhenShownOf(formType, f => f.DialogResult = r);
+	}
+
+	void Undo()
+	{
+		main.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
+			.First(m => m.Name == "undoToolStripMenuItem").PerformClick();
+		Pump();
+	}
+
+	// a check button clicked: it changes state
+	void Toggle(string name)
+	{
+		var b = (ToolStripButton)Button(name);
+		bool was = b.Checked;
+		b.PerformClick();
+		Assert.NotEqual(was, b.Checked);
+		Pump();
+	}
+
+	void Go(string xpath)
+	{
+		exp.RootItem = Node(xpath);
+		Pump();
+	}
+
+	[Fact]
+	public void BrowseTheTreeAndTheList()
+	{
+		ModelAttr("BOOKS", "TREEVIEW=\"CLASSIC\"");
+		Open();
+		Assert.Equal(new[] { "Shelf" }, Texts);
+		ExTreeView tree = All<ExTreeView>(exp).First();
+		TreeNode shelf = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Shelf");
+		Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(shelf, MouseButtons.Left, 1, 0, 0));
+		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);
+		Assert.Equal(@"1 item selected. Current folder is \\Books\Shelf", Status);
+		Select("A quiet town");
+		Raise(List, "OnDoubleClick", EventArgs.Empty);
+		Assert.Equal("A quiet town", exp.RootItem.Attributes["NAME"].Value);
+		Assert.Equal(new[] { "Jane Doe" }, Texts);
+		Button("btnGoToParent").PerformClick();
+		Pump();
+		Assert.Equal("Shelf", exp.RootItem.Attributes["NAME"].Value);
+	}
+	[Fact]
+	public void SelectionEnablesTheButtonsAndTheModelsActions()
+	{
+		Open();
+		Go("//SHELF");
+		Select("A quiet town");
+		Assert.True(Button("btnEditItem").Enabled && Button("btnDeleteItem").Enabled && Button("btnCopy").Enabled);
+		Assert.True(Strips(main).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == "SHOW_NAME").Enabled);
+		Assert.Equal(@"1 item selected. Current folder is \\Books\Shelf", Status);
+		Select("A quiet town", "Notes on the engine");
+		Assert.False(Button("btnEditItem").Enabled);
+		Assert.True(Button("btnDeleteItem").Enabled);
+	}
+
+	[Fact]
+	public void NewFolderAndNewItemAreUndoable()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Assert.Contains("New folder", Texts);
+		Undo();
+		Assert.DoesNotContain("New folder", Texts);
+		Answer("ItemProperties", DialogResult.OK);
+		Button("BOOK").PerformClick();
+		Pump();
+		Assert.Contains("New book", Texts);
+		Answer("ItemProperties", DialogResult.Cancel);
+		Button("BOOK").PerformClick();
+		Pump();
+		Assert.Single(Texts.Where(t => t == "New book"));
+		Undo();
+		Assert.DoesNotContain("New book", Texts);
+	}
+
+	[Fact]
+	public void NewLinkFromTheLinkDropDown()
+	{
+		Open();
+		Go("//BOOK[@NAME='A quiet town']");
+		var link = (ToolStripDropDownItem)Button("btnLinkAUTHORSAUTHOR");
+		Assert.True(link.Enabled);
+		link.ShowDropDown();
+		Pump();
+		var writers = (ToolStripDropDownItem)link.DropDownItems[0];
+		Assert.Equal("Writers", writers.Text);
+		writers.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "Ada Lovelace").PerformClick();
+		link.HideDropDown();
+		Pump();
+		Assert.Equal(new[] { "Jane Doe", "Ada Lovelace" }, Texts);
+	}
+
+	[Fact]
+	public void EditDeleteAndTheInlineForm()
+	{
+		Open();
+		Go("//SHELF");
+		Select("A quiet town");
+		Answer("ItemProperties", DialogResult.OK);
+		Button("btnEditItem").PerformClick();
+		Pump();
+		Answer("MessageBoxForm", DialogResult.No);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Assert.Contains("A quiet town", Texts);
+		Select("A quiet town");
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Assert.DoesNotContain("A quiet town", Texts);
+		Undo();
+		Assert.Contains("A quiet town", Texts);
+		// the renderer's inline form
+		Select("A quiet town");
+		Toggle("btnShowForm");
+		TextBox name = All<TextBox>(All<ItemEditor>(exp).First()).First(t => t.Text == "A quiet town");
+		name.Text = "A town";
+		All<System.Windows.Forms.Button>(exp).First(b => b.Text == "Apply changes").PerformClick();
+		Pump();
+		Assert.Equal("A town", Node("//BOOK[@ID='4,BOOKS']").Attributes["NAME"].Value);
+		Assert.Contains("A town", Texts);
+	}
+
+	[Fact]
+	public void CopyPasteAndDragAndDrop()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Select("A quiet town");
+		Button("btnCopy").PerformClick();
+		Go("//FOLDER");
+		Button("btnPaste").PerformClick();
+		Pump();
+		Assert.Contains("A quiet town", Texts);
+		// drags a book over "New folder" and drops it: a move, a copy with Ctrl, a link with Ctrl+Alt
+		Go("//SHELF");
+		Drag("Notes on the engine", "New folder", 8, DragDropEffects.Copy);
+		Assert.Contains("Notes on the engine", Texts);
+		Drag("Notes on the engine", "New folder", 0, DragDropEffects.Move);
+		Assert.DoesNotContain("Notes on the engine", Texts);
+		Drag("A quiet town", "New folder", 40, DragDropEffects.Link);
+		Go("//FOLDER");
+		Assert.Equal(new[] { "A quiet town", "A quiet town", "Notes on the engine", "Notes on the engine", "Novels" }, Texts.OrderBy(t => t));
+		Drag("A quiet town", "A quiet town", 0, DragDropEffects.None);
+	}
+
+	void Drag(string what, string onto, int keys, DragDropEffects expected)
+	{
+		Select(what);
+		var gm = (GeneralManager)exp.DataManager;
+		DataObject data = gm.QueryToolsForDataObject(new DataPacket(gm, new ArrayList { List.SelectedItems[0].Tag }));
+		ListViewItem target = List.Items.Cast<ListViewItem>().First(i => i.Text == onto);
+		System.Drawing.Point p = List.PointToScreen(new System.Drawing.Point(target.Bounds.X + 5, target.Bounds.Y + 5));
+		var e = new DragEventArgs(data, keys, p.X, p.Y, DragDropEffects.All, DragDropEffects.None);
+		Raise(List, "OnDragOver", e);
+		Assert.Equal(expected, e.Effect);
+		if (e.Effect != DragDropEffects.None)
+			Raise(List, "OnDragDrop", e);
+	}
+
+	[Fact]
+	public void FollowALinkWhereUsedSearchAndPrint()
+	{
+		Open();
+		Go("//BOOK[@NAME='A quiet town']");
+		Select("Jane Doe");
+		Button("btnShowTarget").PerformClick();
+		Pump();
+		DBExplorer authors = main.MdiChildren.OfType<DBExplorer>().First(x => x.Name == "AUTHORS");
+		Assert.Equal("Writers", authors.RootItem.Attributes["NAME"].Value);
+		Go("//SHELF");
+		Select("A quiet town");
+		foreach (string b in new[] { "btnWhereUsed", "btnSearch", "btnPrintItem" })
+			Button(b).PerformClick();
+		Pump();
+		Assert.Equal(2, Application.OpenForms.Cast<Form>().Count(f => f.GetType().Name == "SearchForm"));
+		Assert.Single(Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "PrintPreview"));
+	}
+
+	[Fact]
+	public void TreeRenderersFiltersAndColumns()
+	{
+		Open();
+		Go("//SHELF");
+		Toggle("btnShowTree");
+		Assert.False(exp.TreeVisible);
+		ToolStrip bar = Strips(exp).First(t => t.Name == "RendererBar");
+		var list = (ToolStripDropDownItem)bar.Items.Cast<ToolStripItem>().First(i => i.Text == "List view");
+		list.DropDownItems["Details"].PerformClick();
+		Pump();
+		Assert.Equal(View.Details, List.View);
+		// column settings kept per folder
+		Assert.Equal(new[] { "Title", "Type", "Genre" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(3));
+		List.Columns[0].Width = 123;
+		Go("/*");
+		Go("//SHELF");
+		Assert.Equal(123, List.Columns[0].Width);
+		// a filter on the first column through the header's menu
+		Toggle("btnShowFilters");
+		WhenShownOf("BaseFilterForm", f =>
+		{
+			f.Controls.Find("fldCondition", true)[0].Text = "quiet";
+			((RadioButton)f.Controls.Find("chkState", true)[0]).Checked = true;
+			((System.Windows.Forms.Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+		});
+		var menu = (ContextMenuStrip)typeof(ExListView).GetMethod("BuildHeaderMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(List, new object[] { List.Columns[0] });
+		menu.Items[0].PerformClick();
+		Pump();
+		Assert.Equal(new[] { "A quiet town" }, Texts);
+		// the vertical view: one column per item
+		var vertical = (ToolStripDropDownItem)bar.Items.Cast<ToolStripItem>().First(i => i.Text == "Vertical view");
+		vertical.DropDownItems[0].PerformClick();
+		Pump();
+		Assert.Equal(new[] { "Attributes/Items", "Notes on the engine", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(3));
+	}
+
+	[Fact]
+	public void TheRightClickMenu()
+	{
+		Model("BOOKS", "");
+		string f = Path.Combine(dir, "Models", "BOOKS.xml");
+		File.WriteAllText(f, File.ReadAllText(f).Replace("<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>"));
+		Open();
+		Go("//SHELF");
+		Select("A quiet town");
+		string[] menu = exp.RendererContextMenu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+		Assert.Contains("Edit selected item", menu);
+		Assert.Contains("Show the name", menu);
+		Assert.Contains("Tell the name", menu);
+		Answer("ItemProperties", DialogResult.Cancel);
+		exp.RendererContextMenu.Items.Cast<ToolStripItem>().First(i => i.Text == "Edit selected item").PerformClick();
+		Pump();
+	}
+
+	[Fact]
+	public void TheLayoutIsKept()
+	{
+		Open();
+		Toggle("btnShowTree");
+		exp.Close();
+		Pump();
+		Strips(main).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Tag is DatabaseHandler && ((DatabaseHandler)b.Tag).Model.Name == "BOOKS").PerformClick();
+		Pump();
+		exp = main.MdiChildren.OfType<DBExplorer>().Last();
+		Assert.False(exp.TreeVisible);
+	}
+}
