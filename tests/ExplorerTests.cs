@@ -319,8 +319,8 @@ public class ExplorerTests : MainWindowTest
 		foreach (string b in new[] { "btnWhereUsed", "btnSearch", "btnPrintItem" })
 			Button(b).PerformClick();
 		Pump();
-		Assert.Equal(2, Application.OpenForms.Cast<Form>().Count(f => f.GetType().Name == "SearchForm"));
-		Assert.Single(Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "PrintPreview"));
+		Assert.Equal(2, main.OwnedForms.Count(f => f.GetType().Name == "SearchForm"));
+		Assert.Single(main.OwnedForms.Where(f => f.GetType().Name == "PrintPreview"));
 	}
 
 	[Fact]
