@@ -283,7 +283,6 @@ namespace DataFrontEnd
             Manager.LoadTools(Workspace.ToolsPath);
             Manager.LoadRenderers(Workspace.RenderersPath);
             Manager.LoadReports(Workspace.ReportsPath);
-            Manager.LoadProject(Workspace.ProjectDataPath);
             foreach ( ProjectHandler Prj in Workspace.ProjectsDataPath ) {
                 Manager.LoadOneProject(Prj);
             }
@@ -295,6 +294,10 @@ namespace DataFrontEnd
                     SetBaseline(NewBL);
                     ActivateBaseline();
                 }
+            }
+            // A baseline brings its own copy of the data: the project folder's is loaded without one
+            if ( BL == null ) {
+                Manager.LoadProject(Workspace.ProjectDataPath);
             }
             RegisterDefaultRenderer();
 
@@ -1762,6 +1765,7 @@ namespace DataFrontEnd
                 Baseline ClosedBL = BL.Close();
                 if ( ClosedBL != null ) {
                     SetBaseline(ClosedBL);
+                    ActivateBaseline();
                 }
             }
         }
@@ -1830,6 +1834,7 @@ namespace DataFrontEnd
                         // and moves the event subscription onto it.
                         NewBL.InheritFromBaseline(BL);
                         SetBaseline(NewBL);
+                        ActivateBaseline();
                     }
                     else
                     {
