@@ -101,9 +101,13 @@ public class BaselineTests : IDisposable
 
 	ToolStripItem Menu(string name)
 	{
-		ToolStripItem m = Items(main.MainMenuStrip.Items).First(x => x.Name == name);
-		Assert.True(m.Available, name + " is hidden");
-		return m;
+		Assert.True(Shown(name), name + " is hidden");
+		return Items(main.MainMenuStrip.Items).First(x => x.Name == name);
+	}
+
+	bool Shown(string name)
+	{
+		return Items(main.MainMenuStrip.Items).First(x => x.Name == name).Available;
 	}
 
 	static System.Collections.Generic.IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)
@@ -141,5 +145,39 @@ public class BaselineTests : IDisposable
 		Assert.Equal("Third", main.Baseline.Name);
 		Assert.Equal("Second", main.Baseline.ParentBaseline.Name);
 		Assert.EndsWith("Third", main.DatabaseManager.ProjectPath);
+	}
+
+	[Fact]
+	public void StartBaseline_FromTheClosedOneWritesItsFileAndDataCopyAndTheWorkspaceWorksOnIt()
+	{
+		Open("First");
+		Assert.False(Shown("menCloseBL"));
+		WhenShown("MessageBoxForm", f => { Props("Extra", "From the first"); Click(f, "Yes"); });
+		Menu("menStartBL").PerformClick();
+
+		XmlElement extra = Xml(Project("Extra.xbl"));
+		Assert.Equal("First", extra.GetAttribute("PARENT"));
+		Assert.Equal("OPEN", extra.GetAttribute("STATE"));
+		Assert.Equal(File.ReadAllText(Project("First/BOOKSDB.XML")), File.ReadAllText(Project("Extra/BOOKSDB.XML")));
+		Assert.Equal("Extra", main.Baseline.Name);
+		Assert.EndsWith("Extra", main.DatabaseManager.ProjectPath);
+		Assert.True(Shown("menCloseBL"));
+		Assert.False(Shown("menStartBL"));
+	}
+
+	[Fact]
+	public void EditBaseline_RenamesItsFileAndFolderAndSaveKeepsTheNewDescription()
+	{
+		Open();
+		Props("Renamed", "Second, renamed");
+		Menu("menEditBL").PerformClick();
+		Menu("menSave").PerformClick();
+
+		Assert.False(File.Exists(Project("Second.xbl")));
+		Assert.True(File.Exists(Project("Renamed/BOOKSDB.XML")));
+		XmlElement renamed = Xml(Project("Renamed.xbl"));
+		Assert.Equal("Renamed", renamed.GetAttribute("NAME"));
+		Assert.Equal("Second, renamed", renamed["DESCRIPTION"].InnerText);
+		Assert.Equal("Renamed", main.Baseline.Name);
 	}
 }

@@ -56,7 +56,7 @@ public class Baseline : ToolInterfaces.IBaseline
 				BLPath = NewPath;
 				XmlFile = NewXmlFile;
 				Evolutions.Data.DocumentElement.Attributes["NAME"].Value = value;
-				Evolutions.InitNewDataSource(BLPath, null, null);
+				Evolutions.InitNewDataSource(XmlFile, null, null);
 			}
 			BLName = value;
 		}
