@@ -99,6 +99,25 @@ public class BaselineTests : IDisposable
 		});
 	}
 
+	// Mono's open dialog: the file name typed in, then Open
+	static void PickFile(string path)
+	{
+		WhenShown("DialogForm", f =>
+		{
+			All(f).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
+			Click(f, "Open");
+		});
+	}
+
+	// the explorer of a source of the current baseline, opened by its button
+	DBExplorer Explorer(string source)
+	{
+		var sources = (ToolStrip)main.Controls.Find("toolStripDataSources", true)[0];
+		sources.Items.Cast<ToolStripItem>().First(b => b.Text == source && b.ToolTipText.Contains(main.Baseline.Name)).PerformClick();
+		Application.DoEvents();
+		return main.MdiChildren.OfType<DBExplorer>().Last();
+	}
+
 	ToolStripItem Menu(string name)
 	{
 		Assert.True(Shown(name), name + " is hidden");
@@ -179,5 +198,85 @@ public class BaselineTests : IDisposable
 		Assert.Equal("Renamed", renamed.GetAttribute("NAME"));
 		Assert.Equal("Second, renamed", renamed["DESCRIPTION"].InnerText);
 		Assert.Equal("Renamed", main.Baseline.Name);
+	}
+
+	[Fact]
+	public void SelectBaselines_OfADataSourceFolderRestartsTheWorkspaceOnIt()
+	{
+		Open();
+		WhenShown("BaselineSettings", f =>
+		{
+			var list = (ListView)f.Controls.Find("lstProjects", true)[0];
+			Assert.Equal("Draft", list.Items[0].SubItems[1].Text);
+			list.Items[0].Selected = true;
+			PickFile(Path.Combine(dir, "BaselineExample", "Annex", "Final.xbl"));
+			typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+			Assert.Equal("Final", list.Items[0].SubItems[1].Text);
+			Click(f, "btnOk");
+		});
+		Menu("menSwitchToBL").PerformClick();
+
+		DataSource annex = ((GeneralManager)main.DatabaseManager).Databases.Cast<DatabaseHandler>().Select(h => h.SourceHandler).Single(d => d.FileName.Contains("Annex"));
+		Assert.Equal("Final", annex.Baseline.Name);
+		Assert.NotNull(annex.GetNodeById("23,AUTHORS"));
+		Assert.Equal("Second", main.Baseline.Name);
+	}
+
+	// the explorer's list opened on the item of that text, as a double click does
+	static ExListView Into(DBExplorer exp, string text)
+	{
+		var list = All(exp).OfType<ExListView>().First();
+		list.Items.Cast<ListViewItem>().First(i => i.Text == text).Selected = true;
+		typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+		Application.DoEvents();
+		return list;
+	}
+
+	static ListViewItem Row(ListView list, string text)
+	{
+		return list.Items.Cast<ListViewItem>().First(i => i.Text == text);
+	}
+
+	[Fact]
+	public void ShowEvolutions_SinceAParentOrTheBeginningMarksItemsByIconAndChangedAttributesByColour()
+	{
+		Open();
+		ExListView books = Into(Explorer("BOOKSDB"), "Shelf");
+		int genre = books.Columns.Cast<ColumnHeader>().First(c => c.Text == "Genre").Index;
+		int title = books.Columns.Cast<ColumnHeader>().First(c => c.Text == "Title").Index;
+		Assert.Equal(System.Drawing.Color.LightYellow, Row(books, "A quiet town").SubItems[genre].BackColor);
+		Assert.Equal(System.Drawing.Color.LightGreen, Row(books, "A quiet town").SubItems[title].BackColor);
+		Assert.Equal("BOOK<CURRENT>", Row(books, "A quiet town").ImageKey);
+
+		ExListView authors = Into(Explorer("AUTHORSDB"), "Writers");
+		Assert.Equal("AUTHOR<CURRENT>", Row(authors, "John Roe").ImageKey);
+		Assert.Equal("AUTHOR<BL>", Row(authors, "Jane Doe").ImageKey);
+		var since = (ToolStripMenuItem)Menu("menShowBLEvol");
+		since.ShowDropDown();
+		since.DropDownItems.Cast<ToolStripItem>().First(x => x.Text == "The Big Bang").PerformClick();
+		Application.DoEvents();
+		Assert.Equal("AUTHOR<CURRENT>", Row(authors, "Jane Doe").ImageKey);
+		Assert.Equal("AUTHOR<BL>", Row(authors, "Ada Lovelace").ImageKey);
+	}
+
+	[Fact]
+	public void BaselineView_ShowsAnItemsValuesInAColumnPerBaseline()
+	{
+		Open();
+		DBExplorer books = Explorer("BOOKSDB");
+		Into(books, "Shelf");
+		var view = All(books).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownItem>()).First(b => b.Text == "Baseline view");
+		view.DropDownItems[0].PerformClick();
+		Application.DoEvents();
+		var list = All(books).OfType<ExListView>().First(l => l.Visible);
+		Assert.Equal(new[] { "Attributes/Items", "Second", "First" }, list.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+		Func<string, string, string> values = (id, attr) =>
+		{
+			ListViewItem i = list.Items.Cast<ListViewItem>().First(x => ((XmlNode)x.Group.Tag).Attributes["ID"].Value == id && x.Text == attr);
+			return i.SubItems[1].Text + "|" + i.SubItems[2].Text;
+		};
+		Assert.Equal("POETRY|NOVEL", values("4,BOOKS", "Genre"));
+		// an attribute the older baseline did not have yet
+		Assert.Equal("1843-09-01|", values("3,BOOKS", "Published"));
 	}
 }

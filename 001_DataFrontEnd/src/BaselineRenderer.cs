@@ -508,7 +508,7 @@ namespace DataFrontEnd
             {
               XmlNode c = (XmlNode)i.Tag;
               string val;
-              if (c != null)
+              if (c != null && n.Attributes[c.Attributes["NAME"].Value] != null)
               {
                 val = n.Attributes[c.Attributes["NAME"].Value].Value;
               }

@@ -785,7 +785,7 @@ namespace DataFrontEnd
             ArrayList Rslt = this.Manager.PerformSearch(root, XQuery);
             // Returns null rather than an empty packet when the search finds nothing.
             if ( Rslt != null && Rslt.Count > 0 ) {
-                return new DataPacket(Manager, Rslt);
+                return new DataPacket(Manager, Rslt, BL);
             }
             return null;
         }
