@@ -279,4 +279,29 @@ public class BaselineTests : IDisposable
 		// an attribute the older baseline did not have yet
 		Assert.Equal("1843-09-01|", values("3,BOOKS", "Published"));
 	}
+
+	[Fact]
+	public void ItemHistory_ListsTheItemsChangesAndRestoringABeforeStateCancelsThatEvolution()
+	{
+		Open();
+		DBExplorer books = Explorer("BOOKSDB");
+		ExListView list = Into(books, "Shelf");
+		Row(list, "A quiet town").Selected = true;
+		Application.DoEvents();
+		All(books).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == "btnHistory").PerformClick();
+		Application.DoEvents();
+		Form history = Application.OpenForms.Cast<Form>().First(f => f is ItemChangesViewer);
+		var changes = (ListView)history.Controls.Find("lstHistory", true)[0];
+		Assert.Equal(new[] { "Second", "Edit attribute", "Genre [GENRE]" }, changes.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + "|" + i.SubItems[2].Text + "|" + i.SubItems[3].Text).Single().Split('|'));
+		changes.Items[0].Selected = true;
+		typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(changes, new object[] { EventArgs.Empty });
+		Click(history, "btnRestore");
+		Application.DoEvents();
+
+		Assert.Empty(changes.Items);
+		Assert.Equal("NOVEL", ((XmlNode)Row(list, "A quiet town").Tag).Attributes["GENRE"].Value);
+		Menu("menSave").PerformClick();
+		Assert.Null(Xml(Project("Second.xbl")).SelectSingleNode("//CREATION[@ID='4,BOOKS']/EDIT"));
+		Assert.Equal("NOVEL", ((XmlElement)Xml(Project("Second/BOOKSDB.XML")).SelectSingleNode("//BOOK[@ID='4,BOOKS']")).GetAttribute("GENRE"));
+	}
 }

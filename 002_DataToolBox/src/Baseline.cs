@@ -656,6 +656,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		Deactivate ();
 		Item = MyManager.GetNodeById (Edit.ParentNode.Attributes["ID"].Value);
 		if (Item != null) Item.Attributes[attr.Attributes["NAME"].Value].Value = attr.Attributes["BEFORE"].Value;
+		if (Item != null) MyManager.GetItemSource (Item).GetSource (Item).DataChanged = true;
 		Cur = Edit.NextSibling;
 		while (Cur != null) {
 			if (Cur.Name == "EDIT") {
