@@ -26,6 +26,11 @@ public class BaselineTests : IDisposable
 				Directory.CreateDirectory(Path.GetDirectoryName(to));
 				File.Copy(f, to);
 			}
+		Directory.CreateDirectory(Path.Combine(dir, "Example", "Types"));
+		File.Copy(Path.Combine(bin, "FolderTypeHandler.dll"), Path.Combine(dir, "Example", "Types", "FOLDER.dll"), true);
+		File.Copy(Path.Combine(bin, "ItemTypeHandler.dll"), Path.Combine(dir, "Example", "Types", "ITEM.dll"), true);
+		// profiles and recent workspaces of this test only
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(dir, "cfg"));
 	}
 
 	public void Dispose()
