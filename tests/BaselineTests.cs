@@ -118,7 +118,7 @@ public class BaselineTests : IDisposable
 	DBExplorer Explorer(string source)
 	{
 		var sources = (ToolStrip)main.Controls.Find("toolStripDataSources", true)[0];
-		sources.Items.Cast<ToolStripItem>().First(b => b.Text == source && b.ToolTipText.Contains(main.Baseline.Name)).PerformClick();
+		sources.Items.Cast<ToolStripItem>().First(b => b.Text == source && ((DatabaseHandler)b.Tag).SourceHandler.Baseline == main.Baseline).PerformClick();
 		Application.DoEvents();
 		return main.MdiChildren.OfType<DBExplorer>().Last();
 	}
@@ -189,20 +189,52 @@ public class BaselineTests : IDisposable
 		Assert.False(Shown("menStartBL"));
 	}
 
+	// the item's properties through the explorer's Edit button, its title changed
+	static void EditTitle(DBExplorer exp, ListView list, string title, string newTitle)
+	{
+		Row(list, title).Selected = true;
+		WhenShown("ItemProperties", f =>
+		{
+			All(f).OfType<TextBox>().First(t => t.Text == title).Text = newTitle;
+			Click(f, "btnOK");
+		});
+		All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == "btnEditItem").PerformClick();
+		Application.DoEvents();
+	}
+
 	[Fact]
-	public void EditBaseline_RenamesItsFileAndFolderAndSaveKeepsTheNewDescription()
+	public void EditBaseline_RenamesItsFileAndFolderWhereTheWorkspaceThenSavesItsWork()
 	{
 		Open();
 		Props("Renamed", "Second, renamed");
 		Menu("menEditBL").PerformClick();
-		Menu("menSave").PerformClick();
-
+		Assert.Equal("Renamed", main.Baseline.Name);
 		Assert.False(File.Exists(Project("Second.xbl")));
-		Assert.True(File.Exists(Project("Renamed/BOOKSDB.XML")));
+
+		DBExplorer books = Explorer("BOOKSDB");
+		EditTitle(books, Into(books, "Shelf"), "A quiet town", "A loud town");
+		Menu("menSave").PerformClick();
 		XmlElement renamed = Xml(Project("Renamed.xbl"));
 		Assert.Equal("Renamed", renamed.GetAttribute("NAME"));
 		Assert.Equal("Second, renamed", renamed["DESCRIPTION"].InnerText);
-		Assert.Equal("Renamed", main.Baseline.Name);
+		Assert.NotNull(renamed.SelectSingleNode("//EDIT/ATTRIBUTE[@NAME='NAME' and @AFTER='A loud town']"));
+		Assert.NotNull(Xml(Project("Renamed/BOOKSDB.XML")).SelectSingleNode("//BOOK[@NAME='A loud town']"));
+	}
+
+	[Fact]
+	public void AnEditOnTheOpenBaseline_ShowsAsNewUntilSavedThenAsChanged()
+	{
+		Open();
+		DBExplorer authors = Explorer("AUTHORSDB");
+		ExListView list = Into(authors, "Writers");
+		int name = list.Columns.Cast<ColumnHeader>().First(c => c.Text == "Name").Index;
+		EditTitle(authors, list, "Ada Lovelace", "Ada King");
+		Assert.Equal("AUTHOR<NEW>", Row(list, "Ada King").ImageKey);
+		Assert.Equal(System.Drawing.Color.LightPink, Row(list, "Ada King").SubItems[name].BackColor);
+		Menu("menSave").PerformClick();
+		Application.DoEvents();
+		Assert.Equal("AUTHOR<CURRENT>", Row(list, "Ada King").ImageKey);
+		Assert.Equal(System.Drawing.Color.LightYellow, Row(list, "Ada King").SubItems[name].BackColor);
 	}
 
 	[Fact]

@@ -57,6 +57,10 @@ public class Baseline : ToolInterfaces.IBaseline
 				XmlFile = NewXmlFile;
 				Evolutions.Data.DocumentElement.Attributes["NAME"].Value = value;
 				Evolutions.InitNewDataSource(XmlFile, null, null);
+				// the data of this baseline moved with its folder
+				foreach (DataManager dm in MyManager.DataManagers)
+					foreach (DataSource ds in dm.Databases)
+						if (ds.Baseline == this) ds.InitNewDataSource (BLPath + "\\" + System.IO.Path.GetFileName (ds.FileName), null, null);
 			}
 			BLName = value;
 		}
