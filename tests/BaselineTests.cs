@@ -114,7 +114,7 @@ public class BaselineTests : IDisposable
 		});
 	}
 
-	// the explorer of a source of the current baseline, opened by its button
+	// the explorer of a source of the current baseline, opened by its button (there is one)
 	DBExplorer Explorer(string source)
 	{
 		var sources = (ToolStrip)main.Controls.Find("toolStripDataSources", true)[0];
@@ -169,6 +169,7 @@ public class BaselineTests : IDisposable
 		Assert.Equal("Third", main.Baseline.Name);
 		Assert.Equal("Second", main.Baseline.ParentBaseline.Name);
 		Assert.EndsWith("Third", main.DatabaseManager.ProjectPath);
+		Explorer("BOOKSDB");
 	}
 
 	[Fact]
@@ -185,6 +186,7 @@ public class BaselineTests : IDisposable
 		Assert.Equal(File.ReadAllText(Project("First/BOOKSDB.XML")), File.ReadAllText(Project("Extra/BOOKSDB.XML")));
 		Assert.Equal("Extra", main.Baseline.Name);
 		Assert.EndsWith("Extra", main.DatabaseManager.ProjectPath);
+		Explorer("BOOKSDB");
 		Assert.True(Shown("menCloseBL"));
 		Assert.False(Shown("menStartBL"));
 	}
@@ -257,6 +259,11 @@ public class BaselineTests : IDisposable
 		Assert.Equal("Final", annex.Baseline.Name);
 		Assert.NotNull(annex.GetNodeById("23,AUTHORS"));
 		Assert.Equal("Second", main.Baseline.Name);
+		// the restarted workspace lists its data-source folders once
+		int rows = 0;
+		WhenShown("BaselineSettings", f => { rows = ((ListView)f.Controls.Find("lstProjects", true)[0]).Items.Count; f.Close(); });
+		Menu("menSwitchToBL").PerformClick();
+		Assert.Equal(1, rows);
 	}
 
 	// the explorer's list opened on the item of that text, as a double click does

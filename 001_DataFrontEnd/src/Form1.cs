@@ -1765,7 +1765,8 @@ namespace DataFrontEnd
                 Baseline ClosedBL = BL.Close();
                 if ( ClosedBL != null ) {
                     SetBaseline(ClosedBL);
-                    ActivateBaseline();
+                    Workspace.BaselineName = BL.Name;
+                    this.StartWorkspace(Workspace);
                 }
             }
         }
@@ -1834,7 +1835,8 @@ namespace DataFrontEnd
                         // and moves the event subscription onto it.
                         NewBL.InheritFromBaseline(BL);
                         SetBaseline(NewBL);
-                        ActivateBaseline();
+                        Workspace.BaselineName = BL.Name;
+                        this.StartWorkspace(Workspace);
                     }
                     else
                     {

@@ -674,6 +674,7 @@ namespace DataToolBox
 		  this.Tools.Clear();
 		  this.Renderers.Clear();
 		  this.Reports.Clear();
+		  this.Projects.Clear();
 		}
 		public void SaveAll()
 		{
