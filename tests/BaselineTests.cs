@@ -35,6 +35,8 @@ public class BaselineTests : IDisposable
 
 	public void Dispose()
 	{
+		foreach (Form f in Application.OpenForms.OfType<ItemChangesViewer>().ToArray())
+			f.Close();
 		if (main != null)
 		{
 			((Baseline)main.Baseline)?.Deactivate();
@@ -334,7 +336,7 @@ public class BaselineTests : IDisposable
 		Application.DoEvents();
 		All(books).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == "btnHistory").PerformClick();
 		Application.DoEvents();
-		Form history = Application.OpenForms.Cast<Form>().First(f => f is ItemChangesViewer);
+		Form history = Application.OpenForms.Cast<Form>().Last(f => f is ItemChangesViewer);
 		var changes = (ListView)history.Controls.Find("lstHistory", true)[0];
 		Assert.Equal(new[] { "Second", "Edit attribute", "Genre [GENRE]" }, changes.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + "|" + i.SubItems[2].Text + "|" + i.SubItems[3].Text).Single().Split('|'));
 		changes.Items[0].Selected = true;
@@ -347,5 +349,38 @@ public class BaselineTests : IDisposable
 		Menu("menSave").PerformClick();
 		Assert.Null(Xml(Project("Second.xbl")).SelectSingleNode("//CREATION[@ID='4,BOOKS']/EDIT"));
 		Assert.Equal("NOVEL", ((XmlElement)Xml(Project("Second/BOOKSDB.XML")).SelectSingleNode("//BOOK[@ID='4,BOOKS']")).GetAttribute("GENRE"));
+	}
+
+	ToolStripItem Tool(DBExplorer exp, string name)
+	{
+		return All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == name);
+	}
+
+	[Fact]
+	public void ItemHistory_RestoringADeletedItemAfterASaveBringsItBackIntoTheFile()
+	{
+		Open();
+		DBExplorer authors = Explorer("AUTHORSDB");
+		ExListView list = Into(authors, "Writers");
+		Row(list, "Ada Lovelace").Selected = true;
+		WhenShown("MessageBoxForm", f => Click(f, "Yes"));
+		Tool(authors, "btnDeleteItem").PerformClick();
+		Menu("menSave").PerformClick();
+		Tool(authors, "btnGoToParent").PerformClick();
+		Application.DoEvents();
+		Row(list, "Writers").Selected = true;
+		Tool(authors, "btnHistory").PerformClick();
+		Application.DoEvents();
+		var changes = (ListView)Application.OpenForms.Cast<Form>().Last(f => f is ItemChangesViewer).Controls.Find("lstHistory", true)[0];
+		changes.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "Delete child").Selected = true;
+		typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(changes, new object[] { EventArgs.Empty });
+		WhenShown("MessageBoxForm", f => Click(f, "No"));
+		Click(changes.FindForm(), "btnRestore");
+		Application.DoEvents();
+
+		Assert.DoesNotContain(changes.Items.Cast<ListViewItem>(), i => i.SubItems[2].Text == "Delete child");
+		Menu("menSave").PerformClick();
+		Assert.Null(Xml(Project("Second.xbl")).SelectSingleNode("//DELETION"));
+		Assert.NotNull(Xml(Project("Second/AUTHORSDB.XML")).SelectSingleNode("//AUTHOR[@ID='3,AUTHORS' and @NAME='Ada Lovelace']"));
 	}
 }

@@ -608,6 +608,7 @@ public class Baseline : ToolInterfaces.IBaseline
 					Restored.Attributes.Append (Att);
 				}
 				ItemContainer.AppendChild (Restored);
+				Manager.GetSource (ItemContainer).DataChanged = true;
 				Att = Manager.DB.Data.CreateAttribute ("ID");
 				Att.Value = Deletion.Attributes["ID"].Value;
 				Restored.Attributes.Append (Att);
