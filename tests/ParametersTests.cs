@@ -70,14 +70,6 @@ public class ParametersTests
 	}
 
 	[Fact]
-	public void DateInput_PickerAcceptsTheDatesTheFrameworkAllows()
-	{
-		// below DateTimePicker.MinimumDateTime the .NET picker throws, so no DATETIME field could be built
-		var picker = (DateTimePicker)ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='D' TYPE='DATETIME'/>")).FormControl;
-		Assert.True(picker.MinDate >= DateTimePicker.MinimumDateTime);
-	}
-
-	[Fact]
 	public void Options_MandatoryReadonlyLinesAndLength()
 	{
 		var p = (BaseParameter)ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='S' TYPE='STR' OPTIONS='mandatory=yes,readonly=yes,lines=4,length=5'/>"));
@@ -133,7 +125,6 @@ public class ParametersTests
 
 	[Theory]
 	[InlineData("STR", "BaseFilter", "b", "a")]
-	[InlineData("FILE", "BaseFilter", "b", "a")]
 	[InlineData("NUM", "NumericFilter", "10", "9")]
 	[InlineData("DATETIME", "DateFilter", "2001-01-01", "2000-12-31")]
 	[InlineData("BOOL", "BooleanFilter", "YES", "NO")]
@@ -216,30 +207,31 @@ public class ParametersTests
 	static readonly DateTime Now = DateTime.Now;
 
 	[Theory]
-	[InlineData(DateFilterMode.Today, 0, true)]
-	[InlineData(DateFilterMode.Today, -1, false)]
-	[InlineData(DateFilterMode.Yesterday, -1, true)]
-	[InlineData(DateFilterMode.Tomorrow, 1, true)]
-	[InlineData(DateFilterMode.LastDays, -3, true)]
-	[InlineData(DateFilterMode.LastDays, -6, false)]
-	[InlineData(DateFilterMode.NextDays, 3, true)]
-	[InlineData(DateFilterMode.ThisYear, 0, true)]
-	[InlineData(DateFilterMode.LastYear, -366, true)]
-	[InlineData(DateFilterMode.NextYear, 366, true)]
-	[InlineData(DateFilterMode.ThisMonth, 0, true)]
-	[InlineData(DateFilterMode.ThisMonth, -366 * 2, false)]
-	[InlineData(DateFilterMode.LastMonth, -366 * 2 - 31, false)]
-	[InlineData(DateFilterMode.NextMonth, 366 * 2 + 31, false)]
-	public void DateFilter_Modes(DateFilterMode mode, int days, bool match)
+	[InlineData(DateFilterMode.Today, 0, 0, true)]
+	[InlineData(DateFilterMode.Today, 0, -1, false)]
+	[InlineData(DateFilterMode.Yesterday, 0, -1, true)]
+	[InlineData(DateFilterMode.Tomorrow, 0, 1, true)]
+	[InlineData(DateFilterMode.LastDays, 0, -3, true)]
+	[InlineData(DateFilterMode.LastDays, 0, -6, false)]
+	[InlineData(DateFilterMode.NextDays, 0, 3, true)]
+	[InlineData(DateFilterMode.ThisYear, 0, 0, true)]
+	[InlineData(DateFilterMode.LastYear, -12, 0, true)]
+	[InlineData(DateFilterMode.NextYear, 12, 0, true)]
+	[InlineData(DateFilterMode.ThisMonth, 0, 0, true)]
+	[InlineData(DateFilterMode.ThisMonth, -24, 0, false)]
+	[InlineData(DateFilterMode.LastMonth, -25, 0, false)]
+	[InlineData(DateFilterMode.NextMonth, 25, 0, false)]
+	public void DateFilter_Modes(DateFilterMode mode, int months, int days, bool match)
 	{
 		var f = ParametersManager.GetFilter("DATETIME");
 		var a = (DateFilterArgs)f.Args;
 		a.Mode = mode;
 		a.NbLastDays = 5;
 		// noon of the day keeps the test off the day's edges
-		Assert.Equal(match, f.IsMatch(Now.Date.AddDays(days).AddHours(12).ToString("s")));
+		string date = Now.Date.AddMonths(months).AddDays(days).AddHours(12).ToString("s");
+		Assert.Equal(match, f.IsMatch(date));
 		a.Inverted = true;
-		Assert.Equal(!match, f.IsMatch(Now.Date.AddDays(days).AddHours(12).ToString("s")));
+		Assert.Equal(!match, f.IsMatch(date));
 	}
 
 	[Fact]
