@@ -22,13 +22,7 @@ public class DataLayerTests : IDisposable
 	public DataLayerTests()
 	{
 		Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../DataLayer"), dir);
-		// the schemas ship beside the program's exe; here the exe is the SDK's test host
-		foreach (string x in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xsd"))
-			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
-				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
-		var quiet = new LogbookWriter();
-		quiet.SetQuietMode(true);
-		WorkspaceDef.SystemLogger = quiet;
+		TestHelp.ShipSchemasAndQuietLog();
 	}
 
 	public void Dispose()
@@ -243,21 +237,6 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
 	}
 
-	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
-	static void WhenShown(string formType, Action<Form> act)
-	{
-		var t = new Timer { Interval = 100 };
-		t.Tick += (s, e) =>
-		{
-			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
-			if (f == null)
-				return;
-			t.Stop();
-			act(f);
-		};
-		t.Start();
-	}
-
 	[Fact]
 	public void Baselines_RecordEvolutions_Close_CompareWithAReference_AndCancelAnEvolution()
 	{
@@ -295,7 +274,7 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("open", build.Attributes["STATE"].Value);
 		Assert.Equal("CREATION,DELETION", string.Join(",", bl.GetItemEvolutions(build).Cast<XmlNode>().Select(n => n.Name)));
 
-		WhenShown("BaselineProp", f =>
+		TestHelp.WhenShown("BaselineProp", f =>
 		{
 			f.Controls.Find("txtName", true)[0].Text = "B3";
 			((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
@@ -322,7 +301,7 @@ public class DataLayerTests : IDisposable
 		Load();
 		var bl = new Baseline("BASE");
 		gm.SwitchToBaseline(bl);
-		WhenShown("BaselineProp", f =>
+		TestHelp.WhenShown("BaselineProp", f =>
 		{
 			f.Controls.Find("txtName", true)[0].Text = "REF";
 			f.Controls.Find("txtDescription", true)[0].Text = "renamed";
@@ -434,6 +413,36 @@ public class DataLayerTests : IDisposable
 		gm.Undo();
 		Assert.Equal("open", build.Attributes["STATE"].Value);
 		Assert.NotNull(build.Attributes["TYPE"]);
+	}
+}
+
+// What the test classes share: the program's setting for a workspace, and modal dialogs.
+static class TestHelp
+{
+	// the schemas ship beside the program's exe (here the SDK's test host); messages are only logged
+	public static void ShipSchemasAndQuietLog()
+	{
+		foreach (string x in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xsd"))
+			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
+				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
+		var quiet = new LogbookWriter();
+		quiet.SetQuietMode(true);
+		WorkspaceDef.SystemLogger = quiet;
+	}
+
+	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
+	public static void WhenShown(string formType, Action<Form> act)
+	{
+		var t = new Timer { Interval = 100 };
+		t.Tick += (s, e) =>
+		{
+			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
+			if (f == null)
+				return;
+			t.Stop();
+			act(f);
+		};
+		t.Start();
 	}
 }
 

@@ -45,21 +45,6 @@ public class LogManagerTests : IDisposable
 			return new StreamReader(s).ReadToEnd();
 	}
 
-	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
-	static void WhenShown(string formType, Action<Form> act)
-	{
-		var t = new System.Windows.Forms.Timer { Interval = 100 };
-		t.Tick += (s, e) =>
-		{
-			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
-			if (f == null)
-				return;
-			t.Stop();
-			act(f);
-		};
-		t.Start();
-	}
-
 	static void Click(Form f, string name)
 	{
 		((Button)f.Controls.Find(name, true)[0]).PerformClick();
@@ -167,7 +152,7 @@ public class LogManagerTests : IDisposable
 			w.SetQuietMode(true);
 			w.ShowError("quiet");
 			w.SetQuietMode(false);
-			WhenShown("MessageBoxForm", f => f.Close());
+			TestHelp.WhenShown("MessageBoxForm", f => f.Close());
 			Console.SetOut(output);
 			try
 			{
@@ -196,7 +181,7 @@ public class LogManagerTests : IDisposable
 		try
 		{
 			var p = new BaseParameter();
-			WhenShown("QueryBox", f =>
+			TestHelp.WhenShown("QueryBox", f =>
 			{
 				p.Value = "typed";
 				((CheckBox)f.Controls.Find("chkSaveReply", true)[0]).Checked = true;
@@ -205,18 +190,18 @@ public class LogManagerTests : IDisposable
 			Assert.Equal(DialogResult.OK, w.Query("Which one?", p));
 
 			var p2 = new BaseParameter();
-			WhenShown("QueryBox", f => Click(f, "btnCancel"));  // fails the test if it is shown again
+			TestHelp.WhenShown("QueryBox", f => Click(f, "btnCancel"));  // fails the test if it is shown again
 			Assert.Equal(DialogResult.OK, w.Query("Which one?", p2));
 			Assert.Equal("typed", p2.Value);
 			Assert.Equal(DialogResult.Cancel, w.Query("Another?", new BaseParameter()));
 
-			WhenShown("QueryBox", f => Click(f, "btnCancel"));
+			TestHelp.WhenShown("QueryBox", f => Click(f, "btnCancel"));
 			Assert.Equal(DialogResult.Cancel, w.Confirm("Sure?", "help"));
-			WhenShown("QueryBox", f => Click(f, "btnOK"));
+			TestHelp.WhenShown("QueryBox", f => Click(f, "btnOK"));
 			Assert.Equal(DialogResult.OK, w.Confirm("Sure?"));
 
 			w.StopAutoReply();
-			WhenShown("QueryBox", f => Click(f, "btnCancel"));
+			TestHelp.WhenShown("QueryBox", f => Click(f, "btnCancel"));
 			Assert.Equal(DialogResult.Cancel, w.Query("Which one?", new BaseParameter()));
 		}
 		finally

@@ -38,13 +38,7 @@ public class TypeHandlersTests
 	public TypeHandlersTests()
 	{
 		string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TypeHandlers");
-		// the schemas ship beside the program's exe; here the exe is the SDK's test host
-		foreach (string x in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xsd"))
-			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
-				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
-		var quiet = new LogbookWriter();
-		quiet.SetQuietMode(true);
-		WorkspaceDef.SystemLogger = quiet;
+		TestHelp.ShipSchemasAndQuietLog();
 		// as the program starts a workspace
 		var ws = new WorkspaceDef(dir);
 		gm = new GeneralManager((IWorkspace)shown.GetTransparentProxy(), WorkspaceDef.SystemLogbook);
