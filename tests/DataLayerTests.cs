@@ -213,6 +213,16 @@ public class DataLayerTests : IDisposable
 	}
 
 	[Fact]
+	public void AForeignItemToCopy_FindsItsNestBelowTheRoot()
+	{
+		Load();
+		var export = new XmlDocument();
+		gm.ExportItem(export, null, Node("4,PRJ"));
+		// the data root takes no task: the folder of tasks does
+		Assert.Same(Node("2,PRJ"), Prj.FindANest(export.DocumentElement));
+	}
+
+	[Fact]
 	public void Search_FindsOverEverySourceOrUnderOneNode()
 	{
 		Load();

@@ -1183,17 +1183,18 @@ namespace DataToolBox
 			IEnumerator ienum=null;
 			XmlNode retour=null;
 
-			if (CanDropItem(Parent,Item)==DragDropEffects.Copy)
+			if ((CanDropItem(Parent,Item)&(DragDropEffects.Copy|DragDropEffects.Move))!=0)
 			{
 				return Parent;
 			}
 			else
 			{
 				ienum=Parent.GetEnumerator();
-				if (ienum.MoveNext())
+				while (ienum.MoveNext())
 				{
 					retour=(XmlNode)(ienum.Current);
-					return FindANest(retour,Item);
+					if ((retour=FindANest(retour,Item))!=null)
+						return retour;
 				}
 			}
 			return null;
