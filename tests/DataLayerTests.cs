@@ -223,6 +223,23 @@ public class DataLayerTests : IDisposable
 	}
 
 	[Fact]
+	public void ChangesInAnotherDataSourceFolder_AreSavedToItsFile()
+	{
+		Load();
+		var doc = (DataManager)gm.GetModel("DOC");
+		XmlNode manual = Node("5,DOC"), before = manual.Clone();
+		manual.Attributes["NAME"].Value = "Guide";
+		doc.EditItem(manual, before);
+		XmlNode added = doc.InitItem(doc.GetModelByName("DOC"), gm.GetDatabase(manual).SourceHandler);
+		doc.AddItem(manual.ParentNode, added);
+		doc.DeleteItem(Node("2,DOC"));
+		gm.SaveAll();
+		Load();
+		Assert.Equal("Guide,", Names(Node("5,DOC").ParentNode.ChildNodes));
+		Assert.Null(Node("2,DOC"));
+	}
+
+	[Fact]
 	public void Search_FindsOverEverySourceOrUnderOneNode()
 	{
 		Load();

@@ -294,7 +294,7 @@ namespace DataToolBox
 				OnItemDeleted(Node,RootNode);
 			Parent=Node.ParentNode;
 			Parent.RemoveChild(Node);
-			DB.DataChanged=true;
+			GetSource(Node).DataChanged=true;
 			}
 
 	    
@@ -937,7 +937,7 @@ namespace DataToolBox
 				stmp=Parent;
 				}
 			stmp.AppendChild(Item);
-			DB.DataChanged=true;
+			GetSource(Item).DataChanged=true;
 			Template=GetModelNode(Item);
 			if (Template!=null)
 				{
@@ -952,7 +952,7 @@ namespace DataToolBox
 			{
 			if (OnItemEdit!=null)
 				OnItemEdit(Item,NewNode);
-			DB.DataChanged=true;
+			GetSource(Item).DataChanged=true;
 			}
 
 		public XmlNode AddLink(XmlNode Parent,XmlNode Item)
