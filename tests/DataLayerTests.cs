@@ -240,6 +240,17 @@ public class DataLayerTests : IDisposable
 	}
 
 	[Fact]
+	public void EditItem_BringsTheEditedItemInLineWithItsModel()
+	{
+		Load();
+		XmlNode build = Node("3,PRJ");
+		build.Attributes.RemoveNamedItem("STATE");
+		XmlNode before = build.Clone();
+		gm.EditItem(build, before);
+		Assert.Equal("open", build.Attributes["STATE"]?.Value);
+	}
+
+	[Fact]
 	public void Search_FindsOverEverySourceOrUnderOneNode()
 	{
 		Load();

@@ -393,7 +393,7 @@ namespace DataToolBox
 		  DataManager m = null;
 		  m = this.GetItemSource(OldItem);
 		  if ((m != null)) {
-		    m.SyncItemWithModel(OldItem);
+		    m.SyncItemWithModel(NewItem);
 		    m.EditItem(NewItem, OldItem);
 		  }
 		}
