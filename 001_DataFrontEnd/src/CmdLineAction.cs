@@ -29,7 +29,7 @@ namespace DataFrontEnd
         DataToolBox.Action ActionToRun;
         DataPacket Context;
         LogbookWriter log;
-        Hashtable Parameters;
+        Hashtable Parameters = new Hashtable();
         public CmdLineAction()
         {
         }
@@ -66,6 +66,98 @@ namespace DataFrontEnd
                     Parameters[pr[0]] = pr[1];
                 }
 			}
+        }
+        /// <summary>
+        /// Runs one action of the workspace with no window, as the main window would on the
+        /// named items: WORKSPACE -action NAME [-item ID]... [-params FILE]. The parameters
+        /// the action asks are read from FILE (NAME=VALUE lines). The data are saved after
+        /// the run; returns 0 when every process of the action completed, else 1.
+        /// </summary>
+        public int Run(string[] args)
+        {
+            string ActionName = null;
+            ArrayList Nodes = new ArrayList();
+            int Status = 0;
+
+            log = new LogbookWriter();
+            log.Author = "MADCAT";
+            log.OutputToConsole = true;
+            log.SetQuietMode(true);
+            if (Directory.Exists(args[0]))
+                WrkSpc = new WorkspaceDef(Path.GetFullPath(args[0]));
+            else
+            {
+                WrkSpc = new WorkspaceDef(null);
+                WrkSpc.ReadWorkspaceFile(Path.GetFullPath(args[0]));
+            }
+            if (!WrkSpc.IsValid)
+            {
+                log.WriteError("Can't open the workspace " + args[0]);
+                return 1;
+            }
+            WorkspaceDef.Workspace = this;
+            man = new GeneralManager(this, WorkspaceDef.SystemLogbook);
+            WorkspaceDef.DataManager = man;
+            FileInput.WorkspaceDirectory = WrkSpc.RootPath;
+            Profile = UserProfile.GetProfile(WrkSpc) ?? new UserProfile();
+            ParametersManager.LoadExternalTypes(WrkSpc.TypesPath);
+            man.LoadDataModels(WrkSpc.ModelsPath);
+            man.LoadTools(WrkSpc.ToolsPath);
+            man.LoadProject(WrkSpc.ProjectDataPath);
+            if (!String.IsNullOrEmpty(WrkSpc.BaselineName))
+            {
+                NewBL = new Baseline(WrkSpc.BaselineName);
+                if (NewBL.Load(WrkSpc.ProjectDataPath))
+                    man.SwitchToBaseline(NewBL);
+                else
+                    NewBL = null;
+            }
+            for (int i = 1; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "-action")
+                    ActionName = args[i + 1];
+                else if (args[i] == "-params")
+                    ImportParameters(args[i + 1]);
+                else if (args[i] == "-item")
+                {
+                    XmlNode n = man.GetNodeById(args[i + 1]);
+                    if (n == null)
+                    {
+                        log.WriteError("No item " + args[i + 1] + " in the workspace's data");
+                        return 1;
+                    }
+                    XmlDocument ExportDoc = new XmlDocument();
+                    man.ExportItem(ExportDoc, null, n);
+                    Nodes.Add(ExportDoc.DocumentElement);
+                }
+            }
+            foreach (Tool t in man.Tools)
+            {
+                if (ActionName != null && t.Actions.ContainsKey(ActionName))
+                {
+                    RunningTool = t;
+                    ActionToRun = (DataToolBox.Action)t.Actions[ActionName];
+                }
+            }
+            if (ActionToRun == null)
+            {
+                log.WriteError("No action " + ActionName + " in the workspace's tools");
+                return 1;
+            }
+            Context = new DataPacket(man, Nodes);
+            man.PerformAction(ActionToRun, null, Context);
+            foreach (ActionProcess p in ActionProcess.Processes)
+            {
+                while (p.Status == ExecutionStatus.Ready || p.Status == ExecutionStatus.Running || p.Status == ExecutionStatus.Paused)
+                    System.Threading.Thread.Sleep(100);
+                if (p.Status != ExecutionStatus.Completed)
+                    Status = 1;
+            }
+            man.SaveAll();
+            if (NewBL != null)
+                NewBL.Save();
+            log.WriteInfo("Action " + ActionName + " ended with status " + Status);
+            return Status;
         }
         Tool RunningTool;
         #region IWorkspace Membres

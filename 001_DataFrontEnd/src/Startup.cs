@@ -93,6 +93,9 @@ namespace DataFrontEnd
 		[STAThread]
 		public static void Main(string[] args)
 		{
+			// WORKSPACE -action NAME ...: the action runs with no window (CmdLineAction)
+			if (Array.IndexOf(args, "-action") > 0)
+				Environment.Exit(new CmdLineAction().Run(args));
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(CreateMainForm(args));
