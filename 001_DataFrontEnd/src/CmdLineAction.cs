@@ -45,7 +45,7 @@ namespace DataFrontEnd
             {
                 if (!Parameters.ContainsKey(p.Name))
                 {
-                    Console.Write("ERROR : Action required parameter "+p.Name+" but no value defined in command line arguments");
+                    Console.WriteLine("ERROR : Action required parameter "+p.Name+" but no value defined in command line arguments");
                     return false;
                 }
                 p.Value = (string)Parameters[p.Name];

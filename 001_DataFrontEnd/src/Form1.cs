@@ -65,7 +65,7 @@ namespace DataFrontEnd
         /// Last selection reported by an explorer; import, export, Action_Click and Trigger_Click
         /// all read it.
         /// </summary>
-        private ArrayList UserSelection = null;
+        private ArrayList UserSelection = new ArrayList();
 
         /// <summary>
         /// Logbook writer created in the constructor; RequestSourceReloading uses its Confirm to
@@ -215,7 +215,7 @@ namespace DataFrontEnd
                 // Process events may come from worker threads, so Invoke runs UpdateStatusBar on
                 // the form's UI thread and waits for it to finish.
                 this.Invoke(new UpdateBar(this.UpdateStatusBar));
-            } catch (System.Threading.ThreadInterruptedException) { // Catch parent window's handle destruction
+            } catch (InvalidOperationException) { // Catch parent window's handle destruction
             }
         }
 		
@@ -410,7 +410,7 @@ namespace DataFrontEnd
         public void DBExplorer_SelectionChanged(object sender, IWorkspaceForm.SelectionEventArgs e)
 		{
 			// Save selection to be able to perform export or import
-			UserSelection = e.Selection;
+			UserSelection = e.Selection ?? new ArrayList();
 
             // Action states follow only the first selected node. For example, when three nodes of
             // different types are picked, the buttons are enabled by the type of the first. A null

@@ -82,7 +82,7 @@ namespace DataToolBox
 			myBtn.Text = "Details...";
 		
 
-			if(a.Status == ExecutionStatus.NotRun)
+			if(a.Status == ExecutionStatus.Ready)
 			{
 				myBtn.Text = "Remove";
 				if(a.PreviousProcess != null) {
@@ -158,7 +158,7 @@ namespace DataToolBox
 		#region Event Handling
 		public void Btn_Click(object sender, EventArgs e)
 		{
-			if(Act.Status == ExecutionStatus.NotRun) {
+			if(Act.Status == ExecutionStatus.Ready) {
 				ActionProcess.RemoveFromQueue(Act);
 			}
 			else if (Act.myForm == null)
