@@ -298,4 +298,31 @@ public class ActionsTests : IDisposable
 		Assert.Equal(1, Run(out log, "-action", "WRITE", "-item", "9,BOOKS"));
 		Assert.Contains("No item 9,BOOKS", log);
 	}
+
+	[Fact]
+	public void ATriggerSwitchedOnInTheProfile_RunsOnItsEvent_AndTheOutcomeOfABeforeTriggerDecidesIfTheOperationGoesOn()
+	{
+		Model("BOOKS", "BOOK", "<TRIGGER NAME='NO_DEL' EVENT='BEFDEL' ACTION='NO'/><TRIGGER NAME='OK_DEL' EVENT='BEFDEL' ACTION='OK'/>");
+		Start();
+		Hashtable on = new Hashtable();
+		Get<UserProfile>("Profile").ToolsConfig["BOOKS"] = on;
+		Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>().Single(i => i.Text == "BOOKSDB").PerformClick();
+		DBExplorer ex = (DBExplorer)main.MdiChildren.Single();
+		Action<string> delete = id => typeof(DBExplorer).GetMethod("DeleteSelection", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ex, new object[] { new ArrayList { Node(id) }, false });
+		int count = ActionProcess.Processes.Count;
+
+		on["NO_DEL"] = "YES";
+		delete("3,BOOKS");
+		Assert.Equal(ExecutionStatus.Failed, Last.Status);
+		Assert.NotNull(Node("3,BOOKS"));
+		on["NO_DEL"] = "NO";
+		on["OK_DEL"] = "YES";
+		delete("3,BOOKS");
+		Assert.Equal(ExecutionStatus.Completed, Last.Status);
+		Assert.Null(Node("3,BOOKS"));
+		on["OK_DEL"] = "NO";
+		delete("4,BOOKS");
+		Assert.Null(Node("4,BOOKS"));
+		Assert.Equal(count + 2, ActionProcess.Processes.Count);
+	}
 }

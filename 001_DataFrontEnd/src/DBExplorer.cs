@@ -792,7 +792,7 @@ namespace DataFrontEnd
 				{
 					ActionProcess procStatus = Manager.RunTriggers( e.TargetNode , "DROP" , null  );
 					if ( procStatus == null ||
-						( procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+						( procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 					{
 						switch ( e.DragArgs.Effect )
 						{
@@ -1066,7 +1066,7 @@ namespace DataFrontEnd
 			if ( prop.DialogResult == DialogResult.OK )
 			{
 				ActionProcess procStatus = Manager.RunTriggers( iDexplorerParamModel , "BEFCREATE" , null );
-				if ( procStatus == null || (procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+				if ( procStatus == null || (procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 				{
 					Manager.AddItem( myRootItem , iDexplorerParamModel );
 					Manager.RunTriggers( iDexplorerParamModel , "AFTCREATE" , null );
@@ -1085,7 +1085,7 @@ namespace DataFrontEnd
 			this.GMan.StartUserOperation( "Add new series " + Template.Attributes["NAME"].Value );
 
 			ActionProcess procStatus = Manager.RunTriggers( myRootItem , "BEFCREATE" , null );
-			if ( procStatus != null && procStatus.Status != ExecutionStatus.Idle ) 
+			if ( procStatus != null && procStatus.Status != ExecutionStatus.Completed ) 
 			{
 				this.GMan.CancelUserOperation();
 				return;
@@ -1113,7 +1113,7 @@ namespace DataFrontEnd
 				this.GMan.StartUserOperation( "Create a new link to " + Manager.GetNodeTypeDescription(target) );
 
 				ActionProcess procStatus = Manager.RunTriggers( target , "BEFLINK" , null );
-				if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+				if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 				{
 					this.Manager.AddLink( this.myRootItem , target );
 					Manager.RunTriggers( target , "AFTLINK" , null );
@@ -1151,7 +1151,7 @@ namespace DataFrontEnd
 				DataToolTypes itemtype = source_m.GetNodeType( site );
 				ActionProcess procRes = Manager.RunTriggers( site , "BEFEDIT" , null );
 
-				if ( procRes == null || ( procRes != null && procRes.Status == ExecutionStatus.Idle ) )
+				if ( procRes == null || ( procRes != null && procRes.Status == ExecutionStatus.Completed ) )
 				{
 					switch (itemtype)
 					{
@@ -1305,7 +1305,7 @@ namespace DataFrontEnd
 				do
 				{
 					ActionProcess procStatus = Manager.RunTriggers( (XmlNode) Items[i] , "BEFDEL" , null );
-					if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+					if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 					{
 						Manager.DeleteItem( (XmlNode) Items[i] );
 					}

@@ -7,7 +7,6 @@ namespace DataToolBox
 	/// </summary>
 	public enum ExecutionStatus
 	{
-		Idle,		// nothing has been asked to run
 		Ready,		// waiting to run
 		Running,
 		Paused,
