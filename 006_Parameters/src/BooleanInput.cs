@@ -274,6 +274,7 @@ public class BooleanInput: Parameters.BaseParameter
 			// The comparison ignores case: "Yes" gives true, while "true", null or "" give false.
 			if (value!=null&&!String.IsNullOrEmpty(value)) state=(value.ToUpper()=="YES");
 			else state=false;
+			Undefined=String.IsNullOrEmpty(value);
 			RefreshControl();
 		}
 	}
