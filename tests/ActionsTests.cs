@@ -24,6 +24,8 @@ public class ActionsTests : IDisposable
 
 	public ActionsTests()
 	{
+		// the profiles and recent workspaces of the tests, apart from the user's (as FrontEndTests)
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "frontend-tests"));
 		Copy(Path.Combine(Bin, "Example"), dir);
 		XmlDocument x = new XmlDocument();
 		x.Load(Path.Combine(dir, "Example.xws"));

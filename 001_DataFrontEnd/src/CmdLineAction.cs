@@ -104,6 +104,8 @@ namespace DataFrontEnd
             man.LoadDataModels(WrkSpc.ModelsPath);
             man.LoadTools(WrkSpc.ToolsPath);
             man.LoadProject(WrkSpc.ProjectDataPath);
+            foreach (ProjectHandler Prj in WrkSpc.ProjectsDataPath)
+                man.LoadOneProject(Prj);
             if (!String.IsNullOrEmpty(WrkSpc.BaselineName))
             {
                 NewBL = new Baseline(WrkSpc.BaselineName);
