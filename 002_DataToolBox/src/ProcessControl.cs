@@ -34,7 +34,7 @@ namespace DataToolBox
 
 			myBtn = new Button();
 			myBtn.Text = "Remove";
-			myBtn.Height = 20;
+			myBtn.Height = 23; // Mono draws no text on a button 20 high
 			myBtn.Width = 80;
 			myBtn.Click += new EventHandler(Btn_Click) ;
 
