@@ -19,6 +19,12 @@ public class FrontEndTests : IDisposable
 	readonly string dir = Path.Combine(Path.GetTempPath(), "fe" + Guid.NewGuid().ToString("N"));
 	Form1 main;
 
+	// the profiles and recent workspaces of the tests are kept apart from the user's (Mono's ApplicationData)
+	static FrontEndTests()
+	{
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "frontend-tests"));
+	}
+
 	public FrontEndTests()
 	{
 		Copy(Path.Combine(Bin, "Example"), dir);
@@ -232,7 +238,7 @@ public class FrontEndTests : IDisposable
 		Assert.Equal(Path.GetFileName(dir), seen[1]);
 	}
 
-	[Fact(Skip = "needs the explorer's tree (frontviews)")]
+	[Fact]
 	public void DataSourceButton_OpensThatSourcesExplorer()
 	{
 		Start(dir);
@@ -346,7 +352,7 @@ public class FrontEndTests : IDisposable
 		Assert.False(actions.Visible);
 	}
 
-	[Fact(Skip = "needs the explorer's tree (frontviews)")]
+	[Fact]
 	public void WindowArrangement_TileCascadeMinimizeAll()
 	{
 		Start(dir);

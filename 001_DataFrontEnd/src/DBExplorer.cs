@@ -605,7 +605,8 @@ namespace DataFrontEnd
 			//
 			if ( UserSelection.Count == 1 )
 			{
-				ArrayList triggers = Manager.GetTriggersList( (XmlNode) UserSelection[0] , "SELECT" + "|" + "TIMER" );
+				ArrayList triggers = Manager.GetTriggersList( (XmlNode) UserSelection[0] , "SELECT" );
+				if ( triggers != null ) triggers.AddRange( Manager.GetTriggersList( (XmlNode) UserSelection[0] , "TIMER" ) );
 				if ( triggers != null )
 				{
 					foreach ( XmlNode trg in triggers )
@@ -648,7 +649,7 @@ namespace DataFrontEnd
 
 		public void RefreshItems()
 		{
-			this.BuildRendererContext( this.RootItem );
+			if ( RenderingContext != null ) this.BuildRendererContext( this.RootItem );
 			if ( this.OnRefresh != null ) this.OnRefresh( this );
 		}
 
@@ -744,7 +745,7 @@ namespace DataFrontEnd
 			if ( e.DragArgs.Data != null )
 			{
 				DataObject da = (DataObject) e.DragArgs.Data;
-				DataPacket pkt = da.GetData( "ToolInterfaces.DataPacket" ) as DataPacket;
+				DataPacket pkt = da.GetDataPresent( "ToolInterfaces.DataPacket" ) ? GMan.QueryToolsForDataPacket( da ) : null;
 				if ( pkt == null )
 				{
 					pkt = GMan.QueryToolsForDataPacket( da );
@@ -783,7 +784,7 @@ namespace DataFrontEnd
 			if ( e.DragArgs.Data != null && e.TargetNode != null )
 			{
 				DataObject da = (DataObject) e.DragArgs.Data;
-				DataPacket pkt = da.GetData( "ToolInterfaces.DataPacket" ) as DataPacket;
+				DataPacket pkt = da.GetDataPresent( "ToolInterfaces.DataPacket" ) ? GMan.QueryToolsForDataPacket( da ) : null;
 				if ( pkt == null )
 				{
 					pkt = GMan.QueryToolsForDataPacket( da );
@@ -792,7 +793,7 @@ namespace DataFrontEnd
 				{
 					ActionProcess procStatus = Manager.RunTriggers( e.TargetNode , "DROP" , null  );
 					if ( procStatus == null ||
-						( procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+						( procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 					{
 						switch ( e.DragArgs.Effect )
 						{
@@ -895,7 +896,7 @@ namespace DataFrontEnd
 			// when coming back from elsewhere, check the clipboard and selection statuses
 			//
 			IDataObject da = Clipboard.GetDataObject();
-			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
+			DataPacket pkt = ( da != null ) ? GMan.QueryToolsForDataPacket( (DataObject) da ) : null;
 			IWorkspaceForm.SelectionEventArgs e_clip;
 			if ( pkt != null )
 			{
@@ -1001,7 +1002,7 @@ namespace DataFrontEnd
 			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
 			if ( pkt != null ) 
 			{
-				this.PasteData( RenderingContext.renderer.ParentItem , pkt );
+				this.PasteData( this.myRootItem , pkt );
 			}
 		}
 		private void Hdl_ExplorerToolBars_WhereUsedQuery(object sender, System.EventArgs e)
@@ -1039,11 +1040,11 @@ namespace DataFrontEnd
 		private void Hdl_ContextMenu_Trigger(object sender, System.EventArgs e)
 		{
 			ToolStripItem m = (ToolStripItem) sender;
-			DataToolBox.Action act = (DataToolBox.Action) m.Tag;
+			string act = (string) m.Tag;
 			if ( act != null ) 
 			{
 				DataPacket dpkt = new DataPacket( this.GMan , this.UserSelection );
-				this.GMan.PerformAction( act , null , dpkt );
+				this.GMan.PerformTrigger( act , null , dpkt );
 			}
 		}
 
@@ -1066,7 +1067,7 @@ namespace DataFrontEnd
 			if ( prop.DialogResult == DialogResult.OK )
 			{
 				ActionProcess procStatus = Manager.RunTriggers( iDexplorerParamModel , "BEFCREATE" , null );
-				if ( procStatus == null || (procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+				if ( procStatus == null || (procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 				{
 					Manager.AddItem( myRootItem , iDexplorerParamModel );
 					Manager.RunTriggers( iDexplorerParamModel , "AFTCREATE" , null );
@@ -1085,7 +1086,7 @@ namespace DataFrontEnd
 			this.GMan.StartUserOperation( "Add new series " + Template.Attributes["NAME"].Value );
 
 			ActionProcess procStatus = Manager.RunTriggers( myRootItem , "BEFCREATE" , null );
-			if ( procStatus != null && procStatus.Status != ExecutionStatus.Idle ) 
+			if ( procStatus != null && procStatus.Status != ExecutionStatus.Completed ) 
 			{
 				this.GMan.CancelUserOperation();
 				return;
@@ -1113,7 +1114,7 @@ namespace DataFrontEnd
 				this.GMan.StartUserOperation( "Create a new link to " + Manager.GetNodeTypeDescription(target) );
 
 				ActionProcess procStatus = Manager.RunTriggers( target , "BEFLINK" , null );
-				if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+				if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 				{
 					this.Manager.AddLink( this.myRootItem , target );
 					Manager.RunTriggers( target , "AFTLINK" , null );
@@ -1151,7 +1152,7 @@ namespace DataFrontEnd
 				DataToolTypes itemtype = source_m.GetNodeType( site );
 				ActionProcess procRes = Manager.RunTriggers( site , "BEFEDIT" , null );
 
-				if ( procRes == null || ( procRes != null && procRes.Status == ExecutionStatus.Idle ) )
+				if ( procRes == null || ( procRes != null && procRes.Status == ExecutionStatus.Completed ) )
 				{
 					switch (itemtype)
 					{
@@ -1305,7 +1306,7 @@ namespace DataFrontEnd
 				do
 				{
 					ActionProcess procStatus = Manager.RunTriggers( (XmlNode) Items[i] , "BEFDEL" , null );
-					if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Idle ) )
+					if ( procStatus == null || ( procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 					{
 						Manager.DeleteItem( (XmlNode) Items[i] );
 					}
