@@ -22,13 +22,7 @@ public class DataLayerTests : IDisposable
 	public DataLayerTests()
 	{
 		Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../DataLayer"), dir);
-		// the schemas ship beside the program's exe; here the exe is the SDK's test host
-		foreach (string x in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xsd"))
-			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
-				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
-		var quiet = new LogbookWriter();
-		quiet.SetQuietMode(true);
-		WorkspaceDef.SystemLogger = quiet;
+		TestHelp.ShipSchemasAndQuietLog();
 	}
 
 	public void Dispose()
@@ -219,6 +213,44 @@ public class DataLayerTests : IDisposable
 	}
 
 	[Fact]
+	public void AForeignItemToCopy_FindsItsNestBelowTheRoot()
+	{
+		Load();
+		var export = new XmlDocument();
+		gm.ExportItem(export, null, Node("4,PRJ"));
+		// the data root takes no task: the folder of tasks does
+		Assert.Same(Node("2,PRJ"), Prj.FindANest(export.DocumentElement));
+	}
+
+	[Fact]
+	public void ChangesInAnotherDataSourceFolder_AreSavedToItsFile()
+	{
+		Load();
+		var doc = (DataManager)gm.GetModel("DOC");
+		XmlNode manual = Node("5,DOC"), before = manual.Clone();
+		manual.Attributes["NAME"].Value = "Guide";
+		doc.EditItem(manual, before);
+		XmlNode added = doc.InitItem(doc.GetModelByName("DOC"), gm.GetDatabase(manual).SourceHandler);
+		doc.AddItem(manual.ParentNode, added);
+		doc.DeleteItem(Node("2,DOC"));
+		gm.SaveAll();
+		Load();
+		Assert.Equal("Guide,", Names(Node("5,DOC").ParentNode.ChildNodes));
+		Assert.Null(Node("2,DOC"));
+	}
+
+	[Fact]
+	public void EditItem_BringsTheEditedItemInLineWithItsModel()
+	{
+		Load();
+		XmlNode build = Node("3,PRJ");
+		build.Attributes.RemoveNamedItem("STATE");
+		XmlNode before = build.Clone();
+		gm.EditItem(build, before);
+		Assert.Equal("open", build.Attributes["STATE"]?.Value);
+	}
+
+	[Fact]
 	public void Search_FindsOverEverySourceOrUnderOneNode()
 	{
 		Load();
@@ -241,21 +273,6 @@ public class DataLayerTests : IDisposable
 		d.Load(f);
 		Assert.Equal("done", d.DocumentElement.GetAttribute("STATE"));
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
-	}
-
-	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
-	static void WhenShown(string formType, Action<Form> act)
-	{
-		var t = new Timer { Interval = 100 };
-		t.Tick += (s, e) =>
-		{
-			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
-			if (f == null)
-				return;
-			t.Stop();
-			act(f);
-		};
-		t.Start();
 	}
 
 	[Fact]
@@ -295,7 +312,7 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("open", build.Attributes["STATE"].Value);
 		Assert.Equal("CREATION,DELETION", string.Join(",", bl.GetItemEvolutions(build).Cast<XmlNode>().Select(n => n.Name)));
 
-		WhenShown("BaselineProp", f =>
+		TestHelp.WhenShown("BaselineProp", f =>
 		{
 			f.Controls.Find("txtName", true)[0].Text = "B3";
 			((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
@@ -322,7 +339,7 @@ public class DataLayerTests : IDisposable
 		Load();
 		var bl = new Baseline("BASE");
 		gm.SwitchToBaseline(bl);
-		WhenShown("BaselineProp", f =>
+		TestHelp.WhenShown("BaselineProp", f =>
 		{
 			f.Controls.Find("txtName", true)[0].Text = "REF";
 			f.Controls.Find("txtDescription", true)[0].Text = "renamed";
@@ -434,6 +451,36 @@ public class DataLayerTests : IDisposable
 		gm.Undo();
 		Assert.Equal("open", build.Attributes["STATE"].Value);
 		Assert.NotNull(build.Attributes["TYPE"]);
+	}
+}
+
+// What the test classes share: the program's setting for a workspace, and modal dialogs.
+static class TestHelp
+{
+	// the schemas ship beside the program's exe (here the SDK's test host); messages are only logged
+	public static void ShipSchemasAndQuietLog()
+	{
+		foreach (string x in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xsd"))
+			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
+				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
+		var quiet = new LogbookWriter();
+		quiet.SetQuietMode(true);
+		WorkspaceDef.SystemLogger = quiet;
+	}
+
+	// a modal dialog runs its own message loop: a timer on this thread acts on it once shown
+	public static void WhenShown(string formType, Action<Form> act)
+	{
+		var t = new Timer { Interval = 100 };
+		t.Tick += (s, e) =>
+		{
+			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == formType);
+			if (f == null)
+				return;
+			t.Stop();
+			act(f);
+		};
+		t.Start();
 	}
 }
 
