@@ -193,6 +193,11 @@ public class BaselineTests : IDisposable
 		Assert.False(Shown("menStartBL"));
 	}
 
+	static ToolStripItem Tool(DBExplorer exp, string name)
+	{
+		return All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == name);
+	}
+
 	// the item's properties through the explorer's Edit button, its title changed
 	static void EditTitle(DBExplorer exp, ListView list, string title, string newTitle)
 	{
@@ -202,7 +207,7 @@ public class BaselineTests : IDisposable
 			All(f).OfType<TextBox>().First(t => t.Text == title).Text = newTitle;
 			Click(f, "btnOK");
 		});
-		All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == "btnEditItem").PerformClick();
+		Tool(exp, "btnEditItem").PerformClick();
 		Application.DoEvents();
 	}
 
@@ -334,7 +339,7 @@ public class BaselineTests : IDisposable
 		ExListView list = Into(books, "Shelf");
 		Row(list, "A quiet town").Selected = true;
 		Application.DoEvents();
-		All(books).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == "btnHistory").PerformClick();
+		Tool(books, "btnHistory").PerformClick();
 		Application.DoEvents();
 		Form history = Application.OpenForms.Cast<Form>().Last(f => f is ItemChangesViewer);
 		var changes = (ListView)history.Controls.Find("lstHistory", true)[0];
@@ -351,11 +356,6 @@ public class BaselineTests : IDisposable
 		Assert.Equal("NOVEL", ((XmlElement)Xml(Project("Second/BOOKSDB.XML")).SelectSingleNode("//BOOK[@ID='4,BOOKS']")).GetAttribute("GENRE"));
 	}
 
-	ToolStripItem Tool(DBExplorer exp, string name)
-	{
-		return All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == name);
-	}
-
 	[Fact]
 	public void ItemHistory_RestoringADeletedItemAfterASaveBringsItBackIntoTheFile()
 	{
@@ -366,9 +366,8 @@ public class BaselineTests : IDisposable
 		WhenShown("MessageBoxForm", f => Click(f, "Yes"));
 		Tool(authors, "btnDeleteItem").PerformClick();
 		Menu("menSave").PerformClick();
-		Tool(authors, "btnGoToParent").PerformClick();
-		Application.DoEvents();
-		Row(list, "Writers").Selected = true;
+		authors = Explorer("AUTHORSDB");
+		Row(All(authors).OfType<ExListView>().First(), "Writers").Selected = true;
 		Tool(authors, "btnHistory").PerformClick();
 		Application.DoEvents();
 		var changes = (ListView)Application.OpenForms.Cast<Form>().Last(f => f is ItemChangesViewer).Controls.Find("lstHistory", true)[0];
