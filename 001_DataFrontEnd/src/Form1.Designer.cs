@@ -46,6 +46,10 @@ namespace DataFrontEnd
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripDataSources = new System.Windows.Forms.ToolStrip();
+            this.toolStripDataSources.ContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.menDataSourcesItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.toolStripSeparator11 = new System.Windows.Forms.ToolStripSeparator();
+            this.menDataSourcesRemoveItem = new System.Windows.Forms.ToolStripMenuItem();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.mainStatusLbl = new System.Windows.Forms.ToolStripStatusLabel();
             this.lblProcessStatus = new System.Windows.Forms.ToolStripStatusLabel();
@@ -388,6 +392,26 @@ namespace DataFrontEnd
             this.toolStripDataSources.Size = new System.Drawing.Size(111, 25);
             this.toolStripDataSources.TabIndex = 2;
             this.toolStripDataSources.Text = "toolStripDataSources";
+            this.toolStripDataSources.ContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.menDataSourcesItem,
+            this.toolStripSeparator11,
+            this.menDataSourcesRemoveItem});
+            // 
+            // menDataSourcesItem
+            // 
+            this.menDataSourcesItem.Name = "menDataSourcesItem";
+            this.menDataSourcesItem.Text = "Add a data source...";
+            this.menDataSourcesItem.Click += new System.EventHandler(this.TSDataSources_ContextMenu);
+            // 
+            // toolStripSeparator11
+            // 
+            this.toolStripSeparator11.Name = "toolStripSeparator11";
+            // 
+            // menDataSourcesRemoveItem
+            // 
+            this.menDataSourcesRemoveItem.Name = "menDataSourcesRemoveItem";
+            this.menDataSourcesRemoveItem.Text = "Remove data sources...";
+            this.menDataSourcesRemoveItem.Click += new System.EventHandler(this.TSRemoveDataSources_ContextMenu);
             // 
             // statusStrip1
             // 
