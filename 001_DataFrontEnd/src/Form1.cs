@@ -65,7 +65,7 @@ namespace DataFrontEnd
         /// Last selection reported by an explorer; import, export, Action_Click and Trigger_Click
         /// all read it.
         /// </summary>
-        private ArrayList UserSelection = null;
+        private ArrayList UserSelection = new ArrayList();
 
         /// <summary>
         /// Logbook writer created in the constructor; RequestSourceReloading uses its Confirm to
@@ -215,7 +215,7 @@ namespace DataFrontEnd
                 // Process events may come from worker threads, so Invoke runs UpdateStatusBar on
                 // the form's UI thread and waits for it to finish.
                 this.Invoke(new UpdateBar(this.UpdateStatusBar));
-            } catch (System.Threading.ThreadInterruptedException) { // Catch parent window's handle destruction
+            } catch (InvalidOperationException) { // Catch parent window's handle destruction
             }
         }
 		
@@ -283,7 +283,6 @@ namespace DataFrontEnd
             Manager.LoadTools(Workspace.ToolsPath);
             Manager.LoadRenderers(Workspace.RenderersPath);
             Manager.LoadReports(Workspace.ReportsPath);
-            Manager.LoadProject(Workspace.ProjectDataPath);
             foreach ( ProjectHandler Prj in Workspace.ProjectsDataPath ) {
                 Manager.LoadOneProject(Prj);
             }
@@ -295,6 +294,10 @@ namespace DataFrontEnd
                     SetBaseline(NewBL);
                     ActivateBaseline();
                 }
+            }
+            // A baseline brings its own copy of the data: the project folder's is loaded without one
+            if ( BL == null ) {
+                Manager.LoadProject(Workspace.ProjectDataPath);
             }
             RegisterDefaultRenderer();
 
@@ -411,7 +414,7 @@ namespace DataFrontEnd
         public void DBExplorer_SelectionChanged(object sender, IWorkspaceForm.SelectionEventArgs e)
 		{
 			// Save selection to be able to perform export or import
-			UserSelection = e.Selection;
+			UserSelection = e.Selection ?? new ArrayList();
 
             // Action states follow only the first selected node. For example, when three nodes of
             // different types are picked, the buttons are enabled by the type of the first. A null
@@ -783,7 +786,7 @@ namespace DataFrontEnd
             ArrayList Rslt = this.Manager.PerformSearch(root, XQuery);
             // Returns null rather than an empty packet when the search finds nothing.
             if ( Rslt != null && Rslt.Count > 0 ) {
-                return new DataPacket(Manager, Rslt);
+                return new DataPacket(Manager, Rslt, BL);
             }
             return null;
         }
@@ -1763,6 +1766,8 @@ namespace DataFrontEnd
                 Baseline ClosedBL = BL.Close();
                 if ( ClosedBL != null ) {
                     SetBaseline(ClosedBL);
+                    Workspace.BaselineName = BL.Name;
+                    this.StartWorkspace(Workspace);
                 }
             }
         }
@@ -1831,6 +1836,8 @@ namespace DataFrontEnd
                         // and moves the event subscription onto it.
                         NewBL.InheritFromBaseline(BL);
                         SetBaseline(NewBL);
+                        Workspace.BaselineName = BL.Name;
+                        this.StartWorkspace(Workspace);
                     }
                     else
                     {

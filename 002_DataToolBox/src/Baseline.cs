@@ -57,6 +57,10 @@ public class Baseline : ToolInterfaces.IBaseline
 				XmlFile = NewXmlFile;
 				Evolutions.Data.DocumentElement.Attributes["NAME"].Value = value;
 				Evolutions.InitNewDataSource(XmlFile, null, null);
+				// the data of this baseline moved with its folder
+				foreach (DataManager dm in MyManager.DataManagers)
+					foreach (DataSource ds in dm.Databases)
+						if (ds.Baseline == this) ds.InitNewDataSource (BLPath + "\\" + System.IO.Path.GetFileName (ds.FileName), null, null);
 			}
 			BLName = value;
 		}
@@ -604,6 +608,7 @@ public class Baseline : ToolInterfaces.IBaseline
 					Restored.Attributes.Append (Att);
 				}
 				ItemContainer.AppendChild (Restored);
+				Manager.GetSource (ItemContainer).DataChanged = true;
 				Att = Manager.DB.Data.CreateAttribute ("ID");
 				Att.Value = Deletion.Attributes["ID"].Value;
 				Restored.Attributes.Append (Att);
@@ -656,6 +661,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		Deactivate ();
 		Item = MyManager.GetNodeById (Edit.ParentNode.Attributes["ID"].Value);
 		if (Item != null) Item.Attributes[attr.Attributes["NAME"].Value].Value = attr.Attributes["BEFORE"].Value;
+		if (Item != null) MyManager.GetItemSource (Item).GetSource (Item).DataChanged = true;
 		Cur = Edit.NextSibling;
 		while (Cur != null) {
 			if (Cur.Name == "EDIT") {

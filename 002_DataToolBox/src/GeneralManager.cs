@@ -393,7 +393,7 @@ namespace DataToolBox
 		  DataManager m = null;
 		  m = this.GetItemSource(OldItem);
 		  if ((m != null)) {
-		    m.SyncItemWithModel(OldItem);
+		    m.SyncItemWithModel(NewItem);
 		    m.EditItem(NewItem, OldItem);
 		  }
 		}
@@ -674,6 +674,7 @@ namespace DataToolBox
 		  this.Tools.Clear();
 		  this.Renderers.Clear();
 		  this.Reports.Clear();
+		  this.Projects.Clear();
 		}
 		public void SaveAll()
 		{
