@@ -228,7 +228,7 @@ public class ActionsTests : IDisposable
 		Select("3,AUTHORS", "4,AUTHORS");
 		Assert.True(btn.Enabled);
 		btn.ShowDropDown();
-		Assert.Equal(new[] { "3,BOOKS", "4,BOOKS" }, btn.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+		Assert.Equal(new[] { "Notes on the engine", "A quiet town" }, btn.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
 		btn.DropDownItems[1].PerformClick();
 		ActionProcess p = Last;
 		Assert.Equal(ExecutionStatus.Completed, p.Status);
