@@ -74,7 +74,7 @@ public class BaselineTests : IDisposable
 		t.Start();
 	}
 
-	static void Click(Form f, string text)
+	internal static void Click(Form f, string text)
 	{
 		foreach (Button b in All(f).OfType<Button>())
 			if (b.Name == text || b.Text.Replace("&", "") == text)
@@ -107,7 +107,7 @@ public class BaselineTests : IDisposable
 	}
 
 	// Mono's open dialog: the file name typed in, then Open
-	static void PickFile(string path)
+	internal static void PickFile(string path)
 	{
 		WhenShown("DialogForm", f =>
 		{
