@@ -85,7 +85,7 @@ public class BaselineTests : IDisposable
 		throw new Exception("no button " + text + " in " + f.Text);
 	}
 
-	static System.Collections.Generic.IEnumerable<Control> All(Control c)
+	internal static System.Collections.Generic.IEnumerable<Control> All(Control c)
 	{
 		foreach (Control x in c.Controls)
 		{
@@ -106,12 +106,16 @@ public class BaselineTests : IDisposable
 		});
 	}
 
-	// Mono's open dialog: the file name typed in, then Open
+	// Mono's open dialog: its folder typed in, then the file name (it may start in a folder that
+	// is not there, its remembered last one or Desktop, and then takes no full path)
 	internal static void PickFile(string path)
 	{
 		WhenShown("DialogForm", f =>
 		{
-			All(f).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
+			ComboBox name = All(f).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox));
+			name.Text = Path.GetDirectoryName(path) + "/";
+			Click(f, "Open");
+			name.Text = Path.GetFileName(path);
 			Click(f, "Open");
 		});
 	}

@@ -27,6 +27,7 @@ public class SettingsTests : MainWindowTest
 		get { return Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>().Select(b => b.Text).ToArray(); }
 	}
 
+	// the configuration panel as the Options menu opens it
 	[Fact]
 	public void ConfigPanel_EditsTriggerSettings_AddsAToolRemovesAModel_AndApplyRestartsTheWorkspace()
 	{
@@ -72,8 +73,35 @@ public class SettingsTests : MainWindowTest
 		Assert.True(File.Exists(Path.Combine(dir, "Tools", "echo.xtl")));
 		Assert.False(File.Exists(Path.Combine(dir, "Models", "AUTHORS.xml")));
 		Assert.Equal(new[] { "BOOKS" }, Manager.DataManagers.Cast<DataManager>().Select(m => m.Name).ToArray());
-		Assert.Equal(new[] { "LIBRARY", "ECHO" }, Manager.Tools.Cast<Tool>().Select(t => t.Name).OrderByDescending(n => n == "LIBRARY").ToArray());
+		Assert.Equal(new[] { "ECHO", "LIBRARY" }, Manager.Tools.Cast<Tool>().Select(t => t.Name).OrderBy(n => n).ToArray());
 		Assert.Equal(new[] { "BOOKSDB" }, Buttons);
 		Assert.Equal("YES", ((Hashtable)Get<UserProfile>("Profile").ToolsConfig["BOOKS"])["TELL"]);
+	}
+
+	// the data-source strip's right-click menu: a folder added, then removed
+	[Fact]
+	public void DataSourceFolders_AddedFromTheStripMenu_AreSavedInTheXws_AndRemovedWithTheirButtons()
+	{
+		string more = Path.Combine(dir, "More");
+		Directory.CreateDirectory(more);
+		File.Copy(Path.Combine(dir, "Project", "BOOKSDB.XML"), Path.Combine(more, "BOOKSDB.XML"));
+		ToolStripItemCollection menu = Get<ToolStrip>("toolStripDataSources").ContextMenuStrip.Items;
+		Func<XmlNodeList> sources = () => { var x = new XmlDocument(); x.Load(Path.Combine(dir, "Example.xws")); return x.DocumentElement.SelectNodes("*[local-name()='DATASOURCE']"); };
+
+		// the folder typed in, no baseline chosen
+		TestHelp.WhenShown("QueryBox", f => { BaselineTests.All(f).OfType<TextBox>().First().Text = more; BaselineTests.Click(f, "btnOK"); });
+		TestHelp.WhenShown("DialogForm", f => BaselineTests.Click(f, "Cancel"));
+		menu["menDataSourcesItem"].PerformClick();
+		Assert.Equal(new[] { "AUTHORSDB", "BOOKSDB", "BOOKSDB" }, Buttons);
+		Assert.EndsWith("More", sources().Cast<XmlNode>().Single().InnerText);
+
+		TestHelp.WhenShown("RemoveProjectPathsForm", f =>
+		{
+			((ListView)f.Controls.Find("lstProjects", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Text.EndsWith("More")).Selected = true;
+			BaselineTests.Click(f, "btnOk");
+		});
+		menu["menDataSourcesRemoveItem"].PerformClick();
+		Assert.Empty(sources());
+		Assert.Equal(new[] { "AUTHORSDB", "BOOKSDB" }, Buttons);
 	}
 }
