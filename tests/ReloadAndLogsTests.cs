@@ -62,4 +62,61 @@ public class ReloadAndLogsTests : MainWindowTest
 		Pump(() => list(exp).Items.Count == 1 && list(exp).Items[0].Text == "Bookcase");
 		Assert.Contains("modified by another program", question);
 	}
+
+	// the message logs window from the Windows menu
+	LogBookBrowser Logs()
+	{
+		Get<ToolStripMenuItem>("windowsToolStripMenuItem").DropDownItems["menLogFrm"].PerformClick();
+		return main.OwnedForms.OfType<LogBookBrowser>().Single();
+	}
+
+	static string Read(string file)
+	{
+		using (var r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+			return r.ReadToEnd();
+	}
+
+	[Fact]
+	public void AMessageLogCreatedThroughItsDialog_ShowsAndWritesItsMessages_AndIsKeptForTheNextRun()
+	{
+		Start();
+		LogBookBrowser b = Logs();
+		string file = Path.Combine(dir, "warnings.log");
+		// Cancel creates nothing
+		WhenShown(d =>
+		{
+			Find<TextBox>(d, "fldName").Text = "cancelled";
+			Find<Button>(d, "btnCancel").PerformClick();
+		});
+		Find<Button>(b, "btnNew").PerformClick();
+		Assert.Empty(Get<UserProfile>("Profile").Logbooks);
+		WhenShown(d =>
+		{
+			Find<TextBox>(d, "fldName").Text = "warnings";
+			Find<CheckBox>(d, "chkInfo").Checked = false;
+			Find<CheckBox>(d, "chkDirectToDisk").Checked = true;
+			Find<TextBox>(d, "fldFile").Text = file;
+			Find<Button>(d, "btnCreate").PerformClick();
+		});
+		Find<Button>(b, "btnNew").PerformClick();
+		main.Log.WriteWarning("disk nearly full");
+		ListView list = (ListView)Find<TabControl>(b, "tabLogbooks").SelectedTab.Controls[0];
+		Pump(() => list.VirtualListSize == 1);
+		Assert.Equal("disk nearly full", list.Items[0].SubItems[1].Text);
+		Assert.Contains("disk nearly full", Read(file));
+
+		// the next run: the logbook is in the profile, and writes on after what its file holds
+		LogBook kept = Get<UserProfile>("Profile").Logbooks.Cast<LogBook>().Single();
+		b.Close();
+		main.Close();
+		// as the run's end: its file is closed
+		kept.Dispose();
+		Start();
+		b = Logs();
+		Assert.Equal("warnings", Find<TabControl>(b, "tabLogbooks").SelectedTab.Text);
+		main.Log.WriteWarning("disk full");
+		list = (ListView)Find<TabControl>(b, "tabLogbooks").SelectedTab.Controls[0];
+		Pump(() => list.VirtualListSize == 1);
+		Assert.Matches("disk nearly full(.|\\n)*disk full", Read(file));
+	}
 }

@@ -195,6 +195,8 @@ namespace LogManager
 			// interrogate the message stack to get the new arrived one according
 			// to our parameters
 			process = new Thread(new ThreadStart(this.CaptureProcess));
+			// it ends with the program
+			process.IsBackground = true;
 			
 			if( Messages == null )
 				this.CurrentIndex = 0;
