@@ -47,6 +47,13 @@ public class ExplorerTests : MainWindowTest
 		File.WriteAllText(f, File.ReadAllText(f).Replace("<DATAMODEL ", "<DATAMODEL " + attr + " "));
 	}
 
+	// a rule added to the BOOK definition of the copied model
+	void BookRule(string xml)
+	{
+		string f = Path.Combine(dir, "Models", "BOOKS.xml");
+		File.WriteAllText(f, File.ReadAllText(f).Replace("<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/>" + xml));
+	}
+
 	// the workspace as Startup opens it, then the source's data-source button
 	DBExplorer Open(string source = "BOOKS")
 	{
@@ -363,9 +370,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void TheRightClickMenu()
 	{
-		Model("BOOKS", "");
-		string f = Path.Combine(dir, "Models", "BOOKS.xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>"));
+		BookRule("<TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>");
 		Open();
 		Go("//SHELF");
 		Select("A quiet town");
@@ -389,5 +394,78 @@ public class ExplorerTests : MainWindowTest
 		Pump();
 		exp = main.MdiChildren.OfType<DBExplorer>().Last();
 		Assert.False(exp.TreeVisible);
+	}
+
+	[Fact]
+	public void AnAbortedNewItemLeavesNoOpenOperation()
+	{
+		BookRule("<TRIGGER EVENT=\"BEFCREATE\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/>");
+		Open();
+		Get<UserProfile>("Profile").ToolsConfig["BOOKS"] = new Hashtable { { "ASK", "YES" } };
+		Go("//SHELF");
+		// the trigger's wizard cancelled vetoes the new item
+		Answer("ItemProperties", DialogResult.OK);
+		Answer("ActionWizard", DialogResult.Cancel);
+		Button("BOOK").PerformClick();
+		Pump();
+		Assert.DoesNotContain("New book", Texts);
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Assert.Equal("Create folder", Get<ToolStripItem>("btnUndo").ToolTipText);
+	}
+
+	[Fact]
+	public void TheVerticalViewFollowsAnEditAndADelete()
+	{
+		Open();
+		Go("//SHELF");
+		ToolStrip bar = Strips(exp).First(t => t.Name == "RendererBar");
+		((ToolStripDropDownItem)bar.Items.Cast<ToolStripItem>().First(i => i.Text == "Vertical view")).DropDownItems[0].PerformClick();
+		Pump();
+		// the first item sits in column 1
+		Toggle("btnShowForm");
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		All<TextBox>(All<ItemEditor>(exp).First()).First(t => t.Text == "Notes on the engine").Text = "Notes";
+		All<System.Windows.Forms.Button>(exp).First(b => b.Text == "Apply changes").PerformClick();
+		Pump();
+		Assert.Equal("Notes", List.Items[0].SubItems[1].Text);
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Assert.Equal(new[] { "Attributes/Items", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(2));
+	}
+
+	[Fact]
+	public void TheModelsRendererReplacesTheShownOne()
+	{
+		string f = Path.Combine(dir, "Models", "BOOKS.xml");
+		File.WriteAllText(f, File.ReadAllText(f).Replace("NAME=\"Shelf\"", "NAME=\"Shelf\" RENDERER=\"Vertical view\""));
+		Open();
+		Go("//SHELF");
+		Assert.Equal("Attributes/Items", Assert.Single(All<ExListView>(exp)).Columns[0].Text);
+	}
+
+	[Fact]
+	public void AnEditThroughALinkIsTheTargetsSources()
+	{
+		Open();
+		Go("//BOOK[@NAME='A quiet town']");
+		Select("Jane Doe");
+		Answer("ItemProperties", DialogResult.OK);
+		Button("btnEditItem").PerformClick();
+		Pump();
+		var sources = Manager.DataManagers.Cast<DataManager>().ToDictionary(m => m.Name, m => m.Databases.Cast<DataSource>().Single());
+		Assert.True(sources["AUTHORS"].DataChanged);
+		Assert.False(sources["BOOKS"].DataChanged);
+	}
+
+	[Fact]
+	public void CommentsAndMissingAttributesInTheData()
+	{
+		string f = Path.Combine(dir, "Project", "BOOKSDB.XML");
+		File.WriteAllText(f, File.ReadAllText(f).Replace("<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\">", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\"><!-- shelved -->").Replace(" GENRE=\"ESSAY\" PUBLISHED=\"\"", ""));
+		Open();
+		Go("//SHELF");
+		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);
 	}
 }

@@ -1073,6 +1073,7 @@ namespace DataFrontEnd
 					Manager.RunTriggers( iDexplorerParamModel , "AFTCREATE" , null );
 					GMan.EndUserOperation();
 				}
+				else GMan.CancelUserOperation();
 			}
 			else GMan.CancelUserOperation();
 
@@ -1328,7 +1329,7 @@ namespace DataFrontEnd
 			DataToolBox.RendererHandler hdl = sets.Renderer;
 			if ( hdl != null )
 			{
-				if ( hdl != RenderingContext.handler ) ActivateRenderer( hdl );
+				if ( hdl != RenderingContext.handler ) { TerminateRenderer(); ActivateRenderer( hdl ); }
 			}
 			else
 			{

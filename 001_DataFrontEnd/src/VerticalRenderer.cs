@@ -241,9 +241,9 @@ namespace DataFrontEnd
 		
 		private void ListDeleteItem(XmlNode Item)
 		{
-			Content.Remove(Item);
 			int i = Content.IndexOf(Item)+1;
-			if(i > 1){
+			Content.Remove(Item);
+			if(i > 0){
 				listDB.Columns.RemoveAt(i);	
 			}
 		}
@@ -376,7 +376,7 @@ namespace DataFrontEnd
 
 		private void UpdateSelectedItem(XmlNode Item)
 		{
-			if(Content.IndexOf(Item)+1 > 1)
+			if(Content.IndexOf(Item)+1 > 0)
 			{
 				FillColumn(Item);
 			}
