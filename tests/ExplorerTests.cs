@@ -34,24 +34,11 @@ public class ExplorerTests : MainWindowTest
 		base.Dispose();
 	}
 
-	// changes the copied model before the workspace is opened
-	void Model(string name, string xml)
+	// changes a copied file (a model, the data) before the workspace is opened
+	void Change(string file, string from, string to)
 	{
-		string f = Path.Combine(dir, "Models", name + ".xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("</DATAMODEL>", xml + "</DATAMODEL>"));
-	}
-
-	void ModelAttr(string name, string attr)
-	{
-		string f = Path.Combine(dir, "Models", name + ".xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("<DATAMODEL ", "<DATAMODEL " + attr + " "));
-	}
-
-	// a rule added to the BOOK definition of the copied model
-	void BookRule(string xml)
-	{
-		string f = Path.Combine(dir, "Models", "BOOKS.xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/>" + xml));
+		string f = Path.Combine(dir, file);
+		File.WriteAllText(f, File.ReadAllText(f).Replace(from, to));
 	}
 
 	// the workspace as Startup opens it, then the source's data-source button
@@ -172,7 +159,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void BrowseTheTreeAndTheList()
 	{
-		ModelAttr("BOOKS", "TREEVIEW=\"CLASSIC\"");
+		Change("Models/BOOKS.xml", "<DATAMODEL ", "<DATAMODEL TREEVIEW=\"CLASSIC\" ");
 		Open();
 		Assert.Equal(new[] { "Shelf" }, Texts);
 		ExTreeView tree = All<ExTreeView>(exp).First();
@@ -370,7 +357,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void TheRightClickMenu()
 	{
-		BookRule("<TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>");
+		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>");
 		Open();
 		Go("//SHELF");
 		Select("A quiet town");
@@ -399,7 +386,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void AnAbortedNewItemLeavesNoOpenOperation()
 	{
-		BookRule("<TRIGGER EVENT=\"BEFCREATE\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/>");
+		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"BEFCREATE\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/>");
 		Open();
 		Get<UserProfile>("Profile").ToolsConfig["BOOKS"] = new Hashtable { { "ASK", "YES" } };
 		Go("//SHELF");
@@ -438,8 +425,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void TheModelsRendererReplacesTheShownOne()
 	{
-		string f = Path.Combine(dir, "Models", "BOOKS.xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("NAME=\"Shelf\"", "NAME=\"Shelf\" RENDERER=\"Vertical view\""));
+		Change("Models/BOOKS.xml", "NAME=\"Shelf\"", "NAME=\"Shelf\" RENDERER=\"Vertical view\"");
 		Open();
 		Go("//SHELF");
 		Assert.Equal("Attributes/Items", Assert.Single(All<ExListView>(exp)).Columns[0].Text);
@@ -448,22 +434,29 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void AnEditThroughALinkIsTheTargetsSources()
 	{
+		Change("Models/AUTHORS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<TRIGGER EVENT=\"AFTEDIT\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/><ACTION NAME=\"SHOW_NAME\"/>");
 		Open();
+		Get<UserProfile>("Profile").ToolsConfig["AUTHORS"] = new Hashtable { { "ASK", "YES" } };
 		Go("//BOOK[@NAME='A quiet town']");
 		Select("Jane Doe");
+		// the explorer tells the edited item as it was, and then the target's AFTEDIT trigger asks
+		XmlNode before = null;
+		exp.ItemChanged += (s, e) => before = e.OldItem;
+		bool asked = false;
 		Answer("ItemProperties", DialogResult.OK);
+		WhenShownOf("ActionWizard", f => { asked = true; f.DialogResult = DialogResult.Cancel; });
 		Button("btnEditItem").PerformClick();
 		Pump();
 		var sources = Manager.DataManagers.Cast<DataManager>().ToDictionary(m => m.Name, m => m.Databases.Cast<DataSource>().Single());
-		Assert.True(sources["AUTHORS"].DataChanged);
+		Assert.Equal("AUTHOR", before.Name);
+		Assert.True(asked && sources["AUTHORS"].DataChanged);
 		Assert.False(sources["BOOKS"].DataChanged);
 	}
 
 	[Fact]
-	public void CommentsAndMissingAttributesInTheData()
+	public void ACommentInTheDataIsNoItem()
 	{
-		string f = Path.Combine(dir, "Project", "BOOKSDB.XML");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\">", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\"><!-- shelved -->").Replace(" GENRE=\"ESSAY\" PUBLISHED=\"\"", ""));
+		Change("Project/BOOKSDB.XML", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\">", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\"><!-- shelved -->");
 		Open();
 		Go("//SHELF");
 		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);

@@ -1133,7 +1133,6 @@ namespace DataFrontEnd
 			if ( UserSelection.Count == 1 )
 			{
 				site = (XmlNode) UserSelection[0];
-				bef_edit = site.Clone();
 				if ( Manager.GetNodeType( site ) == DataToolTypes.DTT_Link )
 				{
 					source_m = this.GMan.GetDataLinkSource( site );
@@ -1143,6 +1142,7 @@ namespace DataFrontEnd
 				{
 					source_m = this.GMan.GetItemSource( site );
 				}
+				bef_edit = site.Clone();
 			}
 
 			if ( site != null )
@@ -1151,7 +1151,7 @@ namespace DataFrontEnd
 				// do the work
 				//			
 				DataToolTypes itemtype = source_m.GetNodeType( site );
-				ActionProcess procRes = Manager.RunTriggers( site , "BEFEDIT" , null );
+				ActionProcess procRes = source_m.RunTriggers( site , "BEFEDIT" , null );
 
 				if ( procRes == null || ( procRes != null && procRes.Status == ExecutionStatus.Completed ) )
 				{
@@ -1197,8 +1197,8 @@ namespace DataFrontEnd
 				}
 				if ( validDialog )
 				{
-					Manager.EditItem( site , bef_edit );
-					Manager.RunTriggers( site , "AFTEDIT" , null );
+					source_m.EditItem( site , bef_edit );
+					source_m.RunTriggers( site , "AFTEDIT" , null );
 					GMan.EndUserOperation();
 				}
 				else GMan.CancelUserOperation();

@@ -109,6 +109,7 @@ namespace DataFrontEnd
                     //new open , so need to add nodes
                     foreach (XmlNode c in Item.ChildNodes)
                     {
+                        if (c.Attributes == null) continue;
                         Slice ss = ns.AddChild(c);
                         Img = Manager.GetItemImageKey(c);
                         if (c.Attributes["NAME"] != null)
@@ -130,6 +131,7 @@ namespace DataFrontEnd
                 //now add all new nodes (others will be added and updated using AddNode, UpdateNode)
                 foreach (XmlNode c in Item.ChildNodes)
                 {
+                    if (c.Attributes == null) continue;
                     Slice ss = ns.FindItem(c);
                     if (ss == null)
                     {

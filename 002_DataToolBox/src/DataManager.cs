@@ -1235,7 +1235,8 @@ namespace DataToolBox
 				while(ienum.MoveNext())
 					{
 					XmlNode itm=((XmlNode)(ienum.Current));
-					list.Add(itm);
+					if (itm.NodeType==XmlNodeType.Element)
+						list.Add(itm);
 					}
 				if ((queries!=null)&&(queries.Count>0))
 					{
