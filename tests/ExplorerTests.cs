@@ -420,6 +420,7 @@ public class ExplorerTests : MainWindowTest
 		Button("btnDeleteItem").PerformClick();
 		Pump();
 		Assert.Equal(new[] { "Attributes/Items", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(2));
+		Assert.Equal("A quiet town", List.Items[0].SubItems[1].Text);
 	}
 
 	[Fact]

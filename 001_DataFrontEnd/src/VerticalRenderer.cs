@@ -245,6 +245,7 @@ namespace DataFrontEnd
 			Content.Remove(Item);
 			if(i > 0){
 				listDB.Columns.RemoveAt(i);	
+				foreach(ListViewItem l in listDB.Items) l.SubItems.RemoveAt(i);
 			}
 		}
 
