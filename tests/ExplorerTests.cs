@@ -34,17 +34,11 @@ public class ExplorerTests : MainWindowTest
 		base.Dispose();
 	}
 
-	// changes the copied model before the workspace is opened
-	void Model(string name, string xml)
+	// changes a copied file (a model, the data) before the workspace is opened
+	void Change(string file, string from, string to)
 	{
-		string f = Path.Combine(dir, "Models", name + ".xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("</DATAMODEL>", xml + "</DATAMODEL>"));
-	}
-
-	void ModelAttr(string name, string attr)
-	{
-		string f = Path.Combine(dir, "Models", name + ".xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("<DATAMODEL ", "<DATAMODEL " + attr + " "));
+		string f = Path.Combine(dir, file);
+		File.WriteAllText(f, File.ReadAllText(f).Replace(from, to));
 	}
 
 	// the workspace as Startup opens it, then the source's data-source button
@@ -165,7 +159,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void BrowseTheTreeAndTheList()
 	{
-		ModelAttr("BOOKS", "TREEVIEW=\"CLASSIC\"");
+		Change("Models/BOOKS.xml", "<DATAMODEL ", "<DATAMODEL TREEVIEW=\"CLASSIC\" ");
 		Open();
 		Assert.Equal(new[] { "Shelf" }, Texts);
 		ExTreeView tree = All<ExTreeView>(exp).First();
@@ -363,9 +357,7 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void TheRightClickMenu()
 	{
-		Model("BOOKS", "");
-		string f = Path.Combine(dir, "Models", "BOOKS.xml");
-		File.WriteAllText(f, File.ReadAllText(f).Replace("<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>"));
+		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>");
 		Open();
 		Go("//SHELF");
 		Select("A quiet town");
@@ -389,5 +381,85 @@ public class ExplorerTests : MainWindowTest
 		Pump();
 		exp = main.MdiChildren.OfType<DBExplorer>().Last();
 		Assert.False(exp.TreeVisible);
+	}
+
+	[Fact]
+	public void AnAbortedNewItemLeavesNoOpenOperation()
+	{
+		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"BEFCREATE\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/>");
+		Open();
+		Get<UserProfile>("Profile").ToolsConfig["BOOKS"] = new Hashtable { { "ASK", "YES" } };
+		Go("//SHELF");
+		// the trigger's wizard cancelled vetoes the new item
+		Answer("ItemProperties", DialogResult.OK);
+		Answer("ActionWizard", DialogResult.Cancel);
+		Button("BOOK").PerformClick();
+		Pump();
+		Assert.DoesNotContain("New book", Texts);
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Assert.Equal("Create folder", Get<ToolStripItem>("btnUndo").ToolTipText);
+	}
+
+	[Fact]
+	public void TheVerticalViewFollowsAnEditAndADelete()
+	{
+		Open();
+		Go("//SHELF");
+		ToolStrip bar = Strips(exp).First(t => t.Name == "RendererBar");
+		((ToolStripDropDownItem)bar.Items.Cast<ToolStripItem>().First(i => i.Text == "Vertical view")).DropDownItems[0].PerformClick();
+		Pump();
+		// the first item sits in column 1
+		Toggle("btnShowForm");
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		All<TextBox>(All<ItemEditor>(exp).First()).First(t => t.Text == "Notes on the engine").Text = "Notes";
+		All<System.Windows.Forms.Button>(exp).First(b => b.Text == "Apply changes").PerformClick();
+		Pump();
+		Assert.Equal("Notes", List.Items[0].SubItems[1].Text);
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Assert.Equal(new[] { "Attributes/Items", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(2));
+		Assert.Equal("A quiet town", List.Items[0].SubItems[1].Text);
+	}
+
+	[Fact]
+	public void TheModelsRendererReplacesTheShownOne()
+	{
+		Change("Models/BOOKS.xml", "NAME=\"Shelf\"", "NAME=\"Shelf\" RENDERER=\"Vertical view\"");
+		Open();
+		Go("//SHELF");
+		Assert.Equal("Attributes/Items", Assert.Single(All<ExListView>(exp)).Columns[0].Text);
+	}
+
+	[Fact]
+	public void AnEditThroughALinkIsTheTargetsSources()
+	{
+		Change("Models/AUTHORS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<TRIGGER EVENT=\"AFTEDIT\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/><ACTION NAME=\"SHOW_NAME\"/>");
+		Open();
+		Get<UserProfile>("Profile").ToolsConfig["AUTHORS"] = new Hashtable { { "ASK", "YES" } };
+		Go("//BOOK[@NAME='A quiet town']");
+		Select("Jane Doe");
+		// the explorer tells the edited item as it was, and then the target's AFTEDIT trigger asks
+		XmlNode before = null;
+		exp.ItemChanged += (s, e) => before = e.OldItem;
+		bool asked = false;
+		Answer("ItemProperties", DialogResult.OK);
+		WhenShownOf("ActionWizard", f => { asked = true; f.DialogResult = DialogResult.Cancel; });
+		Button("btnEditItem").PerformClick();
+		Pump();
+		var sources = Manager.DataManagers.Cast<DataManager>().ToDictionary(m => m.Name, m => m.Databases.Cast<DataSource>().Single());
+		Assert.Equal("AUTHOR", before.Name);
+		Assert.True(asked && sources["AUTHORS"].DataChanged);
+		Assert.False(sources["BOOKS"].DataChanged);
+	}
+
+	[Fact]
+	public void ACommentInTheDataIsNoItem()
+	{
+		Change("Project/BOOKSDB.XML", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\">", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\"><!-- shelved -->");
+		Open();
+		Go("//SHELF");
+		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);
 	}
 }
