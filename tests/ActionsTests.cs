@@ -16,24 +16,10 @@ using Xunit;
 // explorer reports, the action's menu entry or button, GeneralManager.PerformAction and the
 // ActionProcess; the wizards are answered by a timer. The copy gets tools of its own on /bin/sh.
 [Collection("WinForms")]
-public class ActionsTests : IDisposable
+public class ActionsTests : MainWindowTest
 {
-	static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
-	readonly string dir = Path.Combine(Path.GetTempPath(), "ac" + Guid.NewGuid().ToString("N"));
-	Form1 main;
-
-	public ActionsTests()
+	public ActionsTests() : base(Path.Combine(Bin, "Example"), "Example.xws")
 	{
-		// the profiles and recent workspaces of the tests, apart from the user's (as FrontEndTests)
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "frontend-tests"));
-		Copy(Path.Combine(Bin, "Example"), dir);
-		XmlDocument x = new XmlDocument();
-		x.Load(Path.Combine(dir, "Example.xws"));
-		x.DocumentElement.SetAttribute("ID", Path.GetFileName(dir));
-		x.Save(Path.Combine(dir, "Example.xws"));
-		foreach (string f in Directory.GetFiles(Bin, "*.xsd"))
-			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(f))))
-				File.Copy(f, Path.Combine(Application.StartupPath, Path.GetFileName(f)));
 		// WRITE runs its script; WAIT too, in the background and cancelable; OK and NO only end well or not
 		Tool("sh", "/bin/sh",
 			"<ACTION NAME='WRITE' DESC='Write' GROUP='Files/Scripts' OPTIONS='BACKGROUND=NO,SHOWDETAILS=NO'>" + Args + "</ACTION>" +
@@ -44,27 +30,6 @@ public class ActionsTests : IDisposable
 	}
 
 	const string Args = "<ARG NAME='C' TYPE='STR' DEFAULT_VALUE='-c'/><ARG NAME='SCRIPT' TYPE='STR'/>";
-
-	public void Dispose()
-	{
-		if (main != null && !main.IsDisposed)
-		{
-			foreach (DataSource ds in Manager.DataManagers.Cast<DataManager>().SelectMany(m => m.Databases.Cast<DataSource>()))
-				ds.DataChanged = false;
-			main.Close();
-		}
-		Directory.Delete(dir, true);
-		File.Delete(Path.Combine(UserProfile.ProfilesPath, Path.GetFileName(dir) + ".profile"));
-	}
-
-	static void Copy(string from, string to)
-	{
-		Directory.CreateDirectory(to);
-		foreach (string f in Directory.GetFiles(from))
-			File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-		foreach (string d in Directory.GetDirectories(from))
-			Copy(d, Path.Combine(to, Path.GetFileName(d)));
-	}
 
 	void Tool(string name, string program, string actions)
 	{
@@ -83,55 +48,17 @@ public class ActionsTests : IDisposable
 		x.Save(f);
 	}
 
-	void Start()
-	{
-		main = Startup.CreateMainForm(new[] { dir });
-		main.Show();
-		Application.DoEvents();
-	}
-
-	T Get<T>(string name)
-	{
-		return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-	}
-
 	void Call(string method, params object[] args)
 	{
 		typeof(Form1).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, args);
 	}
 
-	GeneralManager Manager { get { return Get<GeneralManager>("Manager"); } }
 	XmlNode Node(string id) { return Manager.GetNodeById(id); }
 
 	// the selection an explorer reports to the main window
 	void Select(params string[] ids)
 	{
 		main.DBExplorer_SelectionChanged(null, new IWorkspaceForm.SelectionEventArgs(new ArrayList(ids.Select(Node).ToArray())));
-	}
-
-	static IEnumerable<Control> All(Control c)
-	{
-		foreach (Control x in c.Controls)
-		{
-			yield return x;
-			foreach (Control y in All(x))
-				yield return y;
-		}
-	}
-
-	// a modal dialog runs its own message loop: a timer on this thread acts on the next one shown
-	static void WhenShown(Action<Form> act)
-	{
-		var t = new Timer { Interval = 100 };
-		t.Tick += (s, e) =>
-		{
-			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Modal);
-			if (f == null)
-				return;
-			t.Stop();
-			act(f);
-		};
-		t.Start();
 	}
 
 	// answers the action wizard: its last text field gets the text, then OK

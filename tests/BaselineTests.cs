@@ -76,23 +76,13 @@ public class BaselineTests : IDisposable
 
 	internal static void Click(Form f, string text)
 	{
-		foreach (Button b in All(f).OfType<Button>())
+		foreach (Button b in MainWindowTest.All(f).OfType<Button>())
 			if (b.Name == text || b.Text.Replace("&", "") == text)
 			{
 				b.PerformClick();
 				return;
 			}
 		throw new Exception("no button " + text + " in " + f.Text);
-	}
-
-	internal static System.Collections.Generic.IEnumerable<Control> All(Control c)
-	{
-		foreach (Control x in c.Controls)
-		{
-			yield return x;
-			foreach (Control y in All(x))
-				yield return y;
-		}
 	}
 
 	// the baseline property dialog: a name and a description, then OK
@@ -112,7 +102,7 @@ public class BaselineTests : IDisposable
 	{
 		WhenShown("DialogForm", f =>
 		{
-			ComboBox name = All(f).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox));
+			ComboBox name = MainWindowTest.All(f).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox));
 			name.Text = Path.GetDirectoryName(path) + "/";
 			Click(f, "Open");
 			name.Text = Path.GetFileName(path);
@@ -199,7 +189,7 @@ public class BaselineTests : IDisposable
 
 	static ToolStripItem Tool(DBExplorer exp, string name)
 	{
-		return All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == name);
+		return MainWindowTest.All(exp).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Name == name);
 	}
 
 	// the item's properties through the explorer's Edit button, its title changed
@@ -208,7 +198,7 @@ public class BaselineTests : IDisposable
 		Row(list, title).Selected = true;
 		WhenShown("ItemProperties", f =>
 		{
-			All(f).OfType<TextBox>().First(t => t.Text == title).Text = newTitle;
+			MainWindowTest.All(f).OfType<TextBox>().First(t => t.Text == title).Text = newTitle;
 			Click(f, "btnOK");
 		});
 		Tool(exp, "btnEditItem").PerformClick();
@@ -280,7 +270,7 @@ public class BaselineTests : IDisposable
 	// the explorer's list opened on the item of that text, as a double click does
 	static ExListView Into(DBExplorer exp, string text)
 	{
-		var list = All(exp).OfType<ExListView>().First();
+		var list = MainWindowTest.All(exp).OfType<ExListView>().First();
 		list.Items.Cast<ListViewItem>().First(i => i.Text == text).Selected = true;
 		typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
 		Application.DoEvents();
@@ -320,10 +310,10 @@ public class BaselineTests : IDisposable
 		Open();
 		DBExplorer books = Explorer("BOOKSDB");
 		Into(books, "Shelf");
-		var view = All(books).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownItem>()).First(b => b.Text == "Baseline view");
+		var view = MainWindowTest.All(books).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownItem>()).First(b => b.Text == "Baseline view");
 		view.DropDownItems[0].PerformClick();
 		Application.DoEvents();
-		var list = All(books).OfType<ExListView>().First(l => l.Visible);
+		var list = MainWindowTest.All(books).OfType<ExListView>().First(l => l.Visible);
 		Assert.Equal(new[] { "Attributes/Items", "Second", "First" }, list.Columns.Cast<ColumnHeader>().Select(c => c.Text));
 		Func<string, string, string> values = (id, attr) =>
 		{
@@ -371,7 +361,7 @@ public class BaselineTests : IDisposable
 		Tool(authors, "btnDeleteItem").PerformClick();
 		Menu("menSave").PerformClick();
 		authors = Explorer("AUTHORSDB");
-		Row(All(authors).OfType<ExListView>().First(), "Writers").Selected = true;
+		Row(MainWindowTest.All(authors).OfType<ExListView>().First(), "Writers").Selected = true;
 		Tool(authors, "btnHistory").PerformClick();
 		Application.DoEvents();
 		var changes = (ListView)Application.OpenForms.Cast<Form>().Last(f => f is ItemChangesViewer).Controls.Find("lstHistory", true)[0];

@@ -13,40 +13,19 @@ using Xunit;
 // The main window as Startup builds it on a copy of the example workspace, driven through its
 // menus and toolbar buttons; the modal dialogs it opens are answered by a timer.
 [Collection("WinForms")]
-public class FrontEndTests : IDisposable
+public class FrontEndTests : MainWindowTest
 {
-	static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
-	readonly string dir = Path.Combine(Path.GetTempPath(), "fe" + Guid.NewGuid().ToString("N"));
-	Form1 main;
-
-	// the profiles and recent workspaces of the tests are kept apart from the user's (Mono's ApplicationData)
-	static FrontEndTests()
+	public FrontEndTests() : base(Path.Combine(Bin, "Example"), "Example.xws")
 	{
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "frontend-tests"));
-	}
-
-	public FrontEndTests()
-	{
-		Copy(Path.Combine(Bin, "Example"), dir);
 		Directory.CreateDirectory(Path.Combine(dir, "Types"));
 		File.Copy(Path.Combine(Bin, "FolderTypeHandler.dll"), Path.Combine(dir, "Types", "FOLDER.dll"));
 		File.Copy(Path.Combine(Bin, "ItemTypeHandler.dll"), Path.Combine(dir, "Types", "ITEM.dll"));
-		SetXws(dir, "ID", Path.GetFileName(dir));
-		// the schemas ship beside the program's exe; here the exe is the SDK's test host
-		foreach (string x in Directory.GetFiles(Bin, "*.xsd"))
-			if (!File.Exists(Path.Combine(Application.StartupPath, Path.GetFileName(x))))
-				File.Copy(x, Path.Combine(Application.StartupPath, Path.GetFileName(x)));
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		if (main != null && !main.IsDisposed)
-		{
-			foreach (DataSource ds in Manager.DataManagers.Cast<DataManager>().SelectMany(m => m.Databases.Cast<DataSource>()))
-				ds.DataChanged = false;
-			main.Close();
-		}
-		// the window's handlers of the processes' static events go with it
+		base.Dispose();
+		// the handlers of the other windows of the processes' static events go too
 		foreach (string e in new[] { "OnProcessProgressChanged", "OnProcessStatusChanged" })
 		{
 			FieldInfo f = typeof(ActionProcess).GetField(e, BindingFlags.NonPublic | BindingFlags.Static);
@@ -56,8 +35,6 @@ public class FrontEndTests : IDisposable
 					d = Delegate.Remove(d, h);
 			f.SetValue(null, d);
 		}
-		Directory.Delete(dir, true);
-		File.Delete(Path.Combine(UserProfile.ProfilesPath, Path.GetFileName(dir) + ".profile"));
 	}
 
 	// each test's workspace has an ID of its own, so a profile of its own
@@ -69,15 +46,6 @@ public class FrontEndTests : IDisposable
 		x.Save(Path.Combine(d, "Example.xws"));
 	}
 
-	static void Copy(string from, string to)
-	{
-		Directory.CreateDirectory(to);
-		foreach (string f in Directory.GetFiles(from))
-			File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-		foreach (string d in Directory.GetDirectories(from))
-			Copy(d, Path.Combine(to, Path.GetFileName(d)));
-	}
-
 	Form1 Start(params string[] args)
 	{
 		main = Startup.CreateMainForm(args);
@@ -86,12 +54,6 @@ public class FrontEndTests : IDisposable
 		return main;
 	}
 
-	T Get<T>(string name)
-	{
-		return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-	}
-
-	GeneralManager Manager { get { return Get<GeneralManager>("Manager"); } }
 	ToolStripMenuItem Menu(string name) { return Get<ToolStripMenuItem>(name); }
 	string Xws(string d) { return Path.Combine(d, "Example.xws"); }
 	ToolStrip ActionStrip() { return Get<ToolStripPanel>("TopToolStripPanel").Controls.OfType<ToolStrip>().Single(t => t.Name == "Library tools"); }
@@ -104,31 +66,6 @@ public class FrontEndTests : IDisposable
 		SetXws(d2, "NAME", "Library 2");
 		SetXws(d2, "ID", Path.GetFileName(d2));
 		return d2;
-	}
-
-	static IEnumerable<Control> All(Control c)
-	{
-		foreach (Control x in c.Controls)
-		{
-			yield return x;
-			foreach (Control y in All(x))
-				yield return y;
-		}
-	}
-
-	// a modal dialog runs its own message loop: a timer on this thread acts on the next one shown
-	static void WhenShown(Action<Form> act)
-	{
-		var t = new Timer { Interval = 100 };
-		t.Tick += (s, e) =>
-		{
-			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.Modal);
-			if (f == null)
-				return;
-			t.Stop();
-			act(f);
-		};
-		t.Start();
 	}
 
 	static void Press(Form f, string text)

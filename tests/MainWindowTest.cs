@@ -49,7 +49,7 @@ public abstract class MainWindowTest : IDisposable
 		File.Delete(Path.Combine(UserProfile.ProfilesPath, Path.GetFileName(dir) + ".profile"));
 	}
 
-	static void Copy(string from, string to)
+	protected static void Copy(string from, string to)
 	{
 		Directory.CreateDirectory(to);
 		foreach (string f in Directory.GetFiles(from))
@@ -71,6 +71,16 @@ public abstract class MainWindowTest : IDisposable
 	}
 
 	protected GeneralManager Manager { get { return Get<GeneralManager>("Manager"); } }
+
+	internal static System.Collections.Generic.IEnumerable<Control> All(Control c)
+	{
+		foreach (Control x in c.Controls)
+		{
+			yield return x;
+			foreach (Control y in All(x))
+				yield return y;
+		}
+	}
 
 	// a modal dialog runs its own message loop: a timer on this thread acts on the next one shown
 	protected static void WhenShown(Action<Form> act)

@@ -74,20 +74,10 @@ public class MultiViewTests : IDisposable
 		return Assert.IsType<DBExplorerMV>(ex);
 	}
 
-	static System.Collections.Generic.IEnumerable<Control> All(Control c)
-	{
-		foreach (Control x in c.Controls)
-		{
-			yield return x;
-			foreach (Control y in All(x))
-				yield return y;
-		}
-	}
-
 	// the views docked in the explorer and those floating in windows of the main window
 	RendererContainerForm[] Views(DBExplorerMV ex)
 	{
-		return All(ex).Concat(main.OwnedForms.SelectMany(All)).OfType<RendererContainerForm>().OrderBy(v => v.Text).ToArray();
+		return MainWindowTest.All(ex).Concat(main.OwnedForms.SelectMany(MainWindowTest.All)).OfType<RendererContainerForm>().OrderBy(v => v.Text).ToArray();
 	}
 
 	static void Raise(Control c, string name, EventArgs e)
@@ -110,7 +100,7 @@ public class MultiViewTests : IDisposable
 		Application.DoEvents();
 	}
 
-	static ExListView List(RendererContainerForm v) { return All(v).OfType<ExListView>().First(); }
+	static ExListView List(RendererContainerForm v) { return MainWindowTest.All(v).OfType<ExListView>().First(); }
 
 	static void Select(ExListView list, string text)
 	{
@@ -173,7 +163,7 @@ public class MultiViewTests : IDisposable
 		ViewMenu(ex, v[1], "Undock form");
 		Raise(Caption(v[0]), "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, Caption(v[0]).Width - 9, 9, 0));
 		// a view of another renderer mode, from the explorer's renderer bar
-		All(ex).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownButton>())
+		MainWindowTest.All(ex).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownButton>())
 			.SelectMany(d => d.DropDownItems.Cast<ToolStripItem>()).First(i => i.Name == "Vertical").PerformClick();
 		Application.DoEvents();
 		Assert.Equal(new[] { "Details", "Vertical view [Vertical]" }, Views(ex).Select(f => f.Text));
@@ -203,15 +193,15 @@ public class MultiViewTests : IDisposable
 		Select(List(list), "Writers");
 		Raise(List(list), "OnDoubleClick", EventArgs.Empty);
 		Select(List(list), "Ada Lovelace");
-		ToolStripItem[] buttons = All(ex).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).ToArray();
+		ToolStripItem[] buttons = MainWindowTest.All(ex).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).ToArray();
 		buttons.Single(b => b.Name == "btnCopy").PerformClick();
 		buttons.Single(b => b.Name == "btnPaste").PerformClick();
 		Assert.Equal(3, Node("2,AUTHORS").SelectNodes("AUTHOR").Count);
 
-		int lists = All(ex).OfType<ExListView>().Count(), items = buttons.Length;
+		int lists = MainWindowTest.All(ex).OfType<ExListView>().Count(), items = buttons.Length;
 		main.RefreshAll();
 		Application.DoEvents();
-		Assert.Equal(lists, All(ex).OfType<ExListView>().Count());
-		Assert.Equal(items, All(ex).OfType<ToolStrip>().Sum(t => t.Items.Count));
+		Assert.Equal(lists, MainWindowTest.All(ex).OfType<ExListView>().Count());
+		Assert.Equal(items, MainWindowTest.All(ex).OfType<ToolStrip>().Sum(t => t.Items.Count));
 	}
 }

@@ -89,7 +89,7 @@ public class SettingsTests : MainWindowTest
 		Func<XmlNodeList> sources = () => { var x = new XmlDocument(); x.Load(Path.Combine(dir, "Example.xws")); return x.DocumentElement.SelectNodes("*[local-name()='DATASOURCE']"); };
 
 		// the folder typed in, no baseline chosen
-		TestHelp.WhenShown("QueryBox", f => { BaselineTests.All(f).OfType<TextBox>().First().Text = more; BaselineTests.Click(f, "btnOK"); });
+		TestHelp.WhenShown("QueryBox", f => { All(f).OfType<TextBox>().First().Text = more; BaselineTests.Click(f, "btnOK"); });
 		TestHelp.WhenShown("DialogForm", f => BaselineTests.Click(f, "Cancel"));
 		menu["menDataSourcesItem"].PerformClick();
 		Assert.Equal(new[] { "AUTHORSDB", "BOOKSDB", "BOOKSDB" }, Buttons);

@@ -31,16 +31,6 @@ public class WorkspaceEditorTests : MainWindowTest
 		File.Delete(Path.Combine(UserProfile.ProfilesPath, "Kitchen.profile"));
 	}
 
-	static IEnumerable<Control> All(Control c)
-	{
-		foreach (Control x in c.Controls)
-		{
-			yield return x;
-			foreach (Control y in All(x))
-				yield return y;
-		}
-	}
-
 	static void Press(Form f, string text)
 	{
 		All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
