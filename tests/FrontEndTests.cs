@@ -230,6 +230,8 @@ public class FrontEndTests : MainWindowTest
 	public void UndoAndRedo_FromTheEditMenuTheButtonsAndTheirLists()
 	{
 		Start(dir);
+		// nothing to undo nor redo yet: the menu's entries are off, as the buttons are
+		Assert.False(Menu("undoToolStripMenuItem").Enabled || Menu("redoToolStripMenuItem").Enabled);
 		XmlNode book = Manager.GetNodeById("3,BOOKS");
 		foreach (string name in new[] { "First", "Second" })
 		{
@@ -253,6 +255,18 @@ public class FrontEndTests : MainWindowTest
 		Assert.Equal(2, redo.Items.Count);
 		Menu("redoToolStripMenuItem").PerformClick();
 		Assert.Equal("First", book.Attributes["NAME"].Value);
+
+		// a new operation drops what was left to redo, from the list and the menu too
+		Manager.StartUserOperation("Rename to Third");
+		book.Attributes["NAME"].Value = "Third";
+		Manager.EndUserOperation();
+		Assert.Empty(redo.Items);
+		Assert.False(Menu("redoToolStripMenuItem").Enabled);
+		// a workspace opened anew has nothing to undo
+		OpenFolder(dir);
+		Menu("menSwitchWrkSpc").PerformClick();
+		Assert.Empty(undo.Items);
+		Assert.False(Menu("undoToolStripMenuItem").Enabled);
 	}
 
 	[Fact]

@@ -1689,8 +1689,9 @@ namespace DataFrontEnd
 		private void UndoRedoButtonUpdate(UserOperation undo_op, UserOperation redo_op)
         {
             // New operation names go to the top of each list, which matches the count-from-top
-            // rule of lstUndo_Click and lstRedo_Click. This method only enables the menu items,
-            // and the buttons copy their state.
+            // rule of lstUndo_Click and lstRedo_Click. A null operation means the manager holds
+            // none of that kind (a new operation drops the redos, a loaded project both), so the
+            // list is emptied and the menu item disabled; the buttons copy the menu items' state.
             if (undo_op != null)
             {
                 String undo_text = undo_op.Name;
@@ -1698,12 +1699,22 @@ namespace DataFrontEnd
                 undoToolStripMenuItem.ToolTipText = undo_text;
                 lstUndo.Items.Insert(0, undo_text);
             }
+            else
+            {
+                undoToolStripMenuItem.Enabled = false;
+                lstUndo.Items.Clear();
+            }
             if (redo_op != null)
             {
                 String redo_text = redo_op.Name;
                 redoToolStripMenuItem.Enabled = true;
                 redoToolStripMenuItem.ToolTipText = redo_text;
                 lstRedo.Items.Insert(0, redo_text);
+            }
+            else
+            {
+                redoToolStripMenuItem.Enabled = false;
+                lstRedo.Items.Clear();
             }
 
             btnUndo.Enabled = undoToolStripMenuItem.Enabled;
