@@ -129,6 +129,25 @@ public class FrontEndTests : MainWindowTest
 	}
 
 	[Fact]
+	public void Start_WithNoWorkspaceYet_TheManagerLogsToTheSystemLogbook()
+	{
+		// as on a first run: no argument, no recent workspace, no system logbook yet
+		LogManager.LogBook kept = WorkspaceDef.SystemLogbook;
+		WorkspaceDef.SystemLogbook = null;
+		Startup.RecentWorkspaces.Clear();
+		try
+		{
+			Start();
+			Assert.NotNull(Manager.SystemLogBook);
+		}
+		finally
+		{
+			WorkspaceDef.SystemLogbook.Dispose();
+			WorkspaceDef.SystemLogbook = kept;
+		}
+	}
+
+	[Fact]
 	public void OpenSwitchAndReopenRecentWorkspaces()
 	{
 		string d2 = Second();

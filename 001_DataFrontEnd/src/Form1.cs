@@ -170,6 +170,14 @@ namespace DataFrontEnd
 
                this.btnRedo.DropDownItems.Add(lstRedoHost);
 
+                // Initialize things from the workspace definition file
+                if ( WrkSpc == null )
+                {
+                    // When no definition is passed, a WorkspaceDef is built from the application
+                    // startup path; it creates the system logbook the manager below logs to.
+                    WrkSpc = new WorkspaceDef(Application.StartupPath);
+                }
+
                 // Initialize Datamanager
                 Manager = new GeneralManager(this, WorkspaceDef.SystemLogbook);
 
@@ -177,14 +185,6 @@ namespace DataFrontEnd
                 LogbookWriter ResultsLogger = new LogbookWriter();
                 ResultsLogger.Author = "MADCAT";
                 Log = ResultsLogger;
-
-                // Initialize things from the workspace definition file
-                if ( WrkSpc == null )
-                {
-                    // When no definition is passed, a WorkspaceDef is built from the application
-                    // startup path.
-                    WrkSpc = new WorkspaceDef(Application.StartupPath);
-                }
 
                 // The process progress and status handlers are attached only when StartWorkspace
                 // reports success. The undo and source-change handlers below are attached either
