@@ -323,6 +323,13 @@ public class BaselineTests : IDisposable
 		Assert.Equal("POETRY|NOVEL", values("4,BOOKS", "Genre"));
 		// an attribute the older baseline did not have yet
 		Assert.Equal("1843-09-01|", values("3,BOOKS", "Published"));
+
+		// as a view of the multi-view explorer of AUTHORS, from its renderer bar
+		DBExplorer authors = Explorer("AUTHORSDB");
+		MainWindowTest.All(authors).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownItem>()).First(b => b.Text == "Baseline view").DropDownItems[0].PerformClick();
+		Application.DoEvents();
+		RendererContainerForm added = MainWindowTest.All(authors).OfType<RendererContainerForm>().Single(f => f.Renderer is BaselineRenderer);
+		Assert.Equal(new[] { "Attributes/Items", "Second", "First" }, MainWindowTest.All(added).OfType<ExListView>().First().Columns.Cast<ColumnHeader>().Select(c => c.Text));
 	}
 
 	[Fact]
