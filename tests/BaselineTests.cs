@@ -296,6 +296,8 @@ public class BaselineTests : IDisposable
 		ExListView authors = Into(Explorer("AUTHORSDB"), "Writers");
 		Assert.Equal("AUTHOR<CURRENT>", Row(authors, "John Roe").ImageKey);
 		Assert.Equal("AUTHOR<BL>", Row(authors, "Jane Doe").ImageKey);
+		// each key has its marked icon among the list's images
+		Assert.All(new[] { "John Roe", "Jane Doe" }, n => Assert.True(Row(authors, n).ImageList.Images.ContainsKey(Row(authors, n).ImageKey)));
 		var since = (ToolStripMenuItem)Menu("menShowBLEvol");
 		since.ShowDropDown();
 		since.DropDownItems.Cast<ToolStripItem>().First(x => x.Text == "The Big Bang").PerformClick();
