@@ -94,10 +94,13 @@ public class WindowsTests : MainWindowTest
 		Assert.Equal("disk full", lst.Items[0].SubItems[1].Text);
 		Assert.Equal("ERR", lst.Items[0].ImageKey);
 
+		// a new logbook filled with the messages already logged (those of the earlier tests too)
+		LogBook.Add(new LogMessage(ErrorLevel.Warning, "low memory") { LoggedBy = who });
 		WhenShown(d =>
 		{
 			Find<TextBox>(d, "fldName").Text = "warnings";
 			Find<CheckBox>(d, "chkError").Checked = false;
+			Find<CheckBox>(d, "chkFillWithMess").Checked = true;
 			ComboBox loggers = Find<ComboBox>(d, "cmbLogger");
 			loggers.SelectedIndex = loggers.Items.IndexOf(who);
 			Click(d, "btnCreate");
@@ -106,11 +109,13 @@ public class WindowsTests : MainWindowTest
 		Assert.Equal("warnings", ((LogBook)Get<UserProfile>("Profile").Logbooks[1]).Name);
 		TabPage page = Find<TabControl>(b, "tabLogbooks").SelectedTab;
 		Assert.Equal("warnings", page.Text);
-		LogBook.Add(new LogMessage(ErrorLevel.Warning, "low memory") { LoggedBy = who });
-		LogBook.Add(new LogMessage(ErrorLevel.Error, "again") { LoggedBy = who });
 		ListView warnings = (ListView)page.Controls[0];
-		Pump(() => warnings.VirtualListSize == 1 && lst.VirtualListSize == 2);
-		Assert.Equal("low memory", warnings.Items[0].SubItems[1].Text);
+		int n = warnings.VirtualListSize;
+		Assert.Equal("low memory", warnings.Items[n - 1].SubItems[1].Text);
+		LogBook.Add(new LogMessage(ErrorLevel.Warning, "low disk") { LoggedBy = who });
+		LogBook.Add(new LogMessage(ErrorLevel.Error, "again") { LoggedBy = who });
+		Pump(() => warnings.VirtualListSize == n + 1 && lst.VirtualListSize == 2);
+		Assert.Equal("low disk", warnings.Items[n].SubItems[1].Text);
 	}
 
 	[Fact]

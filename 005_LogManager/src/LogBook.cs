@@ -452,14 +452,14 @@ namespace LogManager
 			lst.Columns.Add( "Item concerned", 200 );
 			lst.Columns.Add( "Help", 400 );
 			
+			lst.RetrieveVirtualItem += new RetrieveVirtualItemEventHandler(this.ListViewItemProvider);
+			lst.CacheVirtualItems += new CacheVirtualItemsEventHandler(this.ListViewCacheProvider);
+			lst.SearchForVirtualItem += new SearchForVirtualItemEventHandler(this.ListViewSearchHandler);
+			
 			if( this.CapturedMessages != null )
 				lst.VirtualListSize = this.CapturedMessages.Count;
 			else
 				lst.VirtualListSize = 0;
-			
-			lst.RetrieveVirtualItem += new RetrieveVirtualItemEventHandler(this.ListViewItemProvider);
-			lst.CacheVirtualItems += new CacheVirtualItemsEventHandler(this.ListViewCacheProvider);
-			lst.SearchForVirtualItem += new SearchForVirtualItemEventHandler(this.ListViewSearchHandler);
 		}
 		
 		public void ReleaseFromListView()
