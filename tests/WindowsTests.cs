@@ -266,7 +266,7 @@ public class WindowsTests : MainWindowTest
 		// as the explorer's search with one item selected, and its "where used" query
 		var under = new SearchForm(Node("2,PRJ"));
 		under.Show(main);
-		Find<TextBox>(under, "fldQuery").Text = ".//TASK[@STATE='done']";
+		Find<TextBox>(under, "fldQuery").Text = ".//*[@STATE='done']";
 		Click(under, "btnSearch");
 		Assert.Equal("Compile", Find<ListView>(under, "lstResults").Items.Cast<ListViewItem>().Single().Text);
 		var used = new SearchForm("//*[@NAME='Build']");
