@@ -111,6 +111,22 @@ public class FrontEndTests : MainWindowTest
 		Assert.Equal(Xws(dir), Startup.RecentWorkspaces[0]);
 	}
 
+	// the FOLDER and ITEM field types come from the Types folder of the workspace started
+	[Fact]
+	public void Start_LoadsTheFolderAndItemFieldTypesOfTheWorkspace()
+	{
+		// those an earlier test loaded are forgotten
+		typeof(Parameters.ParametersManager).GetField("ExternalTypes", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Start(dir);
+		DataManager books = (DataManager)Manager.GetModel("BOOKS");
+		Parameters.IParameter place = Parameters.ParametersManager.BuildParameter(books.GetAttributeDef("BOOK", "PLACE"));
+		Parameters.IParameter writer = Parameters.ParametersManager.BuildParameter(books.GetAttributeDef("BOOK", "WRITER"));
+		place.RestoreValueFromItem(Manager.GetNodeById("3,BOOKS"));
+		writer.RestoreValueFromItem(Manager.GetNodeById("3,BOOKS"));
+		Assert.Equal(@"\\Books\Shelf", place.FormControl.Controls[0].Text);
+		Assert.Equal(@"\\Authors\Writers\Ada Lovelace", writer.FormControl.Controls.OfType<ListView>().Single().Items[0].Text);
+	}
+
 	[Fact]
 	public void Start_WithoutArgumentReopensTheLastWorkspace_AndAnXwsArgumentOpensIt()
 	{
