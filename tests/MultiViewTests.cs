@@ -137,6 +137,20 @@ public class MultiViewTests : IDisposable
 	}
 
 	[Fact]
+	public void ShowItem_OpensTheExplorerOnTheItemsFolder_WithTheViewsOfTheSource()
+	{
+		// as the search form's double click or an ITEM field's open button, no layout saved yet
+		main.ShowItem(Node("3,AUTHORS"));
+		Application.DoEvents();
+		DBExplorerMV ex = main.MdiChildren.OfType<DBExplorerMV>().Single();
+		layoutFile = ((DockStateSerializer)typeof(DBExplorerMV).GetField("serializer", Any).GetValue(ex)).SavePath;
+		RendererContainerForm[] v = Views(ex);
+		Assert.Equal(new[] { "Authors", "Details" }, v.Select(f => f.Text));
+		Assert.All(v, f => Assert.Same(Node("2,AUTHORS"), f.Renderer.ParentItem));
+		Assert.Equal(new[] { "Ada Lovelace", "Jane Doe", "Living authors" }, List(v[0]).Items.Cast<ListViewItem>().Select(i => i.Text));
+	}
+
+	[Fact]
 	public void RightClickOnAView_UndocksAndDocksIt_AndItsCloseBoxClosesIt()
 	{
 		DBExplorerMV ex = Open();

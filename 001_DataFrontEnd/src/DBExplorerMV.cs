@@ -365,6 +365,9 @@ namespace DataFrontEnd
 				raise_OnSelectionChanged(this, ea1);
 
 				MultiviewDef mv = this.Manager.GetMultiviewDefinition(myRootItem);
+				// an explorer opened on an item has no views yet: it takes those of its nearest parent that has some
+				for (XmlNode n = myRootItem.ParentNode; mv == null && DockForms.Count == 0 && n is XmlElement; n = n.ParentNode)
+					mv = this.Manager.GetMultiviewDefinition(n);
 				if (mv != null && mv.Views != null)
 				{
 					ApplyMultiview(mv);
