@@ -227,16 +227,31 @@ public class DataLayerTests : IDisposable
 	{
 		Load();
 		var doc = (DataManager)gm.GetModel("DOC");
-		XmlNode manual = Node("5,DOC"), before = manual.Clone();
+		XmlNode manual = Node("5,DOC"), before = manual.Clone(), root = manual.ParentNode;
 		manual.Attributes["NAME"].Value = "Guide";
 		doc.EditItem(manual, before);
 		XmlNode added = doc.InitItem(doc.GetModelByName("DOC"), gm.GetDatabase(manual).SourceHandler);
-		doc.AddItem(manual.ParentNode, added);
+		doc.AddItem(root, added);
 		doc.DeleteItem(Node("2,DOC"));
 		gm.SaveAll();
 		Load();
 		Assert.Equal("Guide,", Names(Node("5,DOC").ParentNode.ChildNodes));
 		Assert.Null(Node("2,DOC"));
+		// a folder, a link, a pasted and a moved item there; the model's IDs go on after a reload
+		doc = (DataManager)gm.GetModel("DOC");
+		root = Node("5,DOC").ParentNode;
+		doc.CreateFolder(root, null);
+		doc.AddLink(root, Node("9,DOC"));
+		Assert.True(gm.GetDatabase(root).SourceHandler.DataChanged);
+		var export = new XmlDocument();
+		gm.ExportItem(export, null, Node("9,DOC"));
+		gm.ImportItem(root, export.DocumentElement, false);
+		doc.MoveItem(root, Node("9,DOC"));
+		gm.SaveAll();
+		Load();
+		Assert.Equal("Guide,,New folder,Link to Draft,Draft,Draft", Names(Node("9,DOC").ParentNode.ChildNodes));
+		Assert.Equal("11,DOC", Node("9,DOC").ParentNode.ChildNodes[2].Attributes["ID"].Value);
+		Assert.Empty(gm.PerformSearch(null, "/DOCDB[@TITLE='Documents']/DOC").Cast<XmlNode>());
 	}
 
 	[Fact]

@@ -239,6 +239,7 @@ namespace DataToolBox
 
 			SetItemAttributeValue(Item,"ID",NewID.ToString()+char.ToString(',')+Name);
 			DB.Data.DocumentElement.Attributes["LASTID"].Value=NewID.ToString();
+			DB.DataChanged=true;
 			}
 
 		private static string XPathLiteral(string Value)
@@ -989,12 +990,12 @@ namespace DataToolBox
 					{
 					Parent.AppendChild(newnode);
 					}
-				if (Doc==DB.Data)
+				if (Doc==GetSource(Parent).Data)
 					// link creation by template method when in recursion
 					{
 					if (OnItemAdded!=null)
 						OnItemAdded(newnode);
-					DB.DataChanged=true;
+					GetSource(Parent).DataChanged=true;
 					}
 				}
 			return newnode;
@@ -1026,9 +1027,12 @@ namespace DataToolBox
 			{
 			XmlNode newnode=null;
 			newnode=Item.ParentNode;
+			GetSource(Item).DataChanged=true;
 			newnode=newnode.RemoveChild(Item);
 			if (OnItemDeleted!=null)
 				OnItemDeleted(newnode,newnode);
+			if (newnode.OwnerDocument!=Parent.OwnerDocument)
+				newnode=Parent.OwnerDocument.ImportNode(newnode,true);
 			newnode=Parent.AppendChild(newnode);
 			if (OnItemAdded!=null)
 				OnItemAdded(newnode);
@@ -1076,7 +1080,7 @@ namespace DataToolBox
 			}
 			else
 			{
-				newnode=DB.Data.ImportNode(Item,false);
+				newnode=GetSource(Parent).Data.ImportNode(Item,false);
 			}
 			if (newnode!=null)
 			{
@@ -1091,7 +1095,7 @@ namespace DataToolBox
 				}
 				if (OnItemAdded!=null)
 					OnItemAdded(newnode);
-				DB.DataChanged=true;
+				GetSource(newnode).DataChanged=true;
 				if (Item.HasChildNodes)
 				{
 					ienum=Item.ChildNodes.GetEnumerator();
@@ -1166,9 +1170,9 @@ namespace DataToolBox
 					}
 				if (OnItemAdded!=null)
 					OnItemAdded(newfolder);
-				if (Doc==DB.Data)
+				if (Doc==GetSource(Parent).Data)
 					{
-					DB.DataChanged=true;
+					GetSource(Parent).DataChanged=true;
 					}
 				}
 			}
