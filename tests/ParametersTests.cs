@@ -282,6 +282,24 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void DateFilterForm_EditsRangeBoundsAndInversion()
+	{
+		IFilter f = ParametersManager.GetFilter("DATETIME");
+		using (var form = (Form)f.Form)
+		{
+			form.Show();
+			Find<ComboBox>(form, "cmbMode").SelectedIndex = (int)DateFilterMode.InRange;
+			Find<DateTimePicker>(form, "dtStart").Value = new DateTime(2000, 1, 1);
+			Find<DateTimePicker>(form, "dtEnd").Value = new DateTime(2001, 1, 1);
+			Find<CheckBox>(form, "chkWithBounds").Checked = true;
+			Find<CheckBox>(form, "chkInverted").Checked = true;
+			Find<Button>(form, "btnOK").PerformClick();
+		}
+		Assert.False(f.IsMatch("2000-01-01"));
+		Assert.True(f.IsMatch("2001-06-01"));
+	}
+
+	[Fact]
 	public void EnumFilterForm_EditsModeAndChecks()
 	{
 		var f = (EnumFilter)ParametersManager.GetFilter("ENUM");
