@@ -325,6 +325,7 @@ public class DataLayerTests : IDisposable
 		// the edit of Build is cancelled: its value comes back and the evolution goes
 		Assert.True(bl.CancelEvolution(bl.GetItemEvolutions(build)[1].FirstChild));
 		Assert.Equal("open", build.Attributes["STATE"].Value);
+		Assert.True(gm.GetDatabase(build).SourceHandler.DataChanged);
 		Assert.Equal("CREATION,DELETION", string.Join(",", bl.GetItemEvolutions(build).Cast<XmlNode>().Select(n => n.Name)));
 
 		TestHelp.WhenShown("BaselineProp", f =>
