@@ -296,6 +296,8 @@ public class BaselineTests : IDisposable
 		ExListView authors = Into(Explorer("AUTHORSDB"), "Writers");
 		Assert.Equal("AUTHOR<CURRENT>", Row(authors, "John Roe").ImageKey);
 		Assert.Equal("AUTHOR<BL>", Row(authors, "Jane Doe").ImageKey);
+		// each key has its marked icon among the list's images
+		Assert.All(new[] { "John Roe", "Jane Doe" }, n => Assert.True(Row(authors, n).ImageList.Images.ContainsKey(Row(authors, n).ImageKey)));
 		var since = (ToolStripMenuItem)Menu("menShowBLEvol");
 		since.ShowDropDown();
 		since.DropDownItems.Cast<ToolStripItem>().First(x => x.Text == "The Big Bang").PerformClick();
@@ -323,6 +325,13 @@ public class BaselineTests : IDisposable
 		Assert.Equal("POETRY|NOVEL", values("4,BOOKS", "Genre"));
 		// an attribute the older baseline did not have yet
 		Assert.Equal("1843-09-01|", values("3,BOOKS", "Published"));
+
+		// as a view of the multi-view explorer of AUTHORS, from its renderer bar
+		DBExplorer authors = Explorer("AUTHORSDB");
+		MainWindowTest.All(authors).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownItem>()).First(b => b.Text == "Baseline view").DropDownItems[0].PerformClick();
+		Application.DoEvents();
+		RendererContainerForm added = MainWindowTest.All(authors).OfType<RendererContainerForm>().Single(f => f.Renderer is BaselineRenderer);
+		Assert.Equal(new[] { "Attributes/Items", "Second", "First" }, MainWindowTest.All(added).OfType<ExListView>().First().Columns.Cast<ColumnHeader>().Select(c => c.Text));
 	}
 
 	[Fact]
