@@ -122,12 +122,16 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("Manual", gm.ResolveDataLink(link).Attributes["NAME"].Value);
 		Assert.Equal("Test,New folder,,Link to Manual", Names(build.ChildNodes));
 
+		// undo and redo after a save are saved again
+		gm.SaveAll();
 		gm.Undo();
 		gm.Undo();
 		Assert.Equal("open", task.Attributes["STATE"].Value);
 		Assert.Equal("Compile", Node("4,PRJ").Attributes["NAME"].Value);
 		gm.Undo();
 		Assert.Null(link.ParentNode);
+		gm.SaveAll();
+		Assert.DoesNotContain("Link to Manual", File.ReadAllText(Path.Combine(dir, "Project/PRJDB.XML")));
 		gm.Redo();
 		gm.Redo();
 		Assert.Equal("done", task.Attributes["STATE"].Value);

@@ -1115,6 +1115,17 @@ namespace DataToolBox
 		    this.CurrentOperation = null;
 		  }
 		}
+		// the sources an undone or redone operation touched hold changes to save
+		private void MarkChanged (UserOperation op)
+		{
+		  foreach (DataManager dm in this.DataManagers) {
+		    foreach (DataSource ds in dm.Databases) {
+		      if (op.Touches(ds.Data)) {
+		        ds.DataChanged = true;
+		      }
+		    }
+		  }
+		}
 		public void Undo ()
 		{
 		  UserOperation op = null;
@@ -1124,6 +1135,7 @@ namespace DataToolBox
 		  }
 		  if ((op != null)) {
 		    op.Undo();
+		    this.MarkChanged(op);
 		    undone = op;
 		    this.RedoStack.Push(op);
 		  }
@@ -1148,6 +1160,7 @@ namespace DataToolBox
 		  }
 		  if ((op != null)) {
 		    op.Redo();
+		    this.MarkChanged(op);
 		    redone = op;
 		    this.UndoStack.Push(redone);
 		  }

@@ -148,6 +148,17 @@ namespace DataToolBox {
       }
     }
 
+    public bool Touches(XmlDocument Data) {
+      if (Transactions != null) {
+        foreach (XmlNodeChangedEventArgs Transaction in Transactions) {
+          if (Transaction.Node.OwnerDocument == Data) {
+            return true;
+          }
+        }
+      }
+      return false;
+    }
+
     public void AddTransaction(XmlNodeChangedEventArgs t) {
 
       XmlNodeChangedEventArgs[]
