@@ -20,9 +20,9 @@ public class ActionsTests : MainWindowTest
 {
 	public ActionsTests() : base(Path.Combine(Bin, "Example"), "Example.xws")
 	{
-		// WRITE runs its script; WAIT too, in the background and cancelable; OK and NO only end well or not
+		// WRITE runs its script, never beside a WAIT; WAIT too, in the background and cancelable; OK and NO only end well or not
 		Tool("sh", "/bin/sh",
-			"<ACTION NAME='WRITE' DESC='Write' GROUP='Files/Scripts' OPTIONS='BACKGROUND=NO,SHOWDETAILS=NO'>" + Args + "</ACTION>" +
+			"<ACTION NAME='WRITE' DESC='Write' GROUP='Files/Scripts' OPTIONS='BACKGROUND=NO,SHOWDETAILS=NO' INCOMPATIBILITIES='WAIT(*)'>" + Args + "</ACTION>" +
 			"<ACTION NAME='WAIT' DESC='Wait' OPTIONS='CANCELABLE=YES,SHOWDETAILS=NO'>" + Args + "</ACTION>");
 		Tool("ok", "/bin/true", "<ACTION NAME='OK' DESC='Ok' OPTIONS='TRIGGER=YES,BACKGROUND=NO,SHOWDETAILS=NO'/>");
 		Tool("no", "/bin/false", "<ACTION NAME='NO' DESC='No' OPTIONS='TRIGGER=YES,BACKGROUND=NO,SHOWDETAILS=NO'/>");
@@ -182,14 +182,19 @@ public class ActionsTests : MainWindowTest
 		btn.PerformClick();
 		ActionProcess third = Last;
 		Assert.Same(second, third.PreviousProcess);
+		// an action incompatible with WAIT waits too
+		Wizard("exit 0");
+		((ToolStrip)Get<Hashtable>("ToolStrips")["Files/Scripts"]).Items["WRITE"].PerformClick();
+		ActionProcess write = Last;
+		Assert.Same(third, write.PreviousProcess);
 
 		// the Actions list: a waiting process is removed from the queue, a running one shows its details
 		Get<ToolStripMenuItem>("menActionsList").PerformClick();
 		Form list = main.OwnedForms.Single(f => f.Name == "_PROCESSLIST_");
 		Assert.Contains(All(list).OfType<Label>(), l => l.Text.StartsWith("Waiting for action \"Wait\" started at"));
 		All(list).OfType<Button>().Last(b => b.Text == "Remove").PerformClick();
-		Assert.DoesNotContain(third, ActionProcess.Processes.Cast<ActionProcess>());
-		Assert.Empty(second.NextProcesses);
+		Assert.DoesNotContain(write, ActionProcess.Processes.Cast<ActionProcess>());
+		Assert.Empty(third.NextProcesses);
 		All(list).OfType<Button>().Last(b => b.Text == "Details...").PerformClick();
 		Form detail = first.myForm;
 		Assert.True(detail.Visible);

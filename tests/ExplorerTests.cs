@@ -368,6 +368,14 @@ public class ExplorerTests : MainWindowTest
 		Answer("ItemProperties", DialogResult.Cancel);
 		exp.RendererContextMenu.Items.Cast<ToolStripItem>().First(i => i.Text == "Edit selected item").PerformClick();
 		Pump();
+		// the tool's action runs on the selection, its wizard answered
+		Answer("ActionWizard", DialogResult.OK);
+		exp.RendererContextMenu.Items.Cast<ToolStripItem>().First(i => i.Text == "Show the name").PerformClick();
+		ActionProcess p = (ActionProcess)ActionProcess.Processes[ActionProcess.Processes.Count - 1];
+		for (int i = 0; i < 50 && p.Status != ExecutionStatus.Completed; i++)
+			Pump();
+		Assert.Equal("Show the name \"A quiet town\"", p.ProcessTitle);
+		Assert.Equal(ExecutionStatus.Completed, p.Status);
 	}
 
 	[Fact]
