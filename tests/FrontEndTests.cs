@@ -111,6 +111,22 @@ public class FrontEndTests : MainWindowTest
 		Assert.Equal(Xws(dir), Startup.RecentWorkspaces[0]);
 	}
 
+	// the FOLDER and ITEM field types come from the Types folder of the workspace started
+	[Fact]
+	public void Start_LoadsTheFolderAndItemFieldTypesOfTheWorkspace()
+	{
+		// those an earlier test loaded are forgotten
+		typeof(Parameters.ParametersManager).GetField("ExternalTypes", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Start(dir);
+		DataManager books = (DataManager)Manager.GetModel("BOOKS");
+		Parameters.IParameter place = Parameters.ParametersManager.BuildParameter(books.GetAttributeDef("BOOK", "PLACE"));
+		Parameters.IParameter writer = Parameters.ParametersManager.BuildParameter(books.GetAttributeDef("BOOK", "WRITER"));
+		place.RestoreValueFromItem(Manager.GetNodeById("3,BOOKS"));
+		writer.RestoreValueFromItem(Manager.GetNodeById("3,BOOKS"));
+		Assert.Equal(@"\\Books\Shelf", place.FormControl.Controls[0].Text);
+		Assert.Equal(@"\\Authors\Writers\Ada Lovelace", writer.FormControl.Controls.OfType<ListView>().Single().Items[0].Text);
+	}
+
 	[Fact]
 	public void Start_WithoutArgumentReopensTheLastWorkspace_AndAnXwsArgumentOpensIt()
 	{
@@ -125,6 +141,25 @@ public class FrontEndTests : MainWindowTest
 		{
 			main.Close();
 			Directory.Delete(d2, true);
+		}
+	}
+
+	[Fact]
+	public void Start_WithNoWorkspaceYet_TheManagerLogsToTheSystemLogbook()
+	{
+		// as on a first run: no argument, no recent workspace, no system logbook yet
+		LogManager.LogBook kept = WorkspaceDef.SystemLogbook;
+		WorkspaceDef.SystemLogbook = null;
+		Startup.RecentWorkspaces.Clear();
+		try
+		{
+			Start();
+			Assert.NotNull(Manager.SystemLogBook);
+		}
+		finally
+		{
+			WorkspaceDef.SystemLogbook.Dispose();
+			WorkspaceDef.SystemLogbook = kept;
 		}
 	}
 
@@ -230,6 +265,8 @@ public class FrontEndTests : MainWindowTest
 	public void UndoAndRedo_FromTheEditMenuTheButtonsAndTheirLists()
 	{
 		Start(dir);
+		// nothing to undo nor redo yet: the menu's entries are off, as the buttons are
+		Assert.False(Menu("undoToolStripMenuItem").Enabled || Menu("redoToolStripMenuItem").Enabled);
 		XmlNode book = Manager.GetNodeById("3,BOOKS");
 		foreach (string name in new[] { "First", "Second" })
 		{
@@ -253,6 +290,18 @@ public class FrontEndTests : MainWindowTest
 		Assert.Equal(2, redo.Items.Count);
 		Menu("redoToolStripMenuItem").PerformClick();
 		Assert.Equal("First", book.Attributes["NAME"].Value);
+
+		// a new operation drops what was left to redo, from the list and the menu too
+		Manager.StartUserOperation("Rename to Third");
+		book.Attributes["NAME"].Value = "Third";
+		Manager.EndUserOperation();
+		Assert.Empty(redo.Items);
+		Assert.False(Menu("redoToolStripMenuItem").Enabled);
+		// a workspace opened anew has nothing to undo
+		OpenFolder(dir);
+		Menu("menSwitchWrkSpc").PerformClick();
+		Assert.Empty(undo.Items);
+		Assert.False(Menu("undoToolStripMenuItem").Enabled);
 	}
 
 	[Fact]
