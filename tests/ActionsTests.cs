@@ -169,7 +169,8 @@ public class ActionsTests : MainWindowTest
 		Start();
 		Select("3,BOOKS");
 		ToolStripItem btn = ((ToolStrip)Get<Hashtable>("ToolStrips")["sh"]).Items["WAIT"];
-		Wizard("sleep 10");
+		string pid = Path.Combine(dir, "pid");
+		Wizard("echo $$ > " + pid + "; exec sleep 10");
 		btn.PerformClick();
 		ActionProcess first = Last;
 		WaitFor(() => first.Status == ExecutionStatus.Running);
@@ -200,6 +201,8 @@ public class ActionsTests : MainWindowTest
 		Assert.True(detail.Visible);
 		All(detail).OfType<Button>().Single(b => b.Text == "Stop").PerformClick();
 		Assert.Equal(ExecutionStatus.Cancelled, first.Status);
+		// its program is ended too
+		WaitFor(() => !Directory.Exists("/proc/" + File.ReadAllText(pid).Trim()));
 		WaitFor(() => second.Status == ExecutionStatus.Completed);
 	}
 

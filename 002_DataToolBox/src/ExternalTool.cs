@@ -78,6 +78,8 @@ namespace DataToolBox {
       }
       Context.Log.WriteInfo("Running " + ToolPath + " " + Line);
       P = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ToolPath, Line) { UseShellExecute = false });
+      // a stopped action ends its program
+      Context.BeforeCancel = delegate { if (!P.HasExited) P.Kill(); };
       P.WaitForExit();
       Context.Log.WriteInfo("Exit code is " + P.ExitCode.ToString());
       return (P.ExitCode == 0) ? ExecutionResult.Successfull : ExecutionResult.Failed;
