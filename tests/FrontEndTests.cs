@@ -86,13 +86,15 @@ public class FrontEndTests : MainWindowTest
 	}
 
 	// answers the folder browser with a folder
-	static void OpenFolder(string folder)
+	static void OpenFolder(string folder, Action<Form> then = null)
 	{
 		WhenShown(f =>
 		{
 			Control tree = All(f).First(c => c.GetType().Name == "FolderBrowserTreeView");
 			((FolderBrowserDialog)tree.GetType().GetField("parentDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tree)).SelectedPath = folder;
 			Press(f, "OK");
+			if (then != null)
+				WhenShown(then);
 		});
 	}
 
@@ -221,7 +223,7 @@ public class FrontEndTests : MainWindowTest
 	}
 
 	[Fact]
-	public void Save_WritesChangedData_AndQuittingAsksToSaveThenToStopProcesses()
+	public void Save_WritesChangedData_AndQuittingOrSwitchingAsksToSave_QuittingThenToStopProcesses()
 	{
 		Start(dir);
 		XmlNode book = Manager.GetNodeById("3,BOOKS");
@@ -240,6 +242,10 @@ public class FrontEndTests : MainWindowTest
 		WhenShown(f => Press(f, "Cancel"));
 		main.Close();
 		Assert.False(main.IsDisposed);
+		// so does switching workspace: Cancel keeps the changed data
+		OpenFolder(dir, f => Press(f, "Cancel"));
+		Menu("menSwitchWrkSpc").PerformClick();
+		Assert.Same(book, Manager.GetNodeById("3,BOOKS"));
 
 		// a running process: Cancel keeps the window, OK lets it close after saving nothing
 		ActionProcess running = (ActionProcess)FormatterServices.GetUninitializedObject(typeof(ActionProcess));
@@ -297,8 +303,8 @@ public class FrontEndTests : MainWindowTest
 		Manager.EndUserOperation();
 		Assert.Empty(redo.Items);
 		Assert.False(Menu("redoToolStripMenuItem").Enabled);
-		// a workspace opened anew has nothing to undo
-		OpenFolder(dir);
+		// a workspace opened anew (its changes left unsaved) has nothing to undo
+		OpenFolder(dir, f => Press(f, "No"));
 		Menu("menSwitchWrkSpc").PerformClick();
 		Assert.Empty(undo.Items);
 		Assert.False(Menu("undoToolStripMenuItem").Enabled);

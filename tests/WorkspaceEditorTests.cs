@@ -57,6 +57,8 @@ public class WorkspaceEditorTests : MainWindowTest
 		Assert.Equal(ExecutionStatus.Completed, ActionProcess.Processes.Cast<ActionProcess>().Last().Status);
 		Assert.Equal(dest, kitchen.Attributes["LASTGENERATION"].Value);
 
+		// the editor's changed data are left unsaved
+		WhenShown(f => Press(f, "No"));
 		main.RunWorkspace(dest);
 		Assert.Equal("Kitchen", main.Text);
 		DataManager recipes = (DataManager)Manager.GetModel("RECIPES");

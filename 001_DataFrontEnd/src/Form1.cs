@@ -259,11 +259,12 @@ namespace DataFrontEnd
         /// <summary>
         /// Ends the open workspace, then loads WrkSpc: its models, tools, renderers, reports and
         /// data sources, its baseline, the action strips and menus, and a button per data source.
-        /// Returns false, leaving the open workspace as it is, when WrkSpc is not a valid definition.
+        /// Returns false, leaving the open workspace as it is, when WrkSpc is not a valid definition
+        /// or the user cancels the question to save its changed data.
         /// </summary>
         public bool StartWorkspace(WorkspaceDef WrkSpc)
         {
-            if ( WrkSpc == null || !WrkSpc.IsValid ) {
+            if ( WrkSpc == null || !WrkSpc.IsValid || SaveBeforeExit() ) {
                 return false;
             }
             this.EndWorkspace();
