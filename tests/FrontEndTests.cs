@@ -157,6 +157,8 @@ public class FrontEndTests : MainWindowTest
 		{
 			Start();
 			Assert.NotNull(Manager.SystemLogBook);
+			// no workspace, no baseline: the Baselines menu, whose entries work on one, is hidden
+			Assert.False(Menu("menBaselines").Available);
 		}
 		finally
 		{

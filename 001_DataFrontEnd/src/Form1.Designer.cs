@@ -218,6 +218,7 @@ namespace DataFrontEnd
             this.menEditBL});
             this.menBaselines.Size = new System.Drawing.Size(67, 20);
             this.menBaselines.Text = "Baselines";
+            this.menBaselines.Visible = false;
             // 
             // menStartBL
             // 
