@@ -470,4 +470,42 @@ public class ExplorerTests : MainWindowTest
 		Go("//SHELF");
 		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);
 	}
+
+	// edits a book: its Author field's Browse, the recent choices the dialog shows, act on it
+	string[] EditAuthor(string book, Action<Form> act)
+	{
+		string[] recent = null;
+		Select(book);
+		WhenShownOf("ItemProperties", p =>
+		{
+			WhenShownOf("ItemSelectDialog", d =>
+			{
+				recent = All<ListBox>(d).Single().Items.Cast<string>().ToArray();
+				act(d);
+			});
+			All<ListView>(p).Single().Parent.Controls.OfType<System.Windows.Forms.Button>().First().PerformClick();
+			p.DialogResult = DialogResult.Cancel;
+		});
+		Button("btnEditItem").PerformClick();
+		Pump();
+		return recent;
+	}
+
+	[Fact]
+	public void TheAuthorFieldsRecentChoices_AreKeptFromOneEditToTheNext_AndToTheNextRun()
+	{
+		Open();
+		Go("//SHELF");
+		Assert.Empty(EditAuthor("Notes on the engine", d =>
+		{
+			TreeView tree = All<TreeView>(d).Single();
+			tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[1];
+			All<System.Windows.Forms.Button>(d).Single(b => b.Name == "btnOK").PerformClick();
+		}));
+		Assert.Equal(new[] { @"\\Authors\Writers\Jane Doe" }, EditAuthor("A quiet town", d => d.DialogResult = DialogResult.Cancel));
+		main.Close();
+		Open();
+		Go("//SHELF");
+		Assert.Equal(new[] { @"\\Authors\Writers\Jane Doe" }, EditAuthor("A quiet town", d => d.DialogResult = DialogResult.Cancel));
+	}
 }

@@ -36,9 +36,21 @@ namespace DataToolBox
         private static ArrayList ItemParameters(XmlNode Item, GeneralManager GMan)
         {
             ArrayList parms = new ArrayList(ParametersManager.BuildAllParameters(GMan.GetItemSource(Item).GetModelNode(Item)) ?? new IParameter[0]);
+            Hashtable settings = GMan.Container.UserProfileForAttributes;
 
             foreach (IParameter p in parms)
+            {
+                //Restore UserSettings, as the item editor does
+                if (settings != null)
+                {
+                    string path = DataManager.GetFullPath(p.XmlDefinition);
+                    if (settings.ContainsKey(path) && settings[path] != null)
+                        p.UserSettings = settings[path];
+                    else
+                        settings[path] = p.UserSettings;
+                }
                 p.RestoreValueFromItem(Item);
+            }
             return parms;
         }
 
