@@ -119,6 +119,37 @@ public class LogManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void AttachToFile_Xml_FilledWithEarlierMessages_StaysWellFormed_WhenAttachedAgain()
+	{
+		string file = Path.Combine(dir, "log1.txt");
+		LogBook.Add(Message(ErrorLevel.Info, "earlier"));
+		using (LogBook b = Book(ErrorLevel.Info))
+		{
+			// as the new logbook dialog with "Initialize with previous messages", then its edit
+			b.Activate();
+			b.AttachToFile(file);
+			b.Reset();
+			b.GetAllMessages(0);
+			b.DetachFromFile();
+			b.AttachToFile(file);
+			LogBook.Add(Message(ErrorLevel.Info, "edited"));
+			WaitFor(() => Read(file).Contains("edited"));
+		}
+		// the next run: the profile's logbook attaches its file again
+		using (LogBook b = Book(ErrorLevel.Info))
+		{
+			b.LogFile = file;
+			b.DirectToDisk = true;
+			b.Activate();
+			LogBook.Add(Message(ErrorLevel.Info, "next run"));
+			WaitFor(() => Read(file).Contains("next run"));
+		}
+		var doc = new XmlDocument();
+		doc.Load(file);
+		Assert.Equal(new[] { "earlier", "edited", "next run" }, doc.SelectNodes("/LOGBOOK/MESSAGE").Cast<XmlNode>().Select(m => m.InnerText));
+	}
+
+	[Fact]
 	public void SaveToDisk_ExportsThisLogbooksMessages_AsXmlOrText()
 	{
 		using (LogBook b = Book(ErrorLevel.Warning))

@@ -398,13 +398,17 @@ namespace LogManager
 			else
 				this.LogFileFormat = FileFormat.Xml;
 					
-			// remove log footer from file if format is XML and lenght > 0
+			// remove log footer from file if format is XML and the file ends with one (a file
+			// that got only its header has none; a line ends with CR LF or LF alone)
 			
 			if( this.LogFileFormat == FileFormat.Xml && this.LogStream.Length > 0 )
 			{
-				toReplace = "</LOGBOOK>\n";
+				byte[] tail = new byte[Math.Min(this.LogStream.Length, "</LOGBOOK>\r\n".Length)];
+				this.LogStream.Seek( -tail.Length, SeekOrigin.End);
+				this.LogStream.Read( tail, 0, tail.Length );
+				toReplace = System.Text.Encoding.ASCII.GetString( tail );
 				
-				this.LogStream.Seek( -(toReplace.Length+1), SeekOrigin.End);
+				this.LogStream.Seek( toReplace.Contains("</LOGBOOK>") ? toReplace.IndexOf("</LOGBOOK>") - tail.Length : 0, SeekOrigin.End);
 			}
 			else
 				this.LogStream.Seek( 0, SeekOrigin.End );
