@@ -63,6 +63,47 @@ public class ReloadAndLogsTests : MainWindowTest
 		Assert.Contains("modified by another program", question);
 	}
 
+	[Fact]
+	public void ADataFileReplacedThroughARename_OrRewritten_AsksOnceForEach_AndIsReadAgainOnOK()
+	{
+		Start();
+		Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>()
+			.First(b => ((DatabaseHandler)b.Tag).Model.Name == "BOOKS").PerformClick();
+		ListView list = MainWindowTest.All(main.MdiChildren.OfType<DBExplorer>().Single()).OfType<ListView>().First();
+		int questions = 0;
+		var t = new System.Windows.Forms.Timer { Interval = 50 };
+		t.Tick += (s, e) =>
+		{
+			Form q = Application.OpenForms.Cast<Form>().LastOrDefault(w => w.Visible && w.Modal);
+			if (q == null)
+				return;
+			questions++;
+			Find<Button>(q, "btnOK").PerformClick();
+		};
+		t.Start();
+		// as editors save: the new file written beside, then moved over the old one
+		string file = Path.Combine(dir, "Project", "BOOKSDB.XML");
+		File.WriteAllText(file + ".tmp", File.ReadAllText(file).Replace("\"Shelf\"", "\"Bookcase\""));
+		File.Replace(file + ".tmp", file, null);
+		Pump(() => list.Items[0].Text == "Bookcase");
+		// a plain rewrite: the file emptied as it is opened, then written
+		string text = File.ReadAllText(file).Replace("\"Bookcase\"", "\"Rack\"");
+		using (var w = new StreamWriter(file))
+		{
+			Thread.Sleep(500);
+			w.Write(text);
+		}
+		Pump(() => list.Items[0].Text == "Rack");
+		// the events of its write, if any, ask again
+		for (int i = 0; i < 100; i++)
+		{
+			Application.DoEvents();
+			Thread.Sleep(10);
+		}
+		t.Stop();
+		Assert.Equal(2, questions);
+	}
+
 	// the message logs window from the Windows menu
 	LogBookBrowser Logs()
 	{

@@ -637,27 +637,33 @@ namespace DataToolBox
 		    }
 		  }
 		}
-		// A data file changed by another program raises SourceChanged; the program's own
-		// writes are told apart by the file time the source keeps.
+		// A data file changed by another program, or replaced through a rename, raises
+		// SourceChanged; the program's own writes are told apart by the file time the source
+		// keeps. Its events are handled one at a time, so those of the later writes of a rewrite
+		// wait for the question of its first, then find the time the reload read.
 		private void WatchSource(DataSource ds)
 		{
 		  if ((ds.FileName == null) || !File.Exists(ds.FileName)) {
 		    return;
 		  }
 		  FileSystemWatcher w = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(ds.FileName)), Path.GetFileName(ds.FileName));
-		  w.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size;
-		  w.Changed += delegate(object sender, FileSystemEventArgs e) {
+		  w.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.FileName;
+		  FileSystemEventHandler changed = delegate(object sender, FileSystemEventArgs e) {
 		    bool outside = false;
-		    lock (ds) {
-		      if (File.Exists(ds.FileName) && (File.GetLastWriteTime(ds.FileName) != ds.LastWrite)) {
-		        ds.LastWrite = File.GetLastWriteTime(ds.FileName);
-		        outside = true;
+		    lock (w) {
+		      lock (ds) {
+		        if (File.Exists(ds.FileName) && (File.GetLastWriteTime(ds.FileName) != ds.LastWrite)) {
+		          ds.LastWrite = File.GetLastWriteTime(ds.FileName);
+		          outside = true;
+		        }
+		      }
+		      if (outside && (this.SourceChanged != null)) {
+		        this.SourceChanged(this, ds);
 		      }
 		    }
-		    if (outside && (this.SourceChanged != null)) {
-		      this.SourceChanged(this, ds);
-		    }
 		  };
+		  w.Changed += changed;
+		  w.Renamed += changed.Invoke;
 		  w.EnableRaisingEvents = true;
 		  this.Watchers[ds] = w;
 		}
