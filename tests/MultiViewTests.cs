@@ -190,6 +190,7 @@ public class MultiViewTests : IDisposable
 		RendererContainerForm details = v.Single(f => f.Text == "Details"), added = v.Single(f => f != details);
 		Assert.IsNotType<Form1>(details.TopLevelControl);
 		Assert.IsType<VerticalRenderer>(added.Renderer);
+		Assert.Equal("Vertical view [Vertical]", added.Text);
 		Assert.Same(main, added.TopLevelControl);
 		ex.Close();
 

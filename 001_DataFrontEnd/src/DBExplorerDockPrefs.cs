@@ -8,11 +8,14 @@ namespace DataFrontEnd
 	{
 		public string RendererName;
 		public string Mode;
+		[System.Runtime.Serialization.OptionalField]
+		public string Title;
 
-		public DBExplorerDockPrefs(string Name,string M)
+		public DBExplorerDockPrefs(string Name,string M,string T)
 		{
 			RendererName=Name;
 			Mode=M;
+			Title=T;
 		}
 	}
 }

@@ -100,7 +100,7 @@ namespace DataFrontEnd
 			g = new Guid((int)srcguid,(short)(rendguid>>16),(short)rendguid,buffer);
 
 
-			DockForms[g] = new DBExplorerDockPrefs(v.renderer.Name,v.mode);
+			DockForms[g] = new DBExplorerDockPrefs(v.renderer.Name,v.mode,v.title);
 			DockableFormInfo winf = dockContainer1.Add(frm,
 			zAllowedDock.All, g);
 			dockContainer1.DockForm(winf, v.position, zDockMode.Normal);
@@ -220,6 +220,7 @@ namespace DataFrontEnd
 				{
 					ViewDef v = new ViewDef(rend);
 					v.mode = pref.Mode;
+					v.title = pref.Title;
 					frm = new RendererContainerForm(this,v, Profile);
 					RendererInterfaces.IRenderer r = frm.Renderer;
 					r.ItemSelectionChanged += new IWorkspaceForm.SelectionEventHandler(this.Hdl_SelectionChange);
