@@ -275,6 +275,16 @@ public class WindowsTests : MainWindowTest
 	}
 
 	[Fact]
+	public void SearchForm_SaysAQueryIsNotValid_AndStaysOpen()
+	{
+		string said = null;
+		TestHelp.WhenShown("MessageBoxForm", f => { said = f.Text; f.Close(); });
+		Search("quiet town");
+		Assert.Equal("Invalid query", said);
+		Assert.True(main.OwnedForms.OfType<SearchForm>().Single().Visible);
+	}
+
+	[Fact]
 	public void SearchForm_ShowsTheItemDoubleClickedInAnExplorer()
 	{
 		ListView found = Search("//*[@STATE='done']");

@@ -172,8 +172,17 @@ namespace DataToolBox
         private void PerformSearch()
         {
             IWorkspace wrk = WorkspaceDef.Workspace;
-            DataPacket found = wrk.PerformSearch(SearchRoot, fldQuery.Text);
+            DataPacket found;
             ListViewItem li;
+            try
+            {
+                found = wrk.PerformSearch(SearchRoot, fldQuery.Text);
+            }
+            catch (System.Xml.XPath.XPathException e)
+            {
+                MessageBox.Show("The query is not valid: " + e.Message, "Invalid query", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
 
             lstResults.Items.Clear();
             if (found == null)
