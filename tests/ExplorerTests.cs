@@ -354,6 +354,34 @@ public class ExplorerTests : MainWindowTest
 		Assert.Equal(new[] { "Attributes/Items", "Notes on the engine", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(3));
 	}
 
+	void Details()
+	{
+		var list = (ToolStripDropDownItem)Strips(exp).First(t => t.Name == "RendererBar").Items.Cast<ToolStripItem>().First(i => i.Text == "List view");
+		list.DropDownItems["Details"].PerformClick();
+		Pump();
+	}
+
+	[Fact]
+	public void TheEnumFilterListsTheLabelsAndKeepsTheChosenRows()
+	{
+		Open();
+		Go("//SHELF");
+		Details();
+		Toggle("btnShowFilters");
+		WhenShownOf("EnumFilterForm", f =>
+		{
+			var values = (CheckedListBox)f.Controls.Find("chklstValues", true)[0];
+			Assert.Equal(new[] { "Novel", "Poetry", "Essay" }, values.Items.Cast<string>());
+			values.SetItemChecked(0, true);
+			((RadioButton)f.Controls.Find("chkInclusive", true)[0]).Checked = true;
+			((System.Windows.Forms.Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+		});
+		var menu = (ContextMenuStrip)typeof(ExListView).GetMethod("BuildHeaderMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(List, new object[] { List.Columns["GENREENUM"] });
+		menu.Items[0].PerformClick();
+		Pump();
+		Assert.Equal(new[] { "A quiet town" }, Texts);
+	}
+
 	[Fact]
 	public void TheRightClickMenu()
 	{

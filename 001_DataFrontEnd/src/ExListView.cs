@@ -60,6 +60,9 @@ namespace DataFrontEnd
 				if (flt != null)
 				{
 					if (pref != null && pref.FilterArgs != null) flt.Args = pref.FilterArgs;
+					// the ENUM filter offers the labels, which the cells show
+					if (flt is EnumFilter && ((EnumFilter)flt).Values.Count == 0 && Param is EnumInput)
+						foreach (EnumValue v in ((EnumInput)Param).ValuesCollection) ((EnumFilter)flt).Values.Add(new EnumValue(v.Label, v.Label));
 					Filters[col] = flt;
 				}
 			}
