@@ -383,6 +383,23 @@ public class ExplorerTests : MainWindowTest
 	}
 
 	[Fact]
+	public void TheColumnOrderIsKept()
+	{
+		Open();
+		Go("//SHELF");
+		Details();
+		List.Columns["GENREENUM"].DisplayIndex = 0;
+		exp.Close();
+		Pump();
+		Strips(main).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Tag is DatabaseHandler && ((DatabaseHandler)b.Tag).Model.Name == "BOOKS").PerformClick();
+		Pump();
+		exp = main.MdiChildren.OfType<DBExplorer>().Last();
+		Go("//SHELF");
+		Details();
+		Assert.Equal(0, List.Columns["GENREENUM"].DisplayIndex);
+	}
+
+	[Fact]
 	public void TheRightClickMenu()
 	{
 		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"SELECT\" NAME=\"ASK\" DESC=\"Tell the name\" ACTION=\"SHOW_NAME\"/>");

@@ -311,6 +311,7 @@ namespace DataFrontEnd
         }
 		public object GetUserSettings()
 		{
+			SaveColumnsSettings();
 			return ColumnsSettings;
 		}
 
@@ -828,6 +829,7 @@ namespace DataFrontEnd
 						listDB.AddColumn("Type", "__type__");
 						listDB.AddColumn("Additional information", "__INFO__");
 					}
+					listDB.ApplyUserSettings();
 				}
 			}
 		}
