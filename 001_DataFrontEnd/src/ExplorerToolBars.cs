@@ -90,7 +90,7 @@ namespace DataFrontEnd
 			System.String tgt;
 			System.String id;
 			
-			foreach (System.Xml.XmlNode link in ((DataToolBox.DatabaseHandler) frm.Database).Model.Model.SelectNodes ("//zenrovex:LINK", DataToolBox.DataManager.NamespaceManager))
+			foreach (System.Xml.XmlNode link in ((DataToolBox.DatabaseHandler) frm.Database).Model.Model.SelectNodes ("//madcat:LINK", DataToolBox.DataManager.NamespaceManager))
 			{
 				// When the named data model yields no manager, the link is skipped and no button
 				// is made.
@@ -180,7 +180,7 @@ namespace DataFrontEnd
 			System.Xml.XmlAttribute attr;
             DataToolBox.DataManager mgr = (DataToolBox.DataManager) frm.Model;
 
-            foreach (System.Xml.XmlNode item in Manager.Model.SelectNodes ("//zenrovex:ITEM", DataToolBox.DataManager.NamespaceManager))
+            foreach (System.Xml.XmlNode item in Manager.Model.SelectNodes ("//madcat:ITEM", DataToolBox.DataManager.NamespaceManager))
             {
             	// id is reset for each node so a node without NODENAME cannot reuse the previous
             	// node's id and create a duplicate button.
@@ -243,7 +243,7 @@ namespace DataFrontEnd
 			System.Xml.XmlAttribute attr;
             DataToolBox.DataManager mgr = (DataToolBox.DataManager) frm.Model;
 
-			foreach (System.Xml.XmlNode item in Manager.Model.SelectNodes ("//zenrovex:SERIES", DataToolBox.DataManager.NamespaceManager))
+			foreach (System.Xml.XmlNode item in Manager.Model.SelectNodes ("//madcat:SERIES", DataToolBox.DataManager.NamespaceManager))
 			{
             	id = null;
             	attr = item.Attributes["NODENAME"];

@@ -1866,7 +1866,7 @@ namespace DataFrontEnd
         {
             // Icons come from DBExplorer's resources. The list and vertical renderers are always
             // registered, while the baseline evolution renderer is registered only when a baseline
-            // is open. Each renderer is bound to a class name in the entry assembly.
+            // is open. Each renderer is bound to a class name in this (the executing) assembly.
             ComponentResourceManager resourceManager = new ComponentResourceManager(typeof(DBExplorer));
 
             RendererHandler ListViewer = new RendererHandler();
