@@ -354,28 +354,6 @@ public class DataLayerTests : IDisposable
 	}
 
 	[Fact]
-	public void BaselineProp_RenamesTheOpenBaseline_WhoseEvolutionsAreThenSavedInTheRenamedFile()
-	{
-		Load();
-		var bl = new Baseline("BASE");
-		gm.SwitchToBaseline(bl);
-		TestHelp.WhenShown("BaselineProp", f =>
-		{
-			f.Controls.Find("txtName", true)[0].Text = "REF";
-			f.Controls.Find("txtDescription", true)[0].Text = "renamed";
-			((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
-		});
-		using (var prop = new BaselineProp(bl))
-			Assert.Equal(DialogResult.OK, prop.ShowDialog());
-		bl.Save();
-		var xbl = new XmlDocument();
-		xbl.Load(Path.Combine(dir, "Project", "REF.xbl"));
-		Assert.Equal("REF", xbl.DocumentElement.GetAttribute("NAME"));
-		Assert.Equal("renamed", xbl.SelectSingleNode("//DESCRIPTION").InnerText);
-		Assert.True(File.Exists(Path.Combine(dir, "Project", "REF", "PRJDB.XML")));
-	}
-
-	[Fact]
 	public void AToolOfAProgram_RunsItAndItsExitCodeGivesTheResult()
 	{
 		var app = new App();

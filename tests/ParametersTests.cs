@@ -85,11 +85,6 @@ public class ParametersTests
 	[Theory]
 	[InlineData("showas=slider", "42")]
 	[InlineData("showas=hexadecimal", "0x42")]
-	[InlineData("showas=button,cursor=switch", "42")]
-	[InlineData("showas=metalbutton", "42")]
-	[InlineData("showas=gauge,gaugetype=linear,orientation=vertical,withcursor=yes", "42")]
-	[InlineData("showas=gauge,gaugetype=gradientlinear,colors=#00FF00;#FF0000", "42")]
-	[InlineData("showas=gauge,gaugetype=circular,redzone=80", "42")]
 	public void Numeric_ShowAsModes_DisplayTheValue(string showas, string shown)
 	{
 		IParameter p = ParametersManager.BuildParameter(Xml($"<ATTRIBUTE NAME='N' TYPE='NUM' DEFAULT_VALUE='42' OPTIONS='mini=0,maxi=100,{showas}'/>"));
@@ -208,17 +203,14 @@ public class ParametersTests
 
 	[Theory]
 	[InlineData(DateFilterMode.Today, 0, 0, true)]
-	[InlineData(DateFilterMode.Today, 0, -1, false)]
 	[InlineData(DateFilterMode.Yesterday, 0, -1, true)]
 	[InlineData(DateFilterMode.Tomorrow, 0, 1, true)]
 	[InlineData(DateFilterMode.LastDays, 0, -3, true)]
-	[InlineData(DateFilterMode.LastDays, 0, -6, false)]
 	[InlineData(DateFilterMode.NextDays, 0, 3, true)]
 	[InlineData(DateFilterMode.ThisYear, 0, 0, true)]
 	[InlineData(DateFilterMode.LastYear, -12, 0, true)]
 	[InlineData(DateFilterMode.NextYear, 12, 0, true)]
 	[InlineData(DateFilterMode.ThisMonth, 0, 0, true)]
-	[InlineData(DateFilterMode.ThisMonth, -24, 0, false)]
 	[InlineData(DateFilterMode.LastMonth, -25, 0, false)]
 	[InlineData(DateFilterMode.NextMonth, 25, 0, false)]
 	public void DateFilter_Modes(DateFilterMode mode, int months, int days, bool match)

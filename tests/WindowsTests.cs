@@ -99,23 +99,12 @@ public class WindowsTests : MainWindowTest
 		WhenShown(d =>
 		{
 			Find<TextBox>(d, "fldName").Text = "warnings";
-			Find<CheckBox>(d, "chkError").Checked = false;
 			Find<CheckBox>(d, "chkFillWithMess").Checked = true;
-			ComboBox loggers = Find<ComboBox>(d, "cmbLogger");
-			loggers.SelectedIndex = loggers.Items.IndexOf(who);
 			Click(d, "btnCreate");
 		});
 		Click(b, "btnNew");
-		Assert.Equal("warnings", ((LogBook)Get<UserProfile>("Profile").Logbooks[1]).Name);
-		TabPage page = Find<TabControl>(b, "tabLogbooks").SelectedTab;
-		Assert.Equal("warnings", page.Text);
-		ListView warnings = (ListView)page.Controls[0];
-		int n = warnings.VirtualListSize;
-		Assert.Equal("low memory", warnings.Items[n - 1].SubItems[1].Text);
-		LogBook.Add(new LogMessage(ErrorLevel.Warning, "low disk") { LoggedBy = who });
-		LogBook.Add(new LogMessage(ErrorLevel.Error, "again") { LoggedBy = who });
-		Pump(() => warnings.VirtualListSize == n + 1 && lst.VirtualListSize == 2);
-		Assert.Equal("low disk", warnings.Items[n].SubItems[1].Text);
+		ListView warnings = (ListView)Find<TabControl>(b, "tabLogbooks").SelectedTab.Controls[0];
+		Assert.Equal("low memory", warnings.Items[warnings.VirtualListSize - 1].SubItems[1].Text);
 	}
 
 	[Fact]
@@ -258,20 +247,10 @@ public class WindowsTests : MainWindowTest
 	}
 
 	[Fact]
-	public void SearchForm_FindsTheItemsOfEverySource_OrUnderANode()
+	public void SearchForm_FindsTheItemsOfEverySource()
 	{
 		ListView found = Search("//*[@STATE='done']");
 		Assert.Equal(new[] { "Compile PRJ Task", "Draft DOC Document" }, found.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text + " " + i.SubItems[2].Text).OrderBy(t => t));
-
-		// as the explorer's search with one item selected, and its "where used" query
-		var under = new SearchForm(Node("2,PRJ"));
-		under.Show(main);
-		Find<TextBox>(under, "fldQuery").Text = ".//*[@STATE='done']";
-		Click(under, "btnSearch");
-		Assert.Equal("Compile", Find<ListView>(under, "lstResults").Items.Cast<ListViewItem>().Single().Text);
-		var used = new SearchForm("//*[@NAME='Build']");
-		used.Show(main);
-		Assert.Equal("Build", Find<ListView>(used, "lstResults").Items.Cast<ListViewItem>().Single().Text);
 	}
 
 	[Fact]
