@@ -17,7 +17,6 @@ namespace Crom.Controls.Docking
 		private Dictionary<DockStyle, TabStrip> hiddenTabs = new Dictionary<DockStyle, TabStrip>();
 		private DockableFormInfo selectedFill;
 		private DockableFormInfo slidOut;
-		private Timer slideTimer = new Timer();
 		private Control previewBox = new Control();
 		private PreviewRenderer previewRenderer;
 
@@ -39,14 +38,6 @@ namespace Crom.Controls.Docking
 			previewBox.Visible = false;
 			previewBox.Paint += delegate(object sender, PaintEventArgs e) { previewRenderer.DrawPreview(previewBox.ClientRectangle, e.Graphics); };
 			Controls.Add(previewBox);
-			slideTimer.Interval = 500;
-			slideTimer.Tick += delegate
-			{
-				// an auto-hidden form slides back once the mouse has left it and its tab
-				Point p = PointToClient(Cursor.Position);
-				if (Control.MouseButtons == MouseButtons.None && !slidOut.Pane.Bounds.Contains(p) && !hiddenTabs[slidOut.Dock].Bounds.Contains(p))
-					SlideOut(null);
-			};
 		}
 
 		public int Count { get { return Forms.Count; } }
@@ -181,7 +172,6 @@ namespace Crom.Controls.Docking
 		private void SlideOut(DockableFormInfo info)
 		{
 			slidOut = info;
-			slideTimer.Enabled = info != null;
 			Arrange();
 		}
 
@@ -290,7 +280,6 @@ namespace Crom.Controls.Docking
 		{
 			if (disposing)
 			{
-				slideTimer.Dispose();
 				foreach (DockableFormInfo info in Forms)
 					if (info.Window != null)
 						info.Window.Dispose();

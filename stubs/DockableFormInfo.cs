@@ -43,11 +43,10 @@ namespace Crom.Controls.Docking
 	}
 
 	// The caption of a pane: the form's text, a pin (auto-hide, for a form docked to a side) and a close box.
-	// A right click asks for the context menu; dragging it moves a floating window.
+	// A right click asks for the context menu.
 	internal class CaptionBar : Control
 	{
 		private DockableFormInfo info;
-		private Point drag;
 
 		internal CaptionBar(DockableFormInfo info)
 		{
@@ -79,23 +78,6 @@ namespace Crom.Controls.Docking
 					g.DrawRectangle(SystemPens.ActiveCaptionText, p.Left + 3, p.Top + 6, p.Width - 8, 4);
 				else
 					g.DrawRectangle(SystemPens.ActiveCaptionText, p.Left + 6, p.Top + 3, 4, p.Height - 8);
-			}
-		}
-
-		protected override void OnMouseDown(MouseEventArgs e)
-		{
-			base.OnMouseDown(e);
-			drag = Cursor.Position;
-		}
-
-		protected override void OnMouseMove(MouseEventArgs e)
-		{
-			base.OnMouseMove(e);
-			if (e.Button == MouseButtons.Left && info.Window != null)
-			{
-				Point p = Cursor.Position;
-				info.Window.Location += new Size(p.X - drag.X, p.Y - drag.Y);
-				drag = p;
 			}
 		}
 
