@@ -169,6 +169,19 @@ public class BaselineTests : IDisposable
 	}
 
 	[Fact]
+	public void CloseBaseline_SavesAnUnsavedEditFirstSoTheNewBaselineStartsFromIt()
+	{
+		Open();
+		DBExplorer books = Explorer("BOOKSDB");
+		EditTitle(books, Into(books, "Shelf"), "A quiet town", "A loud town");
+		WhenShown("MessageBoxForm", f => Click(f, "Yes"));
+		WhenShown("ConfirmDataSources", f => { Props("Third", ""); Click(f, "btnOk"); });
+		Menu("menCloseBL").PerformClick();
+		Assert.Equal("Third", main.Baseline.Name);
+		Assert.NotNull(Xml(Project("Third/BOOKSDB.XML")).SelectSingleNode("//BOOK[@NAME='A loud town']"));
+	}
+
+	[Fact]
 	public void StartBaseline_FromTheClosedOneWritesItsFileAndDataCopyAndTheWorkspaceWorksOnIt()
 	{
 		Open("First");
@@ -185,6 +198,22 @@ public class BaselineTests : IDisposable
 		Explorer("BOOKSDB");
 		Assert.True(Shown("menCloseBL"));
 		Assert.False(Shown("menStartBL"));
+	}
+
+	[Fact]
+	public void AWorkspaceNamingABaselineNotOnDisk_StartsOnItNewlyCreatedWithACopyOfTheData()
+	{
+		string project = Path.Combine(dir, "Example", "Project");
+		string xws = Path.Combine(dir, "Example", "Example.xws");
+		File.WriteAllText(xws, File.ReadAllText(xws).Replace("</AUTHOR>", "</AUTHOR><BASELINE>Base</BASELINE>"));
+		main = new Form1(new WorkspaceDef(Path.GetDirectoryName(xws)));
+		main.Show();
+		Application.DoEvents();
+		Assert.Equal("OPEN", Xml(Path.Combine(project, "Base.xbl")).GetAttribute("STATE"));
+		Assert.Equal(File.ReadAllText(Path.Combine(project, "BOOKSDB.XML")), File.ReadAllText(Path.Combine(project, "Base", "BOOKSDB.XML")));
+		Assert.Equal("Base", main.Baseline.Name);
+		Assert.NotNull(Row(Into(Explorer("BOOKSDB"), "Shelf"), "A quiet town"));
+		Assert.True(Shown("menCloseBL"));
 	}
 
 	static ToolStripItem Tool(DBExplorer exp, string name)
@@ -264,7 +293,24 @@ public class BaselineTests : IDisposable
 		int rows = 0;
 		WhenShown("BaselineSettings", f => { rows = ((ListView)f.Controls.Find("lstProjects", true)[0]).Items.Count; f.Close(); });
 		Menu("menSwitchToBL").PerformClick();
-		Assert.Equal(1, rows);
+		Assert.Equal(2, rows);
+	}
+
+	[Fact]
+	public void SelectBaselines_OfTheWorkspacesProjectFolderRestartsTheWorkspaceOnIt()
+	{
+		Open();
+		WhenShown("BaselineSettings", f =>
+		{
+			var list = (ListView)f.Controls.Find("lstProjects", true)[0];
+			list.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "Second").Selected = true;
+			PickFile(Project("First.xbl"));
+			typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+			Click(f, "btnOk");
+		});
+		Menu("menSwitchToBL").PerformClick();
+		Assert.Equal("First", main.Baseline.Name);
+		Assert.EndsWith("First", main.DatabaseManager.ProjectPath);
 	}
 
 	// the explorer's list opened on the item of that text, as a double click does
@@ -335,6 +381,16 @@ public class BaselineTests : IDisposable
 	}
 
 	[Fact]
+	public void VerticalView_HeadsItsColumnsWithTheItemsNames()
+	{
+		Open();
+		DBExplorer authors = Explorer("AUTHORSDB");
+		Into(authors, "Writers");
+		ExListView details = MainWindowTest.All(authors).OfType<ExListView>().Last();
+		Assert.Equal(new[] { "Ada Lovelace", "Jane Doe", "John Roe" }, details.Columns.Cast<ColumnHeader>().Skip(1).Take(3).Select(c => c.Text));
+	}
+
+	[Fact]
 	public void ItemHistory_ListsTheItemsChangesAndRestoringABeforeStateCancelsThatEvolution()
 	{
 		Open();
@@ -354,6 +410,8 @@ public class BaselineTests : IDisposable
 
 		Assert.Empty(changes.Items);
 		Assert.Equal("NOVEL", ((XmlNode)Row(list, "A quiet town").Tag).Attributes["GENRE"].Value);
+		Assert.Equal("Novel", Row(list, "A quiet town").SubItems[list.Columns.Cast<ColumnHeader>().First(c => c.Text == "Genre").Index].Text);
+		Assert.Equal("BOOK<CURRENT>", Row(list, "A quiet town").ImageKey);
 		Menu("menSave").PerformClick();
 		Assert.Null(Xml(Project("Second.xbl")).SelectSingleNode("//CREATION[@ID='4,BOOKS']/EDIT"));
 		Assert.Equal("NOVEL", ((XmlElement)Xml(Project("Second/BOOKSDB.XML")).SelectSingleNode("//BOOK[@ID='4,BOOKS']")).GetAttribute("GENRE"));

@@ -1452,6 +1452,8 @@ namespace DataFrontEnd
 
 		private void BaselineHandler( object bl , BaselineEventArgs e )
 		{
+			// An item the baseline changed itself (a restored value) is shown as an edited one
+			if ( e.Type == BaselineEventType.Edit ) Hdl_ItemChanged( e.Item , e.Item );
 		}
 		private void AccessRightsHandler()
 		{

@@ -287,14 +287,19 @@ namespace DataFrontEnd
             foreach ( ProjectHandler Prj in Workspace.ProjectsDataPath ) {
                 Manager.LoadOneProject(Prj);
             }
+            // The workspace's own project folder, whose empty baseline name follows the workspace's
+            Manager.Projects.Add(new ProjectHandler(Workspace.ProjectDataPath, ""));
 
-            // The baseline named in the definition, when it can be loaded from the project
+            // The baseline named in the definition; one not on disk yet is created by the manager
+            // in the project folder, whose data are loaded first, with a copy of them
             if ( !String.IsNullOrEmpty(Workspace.BaselineName) ) {
                 Baseline NewBL = new Baseline(Workspace.BaselineName);
-                if ( NewBL.Load(Workspace.ProjectDataPath) ) {
-                    SetBaseline(NewBL);
-                    ActivateBaseline();
+                if ( !NewBL.Load(Workspace.ProjectDataPath) ) {
+                    Manager.LoadProject(Workspace.ProjectDataPath);
+                    NewBL = new Baseline(Workspace.BaselineName);
                 }
+                SetBaseline(NewBL);
+                ActivateBaseline();
             }
             // A baseline brings its own copy of the data: the project folder's is loaded without one
             if ( BL == null ) {
@@ -1771,10 +1776,12 @@ namespace DataFrontEnd
         }
         private void menCloseBL_Click(object sender, EventArgs e)
         {
-           // The baseline is closed only after the confirmation dialog returns OK. A null result
-           // from Close leaves the current baseline in place.
+           // The baseline is closed only after the confirmation dialog returns OK and the workspace,
+           // restarted, has asked to save its changed data (Cancel keeps it), so the closed baseline
+           // and the new one copied from its files hold what was saved. A null result from Close
+           // leaves the current baseline in place.
            ConfirmDataSources DataQuestions = new ConfirmDataSources();
-           if (DataQuestions.ShowDialog() == DialogResult.OK) {
+           if (DataQuestions.ShowDialog() == DialogResult.OK && this.StartWorkspace(Workspace)) {
                 Baseline ClosedBL = BL.Close();
                 if ( ClosedBL != null ) {
                     SetBaseline(ClosedBL);

@@ -677,8 +677,9 @@ public class Baseline : ToolInterfaces.IBaseline
 		}
 		Edit.RemoveChild (attr);
 		if (!Edit.HasChildNodes) Edit.ParentNode.RemoveChild (Edit);
-		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.Edit, Item));
 		Activate (null);
+		// told once active again, so the item is shown with its marks
+		if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs(ToolInterfaces.BaselineEventType.Edit, Item));
 	}
 	#endregion
 }

@@ -624,6 +624,9 @@ namespace DataToolBox
 		  this.myBaseline = BL;
 		  if ((BL.Path == null) && !BL.Load(this.myProjectPath)) {
 		    BL.Create();
+		    foreach (string f in Directory.GetFiles(this.myProjectPath)) {
+		      File.Copy(f, BL.Path + "\\" + Path.GetFileName(f));
+		    }
 		    BL.Save();
 		  }
 		  BL.Manager = this;
