@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using DataFrontEnd;
 using DataToolBox;
+using MadcatControls;
 using ToolInterfaces;
 using Xunit;
 
@@ -296,6 +297,65 @@ public class ExplorerTests : MainWindowTest
 		Assert.Equal(expected, e.Effect);
 		if (e.Effect != DragDropEffects.None)
 			Raise(List, "OnDragDrop", e);
+	}
+
+	[Fact]
+	public void CutThenPasteMovesOnce()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Select("A quiet town");
+		Button("btnCut").PerformClick();
+		Go("//FOLDER");
+		Button("btnPaste").PerformClick();
+		Pump();
+		Assert.Equal("FOLDER", Node("//BOOK[@ID='4,BOOKS']").ParentNode.Name);
+		// the next paste copies
+		Go("//SHELF");
+		Button("btnPaste").PerformClick();
+		Pump();
+		Assert.Equal("FOLDER", Node("//BOOK[@ID='4,BOOKS']").ParentNode.Name);
+		Assert.Contains("A quiet town", Texts);
+	}
+
+	[Fact]
+	public void TheSlicesTreeTakesADrop()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		// "Notes on the engine" dragged from the list onto the slice of "New folder"
+		Select("Notes on the engine");
+		var gm = (GeneralManager)exp.DataManager;
+		DataObject data = gm.QueryToolsForDataObject(new DataPacket(gm, new ArrayList { List.SelectedItems[0].Tag }));
+		SlicesControl tree = All<SlicesControl>(exp).First();
+		int y = Enumerable.Range(0, tree.Height).First(i => tree.GetSliceAt(new System.Drawing.Point(5, i))?.Item.Name == "FOLDER");
+		System.Drawing.Point p = tree.PointToScreen(new System.Drawing.Point(5, y));
+		var e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.None);
+		Raise(tree, "OnDragOver", e);
+		Assert.Equal(DragDropEffects.Move, e.Effect);
+		Raise(tree, "OnDragDrop", e);
+		Assert.Equal("FOLDER", Node("//BOOK[@ID='3,BOOKS']").ParentNode.Name);
+		Assert.DoesNotContain("Notes on the engine", tree.ParentSlice.ChildSlices.Select(c => c.Text));
+	}
+
+	[Fact]
+	public void DeletingTheShownFolderShowsItsParent()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Go("//FOLDER");
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Assert.Equal("Shelf", exp.RootItem.Attributes["NAME"].Value);
+		Button("btnGoToParent").PerformClick();
+		Pump();
+		Assert.Equal("BOOKSDB", exp.RootItem.Name);
 	}
 
 	[Fact]

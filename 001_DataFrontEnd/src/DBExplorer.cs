@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;
+using System.Linq;
 using System.Xml;
 using Parameters;
 using ToolInterfaces;
@@ -86,7 +87,7 @@ namespace DataFrontEnd
 		protected UserProfile Profile;
 		protected XmlNode myRootItem;
 		protected ArrayList UserSelection;
-		private ArrayList ItemsToBeCut;
+		private static ArrayList ItemsToBeCut;
 		private IExplorerTree Tree;
 		private ExplorerToolBars ToolsButtons;
 		private StatusStrip statusStrip1;
@@ -875,6 +876,10 @@ namespace DataFrontEnd
 		}
 		private void Hdl_ItemDeleted( XmlNode OldItm , XmlNode RootItm )
 		{
+			//
+			// the folder shown deleted, the explorer shows the item that held it (a moved item has no parent here)
+			//
+			if ( OldItm == myRootItem && RootItm.ParentNode != null ) this.Invoke( (MethodInvoker) delegate { this.RootItem = RootItm.ParentNode; } );
 			IWorkspaceForm.ItemEventArgs e = new IWorkspaceForm.ItemEventArgs();
 			e.NewItem = null;
 			e.OldItem = OldItm;
@@ -1002,7 +1007,15 @@ namespace DataFrontEnd
 			DataPacket pkt = GMan.QueryToolsForDataPacket( (DataObject) da );
 			if ( pkt != null ) 
 			{
-				this.PasteData( this.myRootItem , pkt );
+				//
+				// items cut are moved where a drag would move them, once
+				//
+				if ( ItemsToBeCut != null && pkt.Items.Cast<XmlNode>().All( n => Manager.CanDropItem( this.myRootItem , n ) == DragDropEffects.Move ) )
+				{
+					this.MoveData( this.myRootItem , pkt );
+					ItemsToBeCut = null;
+				}
+				else this.PasteData( this.myRootItem , pkt );
 			}
 		}
 		private void Hdl_ExplorerToolBars_WhereUsedQuery(object sender, System.EventArgs e)

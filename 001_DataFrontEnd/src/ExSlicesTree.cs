@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Schema;
@@ -67,7 +69,9 @@ namespace DataFrontEnd
         private void DeleteItem(XmlNode Item)
         {
             Slice ps;
-            ps = pnl.GetItemSlice(null, Item.ParentNode);
+            // the item's own slice: a moved item has left its parent node already
+            Slice s = pnl.GetItemSlice(null, Item);
+            ps = s == null ? null : s.Parent;
             if (ps != null)
             {
                 ps.RemoveChild(Item);
@@ -168,6 +172,48 @@ namespace DataFrontEnd
         {
             raise_RootItemChanged(this, new ToolInterfaces.IWorkspaceForm.DisplayEventArgs(s.Item as XmlNode));
         }
+
+        // a slice pressed and moved past the drag size is dragged, as the classic tree's node
+        private Slice DragSlice;
+        private Rectangle DragBox;
+
+        private void OnMouseDown(object sender, MouseEventArgs e)
+        {
+            DragSlice = pnl.GetSliceAt(e.Location);
+            DragBox = new Rectangle(e.Location - new Size(SystemInformation.DragSize.Width / 2, SystemInformation.DragSize.Height / 2), SystemInformation.DragSize);
+        }
+
+        private void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left || DragSlice == null || DragBox.Contains(e.Location))
+                return;
+            ToolInterfaces.IWorkspaceForm.DragDropEventArgs args = new ToolInterfaces.IWorkspaceForm.DragDropEventArgs();
+            args.Data = new DataPacket(Explorer.DataManager, null);
+            args.Data.Items = new ArrayList();
+            args.Data.Items.Add(DragSlice.Item);
+            DragSlice = null;
+            raise_ItemDrag(this, args);
+        }
+
+        // the drag's target is the slice under the mouse
+        private ToolInterfaces.IWorkspaceForm.DragDropEventArgs DropArgs(DragEventArgs e)
+        {
+            Slice s = pnl.GetSliceAt(pnl.PointToClient(new Point(e.X, e.Y)));
+            ToolInterfaces.IWorkspaceForm.DragDropEventArgs args = new ToolInterfaces.IWorkspaceForm.DragDropEventArgs();
+            args.DragArgs = e;
+            args.TargetNode = s == null ? null : s.Item;
+            return args;
+        }
+
+        private void OnDragOver(object sender, DragEventArgs e)
+        {
+            raise_DragOver(this, DropArgs(e));
+        }
+
+        private void OnDragDrop(object sender, DragEventArgs e)
+        {
+            raise_Drop(this, DropArgs(e));
+        }
         #endregion
 
 
@@ -181,6 +227,11 @@ namespace DataFrontEnd
             pnl = new SlicesControl();
             pnl.Dock = DockStyle.Fill;
             pnl.SliceClicked += new SlicesControl.SliceClickedHandler(OnSliceClicked);
+            pnl.AllowDrop = true;
+            pnl.MouseDown += new MouseEventHandler(OnMouseDown);
+            pnl.MouseMove += new MouseEventHandler(OnMouseMove);
+            pnl.DragOver += new DragEventHandler(OnDragOver);
+            pnl.DragDrop += new DragEventHandler(OnDragDrop);
             myControl = pnl;
         }
 

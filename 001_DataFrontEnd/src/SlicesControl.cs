@@ -65,6 +65,16 @@ namespace MadcatControls
             return null;
         }
 
+        // the slice shown at a point of the control, null if none
+        public Slice GetSliceAt(Point p)
+        {
+            int pathCount;
+            foreach (KeyValuePair<Rectangle, Slice> r in Rows(out pathCount))
+                if (r.Key.Contains(p))
+                    return r.Value;
+            return null;
+        }
+
         public override void Refresh()
         {
             int count = parentSlice == null ? 0 : parentSlice.ChildSlices.Length;
