@@ -294,6 +294,16 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
 	}
 
+	// built with no output file, as the Reports window leaves it empty
+	[Fact]
+	public void Report_WithNoOutputFile_IsWrittenInTheTemporaryFolder()
+	{
+		Load();
+		string f = ((Report)gm.Reports[0]).Build(gm, false);
+		Assert.StartsWith(Path.GetTempPath(), f);
+		File.Delete(f);
+	}
+
 	[Fact]
 	public void Baselines_RecordEvolutions_Close_CompareWithAReference_AndCancelAnEvolution()
 	{

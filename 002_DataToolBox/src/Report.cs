@@ -273,13 +273,13 @@ namespace DataToolBox
 			string Dir=null;
 			r = null;
 			TmpFile="";
-			Dir = Environment.GetEnvironmentVariable("TEMP");
+			Dir = Path.GetTempPath();
 			r = new Random((int) DateTime.Now.Ticks);
 			
 			do {
 				int rint = r.Next(100000);
 				int rr = (int) rint;
-				TmpFile = Dir + "\\TMP" + rr.ToString();
+				TmpFile = Path.Combine(Dir, "TMP" + rr.ToString());
 			} while(File.Exists(TmpFile));
 			
 			return TmpFile;
