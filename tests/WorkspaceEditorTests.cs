@@ -50,6 +50,17 @@ public class WorkspaceEditorTests : MainWindowTest
 		return kitchen;
 	}
 
+	// the models' explorer, opened by its button, on the item type Recipe
+	[Fact]
+	public void TheModelsExplorer_OpensAnItemType()
+	{
+		Start();
+		Get<ToolStrip>("toolStripDataSources").Items.Cast<ToolStripItem>().Single(b => b.Text == "MODELSDB").PerformClick();
+		DBExplorer models = main.MdiChildren.OfType<DBExplorer>().Single();
+		models.RootItem = Manager.GetNodeById("5,MODELS");
+		Assert.Equal("Recipe", models.RootItem.Attributes["NAME"].Value);
+	}
+
 	[Fact]
 	public void GenerateWorkspace_WritesTheSelectedWorkspace_WhichOpensWithItsModelAndReport()
 	{
