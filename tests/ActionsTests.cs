@@ -163,6 +163,15 @@ public class ActionsTests : MainWindowTest
 		Assert.Equal("Jane Doe", ((ItemTypeHandler.Parameter)p.Parameters["DROP_ITEM_1"]).XmlData.DocumentElement.Attributes["NAME"].Value);
 	}
 
+	// the model's Options wizard (GetConfigSet on the main window, as the configuration panel asks it)
+	[Fact]
+	public void ADropTrigger_IsDescribedInTheOptions_ByTheItemItIsDroppedOn()
+	{
+		Model("BOOKS", "BOOK", "<TRIGGER NAME='T' EVENT='DROP' NODENAME='AUTHOR' DATAMODEL='AUTHORS' ACTION='OK' DESC='give it'/>");
+		Start();
+		Assert.Equal("When user drops Author of Authors on Book, give it", ((DataManager)Manager.GetModel("BOOKS")).GetConfigSet(main).Single().Description);
+	}
+
 	[Fact]
 	public void ANonReentrantAction_WaitsForItsRunningTwin_ShownInTheActionsList_WhereACancelableOneIsStopped()
 	{

@@ -1413,9 +1413,8 @@ namespace DataToolBox
 						}
 					if (eventType=="DROP")
 						{
-						modelManager=DataSource.GetAttrValue(itm,"DATAMODEL");
 						meta=(GeneralManager)Container;
-						dm=(DataManager)(meta.GetModel(modelManager));
+						dm=(DataManager)(meta.GetModel(DataSource.GetAttrValue(itm,"DATAMODEL")));
 						nodeName=DataSource.GetAttrValue(itm,"NODENAME");
 		   				nod=dm.GetModelByName(nodeName);
 
