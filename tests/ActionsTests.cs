@@ -223,8 +223,10 @@ public class ActionsTests : MainWindowTest
 		psi.RedirectStandardOutput = true;
 		using (Process p = Process.Start(psi))
 		{
-			output = p.StandardOutput.ReadToEnd();
-			p.WaitForExit();
+			var read = p.StandardOutput.ReadToEndAsync();
+			if (!p.WaitForExit(60000))
+				p.Kill();
+			output = read.Result;
 			return p.ExitCode;
 		}
 	}
@@ -243,6 +245,17 @@ public class ActionsTests : MainWindowTest
 		Assert.Contains("ERROR : Action required parameter SCRIPT but no value defined", log);
 		Assert.Equal(1, Run(out log, "-action", "WRITE", "-item", "9,BOOKS"));
 		Assert.Contains("No item 9,BOOKS", log);
+	}
+
+	// an action with no MULTISELECT runs once per item, the second after the first, each showing its details
+	[Fact]
+	public void TheCommandLine_RunsAnActionOnTwoItemsInTurn()
+	{
+		Tool("sleep", "/bin/sleep", "<ACTION NAME='NAP' DESC='Nap'><ARG NAME='T' TYPE='STR'/></ACTION>");
+		string prm = Path.Combine(dir, "prm.txt"), log;
+		File.WriteAllText(prm, "T=1\n");
+		Assert.Equal(0, Run(out log, "-action", "NAP", "-item", "3,BOOKS", "-item", "4,BOOKS", "-params", prm));
+		Assert.Equal(2, log.Split('\n').Count(l => l.Contains("Status is Completed.")));
 	}
 
 	[Fact]

@@ -151,7 +151,7 @@ namespace DataFrontEnd
             foreach (ActionProcess p in ActionProcess.Processes)
             {
                 while (p.Status == ExecutionStatus.Ready || p.Status == ExecutionStatus.Running || p.Status == ExecutionStatus.Paused)
-                    System.Threading.Thread.Sleep(100);
+                    { Application.DoEvents(); System.Threading.Thread.Sleep(100); }
                 if (p.Status != ExecutionStatus.Completed)
                     Status = 1;
             }
