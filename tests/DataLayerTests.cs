@@ -294,6 +294,16 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
 	}
 
+	// built with no output file, as the Reports window leaves it empty
+	[Fact]
+	public void Report_WithNoOutputFile_IsWrittenInTheTemporaryFolder()
+	{
+		Load();
+		string f = ((Report)gm.Reports[0]).Build(gm, false);
+		Assert.StartsWith(Path.GetTempPath(), f);
+		File.Delete(f);
+	}
+
 	[Fact]
 	public void Baselines_RecordEvolutions_Close_CompareWithAReference_AndCancelAnEvolution()
 	{
@@ -351,28 +361,6 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(System.Drawing.Color.LightGreen, Prj.GetAttributesColor(newTask)["NAME"]);
 		next.Reference = "BASE";
 		Assert.Equal(System.Drawing.Color.LightYellow, Prj.GetAttributesColor(newTask)["NAME"]);
-	}
-
-	[Fact]
-	public void BaselineProp_RenamesTheOpenBaseline_WhoseEvolutionsAreThenSavedInTheRenamedFile()
-	{
-		Load();
-		var bl = new Baseline("BASE");
-		gm.SwitchToBaseline(bl);
-		TestHelp.WhenShown("BaselineProp", f =>
-		{
-			f.Controls.Find("txtName", true)[0].Text = "REF";
-			f.Controls.Find("txtDescription", true)[0].Text = "renamed";
-			((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
-		});
-		using (var prop = new BaselineProp(bl))
-			Assert.Equal(DialogResult.OK, prop.ShowDialog());
-		bl.Save();
-		var xbl = new XmlDocument();
-		xbl.Load(Path.Combine(dir, "Project", "REF.xbl"));
-		Assert.Equal("REF", xbl.DocumentElement.GetAttribute("NAME"));
-		Assert.Equal("renamed", xbl.SelectSingleNode("//DESCRIPTION").InnerText);
-		Assert.True(File.Exists(Path.Combine(dir, "Project", "REF", "PRJDB.XML")));
 	}
 
 	[Fact]

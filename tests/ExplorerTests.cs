@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using DataFrontEnd;
 using DataToolBox;
+using MadcatControls;
 using ToolInterfaces;
 using Xunit;
 
@@ -299,6 +300,65 @@ public class ExplorerTests : MainWindowTest
 	}
 
 	[Fact]
+	public void CutThenPasteMovesOnce()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Select("A quiet town");
+		Button("btnCut").PerformClick();
+		Go("//FOLDER");
+		Button("btnPaste").PerformClick();
+		Pump();
+		Assert.Equal("FOLDER", Node("//BOOK[@ID='4,BOOKS']").ParentNode.Name);
+		// the next paste copies
+		Go("//SHELF");
+		Button("btnPaste").PerformClick();
+		Pump();
+		Assert.Equal("FOLDER", Node("//BOOK[@ID='4,BOOKS']").ParentNode.Name);
+		Assert.Contains("A quiet town", Texts);
+	}
+
+	[Fact]
+	public void TheSlicesTreeTakesADrop()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		// "Notes on the engine" dragged from the list onto the slice of "New folder"
+		Select("Notes on the engine");
+		var gm = (GeneralManager)exp.DataManager;
+		DataObject data = gm.QueryToolsForDataObject(new DataPacket(gm, new ArrayList { List.SelectedItems[0].Tag }));
+		SlicesControl tree = All<SlicesControl>(exp).First();
+		int y = Enumerable.Range(0, tree.Height).First(i => tree.GetSliceAt(new System.Drawing.Point(5, i))?.Item.Name == "FOLDER");
+		System.Drawing.Point p = tree.PointToScreen(new System.Drawing.Point(5, y));
+		var e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.None);
+		Raise(tree, "OnDragOver", e);
+		Assert.Equal(DragDropEffects.Move, e.Effect);
+		Raise(tree, "OnDragDrop", e);
+		Assert.Equal("FOLDER", Node("//BOOK[@ID='3,BOOKS']").ParentNode.Name);
+		Assert.DoesNotContain("Notes on the engine", tree.ParentSlice.ChildSlices.Select(c => c.Text));
+	}
+
+	[Fact]
+	public void DeletingTheShownFolderShowsItsParent()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Go("//FOLDER");
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Assert.Equal("Shelf", exp.RootItem.Attributes["NAME"].Value);
+		Button("btnGoToParent").PerformClick();
+		Pump();
+		Assert.Equal("BOOKSDB", exp.RootItem.Name);
+	}
+
+	[Fact]
 	public void FollowALinkWhereUsedSearchAndPrint()
 	{
 		Open();
@@ -352,6 +412,51 @@ public class ExplorerTests : MainWindowTest
 		vertical.DropDownItems[0].PerformClick();
 		Pump();
 		Assert.Equal(new[] { "Attributes/Items", "Notes on the engine", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(3));
+	}
+
+	void Details()
+	{
+		var list = (ToolStripDropDownItem)Strips(exp).First(t => t.Name == "RendererBar").Items.Cast<ToolStripItem>().First(i => i.Text == "List view");
+		list.DropDownItems["Details"].PerformClick();
+		Pump();
+	}
+
+	[Fact]
+	public void TheEnumFilterListsTheLabelsAndKeepsTheChosenRows()
+	{
+		Open();
+		Go("//SHELF");
+		Details();
+		Toggle("btnShowFilters");
+		WhenShownOf("EnumFilterForm", f =>
+		{
+			var values = (CheckedListBox)f.Controls.Find("chklstValues", true)[0];
+			Assert.Equal(new[] { "Novel", "Poetry", "Essay" }, values.Items.Cast<string>());
+			values.SetItemChecked(0, true);
+			((RadioButton)f.Controls.Find("chkInclusive", true)[0]).Checked = true;
+			((System.Windows.Forms.Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+		});
+		var menu = (ContextMenuStrip)typeof(ExListView).GetMethod("BuildHeaderMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(List, new object[] { List.Columns["GENREENUM"] });
+		menu.Items[0].PerformClick();
+		Pump();
+		Assert.Equal(new[] { "A quiet town" }, Texts);
+	}
+
+	[Fact]
+	public void TheColumnOrderIsKept()
+	{
+		Open();
+		Go("//SHELF");
+		Details();
+		List.Columns["GENREENUM"].DisplayIndex = 0;
+		exp.Close();
+		Pump();
+		Strips(main).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Tag is DatabaseHandler && ((DatabaseHandler)b.Tag).Model.Name == "BOOKS").PerformClick();
+		Pump();
+		exp = main.MdiChildren.OfType<DBExplorer>().Last();
+		Go("//SHELF");
+		Details();
+		Assert.Equal(0, List.Columns["GENREENUM"].DisplayIndex);
 	}
 
 	[Fact]
