@@ -122,7 +122,7 @@ public class ReloadAndLogsTests : MainWindowTest
 	{
 		Start();
 		LogBookBrowser b = Logs();
-		string file = Path.Combine(dir, "warnings.log");
+		string file = Path.Combine(dir, "warnings.xml");
 		// Cancel creates nothing
 		WhenShown(d =>
 		{
@@ -147,11 +147,9 @@ public class ReloadAndLogsTests : MainWindowTest
 		Assert.Contains("disk nearly full", Read(file));
 
 		// the next run: the logbook is in the profile, and writes on after what its file holds
-		LogBook kept = Get<UserProfile>("Profile").Logbooks.Cast<LogBook>().Single();
 		b.Close();
+		// the run's end closes its file
 		main.Close();
-		// as the run's end: its file is closed
-		kept.Dispose();
 		Start();
 		b = Logs();
 		Assert.Equal("warnings", Find<TabControl>(b, "tabLogbooks").SelectedTab.Text);
@@ -159,5 +157,12 @@ public class ReloadAndLogsTests : MainWindowTest
 		list = (ListView)Find<TabControl>(b, "tabLogbooks").SelectedTab.Controls[0];
 		Pump(() => list.VirtualListSize == 1);
 		Assert.Matches("disk nearly full(.|\\n)*disk full", Read(file));
+		main.Close();
+		var xml = new System.Xml.XmlDocument();
+		xml.Load(file);
+		Assert.Equal(2, xml.SelectNodes("/LOGBOOK/MESSAGE").Count);
+		// a run that never showed the logbook ends too
+		Start();
+		main.Close();
 	}
 }

@@ -362,6 +362,13 @@ namespace DataFrontEnd
             Manager.ClearAll();
             if ( Workspace != null && Profile != null ) {
                 Profile.Save(Workspace);
+                // The profile's logbooks end with their workspace, so a logbook's file gets its footer
+                foreach ( Form Frm in this.OwnedForms ) {
+                    if ( Frm.Name == "_MESSAGELOGS_" ) Frm.Close();
+                }
+                foreach ( LogBook lgb in Profile.Logbooks ) {
+                    lgb.Dispose();
+                }
             }
         }
 

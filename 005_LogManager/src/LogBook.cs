@@ -217,6 +217,10 @@ namespace LogManager
 				
 		private void cr()
 		{			
+			// a logbook not active (never activated, or ended already) has nothing to close
+			if( !this.Active )
+				return;
+			
 			// wait for last messages to be written to file
 			this.WaitForLastMessages= new EventWaitHandle( false,  EventResetMode.ManualReset);
 			
