@@ -58,10 +58,23 @@ namespace DataToolBox
             }
         }
 
+        //Restore UserSettings kept for the parameter's attribute, or keep its own there
+        internal static void RestoreUserSettings(IParameter p, Hashtable mySettings)
+        {
+            String path;
+            if (mySettings != null) 
+            {
+                path = DataManager.GetFullPath(p.XmlDefinition);
+                if (mySettings.ContainsKey(path) && mySettings[path] != null)
+                    p.UserSettings = mySettings[path];
+                else
+                    mySettings[path]=p.UserSettings;
+            }
+        }
+
         private void BuildDTBForm()
         {
             Control label, edit;
-            String path;
             Control focus=null;
             IParameter[] parms = null;
             String sValue;
@@ -74,15 +87,7 @@ namespace DataToolBox
 
             foreach(IParameter p in parms)
             {
-                //Restore UserSettings
-                if (mySettings != null) 
-                {
-                    path = DataManager.GetFullPath(p.XmlDefinition);
-                    if (mySettings.ContainsKey(path) && mySettings[path] != null)
-                        p.UserSettings = mySettings[path];
-                    else
-                        mySettings[path]=p.UserSettings;
-                }
+                RestoreUserSettings(p, mySettings);
 
                 p.Tip = toolTip1;
 

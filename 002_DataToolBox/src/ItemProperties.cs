@@ -40,15 +40,7 @@ namespace DataToolBox
 
             foreach (IParameter p in parms)
             {
-                //Restore UserSettings, as the item editor does
-                if (settings != null)
-                {
-                    string path = DataManager.GetFullPath(p.XmlDefinition);
-                    if (settings.ContainsKey(path) && settings[path] != null)
-                        p.UserSettings = settings[path];
-                    else
-                        settings[path] = p.UserSettings;
-                }
+                ItemEditor.RestoreUserSettings(p, settings);
                 p.RestoreValueFromItem(Item);
             }
             return parms;
