@@ -448,7 +448,8 @@ public class ExplorerTests : MainWindowTest
 		Open();
 		Go("//SHELF");
 		Details();
-		List.Columns["GENREENUM"].DisplayIndex = 0;
+		List.Columns["PUBLISHEDDATETIME"].DisplayIndex = 0;
+		List.Columns["GENREENUM"].DisplayIndex = 1;
 		exp.Close();
 		Pump();
 		Strips(main).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Tag is DatabaseHandler && ((DatabaseHandler)b.Tag).Model.Name == "BOOKS").PerformClick();
@@ -456,7 +457,7 @@ public class ExplorerTests : MainWindowTest
 		exp = main.MdiChildren.OfType<DBExplorer>().Last();
 		Go("//SHELF");
 		Details();
-		Assert.Equal(0, List.Columns["GENREENUM"].DisplayIndex);
+		Assert.Equal(new[] { 0, 1 }, new[] { List.Columns["PUBLISHEDDATETIME"].DisplayIndex, List.Columns["GENREENUM"].DisplayIndex });
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Parameters;
@@ -128,10 +129,11 @@ namespace DataFrontEnd
 
 		/// <summary>
 		/// Puts the columns back in the order and width of the settings.
+		/// The columns are placed in ascending order of their saved place, as placing one moves the others.
 		/// </summary>
 		public void ApplyUserSettings()
 		{
-			foreach (ColumnHeader col in Columns)
+			foreach (ColumnHeader col in Columns.Cast<ColumnHeader>().OrderBy(c => mySettings[c.Tag] is ColumnPreference p ? p.DisplayIndex : Columns.Count).ToArray())
 			{
 				ColumnPreference pref = mySettings[col.Tag] as ColumnPreference;
 				if (pref != null)
