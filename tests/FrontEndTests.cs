@@ -318,7 +318,7 @@ public class FrontEndTests : MainWindowTest
 		Start(dir);
 		// Mono's Help.ShowHelp runs MONO_HELP_VIEWER on the workspace's HELPFILE; without one an error box says so
 		string viewer = Path.Combine(dir, "viewer.sh"), seen = Path.Combine(dir, "seen.txt");
-		File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + seen + "\n");
+		File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + seen + ".tmp; mv " + seen + ".tmp " + seen + "\n");
 		System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
 		Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
 		Menu("helpContextToolStripMenuItem").PerformClick();
