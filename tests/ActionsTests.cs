@@ -178,6 +178,8 @@ public class ActionsTests : MainWindowTest
 		Start();
 		Select("3,BOOKS");
 		ToolStripItem btn = ((ToolStrip)Get<Hashtable>("ToolStrips")["sh"]).Items["WAIT"];
+		FieldInfo running = typeof(ActionProcess).GetField("NumberOfActionsInProcess", BindingFlags.NonPublic | BindingFlags.Static);
+		int before = (int)running.GetValue(null);
 		string pid = Path.Combine(dir, "pid");
 		Wizard("echo $$ > " + pid + "; exec sleep 10");
 		btn.PerformClick();
@@ -213,6 +215,27 @@ public class ActionsTests : MainWindowTest
 		// its program is ended too
 		WaitFor(() => !Directory.Exists("/proc/" + File.ReadAllText(pid).Trim()));
 		WaitFor(() => second.Status == ExecutionStatus.Completed);
+		// the stopped action stays cancelled and is counted out once, when its followers are done too
+		WaitFor(() => third.Status == ExecutionStatus.Completed);
+		WaitFor(() => !((System.Threading.Thread)typeof(ActionProcess).GetField("Worker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(third)).IsAlive);
+		Assert.Equal(ExecutionStatus.Cancelled, first.Status);
+		Assert.Equal(before, (int)running.GetValue(null));
+	}
+
+	// a tool whose work throws (here its program is missing) fails its action, run in the background or not
+	[Fact]
+	public void AnActionWhoseToolThrows_Fails_AndTheProgramGoesOn()
+	{
+		Tool("gone", Path.Combine(dir, "gone"), "<ACTION NAME='GONE' DESC='Gone' OPTIONS='SHOWDETAILS=NO'/><ACTION NAME='GONE_NOW' DESC='Gone now' OPTIONS='BACKGROUND=NO,SHOWDETAILS=NO'/>");
+		Model("BOOKS", "BOOK", "<ACTION NAME='GONE'/><ACTION NAME='GONE_NOW'/>");
+		Start();
+		Select("3,BOOKS");
+		ToolStrip ts = (ToolStrip)Get<Hashtable>("ToolStrips")["gone"];
+		ts.Items["GONE"].PerformClick();
+		ActionProcess p = Last;
+		WaitFor(() => p.Status == ExecutionStatus.Failed);
+		ts.Items["GONE_NOW"].PerformClick();
+		Assert.Equal(ExecutionStatus.Failed, Last.Status);
 	}
 
 	// the program run as the README says, with its console output

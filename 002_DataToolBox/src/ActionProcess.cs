@@ -539,6 +539,7 @@ namespace DataToolBox
 		{
 			ExecutionResult Res;
 			GeneralManager gm = null;
+			bool stopped = false;
 
 			if (ToolAtWork != null)
 			{
@@ -554,9 +555,19 @@ namespace DataToolBox
 				catch(ThreadAbortException)
 				{
                     Thread.ResetAbort();
+                    stopped = true;
+				}
+				catch(Exception e)
+				{
+					Log.WriteError("MADCAT has catched the following exception produced by the tool : " + e.Message);
+					Res = ExecutionResult.Failed;
 				}
 
-				if (Res == ExecutionResult.Successfull)
+				if (stopped)
+				{
+					// Stop has ended the action already
+				}
+				else if (Res == ExecutionResult.Successfull)
 				{
 					CommitTransactions();
 					Complete(ExecutionStatus.Completed);
@@ -823,7 +834,15 @@ namespace DataToolBox
 			{
 				Status = ExecutionStatus.Running;
 				if (!myWorkspace.IsInCommandLineMode) RaiseProcessStatusChanged(this);
-                ExecutionResult Res = ToolAtWork.PerformAction(this);
+                ExecutionResult Res = ExecutionResult.Failed;
+                try
+                {
+                    Res = ToolAtWork.PerformAction(this);
+                }
+                catch (Exception e)
+                {
+                    Log.WriteError("MADCAT has catched the following exception produced by the tool : " + e.Message);
+                }
                 if (Res == ExecutionResult.Successfull)
                 {
                     CommitTransactions();
