@@ -199,6 +199,12 @@ public class DataLayerTests : IDisposable
 		Load();
 		Assert.Equal("", Names(Node("3,PRJ").ChildNodes));
 		Assert.Equal("Compile,Link to Manual,Compile", Names(Node(copyId).ChildNodes));
+
+		// a child with no ID (here a comment) in a copied item's child is copied with it
+		Node("3,PRJ").AppendChild(Node("3,PRJ").OwnerDocument.CreateComment("note"));
+		export = new XmlDocument();
+		gm.ExportItem(export, null, Node("2,PRJ"));
+		Assert.Equal("note", export.SelectSingleNode("//TASK[@ID='3,PRJ']").FirstChild.Value);
 	}
 
 	[Fact]

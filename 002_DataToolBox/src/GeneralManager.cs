@@ -964,7 +964,8 @@ namespace DataToolBox
 		        while ((destNode != null)) {
 		          if (((destNode.Attributes != null) 
 		                      && ((destNode.Attributes["ID"] != null) 
-		                      && (destNode.Attributes["ID"].Value == newNode.Attributes["ID"].Value)))) {
+		                      && ((newNode.Attributes != null) && (newNode.Attributes["ID"] != null)
+		                      && (destNode.Attributes["ID"].Value == newNode.Attributes["ID"].Value))))) {
 		            LogBook.Add(ErrorLevel.Error, "Infinite loop detected", newNode, ("Check the links related to the item " + DataManager.GetFullPath(destNode)));
 		            return;
 		          }
