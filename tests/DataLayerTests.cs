@@ -452,6 +452,8 @@ public class DataLayerTests : IDisposable
 		def.LoadXml("<TOOL NAME='T' PATH='" + typeof(DataLayerTool.Tool).Assembly.Location + "'><ACTION NAME='CLOSE' DESC='Close' OPTIONS='BACKGROUND=NO'/></TOOL>");
 		var act = (DataToolBox.Action)new Tool(def.DocumentElement).Actions["CLOSE"];
 		// as Form1.Action_Click does: the selection is exported, each node in its own document
+		// the task holds a text, which the tool changes too
+		Node("3,PRJ").AppendChild(Node("3,PRJ").OwnerDocument.CreateTextNode("note"));
 		var export = new XmlDocument();
 		gm.ExportItem(export, null, Node("3,PRJ"));
 		ActionProcess p = gm.PerformAction(act, null, new DataPacket(gm, new ArrayList { export.DocumentElement }));
@@ -500,7 +502,7 @@ static class TestHelp
 
 namespace DataLayerTool
 {
-	// A tool plug-in (its class must be named Tool): it closes the task it is given and deletes its children.
+	// A tool plug-in (its class must be named Tool): it closes the task it is given, deletes its first child and changes its text.
 	public class Tool : ITool
 	{
 		public IProcessContext RunAfter => null;
@@ -516,6 +518,7 @@ namespace DataLayerTool
 			task.Attributes["STATE"].Value = "done";
 			task.Attributes.RemoveNamedItem("TYPE");
 			task.RemoveChild(task.FirstChild);
+			task.LastChild.Value = "closed";
 			return ExecutionResult.Successfull;
 		}
 	}

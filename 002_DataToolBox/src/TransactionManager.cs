@@ -296,7 +296,7 @@ namespace DataToolBox {
 			TransactionInfo	info = null;
 			DataManager Model = null;
 
-			if (e.Node.NodeType == XmlNodeType.Text) {
+			if (e.Node.NodeType == XmlNodeType.Text && e.NewParent is XmlAttribute) {
 				ChangedAttribute	= (XmlAttribute) e.NewParent;
 				ChangedNode		= ChangedAttribute.OwnerElement;
 				
