@@ -135,11 +135,11 @@ public class DataLayerTests : IDisposable
 		gm.Redo();
 		gm.Redo();
 		Assert.Equal("done", task.Attributes["STATE"].Value);
-		Assert.Equal("Test,New folder,,Compile,Link to Manual", Names(build.ChildNodes));
+		Assert.Equal("Compile,Test,New folder,,Link to Manual", Names(build.ChildNodes));
 
 		gm.SaveAll();
 		Load();
-		Assert.Equal("Test,New folder,,Compile,Link to Manual", Names(Node("3,PRJ").ChildNodes));
+		Assert.Equal("Compile,Test,New folder,,Link to Manual", Names(Node("3,PRJ").ChildNodes));
 		Assert.Equal("done", Node("5,PRJ").Attributes["STATE"].Value);
 	}
 
@@ -159,6 +159,15 @@ public class DataLayerTests : IDisposable
 		gm.EndUserOperation();
 		gm.Redo();
 		Assert.Equal("open", build.Attributes["STATE"].Value);
+		// a removed child that was not the last goes back to its place
+		gm.StartUserOperation("Add new item");
+		Prj.AddItem(build, Prj.InitItem(Prj.GetModelByName("TASK"), Prj.DB));
+		gm.EndUserOperation();
+		gm.StartUserOperation("Delete selection");
+		Prj.DeleteItem(Node("4,PRJ"));
+		gm.EndUserOperation();
+		gm.Undo();
+		Assert.Equal("4,PRJ,5,PRJ", string.Join(",", build.ChildNodes.Cast<XmlNode>().Select(n => n.Attributes["ID"].Value)));
 	}
 
 	[Fact]

@@ -500,7 +500,7 @@ namespace DataToolBox
 		        d = fem.DB.Data;
 		        d.NodeChanged += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
 		        d.NodeInserted += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
-		        d.NodeRemoved += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
+		        d.NodeRemoving += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
 		      }
 		    }
 		    finally {
@@ -600,7 +600,7 @@ namespace DataToolBox
 		      fem.Databases.Add(db);
 		      db.Data.NodeChanged += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
 		      db.Data.NodeInserted += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
-		      db.Data.NodeRemoved += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
+		      db.Data.NodeRemoving += new System.Xml.XmlNodeChangedEventHandler(this.XmlNodeEventHandler);
 		      this.WatchSource(db);
 		      result.Add(new DatabaseHandler(fem, db));
 		    }

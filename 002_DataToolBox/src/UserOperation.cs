@@ -8,6 +8,9 @@ namespace DataToolBox {
     XmlNodeChangedEventArgs[]
       Transactions;
 
+    System.Collections.Hashtable
+      NextSiblings;
+
     string
       myName;
 
@@ -57,6 +60,7 @@ namespace DataToolBox {
     public UserOperation(string Name) {
       myName = Name;
       Transactions = null;
+      NextSiblings = new System.Collections.Hashtable();
     }
 
     public void Redo() {
@@ -134,7 +138,7 @@ namespace DataToolBox {
                 (XmlAttribute)Transaction.Node);
             }
             else {
-              Transaction.OldParent.AppendChild(Transaction.Node);
+              Transaction.OldParent.InsertBefore(Transaction.Node, (XmlNode)NextSiblings[Transaction]);
             }
             index = index - 1;
             break;
@@ -166,6 +170,10 @@ namespace DataToolBox {
       int
         index;
 
+      // a removed node goes back before the sibling it had
+      if (t.Action == XmlNodeChangedAction.Remove) {
+        NextSiblings[t] = t.Node.NextSibling;
+      }
       if (Transactions == null) {
         NewList = new XmlNodeChangedEventArgs[1];
         NewList[0] = t;
