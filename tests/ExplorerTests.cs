@@ -232,6 +232,8 @@ public class ExplorerTests : MainWindowTest
 	[Fact]
 	public void EditDeleteAndTheInlineForm()
 	{
+		Change("Project/BOOKSDB.XML", "LASTID=\"6\"", "LASTID=\"8\"");
+		Change("Project/BOOKSDB.XML", "</SHELF>", "<BOOK NAME=\"Third\" ID=\"7,BOOKS\" GENRE=\"NOVEL\"/><BOOK NAME=\"Fourth\" ID=\"8,BOOKS\" GENRE=\"NOVEL\"/></SHELF>");
 		Open();
 		Go("//SHELF");
 		Select("A quiet town");
@@ -258,6 +260,14 @@ public class ExplorerTests : MainWindowTest
 		Pump();
 		Assert.Equal("A town", Node("//BOOK[@ID='4,BOOKS']").Attributes["NAME"].Value);
 		Assert.Contains("A town", Texts);
+		// two books, then another, larger selection: the form saves into the books selected last only
+		ItemEditor form = All<ItemEditor>(exp).First();
+		form.Items = new ArrayList { Node("//BOOK[@ID='3,BOOKS']"), Node("//BOOK[@ID='4,BOOKS']") };
+		form.Items = new ArrayList { Node("//BOOK[@ID='4,BOOKS']"), Node("//BOOK[@ID='7,BOOKS']"), Node("//BOOK[@ID='8,BOOKS']") };
+		All<TextBox>(form).First(t => t.Tag is Parameters.IParameter && ((Parameters.IParameter)t.Tag).Name == "NAME").Text = "Same";
+		form.SaveChanges();
+		Assert.Equal("Same", Node("//BOOK[@ID='7,BOOKS']").Attributes["NAME"].Value);
+		Assert.Equal("Notes on the engine", Node("//BOOK[@ID='3,BOOKS']").Attributes["NAME"].Value);
 	}
 
 	[Fact]

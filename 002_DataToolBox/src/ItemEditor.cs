@@ -461,8 +461,8 @@ namespace DataToolBox
                     return;
                 }
 
-                //Check if value contains more items than ItemsList
-                if (ItemsList != null && value.Count > ItemsList.Count)
+                //Check if value contains the items of ItemsList and more
+                if (ItemsList != null && value.Count > ItemsList.Count && Array.TrueForAll(ItemsList.ToArray(), value.Contains))
                 {
                     NewList = new ArrayList();
                     foreach (XmlNode newitem in value)
