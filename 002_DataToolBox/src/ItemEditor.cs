@@ -167,6 +167,7 @@ namespace DataToolBox
                     HTMLDisplay.Visible = true;
                     //Get notification when the form is loaded
                     HTMLDisplay.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(FillHTMLForm);
+                    HTMLDisplay.AllowNavigation = true;
                     HTMLDisplay.Navigate(FormPath);
                     Controls.Add(HTMLDisplay);
                 }
@@ -274,6 +275,7 @@ namespace DataToolBox
             XmlAttribute Attr = null;
             HtmlElement el = null;
 
+            HTMLDisplay.AllowNavigation = false;
             foreach (XmlAttribute attr in CurrentItem.Attributes)
             {
                 Attr = attr;
