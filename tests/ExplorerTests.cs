@@ -569,6 +569,20 @@ public class ExplorerTests : MainWindowTest
 	}
 
 	[Fact]
+	public void AFolderWithoutAModelAndBackRebuildTheColumns()
+	{
+		Change("Project/BOOKSDB.XML", "</SHELF>", "<CRATE NAME=\"Crate\" ID=\"7,BOOKS\"><BOOK NAME=\"Boxed\" ID=\"8,BOOKS\" GENRE=\"NOVEL\"/></CRATE></SHELF>");
+		Open();
+		Go("//SHELF");
+		Details();
+		Go("//CRATE");
+		Assert.Equal(new[] { "Name", "Type", "Additional information" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+		Go("//SHELF");
+		Assert.Equal(new[] { "Title", "Type", "Genre" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(3));
+		Assert.Contains("A quiet town", Texts);
+	}
+
+	[Fact]
 	public void ACommentInTheDataIsNoItem()
 	{
 		Change("Project/BOOKSDB.XML", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\">", "<SHELF NAME=\"Shelf\" ID=\"2,BOOKS\"><!-- shelved -->");

@@ -780,13 +780,12 @@ namespace DataFrontEnd
 
 					BitmapMakers.Clear();
 					StringMakers.Clear();
+					AttrList.Clear();
+					CurrentModel = Model;
 
 					if (Model != null)
 					{
 						System.Windows.Forms.Application.UseWaitCursor = true;
-
-						AttrList.Clear();
-						CurrentModel = Model;
 
 						//Pour les séries
 						if (Model.Name == "SERIES")
