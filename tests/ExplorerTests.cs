@@ -535,6 +535,43 @@ public class ExplorerTests : MainWindowTest
 		Pump();
 		Assert.Equal(new[] { "Attributes/Items", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(2));
 		Assert.Equal("A quiet town", List.Items[0].SubItems[1].Text);
+		// a new book's column, the last, selected and deleted, then a click on another column
+		Answer("ItemProperties", DialogResult.OK);
+		Button("BOOK").PerformClick();
+		Pump();
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(List.Columns.Count - 1));
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		Assert.Equal(System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Highlight), List.Items[0].SubItems[1].BackColor);
+	}
+
+	[Fact]
+	public void TheVerticalViewsSelectionEndsWithItsFolder()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		ToolStrip bar = Strips(exp).First(t => t.Name == "RendererBar");
+		((ToolStripDropDownItem)bar.Items.Cast<ToolStripItem>().First(i => i.Text == "Vertical view")).DropDownItems[0].PerformClick();
+		Pump();
+		Toggle("btnShowForm");
+		// the last column selected, then a click on a column of a folder of fewer items
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(List.Columns.Count - 1));
+		Go("//FOLDER");
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(0));
+		// a book's column selected, then another book shown: Apply changes edits the book shown
+		Go("//SHELF");
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		Go("//BOOK[@NAME='A quiet town']");
+		XmlNode edited = null;
+		exp.ItemChanged += (s, e) => edited = e.NewItem;
+		All<TextBox>(All<ItemEditor>(exp).First()).First(t => t.Text == "A quiet town").Text = "A town";
+		All<System.Windows.Forms.Button>(exp).First(b => b.Text == "Apply changes").PerformClick();
+		Pump();
+		Assert.Same(Node("//BOOK[@ID='4,BOOKS']"), edited);
 	}
 
 	[Fact]

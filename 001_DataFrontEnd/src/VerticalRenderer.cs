@@ -246,6 +246,8 @@ namespace DataFrontEnd
 			if(i > 0){
 				listDB.Columns.RemoveAt(i);	
 				foreach(ListViewItem l in listDB.Items) l.SubItems.RemoveAt(i);
+				if(i == previousSelectedColumn) previousSelectedColumn = 0;
+				if(i < previousSelectedColumn) previousSelectedColumn--;
 			}
 		}
 
@@ -254,6 +256,8 @@ namespace DataFrontEnd
 			CurrentParent = Item;
 			Content.Clear();
 			Content.AddRange(DisplayedItems);
+			Selection.Clear();
+			previousSelectedColumn = 0;
 			BeginUpdate();
 			Refresh();
 			BuildForm();
