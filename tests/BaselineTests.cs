@@ -381,6 +381,36 @@ public class BaselineTests : IDisposable
 	}
 
 	[Fact]
+	public void BaselineView_DragsTheItemsOfTheSelectedRowsAndDropsOnTheItemOfARow()
+	{
+		Open();
+		DBExplorer books = Explorer("BOOKSDB");
+		Into(books, "Shelf");
+		MainWindowTest.All(books).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripDropDownItem>()).First(b => b.Text == "Baseline view").DropDownItems[0].PerformClick();
+		Application.DoEvents();
+		var list = MainWindowTest.All(books).OfType<ExListView>().First(l => l.Visible);
+		XmlNode town = books.RootItem.OwnerDocument.SelectSingleNode("//BOOK[@ID='4,BOOKS']");
+		ListViewItem[] rows = list.Items.Cast<ListViewItem>().Where(i => i.Group.Tag == town).ToArray();
+		// two rows of a book dragged carry the book (the explorer's handler, which would start the drag, set aside)
+		var np = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		var renderer = ((RendererContext)typeof(DBExplorer).GetField("RenderingContext", np).GetValue(books)).renderer;
+		System.Collections.ArrayList dragged = null;
+		typeof(BaselineRenderer).GetField("OnItemDrag", np).SetValue(renderer, (ToolInterfaces.IWorkspaceForm.DragDropEventHandler)((s, e) => dragged = e.Data.Items));
+		rows[0].Selected = rows[1].Selected = true;
+		typeof(ListView).GetMethod("OnItemDrag", np).Invoke(list, new object[] { new ItemDragEventArgs(MouseButtons.Left, rows[0]) });
+		Assert.Equal(new[] { town }, dragged.Cast<XmlNode>());
+		// an author dropped on a row of the book is linked under the book
+		var gm = (GeneralManager)main.DatabaseManager;
+		XmlNode ada = Explorer("AUTHORSDB").RootItem.OwnerDocument.SelectSingleNode("//AUTHOR[@ID='3,AUTHORS']");
+		System.Drawing.Point p = list.PointToScreen(new System.Drawing.Point(rows[0].Bounds.X + 5, rows[0].Bounds.Y + 5));
+		var drag = new DragEventArgs(gm.QueryToolsForDataObject(new ToolInterfaces.DataPacket(gm, new System.Collections.ArrayList { ada })), 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.None);
+		typeof(Control).GetMethod("OnDragOver", np).Invoke(list, new object[] { drag });
+		Assert.Equal(DragDropEffects.Link, drag.Effect);
+		typeof(Control).GetMethod("OnDragDrop", np).Invoke(list, new object[] { drag });
+		Assert.Equal(2, town.SelectNodes("L2AUTHOR").Count);
+	}
+
+	[Fact]
 	public void VerticalView_HeadsItsColumnsWithTheItemsNames()
 	{
 		Open();

@@ -96,7 +96,8 @@ namespace DataFrontEnd
       evt.Data.Items = new System.Collections.ArrayList();
       foreach(ListViewItem I in listDB.SelectedItems)
       {
-        evt.Data.Items.Add((XmlNode)I.Tag);
+        if (!evt.Data.Items.Contains(I.Group.Tag))
+          evt.Data.Items.Add((XmlNode)I.Group.Tag);
       }
       if (OnItemDrag != null)
         OnItemDrag(this, evt);
@@ -336,7 +337,7 @@ namespace DataFrontEnd
       p = listDB.PointToClient(p);
       ListViewItem tmpLVI = listDB.GetItemAt(p.X, p.Y);
       if (tmpLVI != null)
-        return (XmlNode)tmpLVI.Tag;
+        return (XmlNode)tmpLVI.Group.Tag;
       else
         return null;
     } // GetItemAt
