@@ -548,7 +548,7 @@ public class ExplorerTests : MainWindowTest
 	}
 
 	[Fact]
-	public void TheVerticalViewsSelectionEndsWithItsFolder()
+	public void TheVerticalViewsSelectionIsDraggedAndEndsWithItsFolder()
 	{
 		Open();
 		Go("//SHELF");
@@ -562,9 +562,16 @@ public class ExplorerTests : MainWindowTest
 		Raise(List, "OnColumnClick", new ColumnClickEventArgs(List.Columns.Count - 1));
 		Go("//FOLDER");
 		Raise(List, "OnColumnClick", new ColumnClickEventArgs(0));
-		// a book's column selected, then another book shown: Apply changes edits the book shown
+		// a book's column selected: a row dragged carries the book (the explorer's handler, which would start the drag, set aside)
 		Go("//SHELF");
 		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		var renderer = ((RendererContext)typeof(DBExplorer).GetField("RenderingContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(exp)).renderer;
+		ArrayList dragged = null;
+		typeof(VerticalRenderer).GetField("OnItemDrag", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(renderer, (IWorkspaceForm.DragDropEventHandler)((s, e) => dragged = e.Data.Items));
+		List.Items[0].Selected = true;
+		Raise(List, "OnItemDrag", new ItemDragEventArgs(MouseButtons.Left, List.Items[0]));
+		Assert.Equal(new[] { Node("//BOOK[@ID='3,BOOKS']") }, dragged.Cast<XmlNode>());
+		// then another book shown: Apply changes edits the book shown
 		Go("//BOOK[@NAME='A quiet town']");
 		XmlNode edited = null;
 		exp.ItemChanged += (s, e) => edited = e.NewItem;

@@ -69,9 +69,9 @@ namespace DataFrontEnd
 	
 			args.Data = new DataPacket(myContext.ParentForm.DataManager,(ArrayList)null);
 			args.Data.Items = new ArrayList();
-			foreach(ListViewItem item in listDB.SelectedItems)
+			foreach(XmlNode item in Selection)
 			{
-				args.Data.Items.Add((XmlNode)item.Tag);
+				args.Data.Items.Add(item);
 			}
 		
 			if(OnItemDrag != null) OnItemDrag(this,args);
