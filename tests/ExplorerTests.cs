@@ -485,6 +485,26 @@ public class ExplorerTests : MainWindowTest
 	}
 
 	[Fact]
+	public void TheRenderersParametersAreKeptInItsOwnProfileEntry()
+	{
+		Open();
+		var cxt = (RendererContext)typeof(DBExplorer).GetField("RenderingContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(exp);
+		var attr = new XmlDocument();
+		attr.LoadXml("<ATTRIBUTE NAME=\"ROWS\" TYPE=\"STR\" DESC=\"Rows\"/>");
+		Parameters.IParameter p = Parameters.ParametersManager.BuildParameter(attr.DocumentElement);
+		p.Value = "12";
+		cxt.SetUserConfig(new[] { p });
+		Assert.False(main.UserProfileForRenderers.ContainsKey("ROWS"));
+		Assert.Equal("12", ((Hashtable)main.UserProfileForRenderers["List view"])["ROWS"]);
+		// a context with no form keeps them itself
+		var own = new RendererContext(null);
+		own.SetUserConfig(new[] { p });
+		p.Value = "";
+		own.GetUserConfig(new[] { p });
+		Assert.Equal("12", p.Value);
+	}
+
+	[Fact]
 	public void TheLayoutIsKept()
 	{
 		Open();

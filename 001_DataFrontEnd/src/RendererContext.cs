@@ -28,7 +28,8 @@ namespace DataFrontEnd
 				my_handler=value;
 				if(value!=null){
 					my_renderer=value.CreateInstance();
-					log.Author=value.Name;}
+					log.Author=value.Name;
+					myConfigSet=frm!=null?(Hashtable)frm.Workspace.UserProfileForRenderers[value.Name]:null;}
 				else{
 					if(my_renderer != null)
 						my_renderer.Terminate();
@@ -58,13 +59,15 @@ namespace DataFrontEnd
 			if(myConfigSet==null){
 				Hashtable c=new Hashtable();
 				myConfigSet=c;
-				frm.Workspace.UserProfileForRenderers[my_handler.Name]=c;}
+				if(frm!=null)
+					frm.Workspace.UserProfileForRenderers[my_handler.Name]=c;}
 			ParametersManager.BackupParameterValue(Parameters,myConfigSet);
 		}
 		public virtual object Clone(){
 			RendererContext dest=new RendererContext(frm);
 			dest.my_renderer=my_renderer;
 			dest.my_handler=my_handler;
+			dest.myConfigSet=myConfigSet;
 			dest.log=log;
 			dest.mode=mode;
 			dest.options=options;
@@ -76,6 +79,7 @@ namespace DataFrontEnd
 		public void CopyTo(RendererContext dest){
 			dest.my_renderer=my_renderer;
 			dest.my_handler=my_handler;
+			dest.myConfigSet=myConfigSet;
 			dest.log=log;
 			if(mode!=null)
 				dest.mode=(string)mode.Clone();
@@ -93,10 +97,7 @@ namespace DataFrontEnd
 		public RendererContext(IWorkspaceForm frm)
 		{
 			this.frm=frm;
-			if(frm!=null)
-				myConfigSet=frm.Workspace.UserProfileForRenderers;
-			else
-				myConfigSet=null;
+			myConfigSet=null;
 			log=new LogbookWriter();
 		}
 	}
