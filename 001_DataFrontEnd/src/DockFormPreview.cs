@@ -22,8 +22,8 @@ namespace DataFrontEnd
                 Bitmap bmp = new Bitmap(this.SelectedForm.Width, this.SelectedForm.Height, graphics);
                 Rectangle rect = new Rectangle(0, 0, this.SelectedForm.Width, this.SelectedForm.Height);
                 this.SelectedForm.DrawToBitmap(bmp, rect);
-                Image image = Image.FromHbitmap(bmp.GetHbitmap());
-                graphics.DrawImage(image, bounds);
+                graphics.DrawImage(bmp, bounds);
+                bmp.Dispose();
             }
             else
                 base.DrawPreview(bounds, graphics);
