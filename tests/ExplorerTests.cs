@@ -495,6 +495,26 @@ public class ExplorerTests : MainWindowTest
 	}
 
 	[Fact]
+	public void TheRenderersParametersAreKeptInItsOwnProfileEntry()
+	{
+		Open();
+		var cxt = (RendererContext)typeof(DBExplorer).GetField("RenderingContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(exp);
+		var attr = new XmlDocument();
+		attr.LoadXml("<ATTRIBUTE NAME=\"ROWS\" TYPE=\"STR\" DESC=\"Rows\"/>");
+		Parameters.IParameter p = Parameters.ParametersManager.BuildParameter(attr.DocumentElement);
+		p.Value = "12";
+		cxt.SetUserConfig(new[] { p });
+		Assert.False(main.UserProfileForRenderers.ContainsKey("ROWS"));
+		Assert.Equal("12", ((Hashtable)main.UserProfileForRenderers["List view"])["ROWS"]);
+		// a context with no form keeps them itself
+		var own = new RendererContext(null);
+		own.SetUserConfig(new[] { p });
+		p.Value = "";
+		own.GetUserConfig(new[] { p });
+		Assert.Equal("12", p.Value);
+	}
+
+	[Fact]
 	public void TheLayoutIsKept()
 	{
 		Open();
@@ -545,6 +565,50 @@ public class ExplorerTests : MainWindowTest
 		Pump();
 		Assert.Equal(new[] { "Attributes/Items", "A quiet town" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(2));
 		Assert.Equal("A quiet town", List.Items[0].SubItems[1].Text);
+		// a new book's column, the last, selected and deleted, then a click on another column
+		Answer("ItemProperties", DialogResult.OK);
+		Button("BOOK").PerformClick();
+		Pump();
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(List.Columns.Count - 1));
+		Answer("MessageBoxForm", DialogResult.Yes);
+		Button("btnDeleteItem").PerformClick();
+		Pump();
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		Assert.Equal(System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Highlight), List.Items[0].SubItems[1].BackColor);
+	}
+
+	[Fact]
+	public void TheVerticalViewsSelectionIsDraggedAndEndsWithItsFolder()
+	{
+		Open();
+		Go("//SHELF");
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		ToolStrip bar = Strips(exp).First(t => t.Name == "RendererBar");
+		((ToolStripDropDownItem)bar.Items.Cast<ToolStripItem>().First(i => i.Text == "Vertical view")).DropDownItems[0].PerformClick();
+		Pump();
+		Toggle("btnShowForm");
+		// the last column selected, then a click on a column of a folder of fewer items
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(List.Columns.Count - 1));
+		Go("//FOLDER");
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(0));
+		// a book's column selected: a row dragged carries the book (the explorer's handler, which would start the drag, set aside)
+		Go("//SHELF");
+		Raise(List, "OnColumnClick", new ColumnClickEventArgs(1));
+		var renderer = ((RendererContext)typeof(DBExplorer).GetField("RenderingContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(exp)).renderer;
+		ArrayList dragged = null;
+		typeof(VerticalRenderer).GetField("OnItemDrag", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(renderer, (IWorkspaceForm.DragDropEventHandler)((s, e) => dragged = e.Data.Items));
+		List.Items[0].Selected = true;
+		Raise(List, "OnItemDrag", new ItemDragEventArgs(MouseButtons.Left, List.Items[0]));
+		Assert.Equal(new[] { Node("//BOOK[@ID='3,BOOKS']") }, dragged.Cast<XmlNode>());
+		// then another book shown: Apply changes edits the book shown
+		Go("//BOOK[@NAME='A quiet town']");
+		XmlNode edited = null;
+		exp.ItemChanged += (s, e) => edited = e.NewItem;
+		All<TextBox>(All<ItemEditor>(exp).First()).First(t => t.Text == "A quiet town").Text = "A town";
+		All<System.Windows.Forms.Button>(exp).First(b => b.Text == "Apply changes").PerformClick();
+		Pump();
+		Assert.Same(Node("//BOOK[@ID='4,BOOKS']"), edited);
 	}
 
 	[Fact]
@@ -576,6 +640,20 @@ public class ExplorerTests : MainWindowTest
 		Assert.Equal("AUTHOR", before.Name);
 		Assert.True(asked && sources["AUTHORS"].DataChanged);
 		Assert.False(sources["BOOKS"].DataChanged);
+	}
+
+	[Fact]
+	public void AFolderWithoutAModelAndBackRebuildTheColumns()
+	{
+		Change("Project/BOOKSDB.XML", "</SHELF>", "<CRATE NAME=\"Crate\" ID=\"7,BOOKS\"><BOOK NAME=\"Boxed\" ID=\"8,BOOKS\" GENRE=\"NOVEL\"/></CRATE></SHELF>");
+		Open();
+		Go("//SHELF");
+		Details();
+		Go("//CRATE");
+		Assert.Equal(new[] { "Name", "Type", "Additional information" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+		Go("//SHELF");
+		Assert.Equal(new[] { "Title", "Type", "Genre" }, List.Columns.Cast<ColumnHeader>().Select(c => c.Text).Take(3));
+		Assert.Contains("A quiet town", Texts);
 	}
 
 	[Fact]

@@ -69,9 +69,9 @@ namespace DataFrontEnd
 	
 			args.Data = new DataPacket(myContext.ParentForm.DataManager,(ArrayList)null);
 			args.Data.Items = new ArrayList();
-			foreach(ListViewItem item in listDB.SelectedItems)
+			foreach(XmlNode item in Selection)
 			{
-				args.Data.Items.Add((XmlNode)item.Tag);
+				args.Data.Items.Add(item);
 			}
 		
 			if(OnItemDrag != null) OnItemDrag(this,args);
@@ -246,6 +246,8 @@ namespace DataFrontEnd
 			if(i > 0){
 				listDB.Columns.RemoveAt(i);	
 				foreach(ListViewItem l in listDB.Items) l.SubItems.RemoveAt(i);
+				if(i == previousSelectedColumn) previousSelectedColumn = 0;
+				if(i < previousSelectedColumn) previousSelectedColumn--;
 			}
 		}
 
@@ -254,6 +256,8 @@ namespace DataFrontEnd
 			CurrentParent = Item;
 			Content.Clear();
 			Content.AddRange(DisplayedItems);
+			Selection.Clear();
+			previousSelectedColumn = 0;
 			BeginUpdate();
 			Refresh();
 			BuildForm();
