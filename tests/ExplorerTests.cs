@@ -501,6 +501,7 @@ public class ExplorerTests : MainWindowTest
 	public void AnAbortedNewItemLeavesNoOpenOperation()
 	{
 		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"BEFCREATE\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/>");
+		Change("Models/BOOKS.xml", "<QUERY ", "<ITEM NODENAME=\"\" NAME=\"Blank\"/><QUERY ");
 		Open();
 		Get<UserProfile>("Profile").ToolsConfig["BOOKS"] = new Hashtable { { "ASK", "YES" } };
 		Go("//SHELF");
@@ -510,6 +511,11 @@ public class ExplorerTests : MainWindowTest
 		Button("BOOK").PerformClick();
 		Pump();
 		Assert.DoesNotContain("New book", Texts);
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Assert.Equal("Create folder", Get<ToolStripItem>("btnUndo").ToolTipText);
+		// an item definition with no node name makes no item
+		Strips(exp).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Text == "Add a new Blank").PerformClick();
 		Button("btnAddFolder").PerformClick();
 		Pump();
 		Assert.Equal("Create folder", Get<ToolStripItem>("btnUndo").ToolTipText);

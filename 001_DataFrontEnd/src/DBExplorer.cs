@@ -1072,7 +1072,7 @@ namespace DataFrontEnd
 			//
 			this.GMan.StartUserOperation( "Add new item " + Template.Attributes["NAME"].Value );
 			XmlNode iDexplorerParamModel = Manager.InitItem( Template , this.Source );
-			if ( iDexplorerParamModel == null ) return;
+			if ( iDexplorerParamModel == null ) { GMan.CancelUserOperation(); return; }
 
 			// Do initial ItemProperties
 			ItemProperties prop = new ItemProperties( iDexplorerParamModel , GMan , FormModes.NEW );
