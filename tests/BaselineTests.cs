@@ -201,6 +201,22 @@ public class BaselineTests : IDisposable
 	}
 
 	[Fact]
+	public void OnTheClosedBaseline_TheExplorerOfAFolderOnItsOpenOneOffersNoNewItem()
+	{
+		string xws = Path.Combine(dir, "BaselineExample", "BaselineExample.xws");
+		File.WriteAllText(xws, File.ReadAllText(xws).Replace("BASELINE=\"Draft\"", "BASELINE=\"Final\""));
+		Open("First");
+		var sources = (ToolStrip)main.Controls.Find("toolStripDataSources", true)[0];
+		sources.Items.Cast<ToolStripItem>().First(b => b.Tag is DatabaseHandler h && h.SourceHandler.Baseline.Name == "Final").PerformClick();
+		Application.DoEvents();
+		DBExplorer annex = main.MdiChildren.OfType<DBExplorer>().Last();
+		Into(annex, "Writers");
+		// the closed baseline grants no ADD: the new author button goes as the new folder one does
+		Assert.False(Tool(annex, "btnAddFolder").Available);
+		Assert.False(Tool(annex, "AUTHOR").Available);
+	}
+
+	[Fact]
 	public void AWorkspaceNamingABaselineNotOnDisk_StartsOnItNewlyCreatedWithACopyOfTheData()
 	{
 		string project = Path.Combine(dir, "Example", "Project");

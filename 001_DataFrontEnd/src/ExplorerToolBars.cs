@@ -398,11 +398,11 @@ namespace DataFrontEnd
         }
 
         /// <summary>
-        /// Shows and enables the dynamic buttons whose kind appears among the children of the
-        /// displayed item's model node, and sets Go to parent from CurrentRootItem. A null item
-        /// hides and disables all dynamic buttons. A FOLDER defers to its parent, recursively, so
-        /// nested folders take the buttons of the nearest non-folder ancestor, and reaching a null
-        /// parent hides everything.
+        /// Shows and enables the dynamic buttons that the ADD right grants and whose kind appears
+        /// among the children of the displayed item's model node, and sets Go to parent from
+        /// CurrentRootItem. A null item hides and disables all dynamic buttons. A FOLDER defers to
+        /// its parent, recursively, so nested folders take the buttons of the nearest non-folder
+        /// ancestor, and reaching a null parent hides everything.
         /// </summary>
         private void UpdateItemAndLinkButtons (ToolInterfaces.IWorkspaceForm frm, System.Xml.XmlNode Item)
         {
@@ -495,8 +495,9 @@ namespace DataFrontEnd
 								}
 							}
 						}
-						// A button with no matching child, and every button when no model node is
-						// found, ends up hidden and disabled.
+						// A button the rights hid above, one with no matching child, and every
+						// button when no model node is found, ends up hidden and disabled.
+						found = (found && btn.Available);
 						btn.Visible = found;
 						btn.Enabled = found;
 					}
