@@ -164,6 +164,10 @@ public class ExplorerTests : MainWindowTest
 		Open();
 		Assert.Equal(new[] { "Shelf" }, Texts);
 		ExTreeView tree = All<ExTreeView>(exp).First();
+		// an item not yet in the tree, shown: the tree opens down to it and selects its node
+		Go("//BOOK[@NAME='A quiet town']");
+		Assert.Same(exp.RootItem, tree.SelectedNode.Tag);
+		Go("/*");
 		TreeNode shelf = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Shelf");
 		Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(shelf, MouseButtons.Left, 1, 0, 0));
 		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);

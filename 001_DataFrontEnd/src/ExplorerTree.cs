@@ -391,6 +391,7 @@ namespace DataFrontEnd
 
                        } while (s.Count > 0);
                    }
+                   n = GetItemTreeNode(null, Item) ?? n;
                }
                else
                {
