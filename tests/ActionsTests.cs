@@ -109,6 +109,9 @@ public class ActionsTests : MainWindowTest
 		main.DBExplorer_SelectionChanged(null, new IWorkspaceForm.SelectionEventArgs(null));
 		men.PerformClick();
 		Assert.Equal(count, ActionProcess.Processes.Count);
+		// a process that reports once the window is gone is no failure
+		main.Dispose();
+		main.ProcessEventsHandler(Last);
 	}
 
 	string Names(string id)
@@ -243,6 +246,8 @@ public class ActionsTests : MainWindowTest
 		File.WriteAllText(prm, "C=-c\n");
 		Assert.Equal(1, Run(out log, "-action", "WRITE", "-item", "3,BOOKS", "-params", prm));
 		Assert.Contains("ERROR : Action required parameter SCRIPT but no value defined", log);
+		Assert.Equal(1, Run(out log, "-action", "WRITE", "-item", "3,BOOKS"));
+		Assert.Contains("ERROR : Action required parameter C but no value defined", log);
 		Assert.Equal(1, Run(out log, "-action", "WRITE", "-item", "9,BOOKS"));
 		Assert.Contains("No item 9,BOOKS", log);
 	}

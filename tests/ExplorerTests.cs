@@ -486,6 +486,14 @@ public class ExplorerTests : MainWindowTest
 			Pump();
 		Assert.Equal("Show the name \"A quiet town\"", p.ProcessTitle);
 		Assert.Equal(ExecutionStatus.Completed, p.Status);
+		// the select trigger's entry runs its action
+		Answer("ActionWizard", DialogResult.OK);
+		exp.RendererContextMenu.Items.Cast<ToolStripItem>().First(i => i.Text == "Tell the name").PerformClick();
+		ActionProcess t = (ActionProcess)ActionProcess.Processes[ActionProcess.Processes.Count - 1];
+		for (int i = 0; i < 50 && t.Status != ExecutionStatus.Completed; i++)
+			Pump();
+		Assert.NotSame(p, t);
+		Assert.Equal(ExecutionStatus.Completed, t.Status);
 	}
 
 	[Fact]

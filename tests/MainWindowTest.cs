@@ -41,7 +41,10 @@ public abstract class MainWindowTest : IDisposable
 			foreach (DataSource ds in Manager.DataManagers.Cast<DataManager>().SelectMany(m => m.Databases.Cast<DataSource>()))
 				ds.DataChanged = false;
 			main.Close();
-			// the window's handlers of the processes' static events go with it
+		}
+		// the window's handlers of the processes' static events go with it
+		if (main != null)
+		{
 			ActionProcess.OnProcessStatusChanged -= main.ProcessEventsHandler;
 			ActionProcess.OnProcessProgressChanged -= main.ProcessEventsHandler;
 		}
