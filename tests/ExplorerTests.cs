@@ -164,6 +164,10 @@ public class ExplorerTests : MainWindowTest
 		Open();
 		Assert.Equal(new[] { "Shelf" }, Texts);
 		ExTreeView tree = All<ExTreeView>(exp).First();
+		// an item not yet in the tree, shown: the tree opens down to it and selects its node
+		Go("//BOOK[@NAME='A quiet town']");
+		Assert.Same(exp.RootItem, tree.SelectedNode.Tag);
+		Go("/*");
 		TreeNode shelf = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Shelf");
 		Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(shelf, MouseButtons.Left, 1, 0, 0));
 		Assert.Equal(new[] { "Notes on the engine", "A quiet town", "Novels" }, Texts);
@@ -492,6 +496,14 @@ public class ExplorerTests : MainWindowTest
 			Pump();
 		Assert.Equal("Show the name \"A quiet town\"", p.ProcessTitle);
 		Assert.Equal(ExecutionStatus.Completed, p.Status);
+		// the select trigger's entry runs its action
+		Answer("ActionWizard", DialogResult.OK);
+		exp.RendererContextMenu.Items.Cast<ToolStripItem>().First(i => i.Text == "Tell the name").PerformClick();
+		ActionProcess t = (ActionProcess)ActionProcess.Processes[ActionProcess.Processes.Count - 1];
+		for (int i = 0; i < 50 && t.Status != ExecutionStatus.Completed; i++)
+			Pump();
+		Assert.NotSame(p, t);
+		Assert.Equal(ExecutionStatus.Completed, t.Status);
 	}
 
 	[Fact]
@@ -531,6 +543,7 @@ public class ExplorerTests : MainWindowTest
 	public void AnAbortedNewItemLeavesNoOpenOperation()
 	{
 		Change("Models/BOOKS.xml", "<ACTION NAME=\"SHOW_NAME\"/>", "<ACTION NAME=\"SHOW_NAME\"/><TRIGGER EVENT=\"BEFCREATE\" NAME=\"ASK\" ACTION=\"SHOW_NAME\"/>");
+		Change("Models/BOOKS.xml", "<QUERY ", "<ITEM NODENAME=\"\" NAME=\"Blank\"/><QUERY ");
 		Open();
 		Get<UserProfile>("Profile").ToolsConfig["BOOKS"] = new Hashtable { { "ASK", "YES" } };
 		Go("//SHELF");
@@ -540,6 +553,11 @@ public class ExplorerTests : MainWindowTest
 		Button("BOOK").PerformClick();
 		Pump();
 		Assert.DoesNotContain("New book", Texts);
+		Button("btnAddFolder").PerformClick();
+		Pump();
+		Assert.Equal("Create folder", Get<ToolStripItem>("btnUndo").ToolTipText);
+		// an item definition with no node name makes no item
+		Strips(exp).SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Text == "Add a new Blank").PerformClick();
 		Button("btnAddFolder").PerformClick();
 		Pump();
 		Assert.Equal("Create folder", Get<ToolStripItem>("btnUndo").ToolTipText);
