@@ -70,6 +70,18 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void BuildHTMLString_NamesTheFieldAndEscapesItsValue()
+	{
+		IParameter s = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='S' TYPE='STR'/>"));
+		s.Value = "it's <b>\"bold\"</b> & more";
+		Assert.Equal("<INPUT TYPE='TEXT' NAME='S' VALUE='it&#39;s &lt;b&gt;&quot;bold&quot;&lt;/b&gt; &amp; more'>", s.BuildHTMLString());
+		IParameter c = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='C' TYPE='COLOR' DEFAULT_VALUE='#FF0000'/>"));
+		Assert.Equal("<INPUT TYPE='TEXTBOX' NAME='C' VALUE='#FF0000'>", c.BuildHTMLString());
+		IParameter d = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='D' TYPE='DATETIME' DEFAULT_VALUE='2020-01-02'/>"));
+		Assert.Equal($"<INPUT TYPE='TEXT' NAME='D' VALUE='{d.Value}'>", d.BuildHTMLString());
+	}
+
+	[Fact]
 	public void Options_MandatoryReadonlyLinesAndLength()
 	{
 		var p = (BaseParameter)ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='S' TYPE='STR' OPTIONS='mandatory=yes,readonly=yes,lines=4,length=5'/>"));

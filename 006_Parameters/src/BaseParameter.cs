@@ -732,7 +732,7 @@ namespace Parameters
         /// \remarks none
         public virtual string BuildHTMLString()
         {
-            string str = String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", myField.Name, myField.Text);
+            string str = String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", myField.Name, System.Net.WebUtility.HtmlEncode(myField.Text));
             return str;
         }
         /// \brief Stores the value of the control in an attribute item of a node.

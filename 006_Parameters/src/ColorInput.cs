@@ -155,7 +155,7 @@ namespace Parameters
     {
       string ts = String.Format(
         "<INPUT TYPE='TEXTBOX' NAME='{0}' VALUE='{1}'>",
-        this.lbl.Name, this.lbl.Text);
+        this.myName, this.lbl.Text);
       return ts;
     }
     public override object Clone() 

@@ -148,7 +148,7 @@ namespace Parameters
 		{
 			string s;
 
-			s = String.Format("<INPUT TYPE='CHECKBOX' NAME='{0}' VALUE='{1}'>", this.dtpick.Name, this.Value);
+			s = String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", this.myName, this.Value);
 			return s;
 		}
 
