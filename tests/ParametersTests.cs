@@ -260,13 +260,22 @@ public class ParametersTests
 	}
 
 	[Theory]
-	[InlineData("STR", "chkStateEmpty", "", "a")]
-	[InlineData("NUM", "chkGreater", "5", "0")]
-	[InlineData("BOOL", "chkFalse", "NO", "YES")]
-	[InlineData("DATETIME", "cmbMode", "2000-01-01", "2999-01-01")]
-	public void FilterForm_EditsTheFilterArgs(string type, string control, string match, string nomatch)
+	[InlineData("STR", "chkStateEmpty", "", "a", false)]
+	[InlineData("NUM", "chkGreater", "5", "0", false)]
+	[InlineData("BOOL", "chkFalse", "NO", "YES", false)]
+	[InlineData("DATETIME", "cmbMode", "2000-01-01", "2999-01-01", false)]
+	[InlineData("STR", "chkStateEmpty", "", "a", true)]
+	[InlineData("NUM", "chkGreater", "5", "0", true)]
+	[InlineData("BOOL", "chkFalse", "NO", "YES", true)]
+	[InlineData("DATETIME", "cmbMode", "2000-01-01", "2999-01-01", true)]
+	public void FilterForm_EditsTheFilterArgs(string type, string control, string match, string nomatch, bool argsReplaced)
 	{
 		IFilter f = ParametersManager.GetFilter(type);
+		// a column's saved settings replace the args, here after the form was built once
+		Control first = argsReplaced ? f.Form : null;
+		if (argsReplaced)
+			f.Args = Activator.CreateInstance(f.Args.GetType());
+		using (first)
 		using (var form = (Form)f.Form)
 		{
 			form.Show();
@@ -308,13 +317,17 @@ public class ParametersTests
 	{
 		var f = (EnumFilter)ParametersManager.GetFilter("ENUM");
 		f.Values.Add(new EnumValue("r", "Red"));
-		f.Values.Add(new EnumValue("g", "Green"));
-		using (var form = (Form)f.Form)
+		using (f.Form)
 		{
-			form.Show();
-			Find<RadioButton>(form, "chkInclusive").Checked = true;
-			Find<CheckedListBox>(form, "chklstValues").SetItemChecked(1, true);
-			Find<Button>(form, "btnOK").PerformClick();
+			// values replaced by a longer list after the form was built
+			f.Values = new ArrayList { new EnumValue("r", "Red"), new EnumValue("g", "Green") };
+			using (var form = (Form)f.Form)
+			{
+				form.Show();
+				Find<RadioButton>(form, "chkInclusive").Checked = true;
+				Find<CheckedListBox>(form, "chklstValues").SetItemChecked(1, true);
+				Find<Button>(form, "btnOK").PerformClick();
+			}
 		}
 		Assert.True(f.IsMatch("g"));
 		Assert.False(f.IsMatch("r"));

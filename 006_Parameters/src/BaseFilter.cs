@@ -81,8 +81,9 @@ namespace Parameters
 			set 
 			{
 				// The cast throws if value is not a BaseFilterArgs. A form that was already
-				// created keeps editing the previous args object.
+				// created edited the previous args object, so the next one is built anew.
 				myParams = (BaseFilterArgs) value;
+				myForm = null;
 			}
 		}
 
@@ -93,7 +94,7 @@ namespace Parameters
 		{
 			get 
 			{
-				// Built once on first access and bound to the args object current at that moment.
+				// Built on first access after the args are set, and bound to that args object.
 				if (myForm == null) myForm = new BaseFilterForm(myParams);
 				return myForm;
 			}

@@ -60,6 +60,7 @@ public class BooleanFilter : Parameters.IFilter
 		{
 			// A value that is not a BooleanFilterArgs causes an invalid cast exception here.
 			myParams=(BooleanFilterArgs)value;
+			myForm=null;
 		}
 	}
 	/***********************************************
@@ -69,8 +70,8 @@ public class BooleanFilter : Parameters.IFilter
 	{
 		get
 		{
-			// The form is built once and keeps the args object it was given, so assigning Args
-			// later does not rebind an existing form.
+			// The form keeps the args object it was given, so assigning Args drops it and the
+			// next call builds one for the new args.
 			if (myForm==null) myForm=new BooleanFilterForm(this.myParams);
 			return ((Control)myForm);
 		}

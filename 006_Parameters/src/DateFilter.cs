@@ -38,6 +38,7 @@ namespace Parameters
             set
             {
                 myParams = (DateFilterArgs)value;
+                myForm=null;
             }
             // get the filter arguments
             get

@@ -871,7 +871,7 @@ namespace Parameters
         /// </summary>
         DataToolTypes myType;///> For which type of parameter. (should always be CMN_Enumerate)
         /// <summary>
-        /// Created on first access to Form and reused after that.
+        /// Created on first access to Form and reused until Args or Values is set.
         /// </summary>
         EnumFilterForm myForm;///>The form for displaying UI
         #region Constructor
@@ -884,7 +884,8 @@ namespace Parameters
         #endregion Constructor
 
         /// <summary>
-        /// The setter replaces the list inside the current args object.
+        /// The setter replaces the list inside the current args object, and drops the form
+        /// built from the previous list.
         /// </summary>
         public ArrayList Values
         {
@@ -896,6 +897,7 @@ namespace Parameters
             set
             {
                 myParams.Values = value;
+                myForm = null;
             }
         }
 
@@ -928,10 +930,11 @@ namespace Parameters
                 object ret = (object)myParams;
                 return ret;
             }
-            // Replaces the args object; a form already created keeps the one it was built with.
+            // Replaces the args object and drops a form already built with the previous one.
             set
             {
                 myParams = (EnumFilterArgs)value;
+                myForm = null;
             }
             
 		}
@@ -944,8 +947,8 @@ namespace Parameters
 		{
             get
             {
-                // Built once from the args current at that moment; later calls return the same
-                // form.
+                // Built from the args current at that moment; later calls return the same form
+                // until Args or Values is set.
                 if (myForm == null) myForm = new EnumFilterForm(myParams);
 
                 Control ret = (Control)myForm;

@@ -83,7 +83,7 @@ namespace Parameters
     public virtual object Args
     {
       get { return myParams; }
-      set { myParams = (NumericFilterArgs)value; }
+      set { myParams = (NumericFilterArgs)value; myForm = null; }
     }
 
     /// <returns>True if this is an active values filter</returns>
