@@ -192,6 +192,31 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void NumericFilterForm_KeepsAFractionalRangeInACommaCulture()
+	{
+		var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			var f = new NumericFilter(DataToolTypes.CMN_Numeric);
+			f.SetRange(2.5m, 7.5m);
+			using (var form = (Form)f.Form)
+			{
+				form.Show();
+				Find<RadioButton>(form, "chkInclusive").Checked = true;
+				Find<Button>(form, "btnOK").PerformClick();
+			}
+			Assert.True(f.IsMatch("2.6"));
+			Assert.False(f.IsMatch("2.4"));
+			Assert.False(f.IsMatch("7.6"));
+		}
+		finally
+		{
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void EnumAndBooleanFilters_Modes()
 	{
 		var e = new EnumFilter(DataToolTypes.CMN_Enumerate);

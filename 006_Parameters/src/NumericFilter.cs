@@ -265,12 +265,12 @@ namespace Parameters
 
       MinVal = new NumericInput();
       MinVal.Options = opt;
-      MinVal.Value = filter.RangeStart.ToString();
+      MinVal.Value = filter.RangeStart.ToString(NumericInput.FormatInfo);
       pnlTable.Controls.Add(MinVal.FormControl, 0, 0);
  
       MaxVal = new NumericInput();
       MaxVal.Options = opt;
-      MaxVal.Value = filter.RangeEnd.ToString();
+      MaxVal.Value = filter.RangeEnd.ToString(NumericInput.FormatInfo);
       pnlTable.Controls.Add(MaxVal.FormControl, 1, 0);
 
       switch (filter.Mode)
