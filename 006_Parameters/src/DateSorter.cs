@@ -12,8 +12,11 @@ namespace Parameters
         public virtual int Compare( object x , object y )
         {
             int ret;
-            DateTime dtx = DateTime.Parse((string)x);
-            DateTime dty = DateTime.Parse((string)y);
+            DateTime dtx, dty;
+            bool okx = DateTime.TryParse((string)x, out dtx);
+            bool oky = DateTime.TryParse((string)y, out dty);
+            // dates after the rest (text, null), which are equal among themselves
+            if (!okx || !oky) return okx.CompareTo(oky);
 
             ret = DateTime.Compare(dtx, dty);
             

@@ -628,9 +628,10 @@ namespace Parameters
         decx = decimal.Parse((string)x, decimaldef);
         decy = decimal.Parse((string)y, decimaldef);
       } 
-      catch (FormatException) 
+      catch (Exception) 
       {
-        return 0;
+        // numbers after the rest (text, null), which are equal among themselves
+        return decimal.TryParse((string)x, System.Globalization.NumberStyles.Number, decimaldef, out decx).CompareTo(decimal.TryParse((string)y, System.Globalization.NumberStyles.Number, decimaldef, out decy));
       }
       if (decx == decy) 
       {
