@@ -251,6 +251,7 @@ public class ParametersTests
 	[InlineData(DateFilterMode.LastYear, -12, 0, true)]
 	[InlineData(DateFilterMode.NextYear, 12, 0, true)]
 	[InlineData(DateFilterMode.ThisMonth, 0, 0, true)]
+	[InlineData(DateFilterMode.ThisMonth, -12, 0, false)]
 	[InlineData(DateFilterMode.LastMonth, -25, 0, false)]
 	[InlineData(DateFilterMode.NextMonth, 25, 0, false)]
 	public void DateFilter_Modes(DateFilterMode mode, int months, int days, bool match)
@@ -273,11 +274,21 @@ public class ParametersTests
 		var a = (DateFilterArgs)f.Args;
 		// the Wednesday of last, this and next week (weeks start on Sunday), at noon
 		DateTime wed = Now.Date.AddDays(3 - (int)Now.DayOfWeek).AddHours(12);
+		// the first day of this week, a date without time, and the last second of the week
+		DateTime sun = Now.Date.AddDays(-(int)Now.DayOfWeek), sat = sun.AddDays(7).AddSeconds(-1);
 		a.Mode = DateFilterMode.LastWeek;
 		Assert.True(f.IsMatch(wed.AddDays(-7).ToString("s")));
+		Assert.True(f.IsMatch(sun.AddDays(-7).ToString("s")));
+		Assert.True(f.IsMatch(sat.AddDays(-7).ToString("s")));
 		Assert.False(f.IsMatch(wed.AddDays(-14).ToString("s")));
+		a.Mode = DateFilterMode.ThisWeek;
+		Assert.True(f.IsMatch(sun.ToString("s")));
+		Assert.True(f.IsMatch(sat.ToString("s")));
+		Assert.False(f.IsMatch(sat.AddDays(-7).ToString("s")));
 		a.Mode = DateFilterMode.NextWeek;
 		Assert.True(f.IsMatch(wed.AddDays(7).ToString("s")));
+		Assert.True(f.IsMatch(sun.AddDays(7).ToString("s")));
+		Assert.True(f.IsMatch(sat.AddDays(7).ToString("s")));
 		a.Mode = DateFilterMode.InRange;
 		a.RangeStart = new DateTime(2020, 1, 1);
 		a.RangeEnd = new DateTime(2020, 2, 1);

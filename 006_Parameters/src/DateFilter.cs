@@ -139,7 +139,7 @@ namespace Parameters
                     cur_date1 = DateTime.Now + delay1;
                     TimeSpan delay2 = new TimeSpan(6, 0, 0, 0);
                     cur_date2 = cur_date1 + delay2;
-                    ret = ( date >= cur_date1 && date <= cur_date2 );
+                    ret = ( date.Date >= cur_date1.Date && date.Date <= cur_date2.Date );
                 }
                 break;
                 
@@ -150,7 +150,7 @@ namespace Parameters
                     cur_date1 = DateTime.Now - delay1;
                     TimeSpan delay2 = new TimeSpan(6, 0, 0, 0);
                     cur_date2 = cur_date1 + delay2;
-                    ret = ( date >= cur_date1 && date <= cur_date2 );
+                    ret = ( date.Date >= cur_date1.Date && date.Date <= cur_date2.Date );
                 }
                 break;
 
@@ -161,7 +161,7 @@ namespace Parameters
                     cur_date1 = DateTime.Now - delay1;
                     TimeSpan delay2 = new TimeSpan(6, 0, 0, 0);
                     cur_date2 = cur_date1 + delay2;
-                    ret = ( date >= cur_date1 && date <= cur_date2 );
+                    ret = ( date.Date >= cur_date1.Date && date.Date <= cur_date2.Date );
                 }
                 break;
                 
