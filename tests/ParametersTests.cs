@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
@@ -128,6 +129,15 @@ public class ParametersTests
 		Assert.Equal("Red", e.TextHandler("r"));
 		Assert.Equal("", e.TextHandler(""));
 		Assert.Equal("", e.TextHandler("zz"));
+	}
+
+	[Fact]
+	public void Enum_RedefinedWithMoreItems_ShowsAndTakesTheNewOnes()
+	{
+		var e = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='E' TYPE='ENUM' OPTIONS='showas=button'><ENUM VALUE='r'/></ATTRIBUTE>"));
+		e.XmlDefinition = Xml("<ATTRIBUTE NAME='E' TYPE='ENUM' DEFAULT_VALUE='b'><ENUM VALUE='r'/><ENUM VALUE='g'/><ENUM VALUE='b'/></ATTRIBUTE>");
+		Assert.Equal("b", e.Value);
+		Assert.Equal(3, Assert.IsType<ComboBox>(Assert.Single(e.FormControl.Controls.Cast<Control>())).Items.Count);
 	}
 
 	[Theory]

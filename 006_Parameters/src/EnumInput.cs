@@ -48,7 +48,8 @@ namespace Parameters
 		StringHandler my_hdl;///> function to do the job on the string represention of this object
         /// <summary>
         /// Stays null until Options builds checkbox or radio controls; then slot i belongs to
-        /// Values[i], holding CheckBoxes in multiselect mode and RadioButtons otherwise.
+        /// Values[i], holding CheckBoxes in multiselect mode and RadioButtons otherwise. A new
+        /// XmlDefinition sets it back to null.
         /// </summary>
         Control[] controls; ///> for showas checkbox or button
 
@@ -256,7 +257,8 @@ namespace Parameters
 		}
 		/// <summary>
 		/// Clears Values and both item lists first, even when value is null, so a redefinition
-		/// never appends to an old list. Only ENUM children with a VALUE attribute become items,
+		/// never appends to an old list; generated controls go too, the panel showing the list
+		/// of the current mode again until OPTIONS builds new ones. Only ENUM children with a VALUE attribute become items,
 		/// and LABEL falls back to the value: &lt;ENUM VALUE="r" LABEL="Red"/&gt; and &lt;ENUM
 		/// VALUE="g"/&gt; give labels Red and g at indices 0 and 1.
 		/// </summary>
@@ -269,6 +271,9 @@ namespace Parameters
 					this.Values.Clear();
                     this.lst.Items.Clear();
                     this.cmb.Items.Clear();
+                    this.controls = null;
+                    pnl.Controls.Clear();
+                    pnl.Controls.Add(MultiSelect ? (Control)lst : cmb, 0, 0);
 					this.myDef=value;
 					if (value == null) return;
 					if (value.HasChildNodes)
