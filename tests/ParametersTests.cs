@@ -119,6 +119,8 @@ public class ParametersTests
 		var g = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='G' TYPE='GRP'><ATTRIBUTE NAME='A' TYPE='STR'/><ATTRIBUTE NAME='B' TYPE='NUM'/></ATTRIBUTE>"));
 		g.Value = "x,5";
 		Assert.Equal("x,5", ((IParameter)g.Clone()).Value);
+		// the clone shows fields of its own, the group keeps its fields
+		Assert.Single(g.FormControl.Controls.Find("A", true));
 	}
 
 	[Fact]

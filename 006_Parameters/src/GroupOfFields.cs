@@ -517,7 +517,7 @@ namespace Parameters {
 			newParameter = new GroupOfFields();
 			newParameter.Expandable = this.Expandable;
 			newParameter.Horizontal = this.Horizontal;
-			newParameter.Parameters = this.myParameters;
+			newParameter.Parameters = Array.ConvertAll(this.myParameters, p => (IParameter)p.Clone());
 			newParameter.XmlDefinition = this.myDef;
 			newParameter.Undefined = Undefined;
 			newParameter.DisplayOnly = IsReadOnly;
