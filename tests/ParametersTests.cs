@@ -124,6 +124,21 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void Group_SharedTooltipSetAgainOrClearedStaysUsable()
+	{
+		var g = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='G' TYPE='GRP'><ATTRIBUTE NAME='A' TYPE='STR' HELP='a hint'/></ATTRIBUTE>"));
+		using (var tip = new ToolTip())
+		{
+			bool disposed = false;
+			tip.Disposed += (s, e) => disposed = true;
+			g.Tip = tip;
+			g.Tip = tip;  // set again, as after a change to the form
+			g.Tip = null;
+			Assert.False(disposed);
+		}
+	}
+
+	[Fact]
 	public void Enum_TextOfAnUnknownValueIsEmpty()
 	{
 		// list cells show each row's value through TextHandler

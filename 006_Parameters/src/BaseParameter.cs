@@ -483,7 +483,7 @@ namespace Parameters
             }
             set
             {
-                if (myTip != null)
+                if (myTip != null && value != null && myTip != value)
                 {
                     IDisposable disposetip = this.myTip;
                     if (disposetip != null)

@@ -406,7 +406,7 @@ namespace Parameters {
 		/// </summary>
 		public override ToolTip Tip {
 			set {
-				if (myTip != null)
+				if (myTip != null && value != null && myTip != value)
 					myTip.Dispose();
 				if (value != null) {
 					myTip = value;
