@@ -89,10 +89,13 @@ public class ParametersTests
 		Assert.True(p.IsMandatory);
 		Assert.True(p.DisplayOnly);
 		Assert.True(p.IsUndefined);
+		Assert.False(p.HasChanged);
 		Assert.Equal(4, p.NumberOfLines);
 		Assert.Equal(5, p.MaxNumberOfChars);
 		p.Value = "abc";
 		Assert.False(p.IsUndefined);
+		p.Value = null;
+		Assert.False(p.HasChanged);
 	}
 
 	[Theory]

@@ -39,7 +39,7 @@ namespace Parameters
         /// 
         /// Initial Value Holder 
         /// </summary>
-        protected string InitValue;
+        protected string InitValue = "";
         /// <summary>
         /// 
         /// Type Name
@@ -464,7 +464,7 @@ namespace Parameters
                 }
                 else
                 {
-                    this.InitValue = value;
+                    this.InitValue = "";
                     myField.Text = "";
                 }
             }
