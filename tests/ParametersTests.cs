@@ -117,6 +117,16 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void Numeric_WheelOverTheButtonMovesOneStepPerNotch()
+	{
+		IParameter p = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='N' TYPE='NUM' DEFAULT_VALUE='1' OPTIONS='mini=0,maxi=10,step=0.25,showas=button'/>"));
+		PictureBox button = p.FormControl.Controls.OfType<PictureBox>().Single();
+		var wheel = typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		wheel.Invoke(button, new object[] { new MouseEventArgs(MouseButtons.None, 0, 0, 0, SystemInformation.MouseWheelScrollDelta) });
+		Assert.Equal("1.25", p.Value);
+	}
+
+	[Fact]
 	public void Group_CloneKeepsTheCurrentValues()
 	{
 		var g = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='G' TYPE='GRP'><ATTRIBUTE NAME='A' TYPE='STR'/><ATTRIBUTE NAME='B' TYPE='NUM'/></ATTRIBUTE>"));

@@ -604,7 +604,7 @@ namespace Parameters {
             decimal newval;
             decimal dy;
 
-            dy = ((new decimal(e.Delta)) * this.step);
+            dy = ((new decimal(e.Delta / SystemInformation.MouseWheelScrollDelta)) * this.step);
             newval = this.curVal + dy;
             newval = Decimal.Truncate(newval / this.step) * step;
             newval = Decimal.Round(newval, precision);
@@ -1098,7 +1098,7 @@ namespace Parameters {
                         updw.Increment = step;
                         dt = 1;
                         p = 0;
-                        while (dt > step) {
+                        while (step % dt != 0) {
                             decimal power = pb_M;
                             dt = dt / power;
                             p++;
