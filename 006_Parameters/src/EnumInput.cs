@@ -258,9 +258,9 @@ namespace Parameters
 		/// <summary>
 		/// Clears Values and both item lists first, even when value is null, so a redefinition
 		/// never appends to an old list; generated controls go too, the panel showing the list
-		/// of the current mode again until OPTIONS builds new ones. Only ENUM children with a VALUE attribute become items,
-		/// and LABEL falls back to the value: &lt;ENUM VALUE="r" LABEL="Red"/&gt; and &lt;ENUM
-		/// VALUE="g"/&gt; give labels Red and g at indices 0 and 1.
+		/// of the current mode again until OPTIONS builds new ones. Only ENUM children with a
+		/// VALUE attribute become items, and LABEL falls back to the value: &lt;ENUM VALUE="r"
+		/// LABEL="Red"/&gt; and &lt;ENUM VALUE="g"/&gt; give labels Red and g at indices 0 and 1.
 		/// </summary>
 		public override XmlNode XmlDefinition
 		{
