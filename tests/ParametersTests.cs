@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
@@ -70,16 +71,31 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void BuildHTMLString_NamesTheFieldAndEscapesItsValue()
+	{
+		IParameter s = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='S' TYPE='STR'/>"));
+		s.Value = "it's <b>\"bold\"</b> & more";
+		Assert.Equal("<INPUT TYPE='TEXT' NAME='S' VALUE='it&#39;s &lt;b&gt;&quot;bold&quot;&lt;/b&gt; &amp; more'>", s.BuildHTMLString());
+		IParameter c = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='C' TYPE='COLOR' DEFAULT_VALUE='#FF0000'/>"));
+		Assert.Equal("<INPUT TYPE='TEXTBOX' NAME='C' VALUE='#FF0000'>", c.BuildHTMLString());
+		IParameter d = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='D' TYPE='DATETIME' DEFAULT_VALUE='2020-01-02'/>"));
+		Assert.Equal($"<INPUT TYPE='TEXT' NAME='D' VALUE='{d.Value}'>", d.BuildHTMLString());
+	}
+
+	[Fact]
 	public void Options_MandatoryReadonlyLinesAndLength()
 	{
 		var p = (BaseParameter)ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='S' TYPE='STR' OPTIONS='mandatory=yes,readonly=yes,lines=4,length=5'/>"));
 		Assert.True(p.IsMandatory);
 		Assert.True(p.DisplayOnly);
 		Assert.True(p.IsUndefined);
+		Assert.False(p.HasChanged);
 		Assert.Equal(4, p.NumberOfLines);
 		Assert.Equal(5, p.MaxNumberOfChars);
 		p.Value = "abc";
 		Assert.False(p.IsUndefined);
+		p.Value = null;
+		Assert.False(p.HasChanged);
 	}
 
 	[Theory]
@@ -101,11 +117,38 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void Numeric_WheelOverTheButtonMovesOneStepPerNotch()
+	{
+		IParameter p = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='N' TYPE='NUM' DEFAULT_VALUE='1' OPTIONS='mini=0,maxi=10,step=0.25,showas=button'/>"));
+		PictureBox button = p.FormControl.Controls.OfType<PictureBox>().Single();
+		var wheel = typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		wheel.Invoke(button, new object[] { new MouseEventArgs(MouseButtons.None, 0, 0, 0, SystemInformation.MouseWheelScrollDelta) });
+		Assert.Equal("1.25", p.Value);
+	}
+
+	[Fact]
 	public void Group_CloneKeepsTheCurrentValues()
 	{
 		var g = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='G' TYPE='GRP'><ATTRIBUTE NAME='A' TYPE='STR'/><ATTRIBUTE NAME='B' TYPE='NUM'/></ATTRIBUTE>"));
 		g.Value = "x,5";
 		Assert.Equal("x,5", ((IParameter)g.Clone()).Value);
+		// the clone shows fields of its own, the group keeps its fields
+		Assert.Single(g.FormControl.Controls.Find("A", true));
+	}
+
+	[Fact]
+	public void Group_SharedTooltipSetAgainOrClearedStaysUsable()
+	{
+		var g = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='G' TYPE='GRP'><ATTRIBUTE NAME='A' TYPE='STR' HELP='a hint'/></ATTRIBUTE>"));
+		using (var tip = new ToolTip())
+		{
+			bool disposed = false;
+			tip.Disposed += (s, e) => disposed = true;
+			g.Tip = tip;
+			g.Tip = tip;  // set again, as after a change to the form
+			g.Tip = null;
+			Assert.False(disposed);
+		}
 	}
 
 	[Fact]
@@ -118,10 +161,22 @@ public class ParametersTests
 		Assert.Equal("", e.TextHandler("zz"));
 	}
 
+	[Fact]
+	public void Enum_RedefinedWithMoreItems_ShowsAndTakesTheNewOnes()
+	{
+		var e = ParametersManager.BuildParameter(Xml("<ATTRIBUTE NAME='E' TYPE='ENUM' OPTIONS='showas=button'><ENUM VALUE='r'/></ATTRIBUTE>"));
+		e.XmlDefinition = Xml("<ATTRIBUTE NAME='E' TYPE='ENUM' DEFAULT_VALUE='b'><ENUM VALUE='r'/><ENUM VALUE='g'/><ENUM VALUE='b'/></ATTRIBUTE>");
+		Assert.Equal("b", e.Value);
+		Assert.Equal(3, Assert.IsType<ComboBox>(Assert.Single(e.FormControl.Controls.Cast<Control>())).Items.Count);
+	}
+
 	[Theory]
 	[InlineData("STR", "BaseFilter", "b", "a")]
 	[InlineData("NUM", "NumericFilter", "10", "9")]
+	[InlineData("NUM", "NumericFilter", "1", "abc")]
+	[InlineData("NUM", "NumericFilter", "1", null)]
 	[InlineData("DATETIME", "DateFilter", "2001-01-01", "2000-12-31")]
+	[InlineData("DATETIME", "DateFilter", "2001-01-01", "not a date")]
 	[InlineData("BOOL", "BooleanFilter", "YES", "NO")]
 	[InlineData("ENUM", "EnumFilter", null, null)]
 	[InlineData("COLOR", null, null, null)]
@@ -180,6 +235,31 @@ public class ParametersTests
 	}
 
 	[Fact]
+	public void NumericFilterForm_KeepsAFractionalRangeInACommaCulture()
+	{
+		var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			var f = new NumericFilter(DataToolTypes.CMN_Numeric);
+			f.SetRange(2.5m, 7.5m);
+			using (var form = (Form)f.Form)
+			{
+				form.Show();
+				Find<RadioButton>(form, "chkInclusive").Checked = true;
+				Find<Button>(form, "btnOK").PerformClick();
+			}
+			Assert.True(f.IsMatch("2.6"));
+			Assert.False(f.IsMatch("2.4"));
+			Assert.False(f.IsMatch("7.6"));
+		}
+		finally
+		{
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void EnumAndBooleanFilters_Modes()
 	{
 		var e = new EnumFilter(DataToolTypes.CMN_Enumerate);
@@ -211,6 +291,7 @@ public class ParametersTests
 	[InlineData(DateFilterMode.LastYear, -12, 0, true)]
 	[InlineData(DateFilterMode.NextYear, 12, 0, true)]
 	[InlineData(DateFilterMode.ThisMonth, 0, 0, true)]
+	[InlineData(DateFilterMode.ThisMonth, -12, 0, false)]
 	[InlineData(DateFilterMode.LastMonth, -25, 0, false)]
 	[InlineData(DateFilterMode.NextMonth, 25, 0, false)]
 	public void DateFilter_Modes(DateFilterMode mode, int months, int days, bool match)
@@ -233,11 +314,21 @@ public class ParametersTests
 		var a = (DateFilterArgs)f.Args;
 		// the Wednesday of last, this and next week (weeks start on Sunday), at noon
 		DateTime wed = Now.Date.AddDays(3 - (int)Now.DayOfWeek).AddHours(12);
+		// the first day of this week, a date without time, and the last second of the week
+		DateTime sun = Now.Date.AddDays(-(int)Now.DayOfWeek), sat = sun.AddDays(7).AddSeconds(-1);
 		a.Mode = DateFilterMode.LastWeek;
 		Assert.True(f.IsMatch(wed.AddDays(-7).ToString("s")));
+		Assert.True(f.IsMatch(sun.AddDays(-7).ToString("s")));
+		Assert.True(f.IsMatch(sat.AddDays(-7).ToString("s")));
 		Assert.False(f.IsMatch(wed.AddDays(-14).ToString("s")));
+		a.Mode = DateFilterMode.ThisWeek;
+		Assert.True(f.IsMatch(sun.ToString("s")));
+		Assert.True(f.IsMatch(sat.ToString("s")));
+		Assert.False(f.IsMatch(sat.AddDays(-7).ToString("s")));
 		a.Mode = DateFilterMode.NextWeek;
 		Assert.True(f.IsMatch(wed.AddDays(7).ToString("s")));
+		Assert.True(f.IsMatch(sun.AddDays(7).ToString("s")));
+		Assert.True(f.IsMatch(sat.AddDays(7).ToString("s")));
 		a.Mode = DateFilterMode.InRange;
 		a.RangeStart = new DateTime(2020, 1, 1);
 		a.RangeEnd = new DateTime(2020, 2, 1);
@@ -248,13 +339,22 @@ public class ParametersTests
 	}
 
 	[Theory]
-	[InlineData("STR", "chkStateEmpty", "", "a")]
-	[InlineData("NUM", "chkGreater", "5", "0")]
-	[InlineData("BOOL", "chkFalse", "NO", "YES")]
-	[InlineData("DATETIME", "cmbMode", "2000-01-01", "2999-01-01")]
-	public void FilterForm_EditsTheFilterArgs(string type, string control, string match, string nomatch)
+	[InlineData("STR", "chkStateEmpty", "", "a", false)]
+	[InlineData("NUM", "chkGreater", "5", "0", false)]
+	[InlineData("BOOL", "chkFalse", "NO", "YES", false)]
+	[InlineData("DATETIME", "cmbMode", "2000-01-01", "2999-01-01", false)]
+	[InlineData("STR", "chkStateEmpty", "", "a", true)]
+	[InlineData("NUM", "chkGreater", "5", "0", true)]
+	[InlineData("BOOL", "chkFalse", "NO", "YES", true)]
+	[InlineData("DATETIME", "cmbMode", "2000-01-01", "2999-01-01", true)]
+	public void FilterForm_EditsTheFilterArgs(string type, string control, string match, string nomatch, bool argsReplaced)
 	{
 		IFilter f = ParametersManager.GetFilter(type);
+		// a column's saved settings replace the args, here after the form was built once
+		Control first = argsReplaced ? f.Form : null;
+		if (argsReplaced)
+			f.Args = Activator.CreateInstance(f.Args.GetType());
+		using (first)
 		using (var form = (Form)f.Form)
 		{
 			form.Show();
@@ -296,13 +396,17 @@ public class ParametersTests
 	{
 		var f = (EnumFilter)ParametersManager.GetFilter("ENUM");
 		f.Values.Add(new EnumValue("r", "Red"));
-		f.Values.Add(new EnumValue("g", "Green"));
-		using (var form = (Form)f.Form)
+		using (f.Form)
 		{
-			form.Show();
-			Find<RadioButton>(form, "chkInclusive").Checked = true;
-			Find<CheckedListBox>(form, "chklstValues").SetItemChecked(1, true);
-			Find<Button>(form, "btnOK").PerformClick();
+			// values replaced by a longer list after the form was built
+			f.Values = new ArrayList { new EnumValue("r", "Red"), new EnumValue("g", "Green") };
+			using (var form = (Form)f.Form)
+			{
+				form.Show();
+				Find<RadioButton>(form, "chkInclusive").Checked = true;
+				Find<CheckedListBox>(form, "chklstValues").SetItemChecked(1, true);
+				Find<Button>(form, "btnOK").PerformClick();
+			}
 		}
 		Assert.True(f.IsMatch("g"));
 		Assert.False(f.IsMatch("r"));

@@ -39,7 +39,7 @@ namespace Parameters
         /// 
         /// Initial Value Holder 
         /// </summary>
-        protected string InitValue;
+        protected string InitValue = "";
         /// <summary>
         /// 
         /// Type Name
@@ -464,7 +464,7 @@ namespace Parameters
                 }
                 else
                 {
-                    this.InitValue = value;
+                    this.InitValue = "";
                     myField.Text = "";
                 }
             }
@@ -483,7 +483,7 @@ namespace Parameters
             }
             set
             {
-                if (myTip != null)
+                if (myTip != null && value != null && myTip != value)
                 {
                     IDisposable disposetip = this.myTip;
                     if (disposetip != null)
@@ -732,7 +732,7 @@ namespace Parameters
         /// \remarks none
         public virtual string BuildHTMLString()
         {
-            string str = String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", myField.Name, myField.Text);
+            string str = String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", myField.Name, System.Net.WebUtility.HtmlEncode(myField.Text));
             return str;
         }
         /// \brief Stores the value of the control in an attribute item of a node.

@@ -48,7 +48,8 @@ namespace Parameters
 		StringHandler my_hdl;///> function to do the job on the string represention of this object
         /// <summary>
         /// Stays null until Options builds checkbox or radio controls; then slot i belongs to
-        /// Values[i], holding CheckBoxes in multiselect mode and RadioButtons otherwise.
+        /// Values[i], holding CheckBoxes in multiselect mode and RadioButtons otherwise. A new
+        /// XmlDefinition sets it back to null.
         /// </summary>
         Control[] controls; ///> for showas checkbox or button
 
@@ -256,9 +257,10 @@ namespace Parameters
 		}
 		/// <summary>
 		/// Clears Values and both item lists first, even when value is null, so a redefinition
-		/// never appends to an old list. Only ENUM children with a VALUE attribute become items,
-		/// and LABEL falls back to the value: &lt;ENUM VALUE="r" LABEL="Red"/&gt; and &lt;ENUM
-		/// VALUE="g"/&gt; give labels Red and g at indices 0 and 1.
+		/// never appends to an old list; generated controls go too, the panel showing the list
+		/// of the current mode again until OPTIONS builds new ones. Only ENUM children with a
+		/// VALUE attribute become items, and LABEL falls back to the value: &lt;ENUM VALUE="r"
+		/// LABEL="Red"/&gt; and &lt;ENUM VALUE="g"/&gt; give labels Red and g at indices 0 and 1.
 		/// </summary>
 		public override XmlNode XmlDefinition
 		{
@@ -269,6 +271,9 @@ namespace Parameters
 					this.Values.Clear();
                     this.lst.Items.Clear();
                     this.cmb.Items.Clear();
+                    this.controls = null;
+                    pnl.Controls.Clear();
+                    pnl.Controls.Add(MultiSelect ? (Control)lst : cmb, 0, 0);
 					this.myDef=value;
 					if (value == null) return;
 					if (value.HasChildNodes)
@@ -871,7 +876,7 @@ namespace Parameters
         /// </summary>
         DataToolTypes myType;///> For which type of parameter. (should always be CMN_Enumerate)
         /// <summary>
-        /// Created on first access to Form and reused after that.
+        /// Created on first access to Form and reused until Args or Values is set.
         /// </summary>
         EnumFilterForm myForm;///>The form for displaying UI
         #region Constructor
@@ -884,7 +889,8 @@ namespace Parameters
         #endregion Constructor
 
         /// <summary>
-        /// The setter replaces the list inside the current args object.
+        /// The setter replaces the list inside the current args object, and drops the form
+        /// built from the previous list.
         /// </summary>
         public ArrayList Values
         {
@@ -896,6 +902,7 @@ namespace Parameters
             set
             {
                 myParams.Values = value;
+                myForm = null;
             }
         }
 
@@ -928,10 +935,11 @@ namespace Parameters
                 object ret = (object)myParams;
                 return ret;
             }
-            // Replaces the args object; a form already created keeps the one it was built with.
+            // Replaces the args object and drops a form already built with the previous one.
             set
             {
                 myParams = (EnumFilterArgs)value;
+                myForm = null;
             }
             
 		}
@@ -944,8 +952,8 @@ namespace Parameters
 		{
             get
             {
-                // Built once from the args current at that moment; later calls return the same
-                // form.
+                // Built from the args current at that moment; later calls return the same form
+                // until Args or Values is set.
                 if (myForm == null) myForm = new EnumFilterForm(myParams);
 
                 Control ret = (Control)myForm;

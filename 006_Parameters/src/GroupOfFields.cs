@@ -406,7 +406,7 @@ namespace Parameters {
 		/// </summary>
 		public override ToolTip Tip {
 			set {
-				if (myTip != null)
+				if (myTip != null && value != null && myTip != value)
 					myTip.Dispose();
 				if (value != null) {
 					myTip = value;
@@ -517,7 +517,7 @@ namespace Parameters {
 			newParameter = new GroupOfFields();
 			newParameter.Expandable = this.Expandable;
 			newParameter.Horizontal = this.Horizontal;
-			newParameter.Parameters = this.myParameters;
+			newParameter.Parameters = Array.ConvertAll(this.myParameters, p => (IParameter)p.Clone());
 			newParameter.XmlDefinition = this.myDef;
 			newParameter.Undefined = Undefined;
 			newParameter.DisplayOnly = IsReadOnly;

@@ -83,7 +83,7 @@ namespace Parameters
     public virtual object Args
     {
       get { return myParams; }
-      set { myParams = (NumericFilterArgs)value; }
+      set { myParams = (NumericFilterArgs)value; myForm = null; }
     }
 
     /// <returns>True if this is an active values filter</returns>
@@ -265,12 +265,12 @@ namespace Parameters
 
       MinVal = new NumericInput();
       MinVal.Options = opt;
-      MinVal.Value = filter.RangeStart.ToString();
+      MinVal.Value = filter.RangeStart.ToString(NumericInput.FormatInfo);
       pnlTable.Controls.Add(MinVal.FormControl, 0, 0);
  
       MaxVal = new NumericInput();
       MaxVal.Options = opt;
-      MaxVal.Value = filter.RangeEnd.ToString();
+      MaxVal.Value = filter.RangeEnd.ToString(NumericInput.FormatInfo);
       pnlTable.Controls.Add(MaxVal.FormControl, 1, 0);
 
       switch (filter.Mode)
@@ -628,9 +628,10 @@ namespace Parameters
         decx = decimal.Parse((string)x, decimaldef);
         decy = decimal.Parse((string)y, decimaldef);
       } 
-      catch (FormatException) 
+      catch (Exception) 
       {
-        return 0;
+        // numbers after the rest (text, null), which are equal among themselves
+        return decimal.TryParse((string)x, System.Globalization.NumberStyles.Number, decimaldef, out decx).CompareTo(decimal.TryParse((string)y, System.Globalization.NumberStyles.Number, decimaldef, out decy));
       }
       if (decx == decy) 
       {
