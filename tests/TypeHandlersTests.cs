@@ -157,6 +157,10 @@ public class TypeHandlersTests
 		lst.Items[0].Selected = true;
 		Button(p, 2).PerformClick();
 		Assert.Same(gm.GetNodeById("5,LIB"), shown.Item);
+		// the last item removed, there is nothing left to open or remove
+		Button(p, 1).PerformClick();
+		Assert.Empty(lst.Items);
+		Assert.False(Button(p, 1).Enabled || Button(p, 2).Enabled);
 	}
 
 	[Fact]

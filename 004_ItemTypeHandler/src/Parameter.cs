@@ -133,6 +133,9 @@ namespace ItemTypeHandler
 					}
 					i -= 1;
 				}
+				//the selected items are gone, none is left selected
+				btnOpen.Enabled = false;
+				btnRemove.Enabled = false;
 			}
 			else
 			{
