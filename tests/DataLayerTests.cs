@@ -278,6 +278,26 @@ public class DataLayerTests : IDisposable
 		DataPacket pkt = new DataPacket(gm, new ArrayList { Node("2,PRJ") });
 		XmlNode build = pkt.GetNodeById("3,PRJ");
 		Assert.Equal("Compile", Names(pkt.PerformSearch(build, "./TASK")));
+		// a packet with no items finds nothing and holds no parent
+		DataPacket empty = new DataPacket(gm, null);
+		Assert.Null(empty.PerformSearch(null, "//TASK"));
+		Assert.Null(empty.CreateItem(build, "TASK"));
+		Assert.Null(empty.CreateLink(build, Node("5,DOC")));
+	}
+
+	// a packet, and its copy, read their items in another baseline's folder beside the project's
+	[Fact]
+	public void Packet_AndItsClone_SwitchToAnotherBaseline_OneWithNoBaselineCannot()
+	{
+		Load();
+		Directory.CreateDirectory(Path.Combine(dir, "OLD"));
+		File.WriteAllText(Path.Combine(dir, "OLD", "PRJDB.XML"), File.ReadAllText(Path.Combine(dir, "Project", "PRJDB.XML")).Replace("Build", "Make"));
+		var items = new ArrayList { Node("3,PRJ") };
+		var copy = (DataPacket)new DataPacket(gm, items, new Baseline("BASE")).Clone();
+		Assert.Equal(gm.ProjectPath, copy.ProjectPath);
+		Assert.True(copy.SwitchToBaseline("OLD"));
+		Assert.Equal("Make", copy.GetNodeById("3,PRJ").Attributes["NAME"].Value);
+		Assert.False(new DataPacket(gm, items).SwitchToBaseline("OLD"));
 	}
 
 	[Fact]

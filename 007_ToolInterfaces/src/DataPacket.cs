@@ -343,7 +343,7 @@ namespace ToolInterfaces
 
 
             //Select for each of the child nodes of item, or under root only when given
-            foreach (XmlNode item in (root != null ? new ArrayList { root } : Items))
+            foreach (XmlNode item in (root != null ? new ArrayList { root } : Items ?? new ArrayList()))
             {
 
                 //Perform the search on this node
@@ -418,7 +418,7 @@ namespace ToolInterfaces
             
             //Setup an iterator to see if the node is contained in this packet
             FoundCompNode = false;
-            Iter = Items.GetEnumerator();
+            Iter = (Items ?? new ArrayList()).GetEnumerator();
             while (Iter.MoveNext())
             {
                 InsertNode = (XmlNode)Iter.Current;
@@ -481,7 +481,7 @@ namespace ToolInterfaces
 
             //test if the parent node is contained in the git of this packet
             FoundCompNode = false;
-            if (Parent != null && Items.Count > 0)
+            if (Parent != null && Items != null && Items.Count > 0)
             {
                 Iter = Items.GetEnumerator();
                 while (Iter.MoveNext())
@@ -608,7 +608,12 @@ namespace ToolInterfaces
             tmpModel = null;
             nd = null;
 
-            if (BaselineName == this.Baseline.Name)
+            if (initBaseline == null)
+            {
+                //A packet created with no baseline has none to switch from
+                retVal = false;
+            }
+            else if (BaselineName == this.Baseline.Name)
             {
                 //Texpect to use the standard init items
                 retVal = true;
@@ -729,6 +734,8 @@ namespace ToolInterfaces
             myPacket.myCurrentBaseline = this.myCurrentBaseline;
             myPacket.initBaseline = this.initBaseline;
             myPacket.myManager = this.myManager;
+            myPacket.myDoc = this.myDoc;
+            myPacket.myProjectPath = this.myProjectPath;
 
             //Clone the items
             if (this.Items != null)
