@@ -316,6 +316,13 @@ public class DataLayerTests : IDisposable
 		bl.InheritFromBaseline(parent);
 		gm.SwitchToBaseline(bl);
 		Assert.Equal(Path.Combine(dir, "Project", "B2"), gm.ProjectPath.Replace('\\', '/'));
+		// one built on its parent, and one whose name holds a quote and an ampersand, start from its data
+		new Baseline("B4", parent);
+		Assert.True(File.Exists(Path.Combine(dir, "Project", "B4", "PRJDB.XML")));
+		var rd = new Baseline("");
+		rd.Name = "R&D's";
+		rd.InheritFromBaseline(parent);
+		Assert.True(File.Exists(Path.Combine(dir, "Project", "R&D's", "PRJDB.XML")));
 
 		XmlNode build = Node("3,PRJ");
 		XmlNode task = Prj.InitItem(Prj.GetModelByName("TASK"), Prj.DB);
@@ -341,6 +348,10 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("open", build.Attributes["STATE"].Value);
 		Assert.True(gm.GetDatabase(build).SourceHandler.DataChanged);
 		Assert.Equal("CREATION,DELETION", string.Join(",", bl.GetItemEvolutions(build).Cast<XmlNode>().Select(n => n.Name)));
+		// a creation the user keeps when asked is not cancelled
+		TestHelp.WhenShown("MessageBoxForm", f => BaselineTests.Click(f, "No"));
+		Assert.False(bl.CancelEvolution(bl.GetItemEvolutions(build)[0]));
+		Assert.NotNull(Node(task.Attributes["ID"].Value));
 
 		TestHelp.WhenShown("BaselineProp", f =>
 		{
@@ -361,6 +372,11 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(System.Drawing.Color.LightGreen, Prj.GetAttributesColor(newTask)["NAME"]);
 		next.Reference = "BASE";
 		Assert.Equal(System.Drawing.Color.LightYellow, Prj.GetAttributesColor(newTask)["NAME"]);
+
+		// the deletion of a task deleted with the task that held it stays until that one is back
+		Prj.DeleteItem(Node("3,PRJ"));
+		next.CancelEvolution(next.GetItemEvolutions(build)[0]);
+		Assert.Equal("DELETION", next.GetItemEvolutions(build)[0].Name);
 	}
 
 	[Fact]

@@ -101,9 +101,9 @@ public class Baseline : ToolInterfaces.IBaseline
 	public Baseline(string Name, Baseline Parent) {
 		BLName = Name; myDescription = ""; State = ToolInterfaces.BaselineState.Open;
 		this.Parent = Parent; ComparedTo = null;
-		if (Parent != null) { InheritFromBaseline (Parent); ComparedTo = Parent.Name; }
 		Evolutions = null; BLPath = null;  MyManager = null; IsActivated = false;
 		NotSavedItems = new ArrayList();
+		if (Parent != null) { InheritFromBaseline (Parent); ComparedTo = Parent.Name; }
 	}
 
 	public Baseline(string Name) {
@@ -314,6 +314,7 @@ public class Baseline : ToolInterfaces.IBaseline
 			}
 			msgres = MessageBox.Show ("All the evolutions that depend on this creation will be removed too. Continue ?", "Cancel a creation", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 			if (msgres == DialogResult.Yes) DeleteItem (evol);
+			else return false;
 		}
 		if (evol.Name == "DELETION") {
 			msgres = DialogResult.No;
@@ -384,7 +385,7 @@ public class Baseline : ToolInterfaces.IBaseline
 		XmlNode Description = null;
 
 		if (!Directory.Exists (BLPath)) Directory.CreateDirectory (BLPath);
-		Evolutions.Data.LoadXml ("<BASELINE NAME='" + BLName + "' STATE='OPEN' PARENT=''>\n</BASELINE>");
+		Evolutions.Data.LoadXml ("<BASELINE NAME='" + System.Security.SecurityElement.Escape (BLName) + "' STATE='OPEN' PARENT=''>\n</BASELINE>");
 		Description = Evolutions.Data.CreateElement ("DESCRIPTION");
 		Description.InnerText = myDescription;
 		Evolutions.Data.DocumentElement.AppendChild (Description);
@@ -625,7 +626,7 @@ public class Baseline : ToolInterfaces.IBaseline
 				}
 			}
 			Grand = Deletion.ParentNode;
-			Grand.RemoveChild (Deletion);
+			if (ItemContainer != null) Grand.RemoveChild (Deletion);
 			if (BaselineChanged != null) BaselineChanged (this, new ToolInterfaces.BaselineEventArgs (ToolInterfaces.BaselineEventType.UndeleteChild, ItemContainer));
 			Activate (null);
 		}
