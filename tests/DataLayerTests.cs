@@ -76,6 +76,17 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("Compile", Node("4,PRJ").Attributes["NAME"].Value);
 		Assert.Equal(DataToolTypes.DTT_Item, ((DataManager)gm.GetModel("PRJ")).GetNodeType(Node("4,PRJ")));
 		Assert.Equal("Task", ((DataManager)gm.GetModel("PRJ")).GetNodeTypeDescription(Node("4,PRJ")));
+		// a data file not written yet gets its model's root and folders
+		Prj.DB = new DataSource(Path.Combine(dir, "Project", "NEW.XML"));
+		Prj.InitDatabase();
+		Assert.Equal("Tasks", Prj.DB.Data.SelectSingleNode("/PRJDB/TASKS/@NAME").Value);
+		// a model with no data file yet gets a new one titled as the model, quote and ampersand too
+		string model = Path.Combine(dir, "Models", "Prj.xml");
+		File.WriteAllText(model, File.ReadAllText(model).Replace("TITLE=\"Projects\"", "TITLE=\"Jo's &amp; Al's\""));
+		File.Delete(Path.Combine(dir, "Project", "PRJDB.XML"));
+		Load();
+		Assert.Equal("Jo's & Al's", Prj.DB.Title);
+		Assert.Equal("Tasks", Prj.DB.Data.SelectSingleNode("/PRJDB/TASKS/@NAME").Value);
 	}
 
 	DataManager Prj

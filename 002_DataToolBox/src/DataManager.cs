@@ -633,7 +633,7 @@ namespace DataToolBox
 				return;
 			if (DB.Data.DocumentElement==null)
 				{
-				DB.Data=new XmlDocument();
+				DB.InitNewDataSource(DB.FileName,Name,Title);
 				}
 			ienum=Model.DocumentElement.ChildNodes.GetEnumerator();
 			while(ienum.MoveNext())

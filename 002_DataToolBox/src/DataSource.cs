@@ -54,7 +54,7 @@ namespace DataToolBox {
         ModelName = String.Copy(Model);
         DBTag = Model + "DB";
         Data.LoadXml(
-             "<" + DBTag + " TITLE='" + Title + "' MODEL='" + ModelName +
+             "<" + DBTag + " TITLE='" + System.Security.SecurityElement.Escape(Title) + "' MODEL='" + ModelName +
               "' ID='1" + ',' + ModelName + "' LASTID='1'>\n" + "</" + DBTag + ">");
       }
     }
