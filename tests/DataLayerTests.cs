@@ -76,6 +76,8 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("Compile", Node("4,PRJ").Attributes["NAME"].Value);
 		Assert.Equal(DataToolTypes.DTT_Item, ((DataManager)gm.GetModel("PRJ")).GetNodeType(Node("4,PRJ")));
 		Assert.Equal("Task", ((DataManager)gm.GetModel("PRJ")).GetNodeTypeDescription(Node("4,PRJ")));
+		// a node the model does not describe has no NAME definition
+		Assert.Null(Prj.GetAttributeDef(Prj.DB.Data.CreateElement("NOTE"), "NAME"));
 		// a data file not written yet gets its model's root and folders
 		Prj.DB = new DataSource(Path.Combine(dir, "Project", "NEW.XML"));
 		Prj.InitDatabase();

@@ -403,7 +403,7 @@ namespace DataToolBox
 				parent=GetModelNode(Node);
 				}
 			found=FindAttributeDef(parent,attrName);
-			if ((found==null)&&(attrName=="NAME")&&(parent.Name=="FOLDER"))
+			if ((found==null)&&(parent!=null)&&(attrName=="NAME")&&(parent.Name=="FOLDER"))
 				{
 				doc=new XmlDocument();
 				doc.LoadXml("<ATTRIBUTE NAME='NAME' TYPE='STR' DEFAULT_VALUE='' DESC='Name'/>");
