@@ -212,6 +212,9 @@ public class DataLayerTests : IDisposable
 		Load();
 		Assert.Equal("", Names(Node("3,PRJ").ChildNodes));
 		Assert.Equal("Compile,Link to Manual,Compile", Names(Node(copyId).ChildNodes));
+		// a copy of an item with children: each copied item gets an ID of its own
+		XmlNode dup = Prj.CopyItem(Node("2,PRJ"), Node(copyId));
+		Assert.NotEqual(Node(copyId).FirstChild.Attributes["ID"].Value, dup.FirstChild.Attributes["ID"].Value);
 	}
 
 	[Fact]
@@ -269,6 +272,11 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("Guide,,New folder,Link to Draft,Draft,Draft", Names(Node("9,DOC").ParentNode.ChildNodes));
 		Assert.Equal("11,DOC", Node("9,DOC").ParentNode.ChildNodes[2].Attributes["ID"].Value);
 		Assert.Empty(gm.PerformSearch(null, "/DOCDB[@TITLE='Documents']/DOC").Cast<XmlNode>());
+		// and a copied one
+		((DataManager)gm.GetModel("DOC")).CopyItem(Node("9,DOC").ParentNode, Node("9,DOC"));
+		gm.SaveAll();
+		Load();
+		Assert.Equal("Guide,,New folder,Link to Draft,Draft,Draft,Draft", Names(Node("9,DOC").ParentNode.ChildNodes));
 	}
 
 	[Fact]

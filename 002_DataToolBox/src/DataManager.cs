@@ -1008,6 +1008,8 @@ namespace DataToolBox
 			if (newnode!=null)
 				{
 				SetID(newnode);
+				foreach(XmlNode child in newnode.SelectNodes("descendant::*[@ID]"))
+					SetID(child);
 				if (Parent==null)
 					{
 					DB.Data.DocumentElement.AppendChild(newnode);
@@ -1018,7 +1020,7 @@ namespace DataToolBox
 					}
 				if (OnItemAdded!=null)
 					OnItemAdded(newnode);
-				DB.DataChanged=true;
+				GetSource(newnode).DataChanged=true;
 				}
 			return newnode;
 			}
