@@ -313,6 +313,12 @@ public class DataLayerTests : IDisposable
 		d.Load(f);
 		Assert.Equal("done", d.DocumentElement.GetAttribute("STATE"));
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
+		// saved over its file and read again, it keeps its parameter and its query
+		r.Save();
+		Load();
+		r = (Report)gm.Reports[0];
+		Assert.Equal("STATE", ((IParameter)r.Parameters[0]).Name);
+		Assert.Equal("//*[@STATE='%%STATE%%' and string-length(@NAME) > 0]", r.Query);
 	}
 
 	// built with no output file, as the Reports window leaves it empty

@@ -144,13 +144,15 @@ namespace DataToolBox
 			N = D.CreateElement("STYLESHEET");
 			N.InnerText =  WorkspaceDef.AbsoluteToRelativePath(StyleSheet);
 			D.DocumentElement.AppendChild(N);
+			foreach(IParameter PR in ParamList)
+				D.DocumentElement.AppendChild(D.ImportNode(PR.XmlDefinition,true));
 			D.Save(filename);
 	
 			
 		}
 		public void Save()
 		{
-			SaveACopy(FileName);
+			SaveACopy(new Uri(FileName).LocalPath);
 		}
 		public static string Build(GeneralManager GMan, ArrayList Items, string DestFile, [MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
 		{
