@@ -319,6 +319,17 @@ public class DataLayerTests : IDisposable
 		r = (Report)gm.Reports[0];
 		Assert.Equal("STATE", ((IParameter)r.Parameters[0]).Name);
 		Assert.Equal("//*[@STATE='%%STATE%%' and string-length(@NAME) > 0]", r.Query);
+
+		// a stylesheet that does not compile is told, and the report, as the item's, is given as XML
+		string bad = "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><xsl:value-of select='@@'/></xsl:template></xsl:stylesheet>";
+		File.WriteAllText(Path.Combine(dir, "Reports", "tasks.xslt"), bad);
+		File.WriteAllText(Path.Combine(dir, "Reports", "task.xslt"), bad);
+		TestHelp.WhenShown("MessageBoxForm", m => BaselineTests.Click(m, "OK"));
+		d.Load(r.Build(gm, Path.Combine(dir, "out.xml"), false));
+		Assert.Equal("REPORT", d.DocumentElement.Name);
+		TestHelp.WhenShown("MessageBoxForm", m => BaselineTests.Click(m, "OK"));
+		d.Load(Report.Build(gm, new ArrayList { Node("3,PRJ") }, Path.Combine(dir, "item"), false));
+		Assert.Equal("TASK", d.DocumentElement.Name);
 	}
 
 	// built with no output file, as the Reports window leaves it empty

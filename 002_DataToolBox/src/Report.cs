@@ -197,12 +197,12 @@ namespace DataToolBox
 					{
 						TmpDest = GenerateTempFileName();
 						XslCompiledTransform proc = new XslCompiledTransform(); 
-						proc.Load(ss);
 						try {
+							proc.Load(ss);
 							proc.Transform(TmpSrc, TmpDest); 
 							ReturnedValue = TmpDest;
 							FinalOut   = ".html";
-						} catch (XmlException e) {
+						} catch (Exception e) when (e is XmlException || e is XsltException) {
 							System.Windows.Forms.MessageBox.Show(
 								"MADCAT caught a XSLT exception. Transformation failed." +
 								"\r\nException is :" + e.Message, 
@@ -337,11 +337,11 @@ namespace DataToolBox
 
 				foreach(IParameter PR in ParamList)
 					XParams.AddParam(PR.Name,"",PR.Value);
-				proc.Load(sheeet);
 				try {
+					proc.Load(sheeet);
 					using (XmlWriter W = System.Xml.XmlWriter.Create(ResultFile))
 						proc.Transform(TmpFile, XParams, W); 
-				} catch (XmlException e) {
+				} catch (Exception e) when (e is XmlException || e is XsltException) {
 					System.Windows.Forms.MessageBox.Show(
 						"MADCAT caught a XSLT exception. Transformation failed." +
 						"\r\nException is :" + e.Message, 
