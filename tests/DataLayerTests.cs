@@ -240,6 +240,12 @@ public class DataLayerTests : IDisposable
 		gm.ExportItem(export, null, Node("4,PRJ"));
 		// the data root takes no task: the folder of tasks does
 		Assert.Same(Node("2,PRJ"), Prj.FindANest(export.DocumentElement));
+		// a linked document goes to a task, here after a folder in the folder of tasks
+		Prj.CreateFolder(Node("2,PRJ"), null);
+		Prj.MoveItem(Node("2,PRJ"), Node("3,PRJ"));
+		export = new XmlDocument();
+		gm.ExportItem(export, null, Prj.AddLink(Node("4,PRJ"), Node("5,DOC")));
+		Assert.Same(Node("3,PRJ"), Prj.FindANest(export.DocumentElement));
 	}
 
 	[Fact]
