@@ -76,6 +76,19 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("Compile", Node("4,PRJ").Attributes["NAME"].Value);
 		Assert.Equal(DataToolTypes.DTT_Item, ((DataManager)gm.GetModel("PRJ")).GetNodeType(Node("4,PRJ")));
 		Assert.Equal("Task", ((DataManager)gm.GetModel("PRJ")).GetNodeTypeDescription(Node("4,PRJ")));
+		// a node the model does not describe has no NAME definition
+		Assert.Null(Prj.GetAttributeDef(Prj.DB.Data.CreateElement("NOTE"), "NAME"));
+		// a data file not written yet gets its model's root and folders
+		Prj.DB = new DataSource(Path.Combine(dir, "Project", "NEW.XML"));
+		Prj.InitDatabase();
+		Assert.Equal("Tasks", Prj.DB.Data.SelectSingleNode("/PRJDB/TASKS/@NAME").Value);
+		// a model with no data file yet gets a new one titled as the model, quote and ampersand too
+		string model = Path.Combine(dir, "Models", "Prj.xml");
+		File.WriteAllText(model, File.ReadAllText(model).Replace("TITLE=\"Projects\"", "TITLE=\"Jo's &amp; Al's\""));
+		File.Delete(Path.Combine(dir, "Project", "PRJDB.XML"));
+		Load();
+		Assert.Equal("Jo's & Al's", Prj.DB.Title);
+		Assert.Equal("Tasks", Prj.DB.Data.SelectSingleNode("/PRJDB/TASKS/@NAME").Value);
 	}
 
 	DataManager Prj
@@ -208,6 +221,9 @@ public class DataLayerTests : IDisposable
 		Load();
 		Assert.Equal("", Names(Node("3,PRJ").ChildNodes));
 		Assert.Equal("Compile,Link to Manual,Compile", Names(Node(copyId).ChildNodes));
+		// a copy of an item with children: each copied item gets an ID of its own
+		XmlNode dup = Prj.CopyItem(Node("2,PRJ"), Node(copyId));
+		Assert.NotEqual(Node(copyId).FirstChild.Attributes["ID"].Value, dup.FirstChild.Attributes["ID"].Value);
 
 		// a child with no ID (here a comment) in a copied item's child is copied with it
 		Node("3,PRJ").AppendChild(Node("3,PRJ").OwnerDocument.CreateComment("note"));
@@ -239,6 +255,12 @@ public class DataLayerTests : IDisposable
 		gm.ExportItem(export, null, Node("4,PRJ"));
 		// the data root takes no task: the folder of tasks does
 		Assert.Same(Node("2,PRJ"), Prj.FindANest(export.DocumentElement));
+		// a linked document goes to a task, here after a folder in the folder of tasks
+		Prj.CreateFolder(Node("2,PRJ"), null);
+		Prj.MoveItem(Node("2,PRJ"), Node("3,PRJ"));
+		export = new XmlDocument();
+		gm.ExportItem(export, null, Prj.AddLink(Node("4,PRJ"), Node("5,DOC")));
+		Assert.Same(Node("3,PRJ"), Prj.FindANest(export.DocumentElement));
 	}
 
 	[Fact]
@@ -271,6 +293,11 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("Guide,,New folder,Link to Draft,Draft,Draft", Names(Node("9,DOC").ParentNode.ChildNodes));
 		Assert.Equal("11,DOC", Node("9,DOC").ParentNode.ChildNodes[2].Attributes["ID"].Value);
 		Assert.Empty(gm.PerformSearch(null, "/DOCDB[@TITLE='Documents']/DOC").Cast<XmlNode>());
+		// and a copied one
+		((DataManager)gm.GetModel("DOC")).CopyItem(Node("9,DOC").ParentNode, Node("9,DOC"));
+		gm.SaveAll();
+		Load();
+		Assert.Equal("Guide,,New folder,Link to Draft,Draft,Draft,Draft", Names(Node("9,DOC").ParentNode.ChildNodes));
 	}
 
 	[Fact]
@@ -327,6 +354,23 @@ public class DataLayerTests : IDisposable
 		d.Load(f);
 		Assert.Equal("done", d.DocumentElement.GetAttribute("STATE"));
 		Assert.Equal(new[] { "Compile", "Draft" }, d.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
+		// saved over its file and read again, it keeps its parameter and its query
+		r.Save();
+		Load();
+		r = (Report)gm.Reports[0];
+		Assert.Equal("STATE", ((IParameter)r.Parameters[0]).Name);
+		Assert.Equal("//*[@STATE='%%STATE%%' and string-length(@NAME) > 0]", r.Query);
+
+		// a stylesheet that does not compile is told, and the report, as the item's, is given as XML
+		string bad = "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><xsl:value-of select='@@'/></xsl:template></xsl:stylesheet>";
+		File.WriteAllText(Path.Combine(dir, "Reports", "tasks.xslt"), bad);
+		File.WriteAllText(Path.Combine(dir, "Reports", "task.xslt"), bad);
+		TestHelp.WhenShown("MessageBoxForm", m => BaselineTests.Click(m, "OK"));
+		d.Load(r.Build(gm, Path.Combine(dir, "out.xml"), false));
+		Assert.Equal("REPORT", d.DocumentElement.Name);
+		TestHelp.WhenShown("MessageBoxForm", m => BaselineTests.Click(m, "OK"));
+		d.Load(Report.Build(gm, new ArrayList { Node("3,PRJ") }, Path.Combine(dir, "item"), false));
+		Assert.Equal("TASK", d.DocumentElement.Name);
 	}
 
 	// built with no output file, as the Reports window leaves it empty
@@ -351,6 +395,13 @@ public class DataLayerTests : IDisposable
 		bl.InheritFromBaseline(parent);
 		gm.SwitchToBaseline(bl);
 		Assert.Equal(Path.Combine(dir, "Project", "B2"), gm.ProjectPath.Replace('\\', '/'));
+		// one built on its parent, and one whose name holds a quote and an ampersand, start from its data
+		new Baseline("B4", parent);
+		Assert.True(File.Exists(Path.Combine(dir, "Project", "B4", "PRJDB.XML")));
+		var rd = new Baseline("");
+		rd.Name = "R&D's";
+		rd.InheritFromBaseline(parent);
+		Assert.True(File.Exists(Path.Combine(dir, "Project", "R&D's", "PRJDB.XML")));
 
 		XmlNode build = Node("3,PRJ");
 		XmlNode task = Prj.InitItem(Prj.GetModelByName("TASK"), Prj.DB);
@@ -376,6 +427,10 @@ public class DataLayerTests : IDisposable
 		Assert.Equal("open", build.Attributes["STATE"].Value);
 		Assert.True(gm.GetDatabase(build).SourceHandler.DataChanged);
 		Assert.Equal("CREATION,DELETION", string.Join(",", bl.GetItemEvolutions(build).Cast<XmlNode>().Select(n => n.Name)));
+		// a creation the user keeps when asked is not cancelled
+		TestHelp.WhenShown("MessageBoxForm", f => BaselineTests.Click(f, "No"));
+		Assert.False(bl.CancelEvolution(bl.GetItemEvolutions(build)[0]));
+		Assert.NotNull(Node(task.Attributes["ID"].Value));
 
 		TestHelp.WhenShown("BaselineProp", f =>
 		{
@@ -396,6 +451,11 @@ public class DataLayerTests : IDisposable
 		Assert.Equal(System.Drawing.Color.LightGreen, Prj.GetAttributesColor(newTask)["NAME"]);
 		next.Reference = "BASE";
 		Assert.Equal(System.Drawing.Color.LightYellow, Prj.GetAttributesColor(newTask)["NAME"]);
+
+		// the deletion of a task deleted with the task that held it stays until that one is back
+		Prj.DeleteItem(Node("3,PRJ"));
+		next.CancelEvolution(next.GetItemEvolutions(build)[0]);
+		Assert.Equal("DELETION", next.GetItemEvolutions(build)[0].Name);
 	}
 
 	[Fact]

@@ -403,7 +403,7 @@ namespace DataToolBox
 				parent=GetModelNode(Node);
 				}
 			found=FindAttributeDef(parent,attrName);
-			if ((found==null)&&(attrName=="NAME")&&(parent.Name=="FOLDER"))
+			if ((found==null)&&(parent!=null)&&(attrName=="NAME")&&(parent.Name=="FOLDER"))
 				{
 				doc=new XmlDocument();
 				doc.LoadXml("<ATTRIBUTE NAME='NAME' TYPE='STR' DEFAULT_VALUE='' DESC='Name'/>");
@@ -633,7 +633,7 @@ namespace DataToolBox
 				return;
 			if (DB.Data.DocumentElement==null)
 				{
-				DB.Data=new XmlDocument();
+				DB.InitNewDataSource(DB.FileName,Name,Title);
 				}
 			ienum=Model.DocumentElement.ChildNodes.GetEnumerator();
 			while(ienum.MoveNext())
@@ -1008,6 +1008,8 @@ namespace DataToolBox
 			if (newnode!=null)
 				{
 				SetID(newnode);
+				foreach(XmlNode child in newnode.SelectNodes("descendant::*[@ID]"))
+					SetID(child);
 				if (Parent==null)
 					{
 					DB.Data.DocumentElement.AppendChild(newnode);
@@ -1018,7 +1020,7 @@ namespace DataToolBox
 					}
 				if (OnItemAdded!=null)
 					OnItemAdded(newnode);
-				DB.DataChanged=true;
+				GetSource(newnode).DataChanged=true;
 				}
 			return newnode;
 			}

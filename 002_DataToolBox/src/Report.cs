@@ -144,13 +144,15 @@ namespace DataToolBox
 			N = D.CreateElement("STYLESHEET");
 			N.InnerText =  WorkspaceDef.AbsoluteToRelativePath(StyleSheet);
 			D.DocumentElement.AppendChild(N);
+			foreach(IParameter PR in ParamList)
+				D.DocumentElement.AppendChild(D.ImportNode(PR.XmlDefinition,true));
 			D.Save(filename);
 	
 			
 		}
 		public void Save()
 		{
-			SaveACopy(FileName);
+			SaveACopy(new Uri(FileName).LocalPath);
 		}
 		public static string Build(GeneralManager GMan, ArrayList Items, string DestFile, [MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
 		{
@@ -195,12 +197,12 @@ namespace DataToolBox
 					{
 						TmpDest = GenerateTempFileName();
 						XslCompiledTransform proc = new XslCompiledTransform(); 
-						proc.Load(ss);
 						try {
+							proc.Load(ss);
 							proc.Transform(TmpSrc, TmpDest); 
 							ReturnedValue = TmpDest;
 							FinalOut   = ".html";
-						} catch (XmlException e) {
+						} catch (Exception e) when (e is XmlException || e is XsltException) {
 							System.Windows.Forms.MessageBox.Show(
 								"MADCAT caught a XSLT exception. Transformation failed." +
 								"\r\nException is :" + e.Message, 
@@ -335,11 +337,11 @@ namespace DataToolBox
 
 				foreach(IParameter PR in ParamList)
 					XParams.AddParam(PR.Name,"",PR.Value);
-				proc.Load(sheeet);
 				try {
+					proc.Load(sheeet);
 					using (XmlWriter W = System.Xml.XmlWriter.Create(ResultFile))
 						proc.Transform(TmpFile, XParams, W); 
-				} catch (XmlException e) {
+				} catch (Exception e) when (e is XmlException || e is XsltException) {
 					System.Windows.Forms.MessageBox.Show(
 						"MADCAT caught a XSLT exception. Transformation failed." +
 						"\r\nException is :" + e.Message, 
