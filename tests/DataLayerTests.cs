@@ -225,11 +225,15 @@ public class DataLayerTests : IDisposable
 		XmlNode dup = Prj.CopyItem(Node("2,PRJ"), Node(copyId));
 		Assert.NotEqual(Node(copyId).FirstChild.Attributes["ID"].Value, dup.FirstChild.Attributes["ID"].Value);
 
-		// a child with no ID (here a comment) in a copied item's child is copied with it
+		// a child with no ID (here a comment) in a copied item's child is copied and pasted with it
 		Node("3,PRJ").AppendChild(Node("3,PRJ").OwnerDocument.CreateComment("note"));
 		export = new XmlDocument();
 		gm.ExportItem(export, null, Node("2,PRJ"));
 		Assert.Equal("note", export.SelectSingleNode("//TASK[@ID='3,PRJ']").FirstChild.Value);
+		gm.StartUserOperation("Paste items");
+		XmlNode copy3 = gm.ImportItem(Node("2,PRJ"), export.DocumentElement.FirstChild, false);
+		gm.EndUserOperation();
+		Assert.Equal("note", copy3.FirstChild.Value);
 	}
 
 	[Fact]
@@ -255,9 +259,10 @@ public class DataLayerTests : IDisposable
 		gm.ExportItem(export, null, Node("4,PRJ"));
 		// the data root takes no task: the folder of tasks does
 		Assert.Same(Node("2,PRJ"), Prj.FindANest(export.DocumentElement));
-		// a linked document goes to a task, here after a folder in the folder of tasks
+		// a linked document goes to a task, here after a comment and a folder in the folder of tasks
 		Prj.CreateFolder(Node("2,PRJ"), null);
 		Prj.MoveItem(Node("2,PRJ"), Node("3,PRJ"));
+		Node("2,PRJ").PrependChild(Node("2,PRJ").OwnerDocument.CreateComment("note"));
 		export = new XmlDocument();
 		gm.ExportItem(export, null, Prj.AddLink(Node("4,PRJ"), Node("5,DOC")));
 		Assert.Same(Node("3,PRJ"), Prj.FindANest(export.DocumentElement));

@@ -351,7 +351,7 @@ namespace DataToolBox
 					}
 				else
 					{
-					attr=Node.Attributes["ID"];
+					attr=Node.Attributes?["ID"];
 					if ((attr!=null)&&(attr.Value.StartsWith("__query__")))
 						Template=Node;
 					else
@@ -1104,7 +1104,10 @@ namespace DataToolBox
 					while(ienum.MoveNext())
 					{
 						nod=((XmlNode)(ienum.Current));
-						ImportItem(newnode,nod);
+						if (nod.Attributes==null)
+							newnode.AppendChild(newnode.OwnerDocument.ImportNode(nod,true));
+						else
+							ImportItem(newnode,nod);
 					}
 				}		
 			}
