@@ -150,6 +150,45 @@ public class LogManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void Dispose_OnTheThreadOfItsList_WritesTheFileToItsEnd()
+	{
+		string file = Path.Combine(dir, "shown.xlg");
+		Exception failure = null;
+		// a window's thread of its own: the logbook's close there waited for the capture thread, which waited for the window
+		var ui = new Thread(() =>
+		{
+			try
+			{
+				using (var f = new Form())
+				{
+					var lst = new ListView();
+					f.Controls.Add(lst);
+					f.Show();
+					LogBook b = Book(ErrorLevel.Info);
+					b.AttachToFile(file);
+					b.Activate();
+					b.AttachToListView(lst);
+					LogBook.Add(Message(ErrorLevel.Info, "shown"));
+					WaitFor(() => b.GetSize() == 1);
+					b.Dispose();
+					Application.DoEvents();
+					Assert.Equal(1, lst.VirtualListSize);
+				}
+			}
+			catch (Exception e)
+			{
+				failure = e;
+			}
+		}) { IsBackground = true };
+		ui.Start();
+		Assert.True(ui.Join(30000), "Dispose did not return");
+		Assert.Null(failure);
+		var doc = new XmlDocument();
+		doc.Load(file);
+		Assert.Equal("shown", doc.SelectSingleNode("/LOGBOOK/MESSAGE").InnerText);
+	}
+
+	[Fact]
 	public void SaveToDisk_ExportsThisLogbooksMessages_AsXmlOrText()
 	{
 		using (LogBook b = Book(ErrorLevel.Warning))

@@ -546,8 +546,9 @@ namespace LogManager
 				this.CurrentIndex++;
 			}
 			
+			// not waited for: the list's thread may wait for this one (a logbook closed there)
 			if( this.List != null )
-				this.List.Invoke( new ILogBookEnvironment.UpdateList( this.UpdateList ));
+				this.List.BeginInvoke( new ILogBookEnvironment.UpdateList( this.UpdateList ));
 		}
 		
 		public LogMessage GetMessage( int index )
