@@ -16,7 +16,7 @@ namespace LogManager
 		[NonSerialized]
 		private Thread process;
 		[NonSerialized]
-		static private ArrayList Messages = new ArrayList();
+		static private ArrayList Messages = ArrayList.Synchronized( new ArrayList() );
 		[NonSerialized]
 		private StreamWriter Writer;
 		[NonSerialized]
@@ -190,7 +190,8 @@ namespace LogManager
 			
 			// wait for an incoming message
 			this.ewh = new EventWaitHandle( false, EventResetMode.AutoReset );
-			MessageEvents.Add(ewh);
+			lock( MessageEvents )
+				MessageEvents.Add(ewh);
 			
 			// interrogate the message stack to get the new arrived one according
 			// to our parameters
@@ -280,8 +281,10 @@ namespace LogManager
 		{
 			Messages.Add(m);
 			
-			foreach( EventWaitHandle ewh in MessageEvents )
-				ewh.Set();
+			// messages come from any thread, while other logbooks activate
+			lock( MessageEvents )
+				foreach( EventWaitHandle ewh in MessageEvents )
+					ewh.Set();
 		}
 		
 		public void SaveToDisk( String fileName )
