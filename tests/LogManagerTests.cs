@@ -74,6 +74,22 @@ public class LogManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void Activate_AfterDeactivate_CapturesAgain()
+	{
+		using (LogBook b = Book(ErrorLevel.Info))
+		{
+			b.Activate();
+			b.Deactivate();
+			// its capture thread, woken, has ended
+			((Thread)typeof(LogBook).GetField("process", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)).Join();
+			b.Activate();
+			LogBook.Add(Message(ErrorLevel.Info, "again"));
+			WaitFor(() => b.GetSize() == 1);
+			Assert.Equal("again", b.GetMessage(0).Text);
+		}
+	}
+
+	[Fact]
 	public void AttachToFile_Text_AppendsALineAMessage()
 	{
 		string file = Path.Combine(dir, "a.log");

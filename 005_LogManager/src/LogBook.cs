@@ -173,9 +173,13 @@ namespace LogManager
 		
 		public void Activate()
 		{
-			if( this.ewh != null )
+			if( this.Active )
 				// already activated, do nothing
 				return;
+			
+			// the capture thread of an earlier activation ends first (Deactivate woke it)
+			if( this.process != null )
+				this.process.Join();
 				
 			if( this.DirectToDisk )
 			{
