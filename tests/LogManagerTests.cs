@@ -187,6 +187,8 @@ public class LogManagerTests : IDisposable
 					LogBook.Add(Message(ErrorLevel.Info, "shown"));
 					WaitFor(() => b.GetSize() == 1);
 					b.Dispose();
+					// closed already: nothing left to wait for
+					b.Dispose();
 					Application.DoEvents();
 					Assert.Equal(1, lst.VirtualListSize);
 				}
