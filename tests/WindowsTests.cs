@@ -127,6 +127,20 @@ public class WindowsTests : MainWindowTest
 		Pump(() => lst.VirtualListSize == 1);
 		Assert.Equal("i1", lst.Items[0].SubItems[1].Text);
 		Assert.Single(Get<UserProfile>("Profile").Logbooks);
+
+		// refilled with nothing and shown so, then given a message
+		WhenShown(d =>
+		{
+			Find<CheckBox>(d, "chkInfo").Checked = false;
+			Find<CheckBox>(d, "chkFillWithMess").Checked = true;
+			Click(d, "btnCreate");
+		});
+		Click(b, "btnEdit");
+		Pump(() => lst.VirtualListSize == 0);
+		Application.DoEvents();
+		LogBook.Add(new LogMessage(ErrorLevel.Warning, "w1") { LoggedBy = who });
+		Pump(() => lst.VirtualListSize == 1);
+		Assert.Equal("w1", lst.Items[0].SubItems[1].Text);
 	}
 
 	// a modal dialog shown as the explorer shows it, over the main window, answered by act

@@ -151,6 +151,7 @@ namespace LogManager
 				
 				// create cache items to improve performance
 				this.ListViewCache = new ListViewItem[count];
+				CacheEnd = e.EndIndex;
 				
 				for( i=0;i<count;i++ )
 				{
