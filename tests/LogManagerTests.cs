@@ -74,6 +74,22 @@ public class LogManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void Activate_AfterDeactivate_CapturesAgain()
+	{
+		using (LogBook b = Book(ErrorLevel.Info))
+		{
+			b.Activate();
+			b.Deactivate();
+			// its capture thread, woken, has ended
+			((Thread)typeof(LogBook).GetField("process", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)).Join();
+			b.Activate();
+			LogBook.Add(Message(ErrorLevel.Info, "again"));
+			WaitFor(() => b.GetSize() == 1);
+			Assert.Equal("again", b.GetMessage(0).Text);
+		}
+	}
+
+	[Fact]
 	public void AttachToFile_Text_AppendsALineAMessage()
 	{
 		string file = Path.Combine(dir, "a.log");
@@ -147,6 +163,47 @@ public class LogManagerTests : IDisposable
 		var doc = new XmlDocument();
 		doc.Load(file);
 		Assert.Equal(new[] { "earlier", "edited", "next run" }, doc.SelectNodes("/LOGBOOK/MESSAGE").Cast<XmlNode>().Select(m => m.InnerText));
+	}
+
+	[Fact]
+	public void Dispose_OnTheThreadOfItsList_WritesTheFileToItsEnd()
+	{
+		string file = Path.Combine(dir, "shown.xlg");
+		Exception failure = null;
+		// a window's thread of its own: the logbook's close there waited for the capture thread, which waited for the window
+		var ui = new Thread(() =>
+		{
+			try
+			{
+				using (var f = new Form())
+				{
+					var lst = new ListView();
+					f.Controls.Add(lst);
+					f.Show();
+					LogBook b = Book(ErrorLevel.Info);
+					b.AttachToFile(file);
+					b.Activate();
+					b.AttachToListView(lst);
+					LogBook.Add(Message(ErrorLevel.Info, "shown"));
+					WaitFor(() => b.GetSize() == 1);
+					b.Dispose();
+					// closed already: nothing left to wait for
+					b.Dispose();
+					Application.DoEvents();
+					Assert.Equal(1, lst.VirtualListSize);
+				}
+			}
+			catch (Exception e)
+			{
+				failure = e;
+			}
+		}) { IsBackground = true };
+		ui.Start();
+		Assert.True(ui.Join(30000), "Dispose did not return");
+		Assert.Null(failure);
+		var doc = new XmlDocument();
+		doc.Load(file);
+		Assert.Equal("shown", doc.SelectSingleNode("/LOGBOOK/MESSAGE").InnerText);
 	}
 
 	[Fact]

@@ -16,7 +16,7 @@ namespace LogManager
 		[NonSerialized]
 		private Thread process;
 		[NonSerialized]
-		static private ArrayList Messages = new ArrayList();
+		static private ArrayList Messages = ArrayList.Synchronized( new ArrayList() );
 		[NonSerialized]
 		private StreamWriter Writer;
 		[NonSerialized]
@@ -151,6 +151,7 @@ namespace LogManager
 				
 				// create cache items to improve performance
 				this.ListViewCache = new ListViewItem[count];
+				CacheEnd = e.EndIndex;
 				
 				for( i=0;i<count;i++ )
 				{
@@ -173,9 +174,13 @@ namespace LogManager
 		
 		public void Activate()
 		{
-			if( this.ewh != null )
+			if( this.Active )
 				// already activated, do nothing
 				return;
+			
+			// the capture thread of an earlier activation ends first (Deactivate woke it)
+			if( this.process != null )
+				this.process.Join();
 				
 			if( this.DirectToDisk )
 			{
@@ -190,7 +195,8 @@ namespace LogManager
 			
 			// wait for an incoming message
 			this.ewh = new EventWaitHandle( false, EventResetMode.AutoReset );
-			MessageEvents.Add(ewh);
+			lock( MessageEvents )
+				MessageEvents.Add(ewh);
 			
 			// interrogate the message stack to get the new arrived one according
 			// to our parameters
@@ -280,8 +286,10 @@ namespace LogManager
 		{
 			Messages.Add(m);
 			
-			foreach( EventWaitHandle ewh in MessageEvents )
-				ewh.Set();
+			// messages come from any thread, while other logbooks activate
+			lock( MessageEvents )
+				foreach( EventWaitHandle ewh in MessageEvents )
+					ewh.Set();
 		}
 		
 		public void SaveToDisk( String fileName )
@@ -546,8 +554,9 @@ namespace LogManager
 				this.CurrentIndex++;
 			}
 			
+			// not waited for: the list's thread may wait for this one (a logbook closed there)
 			if( this.List != null )
-				this.List.Invoke( new ILogBookEnvironment.UpdateList( this.UpdateList ));
+				this.List.BeginInvoke( new ILogBookEnvironment.UpdateList( this.UpdateList ));
 		}
 		
 		public LogMessage GetMessage( int index )
