@@ -112,7 +112,9 @@ namespace LogManager
 		
 		private void UpdateList()
 		{
-			this.List.VirtualListSize = this.CapturedMessages.Count;
+			// posted by the capture thread: the list may have been released since
+			if( this.List != null )
+				this.List.VirtualListSize = this.CapturedMessages.Count;
 		}
 				
 		private void ClearList()
