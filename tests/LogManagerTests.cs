@@ -132,6 +132,10 @@ public class LogManagerTests : IDisposable
 		Assert.Equal("after <reset>", m[0].InnerText);
 		Assert.Equal("Info", m[0].Attributes["LEVEL"].Value);
 		Assert.Equal(who, m[0].Attributes["LOGGEDBY"].Value);
+		// closed at once after its start, before its capture thread ran: the close waited forever
+		var t = new Thread(() => { for (int i = 0; i < 300; i++) { LogBook c = Book(ErrorLevel.Info); c.AttachToFile(Path.Combine(dir, i + ".xlg")); c.Activate(); c.Dispose(); } }) { IsBackground = true };
+		t.Start();
+		Assert.True(t.Join(30000), "a logbook closed at its start did not return");
 	}
 
 	[Fact]

@@ -99,7 +99,8 @@ namespace LogManager
 		
 		private void CaptureProcess()
 		{
-			while( Active )
+			// one round at least: a logbook closed before this thread ran still has its last messages written
+			do
 			{
 				ewh.WaitOne();
 				
@@ -108,6 +109,7 @@ namespace LogManager
 				if( this.WaitForLastMessages != null )
 					this.WaitForLastMessages.Set();
 			}
+			while( Active );
 		}
 		
 		private void UpdateList()
