@@ -118,8 +118,7 @@ namespace DataFrontEnd
                 try
                 {
                     IntPtr hIcon = Icon.Handle;
-                    Image img = Image.FromHbitmap(hIcon);
-                    return img;
+                    return Image.FromHbitmap(hIcon);
                 } catch(Exception ) {
                     return null;
                 }
@@ -811,7 +810,7 @@ namespace DataFrontEnd
             if ( Item.Attributes["ID"] != null ) {
                 XmlNode myItem = this.Manager.GetNodeById(Item.Attributes["ID"].Value);
                 if ( myItem != null ) {
-                    DatabaseHandler Database = (DatabaseHandler)this.Manager.GetDatabase(myItem);
+                    DatabaseHandler Database = this.Manager.GetDatabase(myItem);
                     if ( Database != null ) {
                         DBExplorer Explorer = this.CreateExplorer(Database, myItem);
                         Explorer.Show();
@@ -1669,7 +1668,7 @@ namespace DataFrontEnd
         private void Form1_Shown(object sender, EventArgs e)
         {
              // Load previous state and position
-            ToolStripManager.LoadSettings((Form)this);
+            ToolStripManager.LoadSettings(this);
        }
         private void menSave_Click(object sender, EventArgs e)
         {
@@ -2090,16 +2089,14 @@ namespace DataFrontEnd
             {
                 try
                 {
-                    IContainer container = components;
-                    if (container != null)
+                    if (components != null)
                     {
-                        container.Dispose();
+                        components.Dispose();
                     }
                     this.EndWorkspace();
-                    Hashtable rights = this.AccessRights;
-                    if (rights != null)
+                    if (this.AccessRights != null)
                     {
-                        IDisposable accRsc = rights as IDisposable;
+                        IDisposable accRsc = this.AccessRights as IDisposable;
                         if (accRsc != null)
                         {
                             accRsc.Dispose();
