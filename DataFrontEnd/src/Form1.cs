@@ -847,13 +847,13 @@ namespace DataFrontEnd
             // layout is applied at the end.
             ContextMenuStrip myPrefsMenu = new ContextMenuStrip();
 
-            ToolStripItem TS_icons = myPrefsMenu.Items.Add("Text only");
-            TS_icons.Tag = ts;
-            TS_icons.Click += new EventHandler(this.Set_ToolStrips_TextOnly);
+            ToolStripItem TS_text_only = myPrefsMenu.Items.Add("Text only");
+            TS_text_only.Tag = ts;
+            TS_text_only.Click += new EventHandler(this.Set_ToolStrips_TextOnly);
 
-            ToolStripItem TS_text = myPrefsMenu.Items.Add("Icon only");
-            TS_text.Tag = ts;
-            TS_text.Click += new EventHandler(this.Set_ToolStrips_IconOnly);
+            ToolStripItem TS_icon_only = myPrefsMenu.Items.Add("Icon only");
+            TS_icon_only.Tag = ts;
+            TS_icon_only.Click += new EventHandler(this.Set_ToolStrips_IconOnly);
 
             ToolStripItem TS_text_icon = myPrefsMenu.Items.Add("Icons and text");
             TS_text_icon.Tag = ts;
@@ -1743,13 +1743,13 @@ namespace DataFrontEnd
              // "Done".
              int i = 0;
              int sum = 0;
-             int permSum = 0;
+             int permCount = 0;
              foreach ( ActionProcess Act in ActionProcess.Processes )
              {
                  if (Act.Status == ExecutionStatus.Running ) {
                      if (Act.ActionToProcess.IsPermanent)
                      {
-                         permSum++;
+                         permCount++;
                      }
                      else
                      {
@@ -1771,7 +1771,7 @@ namespace DataFrontEnd
                  } catch (ArgumentOutOfRangeException) {
                  }
 
-                 int count = i + permSum;
+                 int count = i + permCount;
                  this.lblProcessStatus.Text = string.Format("{0} process(es) currently running.", count);
                  this.SetFormTitle(string.Format("({0} running : {1}%)",count,processProgress.Value));
              }
