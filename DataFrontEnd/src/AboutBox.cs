@@ -23,17 +23,17 @@ namespace DataFrontEnd
 
         public AboutBox()
         {
-            // If InitializeComponent throws, the flag stays false and the partly built form is
+            // If InitializeComponent throws, succ stays false and the partly built form is
             // disposed before the exception propagates.
-            bool flag = false;
+            bool succ = false;
             try
             {
                 this.InitializeComponent();
-                flag = true;
+                succ = true;
             }
             finally
             {
-                if (!flag)
+                if (!succ)
                 {
                     base.Dispose(true);
                 }
