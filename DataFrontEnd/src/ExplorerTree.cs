@@ -209,12 +209,12 @@ namespace DataFrontEnd
            if (n != null)
            {
                if ((XmlNode)n.Tag != DropNode)
-                   DataFrontEnd.Module1.ed = 0;
+                   DataFrontEnd.ExplorerShared.DragOverCount = 0;
                else
                {
                    //increase counter
                    if (!n.IsExpanded)
-                       DataFrontEnd.Module1.ed++;
+                       DataFrontEnd.ExplorerShared.DragOverCount++;
                }
                DropNode = (XmlNode)n.Tag;
            }
@@ -223,13 +223,13 @@ namespace DataFrontEnd
            args.TargetNode = DropNode;
            raise_DragOver(this, args);
 
-           if (DataFrontEnd.Module1.ed > 10 && n != null)
+           if (DataFrontEnd.ExplorerShared.DragOverCount > 10 && n != null)
            {
                //expand target node
                if (!n.IsExpanded)
                {
                    n.Expand();
-                   DataFrontEnd.Module1.ed = 0;
+                   DataFrontEnd.ExplorerShared.DragOverCount = 0;
                }
            }
 
