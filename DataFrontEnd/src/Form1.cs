@@ -608,7 +608,7 @@ namespace DataFrontEnd
                 // The flag starts true and is cleared once the separator is added. The separator
                 // therefore goes in only once, before the first listed file, and not at all when
                 // every recent entry equals the current workspace file.
-                bool SeparatorAdded = true;
+                bool SeparatorToAdd = true;
                 foreach (String f in Startup.RecentWorkspaces.ToArray())
                 {
                     // The current workspace file is left out of both the File menu and the switch
@@ -616,12 +616,12 @@ namespace DataFrontEnd
                     if (f != Workspace.WorkspaceFile)
                     {
                         //Manage the separator
-                        if (SeparatorAdded)
+                        if (SeparatorToAdd)
                         {
                             System.Windows.Forms.ToolStripSeparator Separator = new System.Windows.Forms.ToolStripSeparator();
                             Separator.Name = "RecentFileSeparator";
                             menFile.DropDownItems.Add(Separator);
-                            SeparatorAdded = false;
+                            SeparatorToAdd = false;
                         }
                         //Workspace menu
                         System.Windows.Forms.ToolStripMenuItem itm = new System.Windows.Forms.ToolStripMenuItem(f);
