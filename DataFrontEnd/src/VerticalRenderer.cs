@@ -822,10 +822,8 @@ namespace DataFrontEnd
 		public virtual void SetMode(string Name,string Options)
 		{
             listDB.BackgroundImage = null;
-			Panel listPanel;
-            Panel editPanel;
-            listPanel = split.Panel2;
-            editPanel = split.Panel1;
+			Panel formPanel = split.Panel2;
+            Panel listPanel = split.Panel1;
 
 			if(!string.IsNullOrEmpty(Options))
 			{
@@ -853,8 +851,8 @@ namespace DataFrontEnd
 					if((string)OptionsValues["formposition"]=="top")
 					{
 
-					listPanel=split.Panel1;
-					editPanel=split.Panel2;
+					formPanel=split.Panel1;
+					listPanel=split.Panel2;
 					
 					}	
 				
@@ -866,14 +864,14 @@ namespace DataFrontEnd
 			if (ShowForm)
 			{
 				pnl.Controls.Add(split,0,1);
-                listPanel.Controls.Add(pnlForm);
-                editPanel.Controls.Add(listDB);
+                formPanel.Controls.Add(pnlForm);
+                listPanel.Controls.Add(listDB);
 
 				BuildForm();
 			}
 			else		
 			{
-                listPanel.Controls.Clear();
+                formPanel.Controls.Clear();
 				pnl.Controls.Remove(split);
 
 				pnl.SuspendLayout();
