@@ -590,8 +590,8 @@ namespace DataFrontEnd
 
 		private void Form_btnSaveClick(object sender, System.EventArgs e)
 		{
-            System.Xml.XmlNode newItem = null;
-            System.Collections.ArrayList newItems = null;
+            System.Xml.XmlNode oldItem = null;
+            System.Collections.ArrayList oldItems = null;
             if(Selection.Count>1)
             {
                 if (System.Windows.Forms.DialogResult.No == System.Windows.Forms.MessageBox.Show("More than one item will be modified. Continue ?", "Apply changes to selection"
@@ -605,14 +605,14 @@ namespace DataFrontEnd
 
             if (Selection.Count == 0)
             {
-                newItem = CurrentParent.Clone();
+                oldItem = CurrentParent.Clone();
             }
             else
             {
-                newItems = new System.Collections.ArrayList();
+                oldItems = new System.Collections.ArrayList();
                 foreach (System.Xml.XmlNode item in Selection)
                 {
-                    newItems.Add(item.Clone());
+                    oldItems.Add(item.Clone());
                 }
             }
 
@@ -620,14 +620,14 @@ namespace DataFrontEnd
 
             if (Selection.Count == 0)
             {
-                myContext.DataContext.Manager.EditItem(CurrentParent, newItem);
+                myContext.DataContext.Manager.EditItem(CurrentParent, oldItem);
             }
             else
             {
                 int k = 0;
                 foreach (System.Xml.XmlNode item in Selection)
                 {
-                    myContext.DataContext.Manager.EditItem(item, (System.Xml.XmlNode)newItems[k]);
+                    myContext.DataContext.Manager.EditItem(item, (System.Xml.XmlNode)oldItems[k]);
                     k = k + 1;
                 }
             }
