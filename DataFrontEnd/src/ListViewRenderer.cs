@@ -853,11 +853,11 @@ namespace DataFrontEnd
 
 			bool final = true;
             
-            foreach (System.Xml.XmlNode n2 in attr.ChildNodes)
+            foreach (System.Xml.XmlNode subAttr in attr.ChildNodes)
             {
-                if (n2.Name == "ATTRIBUTE" && n2.Attributes["NAME"] != null)
+                if (subAttr.Name == "ATTRIBUTE" && subAttr.Attributes["NAME"] != null)
                 {
-                    AddAttribute(n2, ref IsFirstColumn);
+                    AddAttribute(subAttr, ref IsFirstColumn);
                     final = false;
                 }
             }
@@ -1079,7 +1079,7 @@ namespace DataFrontEnd
 
                     string val;
                     string name;
-                    Parameters.StringHandler ToString;
+                    Parameters.StringHandler stringMaker;
                     foreach (System.Xml.XmlNode attr in AttrList)
                     {
                         name = attr.Attributes["NAME"].Value;
@@ -1103,10 +1103,10 @@ namespace DataFrontEnd
 
                         var handler = new DrawCellHandler();
                         handler.BitmapMaker = (Parameters.BitmapHandler)BitmapMakers[k];
-                        ToString = (Parameters.StringHandler)StringMakers[k];
-                        if (ToString != null)
+                        stringMaker = (Parameters.StringHandler)StringMakers[k];
+                        if (stringMaker != null)
                         {
-                            cell.Text = ToString(val);
+                            cell.Text = stringMaker(val);
                         }
                         cell.Tag = handler;
 
@@ -1138,18 +1138,17 @@ namespace DataFrontEnd
         {
             System.Windows.Forms.Label l = (System.Windows.Forms.Label)sender;
 
-            System.Drawing.Color and, back;
+            System.Drawing.Color endColor, back;
 
             back = System.Drawing.Color.AliceBlue;
 
-            System.Drawing.Color notransparent = System.Drawing.Color.Transparent;
-            if (myDataModel.ModelColor != notransparent)
+            if (myDataModel.ModelColor != System.Drawing.Color.Transparent)
                 back = myDataModel.ModelColor;
 
-            and = System.Drawing.Color.White;
+            endColor = System.Drawing.Color.White;
             System.Drawing.PointF end = new System.Drawing.PointF(l.Width, l.Height);
             System.Drawing.PointF start = new System.Drawing.PointF(0, 0);
-            System.Drawing.Drawing2D.LinearGradientBrush lgBrush = new System.Drawing.Drawing2D.LinearGradientBrush(start, end, back, and);
+            System.Drawing.Drawing2D.LinearGradientBrush lgBrush = new System.Drawing.Drawing2D.LinearGradientBrush(start, end, back, endColor);
 
             e.Graphics.FillRectangle(lgBrush, 0, 0, l.Width, l.Height);
             if (l.Image != null)
