@@ -215,8 +215,7 @@ namespace DataFrontEnd
             pnlForm.Controls.Add(btnSave,1,0);
 
             DTBForm.ToolTip = myContext.ParentForm.Tip;
-            System.Drawing.Color BgColor = myDataModel.ModelColor;
-            DTBForm.BgColor = BgColor;
+            DTBForm.BgColor = myDataModel.ModelColor;
 
             split = new System.Windows.Forms.SplitContainer();
             split.Orientation = System.Windows.Forms.Orientation.Horizontal;
@@ -225,12 +224,9 @@ namespace DataFrontEnd
             split.Dock = System.Windows.Forms.DockStyle.Fill;
 
             listTitle = new System.Windows.Forms.Label();
-            System.Drawing.Color backColor = System.Drawing.Color.Black;
-            listTitle.BackColor = backColor;
-            System.Drawing.Color foreColor = System.Drawing.Color.White;
-            listTitle.ForeColor = foreColor;
-            System.Windows.Forms.Padding padding = new System.Windows.Forms.Padding(2);
-            listTitle.Padding = padding;
+            listTitle.BackColor = System.Drawing.Color.Black;
+            listTitle.ForeColor = System.Drawing.Color.White;
+            listTitle.Padding = new System.Windows.Forms.Padding(2);
             listTitle.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             listTitle.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             listTitle.Font = new System.Drawing.Font("Arial", 12F,System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
@@ -246,8 +242,7 @@ namespace DataFrontEnd
             listDB.ShowGroups = false;
             listDB.AutoSize = true;
             listDB.AllowDrop = true; 
-            System.Drawing.Point pt = new System.Drawing.Point(1,0);
-            listDB.Location = pt ;
+            listDB.Location = new System.Drawing.Point(1,0);
             listDB.Name = "listDB";
             listDB.Scrollable = true;
             listDB.TabIndex = 0;
@@ -364,8 +359,7 @@ namespace DataFrontEnd
                 //On recherche une option de type "showfilters"
                 if (opts["showfilters"] != null)
                 {
-                    byte sort = ((string)opts["showfilters"] == "yes" && Name == "Details")?(byte)1:(byte)0;
-                    listDB.SortAndFilter = (sort != 0);
+                    listDB.SortAndFilter = ((string)opts["showfilters"] == "yes" && Name == "Details");
                 }
             }
 
@@ -533,15 +527,11 @@ namespace DataFrontEnd
 					{
 						if (previousSelectedColumn != 0)
 						{
-							System.Drawing.Color bgc = listDB.BackColor;
-							i.SubItems[previousSelectedColumn].BackColor = bgc;
-							System.Drawing.Color fgc = listDB.ForeColor;
-							i.SubItems[previousSelectedColumn].ForeColor = fgc;
+							i.SubItems[previousSelectedColumn].BackColor = listDB.BackColor;
+							i.SubItems[previousSelectedColumn].ForeColor = listDB.ForeColor;
 						}
-						System.Drawing.Color color = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Highlight);
-						i.SubItems[e.Column].BackColor = color;
-						System.Drawing.Color color2 = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.HighlightText);
-						i.SubItems[e.Column].ForeColor = color2;
+						i.SubItems[e.Column].BackColor = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Highlight);
+						i.SubItems[e.Column].ForeColor = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.HighlightText);
 					}
 					previousSelectedColumn = e.Column;
 				}
@@ -549,10 +539,8 @@ namespace DataFrontEnd
 				{
 					foreach (System.Windows.Forms.ListViewItem i in listDB.Items)
 					{
-						System.Drawing.Color color = listDB.BackColor;
-						i.SubItems[previousSelectedColumn].BackColor = color;
-						System.Drawing.Color color2 = listDB.ForeColor;
-						i.SubItems[previousSelectedColumn].ForeColor = color2;
+						i.SubItems[previousSelectedColumn].BackColor = listDB.BackColor;
+						i.SubItems[previousSelectedColumn].ForeColor = listDB.ForeColor;
 					}
 					previousSelectedColumn = 0;
 				}
@@ -635,10 +623,9 @@ namespace DataFrontEnd
 
         private void Form_btnShowFormClick(object sender, System.EventArgs e)
         {
-            byte show = (btnShowForm.Checked)?(byte)1:(byte)0;
-            ShowForm = (show != 0);
+            ShowForm = btnShowForm.Checked;
 
-            if (show != 0)
+            if (ShowForm)
             {
                 btnShowForm.Image = ImageNoForm;
             }
@@ -897,12 +884,11 @@ namespace DataFrontEnd
 		/// <returns>Le noeud correspondant</returns>
 		private System.Xml.XmlNode GetItemAt(int X, int Y)
 		{
-			System.Windows.Forms.ListViewItem item = null;
 			System.Drawing.Point pt = new System.Drawing.Point();
 			pt.X = X;
 			pt.Y = Y;
 			pt = listDB.PointToClient(pt);
-			item = listDB.GetItemAt(pt.X, pt.Y);
+			System.Windows.Forms.ListViewItem item = listDB.GetItemAt(pt.X, pt.Y);
 
 			if (item != null)
 			{
