@@ -330,8 +330,7 @@ namespace DataFrontEnd
 
     private XmlNode GetItemAt(int X, int Y)
     {
-      Point p;
-      p = new Point();
+      Point p = new Point();
       p.X = X;
       p.Y = Y;
       p = listDB.PointToClient(p);
@@ -423,8 +422,7 @@ namespace DataFrontEnd
       if (ttp == DataToolTypes.DTT_Folder
          || ttp == DataToolTypes.DTT_Item)
       {
-        Hashtable tmpHT;
-        tmpHT = myDataModel.GetAttributesColor(i);
+        Hashtable tmpHT = myDataModel.GetAttributesColor(i);
         if (tmpHT != null)
         {
           foreach (XmlNode itmAttr in i.Attributes)
@@ -541,8 +539,7 @@ namespace DataFrontEnd
       grp.Items.Add(itmAttr);
       itmAttr.UseItemStyleForSubItems = false;
       itmAttr.Name = key;
-      Color col = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Control);
-      itmAttr.BackColor = col;
+      itmAttr.BackColor = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Control);
       itmAttr.Font = myFont;
       itmAttr.Tag = attr;
       if (!AttrList.ContainsKey(attr))
@@ -564,9 +561,7 @@ namespace DataFrontEnd
       {
         DTBForm.Items = Selection; 
       }
-      byte enableSave;
-      enableSave = DTBForm.Item == null ? (byte) 0 : (byte) 1;
-      btnSave.Enabled = enableSave != 0;
+      btnSave.Enabled = DTBForm.Item != null;
     }
 
     //------------------------------------------------------------------------//
@@ -663,8 +658,7 @@ namespace DataFrontEnd
       DTBForm.ToolTip = UsedDBExplorer.Tip; 
 
       // Get current color of the baseline data model....
-      Color mycolor = myDataModel.ModelColor;
-      DTBForm.BgColor = mycolor;
+      DTBForm.BgColor = myDataModel.ModelColor;
 
       this.split = new SplitContainer();
       this.split.Orientation = System.Windows.Forms.Orientation.Horizontal;
@@ -673,12 +667,9 @@ namespace DataFrontEnd
       this.split.Dock = System.Windows.Forms.DockStyle.Fill;
 
       this.listTitle = new System.Windows.Forms.Label();
-      Color bg = Color.Black;
-      Color fg = Color.White;
-      this.listTitle.BackColor = bg;
-      this.listTitle.ForeColor = fg;
-      Padding mypad = new Padding(2);
-      this.listTitle.Padding = mypad;
+      this.listTitle.BackColor = Color.Black;
+      this.listTitle.ForeColor = Color.White;
+      this.listTitle.Padding = new Padding(2);
       this.listTitle.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
       this.listTitle.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
       this.listTitle.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
@@ -692,8 +683,7 @@ namespace DataFrontEnd
       listDB.ShowGroups = true;
       this.listDB.AutoSize = true;
       this.listDB.AllowDrop = true;
-      Point myPoint = new Point(1, 0);
-      this.listDB.Location = myPoint;
+      this.listDB.Location = new Point(1, 0);
       this.listDB.Name = "listDB";
       this.listDB.Scrollable = true;
       this.listDB.TabIndex = 0;
