@@ -67,7 +67,7 @@ namespace DataFrontEnd
 			DataToolBox.Baseline WS = (DataToolBox.Baseline)myContext.ParentForm.Workspace.Baseline;
 			IWorkspaceForm.DragDropEventArgs args = new IWorkspaceForm.DragDropEventArgs();
 	
-			args.Data = new DataPacket(myContext.ParentForm.DataManager,(ArrayList)null);
+			args.Data = new DataPacket(myContext.ParentForm.DataManager,null);
 			args.Data.Items = new ArrayList();
 			foreach(XmlNode item in Selection)
 			{
@@ -119,10 +119,8 @@ namespace DataFrontEnd
 						l.SubItems[previousSelectedColumn].BackColor = listDB.BackColor;
 						l.SubItems[previousSelectedColumn].ForeColor = listDB.ForeColor;
 					}
-					Color color = Color.FromKnownColor(KnownColor.Highlight);	
-					l.SubItems[e.Column].BackColor = color;
-					color = Color.FromKnownColor(KnownColor.HighlightText);	
-					l.SubItems[e.Column].ForeColor = color;
+					l.SubItems[e.Column].BackColor = Color.FromKnownColor(KnownColor.Highlight);	
+					l.SubItems[e.Column].ForeColor = Color.FromKnownColor(KnownColor.HighlightText);	
 				}
 				previousSelectedColumn = e.Column;
 			}
@@ -476,8 +474,7 @@ namespace DataFrontEnd
 		 * Fill a column with attributes values
 		 */
 		private void FillColumn(XmlNode itm){
-			int col_idx;
-			col_idx = Content.IndexOf(itm)+1;
+			int col_idx = Content.IndexOf(itm)+1;
 			XmlNode model = myDataModel.GetModelNode(itm);
 			if(model!=null){
 				foreach(XmlNode attr in model.ChildNodes){
@@ -512,14 +509,12 @@ namespace DataFrontEnd
 				}while(l.SubItems.Count <= col_idx);
 			}
 			/*Drawing content*/
-			DrawCellHandler dh;
-			dh = new DrawCellHandler();
+			DrawCellHandler dh = new DrawCellHandler();
 			dh.Bitmap = null;
 			dh.BitmapMaker = (BitmapHandler)BitmapMakers[l.Index];
 			StringHandler sh = (StringHandler)StringMakers[l.Index];
 
-			ListViewItem.ListViewSubItem si;
-			si = l.SubItems[col_idx];
+			ListViewItem.ListViewSubItem si = l.SubItems[col_idx];
 			if (val != null){
 				si.Text = val;
 			}
@@ -731,8 +726,7 @@ namespace DataFrontEnd
 			((Form) frm).AcceptButton = btnSave;
 			pnlForm.Controls.Add(btnSave,1,0);
 			DTBForm.ToolTip = frm.Tip;
-			Color temp = myDataModel.ModelColor;
-			DTBForm.BgColor = temp; 
+			DTBForm.BgColor = myDataModel.ModelColor; 
 			#endregion
 
 			
@@ -827,8 +821,7 @@ namespace DataFrontEnd
 
 			if(!string.IsNullOrEmpty(Options))
 			{
-				Hashtable OptionsValues;
-				OptionsValues = RenderersToolBox.DecodeOptions(Options);
+				Hashtable OptionsValues = RenderersToolBox.DecodeOptions(Options);
 		
 			
 				if(OptionsValues["background"] != null)
