@@ -22,10 +22,10 @@ namespace DataFrontEnd
 		private void ApplyMultiview(DataToolBox.MultiviewDef mv)
 		{
 
-			foreach(Guid lawkey in DockForms.Keys)
+			foreach(Guid formId in DockForms.Keys)
 			{
 
-				DockableFormInfo frmi = dockContainer1.GetFormInfo(lawkey);
+				DockableFormInfo frmi = dockContainer1.GetFormInfo(formId);
 				if (frmi != null)
 				{
 				   dockContainer1.Remove(frmi);
@@ -51,7 +51,7 @@ namespace DataFrontEnd
 			IWorkspaceForm.DisplayEventArgs e = new IWorkspaceForm.DisplayEventArgs(this.myRootItem);
 			e.DisplayedItems = this.Manager.GetChildNodes(this.myRootItem);
 			raise_OnRootChanged(this, e);
-			((IDisposable)e).Dispose();
+			e.Dispose();
 		}
 
 		RendererContainerForm CreateDockableForm(ViewDef v)
@@ -141,8 +141,7 @@ namespace DataFrontEnd
 			mnuDock.Text = "Dock form";
 			mnuDock.Click += new EventHandler(this.OnDockForm);
 
-			ToolStripMenuItem mnuUndock;
-			mnuUndock = new ToolStripMenuItem();
+			ToolStripMenuItem mnuUndock = new ToolStripMenuItem();
 			mnuUndock.Text ="Undock form";
 			mnuUndock.Click += new EventHandler(this.OnUndockForm);
 
@@ -167,7 +166,7 @@ namespace DataFrontEnd
 			IWorkspaceForm.DisplayEventArgs de = new IWorkspaceForm.DisplayEventArgs(this.myRootItem);
 			de.DisplayedItems = this.Manager.GetChildNodes(this.myRootItem);
 			raise_OnRootChanged(this, de);
-			((IDisposable)de).Dispose();
+			de.Dispose();
 		}
 
 		void OnDockerShowContextMenu(object sender, FormContextMenuEventArgs e)
@@ -233,7 +232,7 @@ namespace DataFrontEnd
 
 				else
 				{
-					ViewDef v = new ViewDef((RendererHandler)null);
+					ViewDef v = new ViewDef(null);
 					v.title = pref.RendererName;
 					frm = new RendererContainerForm(this,v, null);
 				}
@@ -269,7 +268,7 @@ namespace DataFrontEnd
 			IWorkspaceForm.DisplayEventArgs de = new IWorkspaceForm.DisplayEventArgs(this.myRootItem);
 			de.DisplayedItems = this.Manager.GetChildNodes(this.myRootItem);
 			raise_OnRootChanged(this, de);
-			((IDisposable)de).Dispose();
+			de.Dispose();
 		}
 
 		void Hdl_DBExplorer_FormClosing(object sender, FormClosingEventArgs e)
@@ -378,7 +377,7 @@ namespace DataFrontEnd
 					IWorkspaceForm.DisplayEventArgs ea = new IWorkspaceForm.DisplayEventArgs(this.myRootItem);
 					ea.DisplayedItems = this.Manager.GetChildNodes(this.myRootItem);
 					raise_OnRootChanged(this, ea);
-					((IDisposable)ea).Dispose();
+					ea.Dispose();
 				}
 				RefreshContextMenu();
 				RefreshStatusLbl();
