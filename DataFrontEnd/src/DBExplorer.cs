@@ -1071,19 +1071,19 @@ namespace DataFrontEnd
 			// we may start an operation here
 			//
 			this.GMan.StartUserOperation( "Add new item " + Template.Attributes["NAME"].Value );
-			XmlNode iDexplorerParamModel = Manager.InitItem( Template , this.Source );
-			if ( iDexplorerParamModel == null ) { GMan.CancelUserOperation(); return; }
+			XmlNode newItem = Manager.InitItem( Template , this.Source );
+			if ( newItem == null ) { GMan.CancelUserOperation(); return; }
 
 			// Do initial ItemProperties
-			ItemProperties prop = new ItemProperties( iDexplorerParamModel , GMan , FormModes.NEW );
+			ItemProperties prop = new ItemProperties( newItem , GMan , FormModes.NEW );
 			prop.ShowDialog( this.MdiParent );
 			if ( prop.DialogResult == DialogResult.OK )
 			{
-				ActionProcess procStatus = Manager.RunTriggers( iDexplorerParamModel , "BEFCREATE" , null );
+				ActionProcess procStatus = Manager.RunTriggers( newItem , "BEFCREATE" , null );
 				if ( procStatus == null || (procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 				{
-					Manager.AddItem( myRootItem , iDexplorerParamModel );
-					Manager.RunTriggers( iDexplorerParamModel , "AFTCREATE" , null );
+					Manager.AddItem( myRootItem , newItem );
+					Manager.RunTriggers( newItem , "AFTCREATE" , null );
 					GMan.EndUserOperation();
 				}
 				else GMan.CancelUserOperation();
