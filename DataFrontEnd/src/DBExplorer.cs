@@ -179,10 +179,10 @@ namespace DataFrontEnd
 			}
 		}
 		protected event IWorkspaceForm.DisplayEventHandler OnRootChanged;
-		protected void raise_OnRootChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+		protected void raise_OnRootChanged(object sender, IWorkspaceForm.DisplayEventArgs e)
 		{
 			if (OnRootChanged != null)
-				OnRootChanged(value0, value1);
+				OnRootChanged(sender, e);
 		}
 		#endregion
 		#region Open event [OnSelectionChanged]
@@ -198,10 +198,10 @@ namespace DataFrontEnd
 			}
 		}
 		protected event IWorkspaceForm.SelectionEventHandler OnSelectionChanged;
-		protected void raise_OnSelectionChanged(object value0, IWorkspaceForm.SelectionEventArgs value1)
+		protected void raise_OnSelectionChanged(object sender, IWorkspaceForm.SelectionEventArgs e)
 		{
 			if (OnSelectionChanged != null)
-				OnSelectionChanged(value0, value1);
+				OnSelectionChanged(sender, e);
 		}
 		#endregion
 		#region Open event [OnClipboardChanged]

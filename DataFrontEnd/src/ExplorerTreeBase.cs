@@ -225,28 +225,28 @@ namespace DataFrontEnd
 		/// </summary>
 		public virtual event IWorkspaceForm.DragDropEventHandler ItemDrag;
 
-		protected void raise_RootItemChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+		protected void raise_RootItemChanged(object sender, IWorkspaceForm.DisplayEventArgs e)
 		{
 			if (RootItemChanged != null)
-				RootItemChanged(value0, value1);
+				RootItemChanged(sender, e);
 		}
 
-		protected void raise_DragOver(object value0, IWorkspaceForm.DragDropEventArgs value1)
+		protected void raise_DragOver(object sender, IWorkspaceForm.DragDropEventArgs e)
 		{
 			if (DragOver != null)
-				DragOver(value0, value1);
+				DragOver(sender, e);
 		}
 
-		protected void raise_Drop(object value0, IWorkspaceForm.DragDropEventArgs value1)
+		protected void raise_Drop(object sender, IWorkspaceForm.DragDropEventArgs e)
 		{
 			if (Drop != null)
-				Drop(value0, value1);
+				Drop(sender, e);
 		}
 
-		protected void raise_ItemDrag(object value0, IWorkspaceForm.DragDropEventArgs value1)
+		protected void raise_ItemDrag(object sender, IWorkspaceForm.DragDropEventArgs e)
 		{
 			if (ItemDrag != null)
-				ItemDrag(value0, value1);
+				ItemDrag(sender, e);
 		}
 
 		#endregion

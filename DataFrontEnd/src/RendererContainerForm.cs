@@ -29,10 +29,10 @@ namespace DataFrontEnd
 			remove { OnItemAdded -= value; }
 		}
 		private event IWorkspaceForm.ItemEventHandler OnItemAdded;
-        protected void raise_OnItemAdded(object value0, IWorkspaceForm.ItemEventArgs value1)
+        protected void raise_OnItemAdded(object sender, IWorkspaceForm.ItemEventArgs e)
         {
             if (OnItemAdded != null)
-                OnItemAdded(value0,value1);
+                OnItemAdded(sender,e);
         }
         #endregion
         #region ItemChanged
@@ -42,10 +42,10 @@ namespace DataFrontEnd
 			remove { OnItemChanged -= value; }
 		}
 		private event IWorkspaceForm.ItemEventHandler OnItemChanged;
-		protected void raise_OnItemChanged(object value0, IWorkspaceForm.ItemEventArgs value1)
+		protected void raise_OnItemChanged(object sender, IWorkspaceForm.ItemEventArgs e)
 		{
 			if(OnItemChanged != null)
-				OnItemChanged(value0,value1);
+				OnItemChanged(sender,e);
 		}
         #endregion
         #region ItemDeleted
@@ -54,10 +54,10 @@ namespace DataFrontEnd
 			remove { OnItemDeleted -= value; }
 		}
 		private event IWorkspaceForm.ItemEventHandler OnItemDeleted;
-		protected void raise_OnItemDeleted(object value0, IWorkspaceForm.ItemEventArgs value1)
+		protected void raise_OnItemDeleted(object sender, IWorkspaceForm.ItemEventArgs e)
 		{
 			if(OnItemDeleted != null)
-				OnItemDeleted(value0,value1);
+				OnItemDeleted(sender,e);
 		}
         #endregion
         #region ItemUnDeleted
@@ -67,10 +67,10 @@ namespace DataFrontEnd
 			remove { OnItemUnDeleted -= value; }
 		}
 		private event IWorkspaceForm.ItemEventHandler OnItemUnDeleted;
-		protected void raise_OnItemUnDeleted(object value0, IWorkspaceForm.ItemEventArgs value1)
+		protected void raise_OnItemUnDeleted(object sender, IWorkspaceForm.ItemEventArgs e)
 		{
 			if(OnItemUnDeleted != null)
-				OnItemUnDeleted(value0,value1);
+				OnItemUnDeleted(sender,e);
 		}
         #endregion
         #region RootItemChanged
@@ -81,10 +81,10 @@ namespace DataFrontEnd
 		}
         private string ContentName;
 		private event IWorkspaceForm.DisplayEventHandler OnRootChanged;
-		protected void raise_OnRootChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+		protected void raise_OnRootChanged(object sender, IWorkspaceForm.DisplayEventArgs e)
 		{
 			if(OnRootChanged != null)
-				OnRootChanged(value0,value1);
+				OnRootChanged(sender,e);
 		}
         #endregion
         #region SelectionChanged

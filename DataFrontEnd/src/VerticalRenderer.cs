@@ -562,42 +562,42 @@ namespace DataFrontEnd
 
         public event IWorkspaceForm.DisplayEventHandler OnRootItemChanged;
         
-        protected void raise_OnRootItemChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+        protected void raise_OnRootItemChanged(object sender, IWorkspaceForm.DisplayEventArgs e)
         {
             if (OnRootItemChanged != null)
-                OnRootItemChanged(value0, value1);
+                OnRootItemChanged(sender, e);
         }
 
         public event IWorkspaceForm.SelectionEventHandler OnItemSelectionChanged;
         
-        protected void raise_OnItemSelectionChanged(object value0, IWorkspaceForm.SelectionEventArgs value1)
+        protected void raise_OnItemSelectionChanged(object sender, IWorkspaceForm.SelectionEventArgs e)
         {
             if (OnItemSelectionChanged != null)
-                OnItemSelectionChanged(value0, value1);
+                OnItemSelectionChanged(sender, e);
         }
 
         public event IWorkspaceForm.DragDropEventHandler OnDrop;
         
-        protected void raise_OnDrop(object value0, IWorkspaceForm.DragDropEventArgs value1)
+        protected void raise_OnDrop(object sender, IWorkspaceForm.DragDropEventArgs e)
         {
             if (OnDrop != null)
-                OnDrop(value0, value1);
+                OnDrop(sender, e);
         }
 
         public event IWorkspaceForm.DragDropEventHandler OnDragOver;
         
-        protected void raise_OnDragOver(object value0, IWorkspaceForm.DragDropEventArgs value1)
+        protected void raise_OnDragOver(object sender, IWorkspaceForm.DragDropEventArgs e)
         {
             if (OnDragOver != null)
-                OnDragOver(value0, value1);
+                OnDragOver(sender, e);
         }
 
         public event IWorkspaceForm.DragDropEventHandler OnItemDrag;
         
-        protected void raise_OnItemDrag(object value0, IWorkspaceForm.DragDropEventArgs value1)
+        protected void raise_OnItemDrag(object sender, IWorkspaceForm.DragDropEventArgs e)
         {
             if (OnItemDrag != null)
-                OnItemDrag(value0, value1);
+                OnItemDrag(sender, e);
         }
 
         public virtual event IWorkspaceForm.DisplayEventHandler RootItemChanged
