@@ -17,8 +17,7 @@ namespace DataFrontEnd
        #region private stuff
        private  TreeNode AddTreeNode(XmlNode node,TreeNode ParentTreeNode)
        {
-           TreeNode tn;
-           tn = null;
+           TreeNode tn = null;
 
            if (node == null)
                return null;
@@ -250,8 +249,7 @@ namespace DataFrontEnd
        private void treeDB_ItemDrag(object sender, ItemDragEventArgs e)
        {
            ToolInterfaces.IWorkspaceForm.DragDropEventArgs args;
-           TreeNode nd;
-           nd = (TreeNode)e.Item;
+           TreeNode nd = (TreeNode)e.Item;
 
            DataToolBox.Baseline baseline = (DataToolBox.Baseline)Container.Workspace.Baseline;
 
@@ -356,21 +354,21 @@ namespace DataFrontEnd
            if (Item != null)
            {
                TreeNode n = GetItemTreeNode(null, Item);
-               XmlNode arnt;
+               XmlNode ancestor;
                Stack s;
                if (n == null)
                {
                    treeDB.Nodes.Clear();
-                   arnt = Item.ParentNode;
+                   ancestor = Item.ParentNode;
                    s = new Stack();
 
-                   if (arnt != null)
+                   if (ancestor != null)
                    {
-                       while (arnt != Manager.SourceHandler.Data.DocumentElement)
+                       while (ancestor != Manager.SourceHandler.Data.DocumentElement)
                        {
-                           s.Push(arnt);
-                           arnt = arnt.ParentNode;
-                           if (arnt == null)
+                           s.Push(ancestor);
+                           ancestor = ancestor.ParentNode;
+                           if (ancestor == null)
                                break;
                        }
                    }
@@ -381,8 +379,8 @@ namespace DataFrontEnd
                    {
                        do
                        {
-                           arnt = (XmlNode)s.Pop();
-                           TreeNode nd = GetItemTreeNode(null, arnt);
+                           ancestor = (XmlNode)s.Pop();
+                           TreeNode nd = GetItemTreeNode(null, ancestor);
                            if (nd != null)
                            {
                                RefreshTreeNodeChildren(nd);
@@ -427,9 +425,7 @@ namespace DataFrontEnd
 
        private void DetachWorkspaceEvents()
        {
-           IWorkspaceForm m;
-
-           m = Container;
+           IWorkspaceForm m = Container;
            if (m != null)
            {
                m.Workspace.DatabaseSaved -= DatabaseSavedHandler;
