@@ -160,7 +160,7 @@ namespace DataFrontEnd
                 {
                     foreach (Slice c in sls)
                     {
-                        if ((c.Item as XmlNode).ParentNode != Item)
+                        if (c.Item.ParentNode != Item)
                             ns.RemoveChild(c.Item);
                     }
                 }
@@ -170,7 +170,7 @@ namespace DataFrontEnd
 
         private void OnSliceClicked(object sender, Slice s)
         {
-            raise_RootItemChanged(this, new ToolInterfaces.IWorkspaceForm.DisplayEventArgs(s.Item as XmlNode));
+            raise_RootItemChanged(this, new ToolInterfaces.IWorkspaceForm.DisplayEventArgs(s.Item));
         }
 
         // a slice pressed and moved past the drag size is dragged, as the classic tree's node
