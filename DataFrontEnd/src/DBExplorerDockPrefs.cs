@@ -11,11 +11,11 @@ namespace DataFrontEnd
 		[System.Runtime.Serialization.OptionalField]
 		public string Title;
 
-		public DBExplorerDockPrefs(string Name,string M,string T)
+		public DBExplorerDockPrefs(string Name,string mode,string title)
 		{
 			RendererName=Name;
-			Mode=M;
-			Title=T;
+			Mode=mode;
+			Title=title;
 		}
 	}
 }
