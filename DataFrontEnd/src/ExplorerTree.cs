@@ -34,7 +34,7 @@ namespace DataFrontEnd
                tn = ParentTreeNode.Nodes.Add(tName);
            }
 
-           string img = Manager.Model.GetItemImageKey(node);
+           string img = Database.Model.GetItemImageKey(node);
            if (tn != null && img != null)
            {
                tn.ImageKey = img;
@@ -65,7 +65,7 @@ namespace DataFrontEnd
 
            if (n != null)
            {
-               string img = Manager.Model.GetItemImageKey(Item);
+               string img = Database.Model.GetItemImageKey(Item);
                if (img != null)
                {
                    n.ImageKey = img;
@@ -82,7 +82,7 @@ namespace DataFrontEnd
 
            if (Item != null)
            {
-               string img = Manager.Model.GetItemImageKey(Item);
+               string img = Database.Model.GetItemImageKey(Item);
                if (n != null && img != null)
                {
                    n.ImageKey = img;
@@ -117,7 +117,7 @@ namespace DataFrontEnd
            if (node == null)
            {
 
-               tag = Manager.SourceHandler.Data.DocumentElement;
+               tag = Database.SourceHandler.Data.DocumentElement;
                ownerCol = treeDB.Nodes;
            }
            else
@@ -127,7 +127,7 @@ namespace DataFrontEnd
            }
 
            
-           ArrayList l = Manager.Model.GetChildNodes(tag);
+           ArrayList l = Database.Model.GetChildNodes(tag);
            if (l != null)
            {
                foreach (XmlNode item in l)
@@ -141,13 +141,13 @@ namespace DataFrontEnd
                        if (n == (XmlNode)nd.Tag)
                        {
                            nd.Text = n.Attributes[0].Value;
-                           SetNodeImage(nd, Manager.Model.GetItemImageKey(n));
+                           SetNodeImage(nd, Database.Model.GetItemImageKey(n));
                            al.Add(nd);
                            found = true;
                        }
                        t++;
                    }
-                   if (!found && Manager.Model.CanOpenItem(n))
+                   if (!found && Database.Model.CanOpenItem(n))
                        al.Add(AddTreeNode(n, node));
                }
            }
@@ -291,7 +291,7 @@ namespace DataFrontEnd
 
        private void AddItem(XmlNode Item)
        {
-           if (Manager.Model.CanOpenItem(Item))
+           if (Database.Model.CanOpenItem(Item))
            {
                TreeNode p = GetItemTreeNode(null, Item.ParentNode);
                if (p != null)
@@ -316,7 +316,7 @@ namespace DataFrontEnd
                {
                    if (p != null)
                    {
-                       img = Manager.Model.GetItemImageKey((XmlNode)p.Tag);
+                       img = Database.Model.GetItemImageKey((XmlNode)p.Tag);
                        if (img != null)
                        {
                            p.ImageKey = img;
@@ -330,7 +330,7 @@ namespace DataFrontEnd
                {
                    TreeNode t = n;
 
-                   img = Manager.Model.GetItemImageKey((XmlNode)n.Tag);
+                   img = Database.Model.GetItemImageKey((XmlNode)n.Tag);
                    if (img != null)
                    {
                        n.ImageKey = img;
@@ -364,7 +364,7 @@ namespace DataFrontEnd
 
                    if (ancestor != null)
                    {
-                       while (ancestor != Manager.SourceHandler.Data.DocumentElement)
+                       while (ancestor != Database.SourceHandler.Data.DocumentElement)
                        {
                            s.Push(ancestor);
                            ancestor = ancestor.ParentNode;
@@ -372,7 +372,7 @@ namespace DataFrontEnd
                                break;
                        }
                    }
-                   n = AddTreeNode(Manager.SourceHandler.Data.DocumentElement, null);
+                   n = AddTreeNode(Database.SourceHandler.Data.DocumentElement, null);
                    RefreshTreeNodeChildren(n);
 
                    if (s.Count > 0)
@@ -434,7 +434,7 @@ namespace DataFrontEnd
        }
        #region IExplorerTree
        IWorkspaceForm Container;
-       DatabaseHandler Manager;
+       DatabaseHandler Database;
        
        #endregion
        XmlNode DropNode;
@@ -458,7 +458,7 @@ namespace DataFrontEnd
        {
            base.BindToWorkspaceForm(frm);
            Container = frm;
-           Manager = (DatabaseHandler)frm.Database;
+           Database = (DatabaseHandler)frm.Database;
            treeDB.ImageList = frm.Model.Icons;
 
            DatabaseSavedHandler = new ToolInterfaces.IWorkspace.DatabaseEventHandler(Workspace_DatabaseSaved);
