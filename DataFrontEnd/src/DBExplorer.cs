@@ -929,8 +929,8 @@ namespace DataFrontEnd
 		{
 			if ( UserSelection.Count == 1 )
 			{
-				XmlNode target , actual = (XmlNode) UserSelection[0];
-				target = GMan.ResolveDataLink( actual );
+				XmlNode actual = (XmlNode) UserSelection[0];
+				XmlNode target = GMan.ResolveDataLink( actual );
 				if ( target != null ) myWorkspace.ShowItem( target );
 			}
 		}
