@@ -179,10 +179,10 @@ namespace DataFrontEnd
 			}
 		}
 		protected event IWorkspaceForm.DisplayEventHandler OnRootChanged;
-		protected void raise_OnRootChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+		protected void raise_OnRootChanged(object sender, IWorkspaceForm.DisplayEventArgs e)
 		{
 			if (OnRootChanged != null)
-				OnRootChanged(value0, value1);
+				OnRootChanged(sender, e);
 		}
 		#endregion
 		#region Open event [OnSelectionChanged]
@@ -198,10 +198,10 @@ namespace DataFrontEnd
 			}
 		}
 		protected event IWorkspaceForm.SelectionEventHandler OnSelectionChanged;
-		protected void raise_OnSelectionChanged(object value0, IWorkspaceForm.SelectionEventArgs value1)
+		protected void raise_OnSelectionChanged(object sender, IWorkspaceForm.SelectionEventArgs e)
 		{
 			if (OnSelectionChanged != null)
-				OnSelectionChanged(value0, value1);
+				OnSelectionChanged(sender, e);
 		}
 		#endregion
 		#region Open event [OnClipboardChanged]
@@ -929,8 +929,8 @@ namespace DataFrontEnd
 		{
 			if ( UserSelection.Count == 1 )
 			{
-				XmlNode target , actual = (XmlNode) UserSelection[0];
-				target = GMan.ResolveDataLink( actual );
+				XmlNode actual = (XmlNode) UserSelection[0];
+				XmlNode target = GMan.ResolveDataLink( actual );
 				if ( target != null ) myWorkspace.ShowItem( target );
 			}
 		}
@@ -1071,19 +1071,19 @@ namespace DataFrontEnd
 			// we may start an operation here
 			//
 			this.GMan.StartUserOperation( "Add new item " + Template.Attributes["NAME"].Value );
-			XmlNode iDexplorerParamModel = Manager.InitItem( Template , this.Source );
-			if ( iDexplorerParamModel == null ) { GMan.CancelUserOperation(); return; }
+			XmlNode newItem = Manager.InitItem( Template , this.Source );
+			if ( newItem == null ) { GMan.CancelUserOperation(); return; }
 
 			// Do initial ItemProperties
-			ItemProperties prop = new ItemProperties( iDexplorerParamModel , GMan , FormModes.NEW );
+			ItemProperties prop = new ItemProperties( newItem , GMan , FormModes.NEW );
 			prop.ShowDialog( this.MdiParent );
 			if ( prop.DialogResult == DialogResult.OK )
 			{
-				ActionProcess procStatus = Manager.RunTriggers( iDexplorerParamModel , "BEFCREATE" , null );
+				ActionProcess procStatus = Manager.RunTriggers( newItem , "BEFCREATE" , null );
 				if ( procStatus == null || (procStatus != null && procStatus.Status == ExecutionStatus.Completed ) )
 				{
-					Manager.AddItem( myRootItem , iDexplorerParamModel );
-					Manager.RunTriggers( iDexplorerParamModel , "AFTCREATE" , null );
+					Manager.AddItem( myRootItem , newItem );
+					Manager.RunTriggers( newItem , "AFTCREATE" , null );
 					GMan.EndUserOperation();
 				}
 				else GMan.CancelUserOperation();

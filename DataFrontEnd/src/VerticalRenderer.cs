@@ -67,7 +67,7 @@ namespace DataFrontEnd
 			DataToolBox.Baseline WS = (DataToolBox.Baseline)myContext.ParentForm.Workspace.Baseline;
 			IWorkspaceForm.DragDropEventArgs args = new IWorkspaceForm.DragDropEventArgs();
 	
-			args.Data = new DataPacket(myContext.ParentForm.DataManager,(ArrayList)null);
+			args.Data = new DataPacket(myContext.ParentForm.DataManager,null);
 			args.Data.Items = new ArrayList();
 			foreach(XmlNode item in Selection)
 			{
@@ -119,10 +119,8 @@ namespace DataFrontEnd
 						l.SubItems[previousSelectedColumn].BackColor = listDB.BackColor;
 						l.SubItems[previousSelectedColumn].ForeColor = listDB.ForeColor;
 					}
-					Color color = Color.FromKnownColor(KnownColor.Highlight);	
-					l.SubItems[e.Column].BackColor = color;
-					color = Color.FromKnownColor(KnownColor.HighlightText);	
-					l.SubItems[e.Column].ForeColor = color;
+					l.SubItems[e.Column].BackColor = Color.FromKnownColor(KnownColor.Highlight);	
+					l.SubItems[e.Column].ForeColor = Color.FromKnownColor(KnownColor.HighlightText);	
 				}
 				previousSelectedColumn = e.Column;
 			}
@@ -476,8 +474,7 @@ namespace DataFrontEnd
 		 * Fill a column with attributes values
 		 */
 		private void FillColumn(XmlNode itm){
-			int col_idx;
-			col_idx = Content.IndexOf(itm)+1;
+			int col_idx = Content.IndexOf(itm)+1;
 			XmlNode model = myDataModel.GetModelNode(itm);
 			if(model!=null){
 				foreach(XmlNode attr in model.ChildNodes){
@@ -512,14 +509,12 @@ namespace DataFrontEnd
 				}while(l.SubItems.Count <= col_idx);
 			}
 			/*Drawing content*/
-			DrawCellHandler dh;
-			dh = new DrawCellHandler();
+			DrawCellHandler dh = new DrawCellHandler();
 			dh.Bitmap = null;
 			dh.BitmapMaker = (BitmapHandler)BitmapMakers[l.Index];
 			StringHandler sh = (StringHandler)StringMakers[l.Index];
 
-			ListViewItem.ListViewSubItem si;
-			si = l.SubItems[col_idx];
+			ListViewItem.ListViewSubItem si = l.SubItems[col_idx];
 			if (val != null){
 				si.Text = val;
 			}
@@ -567,42 +562,42 @@ namespace DataFrontEnd
 
         public event IWorkspaceForm.DisplayEventHandler OnRootItemChanged;
         
-        protected void raise_OnRootItemChanged(object value0, IWorkspaceForm.DisplayEventArgs value1)
+        protected void raise_OnRootItemChanged(object sender, IWorkspaceForm.DisplayEventArgs e)
         {
             if (OnRootItemChanged != null)
-                OnRootItemChanged(value0, value1);
+                OnRootItemChanged(sender, e);
         }
 
         public event IWorkspaceForm.SelectionEventHandler OnItemSelectionChanged;
         
-        protected void raise_OnItemSelectionChanged(object value0, IWorkspaceForm.SelectionEventArgs value1)
+        protected void raise_OnItemSelectionChanged(object sender, IWorkspaceForm.SelectionEventArgs e)
         {
             if (OnItemSelectionChanged != null)
-                OnItemSelectionChanged(value0, value1);
+                OnItemSelectionChanged(sender, e);
         }
 
         public event IWorkspaceForm.DragDropEventHandler OnDrop;
         
-        protected void raise_OnDrop(object value0, IWorkspaceForm.DragDropEventArgs value1)
+        protected void raise_OnDrop(object sender, IWorkspaceForm.DragDropEventArgs e)
         {
             if (OnDrop != null)
-                OnDrop(value0, value1);
+                OnDrop(sender, e);
         }
 
         public event IWorkspaceForm.DragDropEventHandler OnDragOver;
         
-        protected void raise_OnDragOver(object value0, IWorkspaceForm.DragDropEventArgs value1)
+        protected void raise_OnDragOver(object sender, IWorkspaceForm.DragDropEventArgs e)
         {
             if (OnDragOver != null)
-                OnDragOver(value0, value1);
+                OnDragOver(sender, e);
         }
 
         public event IWorkspaceForm.DragDropEventHandler OnItemDrag;
         
-        protected void raise_OnItemDrag(object value0, IWorkspaceForm.DragDropEventArgs value1)
+        protected void raise_OnItemDrag(object sender, IWorkspaceForm.DragDropEventArgs e)
         {
             if (OnItemDrag != null)
-                OnItemDrag(value0, value1);
+                OnItemDrag(sender, e);
         }
 
         public virtual event IWorkspaceForm.DisplayEventHandler RootItemChanged
@@ -731,8 +726,7 @@ namespace DataFrontEnd
 			((Form) frm).AcceptButton = btnSave;
 			pnlForm.Controls.Add(btnSave,1,0);
 			DTBForm.ToolTip = frm.Tip;
-			Color temp = myDataModel.ModelColor;
-			DTBForm.BgColor = temp; 
+			DTBForm.BgColor = myDataModel.ModelColor; 
 			#endregion
 
 			
@@ -822,15 +816,12 @@ namespace DataFrontEnd
 		public virtual void SetMode(string Name,string Options)
 		{
             listDB.BackgroundImage = null;
-			Panel listPanel;
-            Panel editPanel;
-            listPanel = split.Panel2;
-            editPanel = split.Panel1;
+			Panel formPanel = split.Panel2;
+            Panel listPanel = split.Panel1;
 
 			if(!string.IsNullOrEmpty(Options))
 			{
-				Hashtable OptionsValues;
-				OptionsValues = RenderersToolBox.DecodeOptions(Options);
+				Hashtable OptionsValues = RenderersToolBox.DecodeOptions(Options);
 		
 			
 				if(OptionsValues["background"] != null)
@@ -853,8 +844,8 @@ namespace DataFrontEnd
 					if((string)OptionsValues["formposition"]=="top")
 					{
 
-					listPanel=split.Panel1;
-					editPanel=split.Panel2;
+					formPanel=split.Panel1;
+					listPanel=split.Panel2;
 					
 					}	
 				
@@ -866,14 +857,14 @@ namespace DataFrontEnd
 			if (ShowForm)
 			{
 				pnl.Controls.Add(split,0,1);
-                listPanel.Controls.Add(pnlForm);
-                editPanel.Controls.Add(listDB);
+                formPanel.Controls.Add(pnlForm);
+                listPanel.Controls.Add(listDB);
 
 				BuildForm();
 			}
 			else		
 			{
-                listPanel.Controls.Clear();
+                formPanel.Controls.Clear();
 				pnl.Controls.Remove(split);
 
 				pnl.SuspendLayout();
