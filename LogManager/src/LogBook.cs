@@ -225,7 +225,7 @@ namespace LogManager
 			 	this.ewh.Set();
 		}
 				
-		private void cr()
+		private void Close()
 		{			
 			// a logbook not active (never activated, or ended already) has nothing to close
 			if( !this.Active )
@@ -619,7 +619,7 @@ namespace LogManager
 		{
 		    if(disposing)
 		    {
-				this.cr();
+				this.Close();
 		    }
 		}
 		
