@@ -81,7 +81,7 @@ public class LogManagerTests : IDisposable
 			b.Activate();
 			b.Deactivate();
 			// its capture thread, woken, has ended
-			((Thread)typeof(LogBook).GetField("process", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)).Join();
+			((Thread)typeof(LogBook).GetField("captureThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)).Join();
 			b.Activate();
 			LogBook.Add(Message(ErrorLevel.Info, "again"));
 			WaitFor(() => b.GetSize() == 1);

@@ -14,7 +14,7 @@ namespace LogManager
 		[NonSerialized]
 		static private ArrayList MessageEvents = new ArrayList();
 		[NonSerialized]
-		private Thread process;
+		private Thread captureThread;
 		[NonSerialized]
 		static private ArrayList Messages = ArrayList.Synchronized( new ArrayList() );
 		[NonSerialized]
@@ -88,7 +88,7 @@ namespace LogManager
 			
 			this.Writer = null;	
 			this.ewh = null;
-			this.process = null;
+			this.captureThread = null;
 			this.CapturedMessages = null;
 			this.List = null;
 			this.CurrentIndex = 0;
@@ -183,8 +183,8 @@ namespace LogManager
 				return;
 			
 			// the capture thread of an earlier activation ends first (Deactivate woke it)
-			if( this.process != null )
-				this.process.Join();
+			if( this.captureThread != null )
+				this.captureThread.Join();
 				
 			if( this.DirectToDisk )
 			{
@@ -204,9 +204,9 @@ namespace LogManager
 			
 			// interrogate the message stack to get the new arrived one according
 			// to our parameters
-			process = new Thread(new ThreadStart(this.CaptureProcess));
+			captureThread = new Thread(new ThreadStart(this.CaptureProcess));
 			// it ends with the program
-			process.IsBackground = true;
+			captureThread.IsBackground = true;
 			
 			if( Messages == null )
 				this.CurrentIndex = 0;
@@ -214,7 +214,7 @@ namespace LogManager
 				this.CurrentIndex = Messages.Count;
 			
 			this.Active = true;
-			process.Start();
+			captureThread.Start();
 		}
 		
 		public void Deactivate()
