@@ -9,7 +9,7 @@ namespace LogManager
 	{
 		public static String FormatMessageForDisk( LogMessage m )
 		{
-			return String.Format( "{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}", m.Date, ListViewImageKeys[m.ErrorLevel()],
+			return String.Format( "{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}", m.Date, ListViewImageKeys[m.ImageIndex()],
 				m.Text, m.ActionName, m.LoggedBy, m.Item, m.Help, m.Answer );
 		}
 		
@@ -31,7 +31,7 @@ namespace LogManager
 		private ListViewItem BuildListItem( LogMessage m )
 		{
 			ListViewItem item = new ListViewItem( new String[] { m.Date.ToString(), m.Text, m.ActionName, m.LoggedBy, m.Item, m.Help },
-				ListViewImageKeys[m.ErrorLevel()] );
+				ListViewImageKeys[m.ImageIndex()] );
 			
 			if( !m.ForeColor.IsEmpty )
 				item.ForeColor = m.ForeColor;

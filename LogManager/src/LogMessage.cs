@@ -49,7 +49,7 @@ namespace LogManager
 		}
 		
 		// index of the level in the image lists (INF, WAR, ERR, ACK, ASK)
-		public int ErrorLevel()
+		public int ImageIndex()
 		{
 			return Array.IndexOf( Enum.GetValues( typeof(LogManager.ErrorLevel) ), this.Level );
 		}

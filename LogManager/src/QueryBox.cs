@@ -32,7 +32,7 @@ namespace LogManager
 		
 			InitializeComponent();
 
-			MessageIcon.Image = this.Icons.Images[m.ErrorLevel()];
+			MessageIcon.Image = this.Icons.Images[m.ImageIndex()];
 
 			if( m.Level == ErrorLevel.Confirmation )
 			{
