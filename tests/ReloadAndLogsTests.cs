@@ -54,7 +54,7 @@ public class ReloadAndLogsTests : MainWindowTest
 		string question = null;
 		WhenShown(q =>
 		{
-			question = q.Controls.Find("textBox", true)[0].Text;
+			question = q.Controls.Find("lblMessage", true)[0].Text;
 			Find<Button>(q, "btnOK").PerformClick();
 		});
 		string file = Path.Combine(dir, "Project", "BOOKSDB.XML");

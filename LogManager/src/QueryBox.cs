@@ -21,7 +21,7 @@ namespace LogManager
 	
 		private System.Windows.Forms.CheckBox chkSaveReply;
 	
-		private System.Windows.Forms.Label textBox;
+		private System.Windows.Forms.Label lblMessage;
 	
 		private String Help;
 		
@@ -60,7 +60,7 @@ namespace LogManager
 				}
 			}
 
-			textBox.Text = m.Text;
+			lblMessage.Text = m.Text;
 		
 			Help = m.Help;
 		
@@ -87,7 +87,7 @@ namespace LogManager
 			this.btnOK = new System.Windows.Forms.Button();
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.chkSaveReply = new System.Windows.Forms.CheckBox();
-			this.textBox = new System.Windows.Forms.Label();
+			this.lblMessage = new System.Windows.Forms.Label();
 			((System.ComponentModel.ISupportInitialize)(this.MessageIcon)).BeginInit();
 			this.SuspendLayout();
 			
@@ -154,14 +154,14 @@ namespace LogManager
 			this.chkSaveReply.Text = "Save my reply and do not ask me this question again";
 			this.chkSaveReply.UseVisualStyleBackColor = true;
 			
-			// this.textBox
-			this.textBox.Anchor =((AnchorStyles.Left | AnchorStyles.Right) | AnchorStyles.Top);
+			// this.lblMessage
+			this.lblMessage.Anchor =((AnchorStyles.Left | AnchorStyles.Right) | AnchorStyles.Top);
 
-			this.textBox.Location = new System.Drawing.Point(87, 12);
-			this.textBox.Name = "textBox";
-			this.textBox.Size = new System.Drawing.Size(354, 26);
-			this.textBox.TabIndex = 7;
-			this.textBox.Text = "Message text";
+			this.lblMessage.Location = new System.Drawing.Point(87, 12);
+			this.lblMessage.Name = "lblMessage";
+			this.lblMessage.Size = new System.Drawing.Size(354, 26);
+			this.lblMessage.TabIndex = 7;
+			this.lblMessage.Text = "Message text";
 			// QueryBox
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -169,7 +169,7 @@ namespace LogManager
 			
 			this.CancelButton = this.btnCancel;
 			this.ClientSize = new System.Drawing.Size(453, 173);
-			this.Controls.Add(this.textBox);
+			this.Controls.Add(this.lblMessage);
 			this.Controls.Add(this.chkSaveReply);
 			this.Controls.Add(this.btnCancel);
 			this.Controls.Add(this.btnOK);
