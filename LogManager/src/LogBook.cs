@@ -446,13 +446,13 @@ namespace LogManager
 				this.DirectToDisk = false;
 				this.Writer.Close();
 				
-				((IDisposable)this.Writer).Dispose();
+				this.Writer.Dispose();
 				
 				this.Writer = null;
 				
 				this.LogStream.Close();
 				
-				((IDisposable)this.LogStream).Dispose();
+				this.LogStream.Dispose();
 				
 				this.LogStream = null;
 			}

@@ -238,7 +238,7 @@ namespace LogManager
 				try
 				{
 					if ( this.components != null )
-					    ((IDisposable)this.components).Dispose();
+					    this.components.Dispose();
 				}
 				finally
 				{
