@@ -96,8 +96,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteInfo(string Text)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text);
+			InfoMessage m = new InfoMessage(Text);
 			Save(m);
 		}
 		/// <summary>
@@ -105,8 +104,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteInfo(string Text, XmlNode Item)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item);
+			InfoMessage m = new InfoMessage(Text, Item);
 			Save(m);
 		}
 		/// <summary>
@@ -114,8 +112,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteInfo(string Text, XmlNode Item, string Help)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item, Help);
+			InfoMessage m = new InfoMessage(Text, Item, Help);
 			Save(m);
 		}
 		/// <summary>
@@ -123,8 +120,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteInfo(string Text, XmlNode Item, string Help, Color fc)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item, Help);
+			InfoMessage m = new InfoMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			Save(m);
 		}
@@ -133,8 +129,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteInfo(string Text, XmlNode Item, string Help, Color fc, Color bc)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item, Help);
+			InfoMessage m = new InfoMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			m.BackColor = bc;
 			Save(m);
@@ -144,8 +139,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteWarning(string Text)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text);
+			WarningMessage m = new WarningMessage(Text);
 			Save(m);
 		}
 		/// <summary>
@@ -153,8 +147,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteWarning(string Text, XmlNode Item)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item);
+			WarningMessage m = new WarningMessage(Text, Item);
 			Save(m);
 		}
 		
@@ -163,8 +156,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteWarning(string Text, XmlNode Item, string Help)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item, Help);
+			WarningMessage m = new WarningMessage(Text, Item, Help);
 			Save(m);
 		}
 		
@@ -173,8 +165,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteWarning(string Text, XmlNode Item, string Help, Color fc)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item, Help);
+			WarningMessage m = new WarningMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			Save(m);
 		}
@@ -184,8 +175,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteWarning(string Text, XmlNode Item, string Help, Color fc, Color bc)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item, Help);
+			WarningMessage m = new WarningMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			m.BackColor = bc;
 			Save(m);
@@ -195,8 +185,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteError(string Text)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text);
+			ErrorMessage m = new ErrorMessage(Text);
 			Save(m);
 		}
 		
@@ -205,8 +194,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteError(string Text, XmlNode Item)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item);
+			ErrorMessage m = new ErrorMessage(Text, Item);
 			Save(m);
 		}
 		
@@ -215,8 +203,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteError(string Text, XmlNode Item, string Help)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item, Help);
+			ErrorMessage m = new ErrorMessage(Text, Item, Help);
 			Save(m);
 		}
 		
@@ -225,8 +212,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteError(string Text, XmlNode Item, string Help, Color fc)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item, Help);
+			ErrorMessage m = new ErrorMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			Save(m);
 		}
@@ -236,8 +222,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void WriteError(string Text, XmlNode Item, string Help, Color fc, Color bc)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item, Help);
+			ErrorMessage m = new ErrorMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			m.BackColor = bc;
 			Save(m);
@@ -248,8 +233,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowInfo(string Text)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text);
+			InfoMessage m = new InfoMessage(Text);
 			Ack(m);
 		}
 		/// <summary>
@@ -257,8 +241,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowInfo(string Text, XmlNode Item)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item);
+			InfoMessage m = new InfoMessage(Text, Item);
 			Ack(m);
 		}
 		/// <summary>
@@ -266,8 +249,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowInfo(string Text, XmlNode Item, string Help)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item, Help);
+			InfoMessage m = new InfoMessage(Text, Item, Help);
 			Ack(m);
 		}
 		/// <summary>
@@ -275,8 +257,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowInfo(string Text, XmlNode Item, string Help, Color fc)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item, Help);
+			InfoMessage m = new InfoMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			Ack(m);
 		}
@@ -285,8 +266,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowInfo(string Text, XmlNode Item, string Help, Color fc, Color bc)
 		{
-			InfoMessage m = null;
-			m = new InfoMessage(Text, Item, Help);
+			InfoMessage m = new InfoMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			m.BackColor = bc;
 			Ack(m);
@@ -296,8 +276,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowWarning(string Text)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text);
+			WarningMessage m = new WarningMessage(Text);
 			Ack(m);
 		}
 		/// <summary>
@@ -305,8 +284,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowWarning(string Text, XmlNode Item)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item);
+			WarningMessage m = new WarningMessage(Text, Item);
 			Ack(m);
 		}
 		
@@ -315,8 +293,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowWarning(string Text, XmlNode Item, string Help)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item, Help);
+			WarningMessage m = new WarningMessage(Text, Item, Help);
 			Ack(m);
 		}
 		
@@ -325,8 +302,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowWarning(string Text, XmlNode Item, string Help, Color fc)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item, Help);
+			WarningMessage m = new WarningMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			Ack(m);
 		}
@@ -336,8 +312,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowWarning(string Text, XmlNode Item, string Help, Color fc, Color bc)
 		{
-			WarningMessage m = null;
-			m = new WarningMessage(Text, Item, Help);
+			WarningMessage m = new WarningMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			m.BackColor = bc;
 			Ack(m);
@@ -347,8 +322,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowError(string Text)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text);
+			ErrorMessage m = new ErrorMessage(Text);
 			Ack(m);
 		}
 		
@@ -357,8 +331,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowError(string Text, XmlNode Item)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item);
+			ErrorMessage m = new ErrorMessage(Text, Item);
 			Ack(m);
 		}
 		
@@ -367,8 +340,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowError(string Text, XmlNode Item, string Help)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item, Help);
+			ErrorMessage m = new ErrorMessage(Text, Item, Help);
 			Ack(m);
 		}
 		
@@ -377,8 +349,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowError(string Text, XmlNode Item, string Help, Color fc)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item, Help);
+			ErrorMessage m = new ErrorMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			Ack(m);
 		}
@@ -388,8 +359,7 @@ namespace LogManager
 		/// </summary>
 		public virtual void ShowError(string Text, XmlNode Item, string Help, Color fc, Color bc)
 		{
-			ErrorMessage m = null;
-			m = new ErrorMessage(Text, Item, Help);
+			ErrorMessage m = new ErrorMessage(Text, Item, Help);
 			m.ForeColor = fc;
 			m.BackColor = bc;
 			Ack(m);
