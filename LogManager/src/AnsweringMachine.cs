@@ -10,17 +10,13 @@ namespace LogManager
 		
 		private LogMessage FindAnswer( LogMessage m )
 		{
-			LogMessage answer;
-			
 			foreach( LogMessage tested in this.Answers )
 			{
 				if( tested.ActionName == m.ActionName &&
 					tested.LoggedBy == m.LoggedBy &&
 					tested.Text == m.Text )
 				{
-					answer = tested;
-					
-					return answer;
+					return tested;
 				}
 			}
 			
@@ -34,9 +30,7 @@ namespace LogManager
 		
 		public String Answer( LogMessage m )
 		{
-			LogMessage answer = null;
-			
-			answer = this.FindAnswer(m);
+			LogMessage answer = this.FindAnswer(m);
 			
 			if( answer != null )
 				return answer.Answer;
@@ -58,9 +52,7 @@ namespace LogManager
 		
 		public void AddAnswer( LogMessage m )
 		{
-			LogMessage answer = null;
-			
-			answer = this.FindAnswer(m);
+			LogMessage answer = this.FindAnswer(m);
 			
 			if( answer == null )
 			{
