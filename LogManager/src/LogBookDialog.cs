@@ -22,17 +22,11 @@ namespace LogManager
                     this.btnCreate.Text ="Save";
                     this.fldName.Text = lgb.Name;
                     this.fldName.Enabled = false;
-                    byte temp;
-                    if ((lgb.Levels & (int)ErrorLevel.Error) != 0) { temp = 1; } else { temp = 0; }
-                    this.chkError.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & (int)ErrorLevel.Warning) != 0) { temp = 1; } else { temp = 0; }
-                    this.chkWarning.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & (int)ErrorLevel.Info) != 0) { temp = 1; } else { temp = 0; }
-                    this.chkInfo.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & (int)ErrorLevel.Question) != 0) { temp = 1; } else { temp = 0; }
-                    this.chkQuestion.Checked = Convert.ToBoolean(temp);
-                    if ((lgb.Levels & (int)ErrorLevel.Confirmation) != 0) { temp = 1; } else { temp = 0; }
-                    this.chkConf.Checked = Convert.ToBoolean(temp);
+                    this.chkError.Checked = (lgb.Levels & (int)ErrorLevel.Error) != 0;
+                    this.chkWarning.Checked = (lgb.Levels & (int)ErrorLevel.Warning) != 0;
+                    this.chkInfo.Checked = (lgb.Levels & (int)ErrorLevel.Info) != 0;
+                    this.chkQuestion.Checked = (lgb.Levels & (int)ErrorLevel.Question) != 0;
+                    this.chkConf.Checked = (lgb.Levels & (int)ErrorLevel.Confirmation) != 0;
                     if (lgb.DirectToDisk)
                     {
                         this.chkDirectToDisk.Checked = true;
@@ -66,9 +60,7 @@ namespace LogManager
         private void btnCreate_Click(object sender, EventArgs e)
         {
             LogBook lgb = null;
-            ILogBookEnvironment env= null;
-            lgb = null;
-            env = (ILogBookEnvironment)this.Owner;
+            ILogBookEnvironment env = (ILogBookEnvironment)this.Owner;
             if (EditLogbook != null)
             {
                 lgb = EditLogbook;
@@ -120,8 +112,7 @@ namespace LogManager
         private void LogBookDialog_Shown(object sender, EventArgs e)
         {
             int index=0;
-            ILogBookEnvironment env = null;
-            env = (ILogBookEnvironment)this.Owner;
+            ILogBookEnvironment env = (ILogBookEnvironment)this.Owner;
             this.cmbAction.Items.AddRange(env.GetActionListItems().ToArray());
             this.cmbLogger.Items.AddRange(env.GetLoggerListItems().ToArray());
             if (EditLogbook != null)
