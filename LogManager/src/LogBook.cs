@@ -306,10 +306,8 @@ namespace LogManager
 		
 		private void SaveToXml(String FileName)
 		{
-			FileStream FS = null;
+			FileStream FS = new FileStream( FileName, FileMode.Create);
 			StreamWriter SW = null;
-			
-			FS = new FileStream( FileName, FileMode.Create);
 		
 			if( FS != null )
 			{
@@ -342,10 +340,8 @@ namespace LogManager
 		
 		private void SaveToText(String FileName)
 		{
-			FileStream FS = null;
+			FileStream FS = new FileStream( FileName, FileMode.Create);
 			StreamWriter SW = null;
-			
-			FS = new FileStream( FileName, FileMode.Create);
 		
 			if( FS != null )
 			{
@@ -581,9 +577,7 @@ namespace LogManager
 		
 		public String GetDescription()
 		{
-			String Description;
-			
-			Description = "This logbook shows the following message(s) : \n";
+			String Description = "This logbook shows the following message(s) : \n";
 			
 			if( ( this.Levels & (int) ErrorLevel.Error ) != 0)
 				Description += "- Errors\n";

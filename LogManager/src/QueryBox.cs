@@ -200,9 +200,7 @@ namespace LogManager
 		
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
-			Parameters.IParameter param;
-			
-			param = null;
+			Parameters.IParameter param = null;
 
 			// check for filled mandatory parameters
 			foreach( Control c in this.parameterPanel.Controls )
