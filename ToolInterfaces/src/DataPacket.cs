@@ -178,8 +178,7 @@ namespace ToolInterfaces
 
             get
             {
-                IBaseline myBL = this.myCurrentBaseline;
-                return myBL;
+                return this.myCurrentBaseline;
             }
         }
         /// <summary>
@@ -190,8 +189,7 @@ namespace ToolInterfaces
 
             get
             {
-                string myProj = this.myProjectPath;
-                return myProj;
+                return this.myProjectPath;
             }
         }
 
@@ -203,8 +201,7 @@ namespace ToolInterfaces
 
             get
             {
-                IDataModel[] myModels = myManager.Models;
-                return myModels;
+                return myManager.Models;
             }
         }
         /// <summary>
@@ -222,8 +219,7 @@ namespace ToolInterfaces
         {
             get
             {
-                IDataManager myTemp = myManager;
-                return myTemp;
+                return myManager;
             }
         }
 
@@ -268,8 +264,7 @@ namespace ToolInterfaces
         public virtual XmlNode ResolveDataLink(XmlNode Link)
         {
 
-            XmlNode TheNode = this.myManager.ResolveDataLink(Link);
-            return TheNode;
+            return this.myManager.ResolveDataLink(Link);
         }
 
         /// <summary>
@@ -385,8 +380,7 @@ namespace ToolInterfaces
         public virtual IDataModel GetModel(string modelname)
         {
 
-            IDataModel TheModel = this.myManager.GetModel(modelname);
-            return TheModel;
+            return this.myManager.GetModel(modelname);
         }
 
         /// <summary>
@@ -397,8 +391,7 @@ namespace ToolInterfaces
         /// <remarks>Additional processing could be necessary to correctly determine the model from a given node</remarks>
         public virtual IDataModel GetModel(XmlNode itm)
         {
-            IDataModel TheModel = myManager.GetModel(itm);
-            return TheModel;
+            return myManager.GetModel(itm);
         }
 
         /// <summary>
