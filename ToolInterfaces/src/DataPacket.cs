@@ -284,7 +284,6 @@ namespace ToolInterfaces
             //The used node
             XmlNode tmp=null;
 
-            TheNode = null;
             index = 0;
 
             if (Items != null && Items.Count > 0)
@@ -595,10 +594,8 @@ namespace ToolInterfaces
             IDataModel tmpModel = null;
 
             locPath = null;
-            Iter = null;
             tmpNode = null;
             doc = null;
-            tmpModel = null;
             nd = null;
 
             if (initBaseline == null)
@@ -720,7 +717,6 @@ namespace ToolInterfaces
             XmlNode nd = null;
             
             //Initialize the packet
-            Iter = null;
             tmpStr = null;
             myPacket = new DataPacket();
             myPacket.initItems = this.initItems;
@@ -782,9 +778,6 @@ namespace ToolInterfaces
             MemoryStream ms = null;
             IFormatter bf = null;
 
-            ms = null;
-            bf = null;
-
             //Serialize the array
             bf = new BinaryFormatter();
             ms = new MemoryStream();
@@ -792,11 +785,7 @@ namespace ToolInterfaces
             bf.Serialize(ms, obj);
 
             //Take the bytestream from the memory stream
-            byte[] TheStream = ms.ToArray();
-
-
-            //Return the stream
-            return TheStream;
+            return ms.ToArray();
 
 
         }
@@ -812,9 +801,7 @@ namespace ToolInterfaces
             //Define the memory stream into whihc we are serializing
             MemoryStream ms = null;
             IFormatter bf = null;
-            Object retVal;
 
-            retVal = null;
             ms = new MemoryStream();
 
             bf = new BinaryFormatter();
@@ -823,9 +810,7 @@ namespace ToolInterfaces
             //Sets the memory stream properly
             ms.Seek(0, System.IO.SeekOrigin.Begin);
 
-            retVal = bf.Deserialize(ms);
-
-            return retVal;
+            return bf.Deserialize(ms);
         }
     }
 }
