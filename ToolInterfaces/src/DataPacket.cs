@@ -95,7 +95,7 @@ namespace ToolInterfaces
         /// <param name="Item">The node under study. If Parent is located in the child arbore of this node, this routine will return True</param>
         /// <returns>True if node, item is located bene</returns>
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] 
-        private bool IsInThisPacket(System.Xml.XmlNode Parent, System.Xml.XmlNode Item)
+        private bool HasDescendant(System.Xml.XmlNode Parent, System.Xml.XmlNode Item)
         {
 
             //Iterate over the list of child
@@ -109,7 +109,7 @@ namespace ToolInterfaces
                 }
 
                 //The child has subnodes and the item is one of them!
-                if (Child.HasChildNodes && this.IsInThisPacket(Child, Item))
+                if (Child.HasChildNodes && this.HasDescendant(Child, Item))
                 {
                     return true;
                 }
@@ -420,7 +420,7 @@ namespace ToolInterfaces
                     break;
                 }
                 //Look into the subtree to see if the element is there
-                if (IsInThisPacket(InsertNode, Parent))
+                if (HasDescendant(InsertNode, Parent))
                 {
                     FoundCompNode = true;
                     break;
@@ -485,7 +485,7 @@ namespace ToolInterfaces
                         break;
                     }
                     //Look into the subtree to see if the element is there
-                    if (IsInThisPacket(CompNode, Parent))
+                    if (HasDescendant(CompNode, Parent))
                     {
                         FoundCompNode = true;
                         break;
