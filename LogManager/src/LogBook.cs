@@ -14,7 +14,7 @@ namespace LogManager
 		[NonSerialized]
 		static private ArrayList MessageEvents = new ArrayList();
 		[NonSerialized]
-		private Thread process;
+		private Thread captureThread;
 		[NonSerialized]
 		static private ArrayList Messages = ArrayList.Synchronized( new ArrayList() );
 		[NonSerialized]
@@ -88,7 +88,7 @@ namespace LogManager
 			
 			this.Writer = null;	
 			this.ewh = null;
-			this.process = null;
+			this.captureThread = null;
 			this.CapturedMessages = null;
 			this.List = null;
 			this.CurrentIndex = 0;
@@ -183,8 +183,8 @@ namespace LogManager
 				return;
 			
 			// the capture thread of an earlier activation ends first (Deactivate woke it)
-			if( this.process != null )
-				this.process.Join();
+			if( this.captureThread != null )
+				this.captureThread.Join();
 				
 			if( this.DirectToDisk )
 			{
@@ -204,9 +204,9 @@ namespace LogManager
 			
 			// interrogate the message stack to get the new arrived one according
 			// to our parameters
-			process = new Thread(new ThreadStart(this.CaptureProcess));
+			captureThread = new Thread(new ThreadStart(this.CaptureProcess));
 			// it ends with the program
-			process.IsBackground = true;
+			captureThread.IsBackground = true;
 			
 			if( Messages == null )
 				this.CurrentIndex = 0;
@@ -214,7 +214,7 @@ namespace LogManager
 				this.CurrentIndex = Messages.Count;
 			
 			this.Active = true;
-			process.Start();
+			captureThread.Start();
 		}
 		
 		public void Deactivate()
@@ -225,7 +225,7 @@ namespace LogManager
 			 	this.ewh.Set();
 		}
 				
-		private void cr()
+		private void Close()
 		{			
 			// a logbook not active (never activated, or ended already) has nothing to close
 			if( !this.Active )
@@ -306,10 +306,8 @@ namespace LogManager
 		
 		private void SaveToXml(String FileName)
 		{
-			FileStream FS = null;
+			FileStream FS = new FileStream( FileName, FileMode.Create);
 			StreamWriter SW = null;
-			
-			FS = new FileStream( FileName, FileMode.Create);
 		
 			if( FS != null )
 			{
@@ -342,10 +340,8 @@ namespace LogManager
 		
 		private void SaveToText(String FileName)
 		{
-			FileStream FS = null;
+			FileStream FS = new FileStream( FileName, FileMode.Create);
 			StreamWriter SW = null;
-			
-			FS = new FileStream( FileName, FileMode.Create);
 		
 			if( FS != null )
 			{
@@ -446,13 +442,13 @@ namespace LogManager
 				this.DirectToDisk = false;
 				this.Writer.Close();
 				
-				((IDisposable)this.Writer).Dispose();
+				this.Writer.Dispose();
 				
 				this.Writer = null;
 				
 				this.LogStream.Close();
 				
-				((IDisposable)this.LogStream).Dispose();
+				this.LogStream.Dispose();
 				
 				this.LogStream = null;
 			}
@@ -581,9 +577,7 @@ namespace LogManager
 		
 		public String GetDescription()
 		{
-			String Description;
-			
-			Description = "This logbook shows the following message(s) : \n";
+			String Description = "This logbook shows the following message(s) : \n";
 			
 			if( ( this.Levels & (int) ErrorLevel.Error ) != 0)
 				Description += "- Errors\n";
@@ -619,7 +613,7 @@ namespace LogManager
 		{
 		    if(disposing)
 		    {
-				this.cr();
+				this.Close();
 		    }
 		}
 		

@@ -95,7 +95,7 @@ namespace ToolInterfaces
         /// <param name="Item">The node under study. If Parent is located in the child arbore of this node, this routine will return True</param>
         /// <returns>True if node, item is located bene</returns>
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] 
-        private bool IsInThisPacket(System.Xml.XmlNode Parent, System.Xml.XmlNode Item)
+        private bool HasDescendant(System.Xml.XmlNode Parent, System.Xml.XmlNode Item)
         {
 
             //Iterate over the list of child
@@ -109,7 +109,7 @@ namespace ToolInterfaces
                 }
 
                 //The child has subnodes and the item is one of them!
-                if (Child.HasChildNodes && this.IsInThisPacket(Child, Item))
+                if (Child.HasChildNodes && this.HasDescendant(Child, Item))
                 {
                     return true;
                 }
@@ -178,8 +178,7 @@ namespace ToolInterfaces
 
             get
             {
-                IBaseline myBL = this.myCurrentBaseline;
-                return myBL;
+                return this.myCurrentBaseline;
             }
         }
         /// <summary>
@@ -190,8 +189,7 @@ namespace ToolInterfaces
 
             get
             {
-                string myProj = this.myProjectPath;
-                return myProj;
+                return this.myProjectPath;
             }
         }
 
@@ -203,8 +201,7 @@ namespace ToolInterfaces
 
             get
             {
-                IDataModel[] myModels = myManager.Models;
-                return myModels;
+                return myManager.Models;
             }
         }
         /// <summary>
@@ -222,8 +219,7 @@ namespace ToolInterfaces
         {
             get
             {
-                IDataManager myTemp = myManager;
-                return myTemp;
+                return myManager;
             }
         }
 
@@ -268,8 +264,7 @@ namespace ToolInterfaces
         public virtual XmlNode ResolveDataLink(XmlNode Link)
         {
 
-            XmlNode TheNode = this.myManager.ResolveDataLink(Link);
-            return TheNode;
+            return this.myManager.ResolveDataLink(Link);
         }
 
         /// <summary>
@@ -289,7 +284,6 @@ namespace ToolInterfaces
             //The used node
             XmlNode tmp=null;
 
-            TheNode = null;
             index = 0;
 
             if (Items != null && Items.Count > 0)
@@ -385,8 +379,7 @@ namespace ToolInterfaces
         public virtual IDataModel GetModel(string modelname)
         {
 
-            IDataModel TheModel = this.myManager.GetModel(modelname);
-            return TheModel;
+            return this.myManager.GetModel(modelname);
         }
 
         /// <summary>
@@ -397,8 +390,7 @@ namespace ToolInterfaces
         /// <remarks>Additional processing could be necessary to correctly determine the model from a given node</remarks>
         public virtual IDataModel GetModel(XmlNode itm)
         {
-            IDataModel TheModel = myManager.GetModel(itm);
-            return TheModel;
+            return myManager.GetModel(itm);
         }
 
         /// <summary>
@@ -428,7 +420,7 @@ namespace ToolInterfaces
                     break;
                 }
                 //Look into the subtree to see if the element is there
-                if (IsInThisPacket(InsertNode, Parent))
+                if (HasDescendant(InsertNode, Parent))
                 {
                     FoundCompNode = true;
                     break;
@@ -493,7 +485,7 @@ namespace ToolInterfaces
                         break;
                     }
                     //Look into the subtree to see if the element is there
-                    if (IsInThisPacket(CompNode, Parent))
+                    if (HasDescendant(CompNode, Parent))
                     {
                         FoundCompNode = true;
                         break;
@@ -602,10 +594,8 @@ namespace ToolInterfaces
             IDataModel tmpModel = null;
 
             locPath = null;
-            Iter = null;
             tmpNode = null;
             doc = null;
-            tmpModel = null;
             nd = null;
 
             if (initBaseline == null)
@@ -727,7 +717,6 @@ namespace ToolInterfaces
             XmlNode nd = null;
             
             //Initialize the packet
-            Iter = null;
             tmpStr = null;
             myPacket = new DataPacket();
             myPacket.initItems = this.initItems;
@@ -789,9 +778,6 @@ namespace ToolInterfaces
             MemoryStream ms = null;
             IFormatter bf = null;
 
-            ms = null;
-            bf = null;
-
             //Serialize the array
             bf = new BinaryFormatter();
             ms = new MemoryStream();
@@ -799,11 +785,7 @@ namespace ToolInterfaces
             bf.Serialize(ms, obj);
 
             //Take the bytestream from the memory stream
-            byte[] TheStream = ms.ToArray();
-
-
-            //Return the stream
-            return TheStream;
+            return ms.ToArray();
 
 
         }
@@ -819,9 +801,7 @@ namespace ToolInterfaces
             //Define the memory stream into whihc we are serializing
             MemoryStream ms = null;
             IFormatter bf = null;
-            Object retVal;
 
-            retVal = null;
             ms = new MemoryStream();
 
             bf = new BinaryFormatter();
@@ -830,9 +810,7 @@ namespace ToolInterfaces
             //Sets the memory stream properly
             ms.Seek(0, System.IO.SeekOrigin.Begin);
 
-            retVal = bf.Deserialize(ms);
-
-            return retVal;
+            return bf.Deserialize(ms);
         }
     }
 }
