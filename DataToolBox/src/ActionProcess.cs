@@ -94,11 +94,9 @@ namespace DataToolBox
 		{
 			get
 			{
-				string pTitle = null;
-				XmlNode item = null;
+				string pTitle = "";
                 string title = null;
 
-				pTitle = "";
 				if (DataContext.Items.Count > 0)
 				{
 					foreach (XmlNode n in DataContext.Items)
@@ -238,9 +236,7 @@ namespace DataToolBox
 		/// </summary>
 		public virtual void AddStep(string Name, int TotalTicks)
 		{
-			Step s = null;
-
-			s = new Step();
+			Step s = new Step();
 			s.Name = Name;
 			s.TotalTicks = TotalTicks;
 			this.TotalTicks += TotalTicks;
@@ -380,8 +376,7 @@ namespace DataToolBox
 		{
 			GlobalProgress = (GlobalProgress % 100);
 			GlobalProgress += 1;
-			TimeSpan T = DateTime.Now.Subtract(StartTime);
-			RemainingTime = T;
+			RemainingTime = DateTime.Now.Subtract(StartTime);
 			RaiseProcessProgressChanged(this);
 		}
 
@@ -391,8 +386,7 @@ namespace DataToolBox
 		/// <returns></returns>
 		public virtual string GetTemporaryPath()
 		{
-			string s = null;
-			s = System.IO.Path.GetTempPath()+"\\"+LogWriter.ActionName;
+			string s = System.IO.Path.GetTempPath()+"\\"+LogWriter.ActionName;
 			if (!Directory.Exists(s))
 				Directory.CreateDirectory(s);
 			return s;
@@ -464,8 +458,7 @@ namespace DataToolBox
 				if (T <= 0)
 					return;
 				double RemainingSec = dt.TotalSeconds*(TotalTicks-T)/T;
-				TimeSpan RTime = TimeSpan.FromSeconds(RemainingSec);
-				RemainingTime = RTime;
+				RemainingTime = TimeSpan.FromSeconds(RemainingSec);
 			}
 		}
 		/// <summary>
@@ -474,10 +467,8 @@ namespace DataToolBox
 		/// </summary>
 		private void CheckSteps()
 		{
-			Step s = null;
-			foreach(Step s1 in Steps)
+			foreach(Step s in Steps)
 			{
-				s = s1;
 				if (s.Status == ExecutionStatus.Ready)
 				{
 					Log.WriteWarning(String.Format("Step {0} has not run", s.Name));
@@ -497,10 +488,8 @@ namespace DataToolBox
 		/// </summary>
 		private void ResetAllSteps()
 		{
-			Step s = null;
-			foreach (Step s1 in Steps)
+			foreach (Step s in Steps)
 			{
-				s = s1;
 				s.Ticks = 0;
 				s.Status = ExecutionStatus.Ready;
 				s.StartTime = new DateTime(0);
@@ -891,7 +880,6 @@ namespace DataToolBox
 		/// <param name="prcs"></param>
 		public static void RemoveFromQueue(ActionProcess prcs)
 		{
-			ActionProcess p = null;
 			if (prcs != null)
 			{
 				if (prcs.PreviousProcess != null)
@@ -900,9 +888,8 @@ namespace DataToolBox
 					if (prcs.NextProcesses != null)
 					{
 						prcs.PreviousProcess.NextProcesses.AddRange(prcs.NextProcesses);
-						foreach (ActionProcess p1 in prcs.NextProcesses)
+						foreach (ActionProcess p in prcs.NextProcesses)
 						{
-							p = p1;
 							p.PreviousProcess = prcs.PreviousProcess;
 						}
 					}
