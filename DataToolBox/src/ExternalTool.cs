@@ -20,7 +20,6 @@ namespace DataToolBox {
     public RunExec(XmlNode ActionDef) {
       IParameter P = null;
 
-      P = null;
       if (ActionDef == null) return;
       CommandLineArgs = new ArrayList();
       ArgsValues = new Hashtable();
@@ -99,14 +98,12 @@ namespace DataToolBox {
     public Hashtable Commands;
     public virtual IProcessContext RunAfter {
       get {
-        IProcessContext V = null;
-        return V;
+        return null;
       }
     }
 
     public  virtual Parameters.IParameter[] GetConfigSet() {
-      IParameter[] R = null;
-      return R;
+      return null;
     }
   }
 
@@ -206,8 +203,7 @@ namespace DataToolBox {
       string ICON = DataSource.GetAttrValue(ActionDef, "ICON");
       if (ICON != null) {
         string IconPath = DataSource.GetAttrValue(ActionDef, "ICON");
-        string Path = null;
-        Path = WorkspaceDef.RelativeToAbsolutePath(IconPath);
+        string Path = WorkspaceDef.RelativeToAbsolutePath(IconPath);
         if (File.Exists(Path)) {
           Icon = Image.FromFile(Path);          
         }
@@ -286,7 +282,6 @@ namespace DataToolBox {
       if (Asm == null) {
         return (new ExternalTool(myDef));
       }
-      o = null;
       Plugins = Asm.GetTypes();
       foreach (Type C in Plugins) {
         if (C.Name == ClassName) {
@@ -405,8 +400,7 @@ namespace DataToolBox {
     }
 
     public void SetClass(Assembly a, string Name) {
-      Type[] TheRenderers = null;
-      TheRenderers = a.GetTypes();
+      Type[] TheRenderers = a.GetTypes();
       foreach (Type cls in TheRenderers) {
         if (cls.Name == Name) {
           myDLL = a;
