@@ -344,7 +344,7 @@ namespace DataToolBox {
 
     public RendererHandler(XmlNode Def) {
       // Def describes all the renderers available from this DLL
-      string   Icon=null;
+      string   IconPath=null;
       RendererMode Mode;
       XmlNode    Rendr;
       IEnumerator Modelist;
@@ -355,18 +355,18 @@ namespace DataToolBox {
       Mode = null;
       RendererClass = null;
       myDLL = null;
-      Icon = null;
+      IconPath = null;
       Modes = new ArrayList();
       Path = DataSource.GetAttrValue(Def, "PATH");
       Name = DataSource.GetAttrValue(Def, "NAME");
       Label = DataSource.GetAttrValue(Def, "LABEL");
       Description = DataSource.GetAttrValue(Def, "DESC");
-      Icon = DataSource.GetAttrValue(Def, "ICON");
+      IconPath = DataSource.GetAttrValue(Def, "ICON");
       if (File.Exists(Path)) {
         myDLL = Assembly.LoadFrom(Path);
         if (myDLL != null) {
           GetRenderer();
-          if(Icon!=null)this.Icon = Image.FromFile(Icon);
+          if(IconPath!=null)this.Icon = Image.FromFile(IconPath);
         }
       }
       if (Def.HasChildNodes && myDLL!=null) {
@@ -376,8 +376,8 @@ namespace DataToolBox {
           Mode = new RendererMode();
           Mode.Name = DataSource.GetAttrValue(Rendr, "NAME");
           Mode.Description = DataSource.GetAttrValue(Rendr, "DESC");
-          Icon = DataSource.GetAttrValue(Rendr, "ICON");
-          if (Icon != null) Mode.Icon = Image.FromFile(Icon);
+          IconPath = DataSource.GetAttrValue(Rendr, "ICON");
+          if (IconPath != null) Mode.Icon = Image.FromFile(IconPath);
           Modes.Add(Mode);
         }
       }
