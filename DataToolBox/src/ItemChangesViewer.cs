@@ -491,15 +491,8 @@ namespace DataToolBox
             ListViewItem li;
             XmlNode Item = null;
             string field, DateVal;
-            string[] ar1, ar2, ar3;
             IDataModel dm = null;
 
-            DateVal = null;
-            li = null;
-            field = null;
-            ar3 = null;
-            ar2 = null;
-            ar1 = null;
             if (evol.Name == "EDIT")
             {
                 Item = BL.Manager.GetNodeById(evol.ParentNode.Attributes["ID"].Value);
@@ -512,8 +505,7 @@ namespace DataToolBox
                     li = new ListViewItem(DateVal, evol.Name);
                     li.Tag = my;
                     field = DataSource.GetAttrValue(my, "NAME");
-                    ar3 = new string[3] { BL.Name, "Edit attribute", field };
-                    li.SubItems.AddRange(ar3);
+                    li.SubItems.AddRange(new string[3] { BL.Name, "Edit attribute", field });
                     li.SubItems[0].Tag = BL;
                     if (dm != null)
                     {
@@ -541,13 +533,11 @@ namespace DataToolBox
                 }
                 if (evol.Name == "CREATION")
                 {
-                    ar2 = new string[3] { BL.Name, "Add child", field };
-                    li.SubItems.AddRange(ar2);
+                    li.SubItems.AddRange(new string[3] { BL.Name, "Add child", field });
                 }
                 else
                 {
-                    ar1 = new string[3] { BL.Name, "Delete child", field };
-                    li.SubItems.AddRange(ar1);
+                    li.SubItems.AddRange(new string[3] { BL.Name, "Delete child", field });
                 }
                 li.SubItems[0].Tag = BL;
                 lstHistory.Items.Insert(StartIndex, li);
@@ -555,17 +545,10 @@ namespace DataToolBox
         }
         void FillListWithBaseline(XmlNode Itm, Baseline BL)
         {
-            string[] ar1;
             ListViewItem li;
-            XmlNode evol = null;
             string DateVal;
-            XmlNodeList lst = null;
+            XmlNodeList lst = BL.GetItemEvolutions(Itm);
 
-            evol = null;
-            DateVal = null;
-            li = null;
-            ar1 = null;
-            lst = BL.GetItemEvolutions(Itm);
             if (lst != null)
             {
                 int index = lstHistory.Items.Count;
@@ -581,8 +564,7 @@ namespace DataToolBox
             {
                 li = new ListViewItem(DateVal, "NEW");
                 li.Tag = null;
-                ar1 = new string[2] { BL.Name, "Creation of the item" };
-                li.SubItems.AddRange(ar1);
+                li.SubItems.AddRange(new string[2] { BL.Name, "Creation of the item" });
                 lstHistory.Items.Add(li);
             }
         }
@@ -592,7 +574,6 @@ namespace DataToolBox
             Baseline BL;
             IDataModel dm = null;
 
-            BL = null;
             lstHistory.Items.Clear();
             dm = ItemBL.Manager.GetModel(Itm);
             if (dm != null)
