@@ -475,13 +475,13 @@ namespace DataToolBox
                     imgTrash.Visible = true;
                     pnlAfter.Controls.Add(imgTrash);
                 }
-                foreach (XmlNode my in evol.ChildNodes)
+                foreach (XmlNode attribute in evol.ChildNodes)
                 {
-                    if (my.Name == "ATTRIBUTE")
+                    if (attribute.Name == "ATTRIBUTE")
                     {
-                        Item = dm.GetAttributeDef(evol.Attributes["MODEL"].Value, my.Attributes["NAME"].Value);
+                        Item = dm.GetAttributeDef(evol.Attributes["MODEL"].Value, attribute.Attributes["NAME"].Value);
                         if (Item != null)
-                            y += AddField(Item, my.Attributes[evolop].Value, split.Panel1, split.Panel2);
+                            y += AddField(Item, attribute.Attributes[evolop].Value, split.Panel1, split.Panel2);
                     }
                 }
             }
@@ -497,19 +497,19 @@ namespace DataToolBox
             {
                 Item = BL.Manager.GetNodeById(evol.ParentNode.Attributes["ID"].Value);
                 dm = BL.Manager.GetModel(Item);
-                foreach (XmlNode my in evol.ChildNodes)
+                foreach (XmlNode attribute in evol.ChildNodes)
                 {
                     DateVal = DataSource.GetAttrValue(evol, "DATE");
                     if (DateVal == null)
                         return;
                     li = new ListViewItem(DateVal, evol.Name);
-                    li.Tag = my;
-                    field = DataSource.GetAttrValue(my, "NAME");
+                    li.Tag = attribute;
+                    field = DataSource.GetAttrValue(attribute, "NAME");
                     li.SubItems.AddRange(new string[3] { BL.Name, "Edit attribute", field });
                     li.SubItems[0].Tag = BL;
                     if (dm != null)
                     {
-                        Item = dm.GetAttributeDef(evol.ParentNode.Attributes["MODEL"].Value, my.Attributes["NAME"].Value);
+                        Item = dm.GetAttributeDef(evol.ParentNode.Attributes["MODEL"].Value, attribute.Attributes["NAME"].Value);
                         li.SubItems[1].Tag = Item;
                         li.SubItems[3].Text = DataSource.GetAttrValue(Item, "DESC") + " [" + field + "]";
                     }
@@ -552,11 +552,11 @@ namespace DataToolBox
             if (lst != null)
             {
                 int index = lstHistory.Items.Count;
-                foreach (XmlNode my in lst)
+                foreach (XmlNode evolution in lst)
                 {
-                    if (my.Name == "ATTRIBUTE")
+                    if (evolution.Name == "ATTRIBUTE")
                         continue;
-                    AddToHistory(index, BL, my);
+                    AddToHistory(index, BL, evolution);
                 }
             }
             DateVal = BL.GetItemCreationDate(Itm);
