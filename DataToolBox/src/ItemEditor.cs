@@ -272,17 +272,15 @@ namespace DataToolBox
 
         private void FillHTMLForm(Object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            XmlAttribute Attr = null;
             HtmlElement el = null;
 
             HTMLDisplay.AllowNavigation = false;
             foreach (XmlAttribute attr in CurrentItem.Attributes)
             {
-                Attr = attr;
-                el = HTMLDisplay.Document.GetElementById(Attr.Name);
+                el = HTMLDisplay.Document.GetElementById(attr.Name);
                 if (el != null)
                 {
-                    el.SetAttribute("VALUE", Attr.Value);
+                    el.SetAttribute("VALUE", attr.Value);
                 }
             }
         }
@@ -318,7 +316,7 @@ namespace DataToolBox
                 // Initialize HTMLDisplay
                 this.HTMLDisplay = new System.Windows.Forms.WebBrowser();
                 HTMLDisplay.AllowNavigation = false;
-                HTMLDisplay.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
+                HTMLDisplay.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 HTMLDisplay.Location = new System.Drawing.Point(12, 12);
                 HTMLDisplay.MinimumSize = new Size(20, 20);
                 HTMLDisplay.Name = "HTMLDisplay";
@@ -453,7 +451,7 @@ namespace DataToolBox
             set
             {
                 String hint = null;
-                XmlAttribute NewAttr, attr;
+                XmlAttribute NewAttr;
                 ArrayList NewList = null;
 
                 //Get first item from array
@@ -508,9 +506,8 @@ namespace DataToolBox
 
                 foreach (XmlNode item in NewList)
                 {
-                    foreach (XmlAttribute attr2 in item.Attributes)
+                    foreach (XmlAttribute attr in item.Attributes)
                     {
-                        attr = attr2;
                         NewAttr = MergeItem.Attributes[attr.Name];
                         if (NewAttr == null)
                         {
@@ -645,16 +642,14 @@ namespace DataToolBox
             if (CurrentMode == ItemEditorModes.HTML)
             {
                 HtmlElement Ele;
-                XmlAttribute Attr;
 
                 foreach (XmlAttribute attr in CurrentItem.Attributes)
                 {
-                    Attr=attr;
-                    Ele=HTMLDisplay.Document.GetElementById(Attr.Name);
+                    Ele=HTMLDisplay.Document.GetElementById(attr.Name);
                     if (Ele!=null)
                     {
                         //Set the modified value
-                        SetAttrValue(Attr.Name,Ele.GetAttribute("VALUE"));
+                        SetAttrValue(attr.Name,Ele.GetAttribute("VALUE"));
                     }
                 }
 
