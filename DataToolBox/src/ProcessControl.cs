@@ -16,7 +16,6 @@ namespace DataToolBox
 		public ActionProcess Act;
 		public ProcessControl(ActionProcess a)
 		{
-			Padding P;
 			Act = a;
 
 			DetailPanel = new TableLayoutPanel();
@@ -40,8 +39,7 @@ namespace DataToolBox
 
 			DetailPanel.RowCount = 3;
 			DetailPanel.ColumnCount = 1;
-			P = new Padding(5);
-			DetailPanel.Margin = P;
+			DetailPanel.Margin = new Padding(5);
 			DetailPanel.Controls.Add(Title,0,0);
 			Title.Dock = DockStyle.Fill;
 			Title.Text = a.ProcessTitle;
@@ -67,8 +65,7 @@ namespace DataToolBox
 			
 			StatusPanel.RowCount = 2;
 			StatusPanel.ColumnCount = 1;
-			P = new Padding(5);
-			StatusPanel.Margin = P;
+			StatusPanel.Margin = new Padding(5);
 			StatusPanel.Controls.Add(Status,0,0);
 			Status.Dock = DockStyle.Fill;
 			StatusPanel.Controls.Add(myBtn,0,1);
@@ -116,8 +113,7 @@ namespace DataToolBox
 					RemainingTime.Text = "Failed during initialization. Did not run.";
 				}
 				Progress.Style = ProgressBarStyle.Blocks;
-				Color c = System.Drawing.Color.Red;
-				Progress.ForeColor = c;
+				Progress.ForeColor = System.Drawing.Color.Red;
 			}
 			else if(a.Status == ExecutionStatus.Cancelled)
 			{
@@ -131,8 +127,7 @@ namespace DataToolBox
 					RemainingTime.Text = "Cancelled during initialization. Did not run.";
 				}
 				Progress.Style = ProgressBarStyle.Blocks;
-				Color c = System.Drawing.Color.Red;
-				Progress.ForeColor = c;
+				Progress.ForeColor = System.Drawing.Color.Red;
 			
 			}
 			else if(a.Status == ExecutionStatus.NotRun) {
@@ -150,8 +145,7 @@ namespace DataToolBox
 				
 				}
 				RemainingTime.Visible = true;
-				Color c = System.Drawing.Color.Green;
-				Progress.ForeColor = c;
+				Progress.ForeColor = System.Drawing.Color.Green;
 
 			}
 		}
