@@ -6,15 +6,15 @@ namespace DataToolBox
     {
         public DblBuffListView()
         {
-            bool flag = false;
+            bool isOk = false;
             try
             {
                 base.DoubleBuffered = true;
-                flag = true;
+                isOk = true;
             }
             finally
             {
-                if(!flag)
+                if(!isOk)
                     base.Dispose(true);
             }
         }
