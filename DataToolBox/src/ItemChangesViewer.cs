@@ -418,7 +418,7 @@ namespace DataToolBox
             SplitContainer split = null;
             string DataName = null;
             IDataModel dm = null;
-            XmlNode Item = null;
+            XmlNode AttrDef = null;
             string evolop = null;
 
             pnlBefore.Controls.Clear();
@@ -432,12 +432,12 @@ namespace DataToolBox
                 btnRestore.Enabled = false;
             else if (evol.Name == "ATTRIBUTE")
             {
-                Item = (XmlNode)li.SelectedItems[0].SubItems[1].Tag;
-                if (Item != null)
+                AttrDef = (XmlNode)li.SelectedItems[0].SubItems[1].Tag;
+                if (AttrDef != null)
                 {
                     int h1, h2;
-                    h1 = AddField(Item, evol.Attributes["BEFORE"].Value, null, pnlBefore);
-                    h2 = AddField(Item, evol.Attributes["AFTER"].Value, null, pnlAfter);
+                    h1 = AddField(AttrDef, evol.Attributes["BEFORE"].Value, null, pnlBefore);
+                    h2 = AddField(AttrDef, evol.Attributes["AFTER"].Value, null, pnlAfter);
                     y += Math.Max(h1, h2);
                 }
             }
@@ -479,9 +479,9 @@ namespace DataToolBox
                 {
                     if (attribute.Name == "ATTRIBUTE")
                     {
-                        Item = dm.GetAttributeDef(evol.Attributes["MODEL"].Value, attribute.Attributes["NAME"].Value);
-                        if (Item != null)
-                            y += AddField(Item, attribute.Attributes[evolop].Value, split.Panel1, split.Panel2);
+                        AttrDef = dm.GetAttributeDef(evol.Attributes["MODEL"].Value, attribute.Attributes["NAME"].Value);
+                        if (AttrDef != null)
+                            y += AddField(AttrDef, attribute.Attributes[evolop].Value, split.Panel1, split.Panel2);
                     }
                 }
             }
