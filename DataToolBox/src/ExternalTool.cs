@@ -20,7 +20,6 @@ namespace DataToolBox {
     public RunExec(XmlNode ActionDef) {
       IParameter P = null;
 
-      P = null;
       if (ActionDef == null) return;
       CommandLineArgs = new ArrayList();
       ArgsValues = new Hashtable();
@@ -99,14 +98,12 @@ namespace DataToolBox {
     public Hashtable Commands;
     public virtual IProcessContext RunAfter {
       get {
-        IProcessContext V = null;
-        return V;
+        return null;
       }
     }
 
     public  virtual Parameters.IParameter[] GetConfigSet() {
-      IParameter[] R = null;
-      return R;
+      return null;
     }
   }
 
@@ -206,8 +203,7 @@ namespace DataToolBox {
       string ICON = DataSource.GetAttrValue(ActionDef, "ICON");
       if (ICON != null) {
         string IconPath = DataSource.GetAttrValue(ActionDef, "ICON");
-        string Path = null;
-        Path = WorkspaceDef.RelativeToAbsolutePath(IconPath);
+        string Path = WorkspaceDef.RelativeToAbsolutePath(IconPath);
         if (File.Exists(Path)) {
           Icon = Image.FromFile(Path);          
         }
@@ -286,7 +282,6 @@ namespace DataToolBox {
       if (Asm == null) {
         return (new ExternalTool(myDef));
       }
-      o = null;
       Plugins = Asm.GetTypes();
       foreach (Type C in Plugins) {
         if (C.Name == ClassName) {
@@ -349,7 +344,7 @@ namespace DataToolBox {
 
     public RendererHandler(XmlNode Def) {
       // Def describes all the renderers available from this DLL
-      string   Icon=null;
+      string   IconPath=null;
       RendererMode Mode;
       XmlNode    Rendr;
       IEnumerator Modelist;
@@ -360,18 +355,18 @@ namespace DataToolBox {
       Mode = null;
       RendererClass = null;
       myDLL = null;
-      Icon = null;
+      IconPath = null;
       Modes = new ArrayList();
       Path = DataSource.GetAttrValue(Def, "PATH");
       Name = DataSource.GetAttrValue(Def, "NAME");
       Label = DataSource.GetAttrValue(Def, "LABEL");
       Description = DataSource.GetAttrValue(Def, "DESC");
-      Icon = DataSource.GetAttrValue(Def, "ICON");
+      IconPath = DataSource.GetAttrValue(Def, "ICON");
       if (File.Exists(Path)) {
         myDLL = Assembly.LoadFrom(Path);
         if (myDLL != null) {
           GetRenderer();
-          if(Icon!=null)this.Icon = Image.FromFile(Icon);
+          if(IconPath!=null)this.Icon = Image.FromFile(IconPath);
         }
       }
       if (Def.HasChildNodes && myDLL!=null) {
@@ -381,8 +376,8 @@ namespace DataToolBox {
           Mode = new RendererMode();
           Mode.Name = DataSource.GetAttrValue(Rendr, "NAME");
           Mode.Description = DataSource.GetAttrValue(Rendr, "DESC");
-          Icon = DataSource.GetAttrValue(Rendr, "ICON");
-          if (Icon != null) Mode.Icon = Image.FromFile(Icon);
+          IconPath = DataSource.GetAttrValue(Rendr, "ICON");
+          if (IconPath != null) Mode.Icon = Image.FromFile(IconPath);
           Modes.Add(Mode);
         }
       }
@@ -405,8 +400,7 @@ namespace DataToolBox {
     }
 
     public void SetClass(Assembly a, string Name) {
-      Type[] TheRenderers = null;
-      TheRenderers = a.GetTypes();
+      Type[] TheRenderers = a.GetTypes();
       foreach (Type cls in TheRenderers) {
         if (cls.Name == Name) {
           myDLL = a;

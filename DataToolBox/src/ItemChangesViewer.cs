@@ -418,7 +418,7 @@ namespace DataToolBox
             SplitContainer split = null;
             string DataName = null;
             IDataModel dm = null;
-            XmlNode Item = null;
+            XmlNode AttrDef = null;
             string evolop = null;
 
             pnlBefore.Controls.Clear();
@@ -432,12 +432,12 @@ namespace DataToolBox
                 btnRestore.Enabled = false;
             else if (evol.Name == "ATTRIBUTE")
             {
-                Item = (XmlNode)li.SelectedItems[0].SubItems[1].Tag;
-                if (Item != null)
+                AttrDef = (XmlNode)li.SelectedItems[0].SubItems[1].Tag;
+                if (AttrDef != null)
                 {
                     int h1, h2;
-                    h1 = AddField(Item, evol.Attributes["BEFORE"].Value, null, pnlBefore);
-                    h2 = AddField(Item, evol.Attributes["AFTER"].Value, null, pnlAfter);
+                    h1 = AddField(AttrDef, evol.Attributes["BEFORE"].Value, null, pnlBefore);
+                    h2 = AddField(AttrDef, evol.Attributes["AFTER"].Value, null, pnlAfter);
                     y += Math.Max(h1, h2);
                 }
             }
@@ -475,13 +475,13 @@ namespace DataToolBox
                     imgTrash.Visible = true;
                     pnlAfter.Controls.Add(imgTrash);
                 }
-                foreach (XmlNode my in evol.ChildNodes)
+                foreach (XmlNode attribute in evol.ChildNodes)
                 {
-                    if (my.Name == "ATTRIBUTE")
+                    if (attribute.Name == "ATTRIBUTE")
                     {
-                        Item = dm.GetAttributeDef(evol.Attributes["MODEL"].Value, my.Attributes["NAME"].Value);
-                        if (Item != null)
-                            y += AddField(Item, my.Attributes[evolop].Value, split.Panel1, split.Panel2);
+                        AttrDef = dm.GetAttributeDef(evol.Attributes["MODEL"].Value, attribute.Attributes["NAME"].Value);
+                        if (AttrDef != null)
+                            y += AddField(AttrDef, attribute.Attributes[evolop].Value, split.Panel1, split.Panel2);
                     }
                 }
             }
@@ -491,33 +491,25 @@ namespace DataToolBox
             ListViewItem li;
             XmlNode Item = null;
             string field, DateVal;
-            string[] ar1, ar2, ar3;
             IDataModel dm = null;
 
-            DateVal = null;
-            li = null;
-            field = null;
-            ar3 = null;
-            ar2 = null;
-            ar1 = null;
             if (evol.Name == "EDIT")
             {
                 Item = BL.Manager.GetNodeById(evol.ParentNode.Attributes["ID"].Value);
                 dm = BL.Manager.GetModel(Item);
-                foreach (XmlNode my in evol.ChildNodes)
+                foreach (XmlNode attribute in evol.ChildNodes)
                 {
                     DateVal = DataSource.GetAttrValue(evol, "DATE");
                     if (DateVal == null)
                         return;
                     li = new ListViewItem(DateVal, evol.Name);
-                    li.Tag = my;
-                    field = DataSource.GetAttrValue(my, "NAME");
-                    ar3 = new string[3] { BL.Name, "Edit attribute", field };
-                    li.SubItems.AddRange(ar3);
+                    li.Tag = attribute;
+                    field = DataSource.GetAttrValue(attribute, "NAME");
+                    li.SubItems.AddRange(new string[3] { BL.Name, "Edit attribute", field });
                     li.SubItems[0].Tag = BL;
                     if (dm != null)
                     {
-                        Item = dm.GetAttributeDef(evol.ParentNode.Attributes["MODEL"].Value, my.Attributes["NAME"].Value);
+                        Item = dm.GetAttributeDef(evol.ParentNode.Attributes["MODEL"].Value, attribute.Attributes["NAME"].Value);
                         li.SubItems[1].Tag = Item;
                         li.SubItems[3].Text = DataSource.GetAttrValue(Item, "DESC") + " [" + field + "]";
                     }
@@ -541,13 +533,11 @@ namespace DataToolBox
                 }
                 if (evol.Name == "CREATION")
                 {
-                    ar2 = new string[3] { BL.Name, "Add child", field };
-                    li.SubItems.AddRange(ar2);
+                    li.SubItems.AddRange(new string[3] { BL.Name, "Add child", field });
                 }
                 else
                 {
-                    ar1 = new string[3] { BL.Name, "Delete child", field };
-                    li.SubItems.AddRange(ar1);
+                    li.SubItems.AddRange(new string[3] { BL.Name, "Delete child", field });
                 }
                 li.SubItems[0].Tag = BL;
                 lstHistory.Items.Insert(StartIndex, li);
@@ -555,25 +545,18 @@ namespace DataToolBox
         }
         void FillListWithBaseline(XmlNode Itm, Baseline BL)
         {
-            string[] ar1;
             ListViewItem li;
-            XmlNode evol = null;
             string DateVal;
-            XmlNodeList lst = null;
+            XmlNodeList lst = BL.GetItemEvolutions(Itm);
 
-            evol = null;
-            DateVal = null;
-            li = null;
-            ar1 = null;
-            lst = BL.GetItemEvolutions(Itm);
             if (lst != null)
             {
                 int index = lstHistory.Items.Count;
-                foreach (XmlNode my in lst)
+                foreach (XmlNode evolution in lst)
                 {
-                    if (my.Name == "ATTRIBUTE")
+                    if (evolution.Name == "ATTRIBUTE")
                         continue;
-                    AddToHistory(index, BL, my);
+                    AddToHistory(index, BL, evolution);
                 }
             }
             DateVal = BL.GetItemCreationDate(Itm);
@@ -581,8 +564,7 @@ namespace DataToolBox
             {
                 li = new ListViewItem(DateVal, "NEW");
                 li.Tag = null;
-                ar1 = new string[2] { BL.Name, "Creation of the item" };
-                li.SubItems.AddRange(ar1);
+                li.SubItems.AddRange(new string[2] { BL.Name, "Creation of the item" });
                 lstHistory.Items.Add(li);
             }
         }
@@ -592,7 +574,6 @@ namespace DataToolBox
             Baseline BL;
             IDataModel dm = null;
 
-            BL = null;
             lstHistory.Items.Clear();
             dm = ItemBL.Manager.GetModel(Itm);
             if (dm != null)
