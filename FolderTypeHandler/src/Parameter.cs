@@ -48,8 +48,7 @@ namespace FolderTypeHandler
         private string StringMaker(string x)
         {
             Value = x;
-            string str = display_str;
-            return str;
+            return display_str;
         }
 
         public Parameter()
@@ -67,8 +66,7 @@ namespace FolderTypeHandler
             myField.Location = new Point(0, 0);
             myField.Dock = DockStyle.Fill;
             myField.Enabled = false;
-            Color clr = Color.White;
-            myField.BackColor = clr;
+            myField.BackColor = Color.White;
 
             dlg = new FolderSelectDialog();
 
@@ -100,9 +98,7 @@ namespace FolderTypeHandler
             get { return DataSource.GetAttrValue(folder, "ID");}
             set
             {
-                GeneralManager mgr = null;               
-
-                mgr = (GeneralManager)WorkspaceDef.DataManager;
+                GeneralManager mgr = (GeneralManager)WorkspaceDef.DataManager;
                 folder = mgr.GetNodeById(value);
                 if (folder != null)
                 {
