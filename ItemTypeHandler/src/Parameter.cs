@@ -212,8 +212,7 @@ namespace ItemTypeHandler
 		public Parameter()
 		{ //Constructor
 		  //string containing the display items
-			System.Resources.ResourceManager rsrcMgr = null!;
-			rsrcMgr = new System.Resources.ResourceManager(typeof(ItemSelectDialog));
+			System.Resources.ResourceManager rsrcMgr = new System.Resources.ResourceManager(typeof(ItemSelectDialog));
 			//Initial values
 			myVal = null;
 			//Build the panel to Display the Value
@@ -321,8 +320,7 @@ namespace ItemTypeHandler
 		{ //Show only (non editable - really a toggle)
 			get
 			{
-				bool display = (btnBrowse.Visible == false) ? true : false;
-				return display;
+				return (btnBrowse.Visible == false) ? true : false;
 			}
 			set
 			{
@@ -415,8 +413,7 @@ namespace ItemTypeHandler
 		{
 			get
 			{
-				bool isUndef = (String.IsNullOrEmpty(myVal)) ? true : false;
-				return isUndef;
+				return (String.IsNullOrEmpty(myVal)) ? true : false;
 			}
 		}
 
@@ -507,8 +504,7 @@ namespace ItemTypeHandler
 
 		public override object Clone()
 		{
-			Parameter newitem;
-			newitem = new Parameter();
+			Parameter newitem = new Parameter();
 			newitem.XmlDefinition = myDef;
 			newitem.Undefined = Undefined;
 			newitem.DisplayOnly = IsReadOnly;
