@@ -24,7 +24,7 @@ namespace WorkspaceEditorTool
 			string pos;
 			if(p!=null && p.StartsWith(DestPath))
 			{
-				pos=String.Copy(p).Substring(DestPath.Length+1);
+				pos=p.Substring(DestPath.Length+1);
 			}
 			else
 			{
@@ -47,24 +47,18 @@ namespace WorkspaceEditorTool
 		}
 		string RegisterBitmap(string OriginalFile)
 		{
-			string pos=null;
-			string DestFile=null;
-			Exception e=null;
-			FileInfo f=null;
-			pos=RelativeToAbsolutePath(OriginalFile);
-			f=new FileInfo(pos);
-			DestFile=DestPath+@"\Bitmaps\"+f.Name;
+			string pos=RelativeToAbsolutePath(OriginalFile);
+			FileInfo f=new FileInfo(pos);
+			string DestFile=DestPath+@"\Bitmaps\"+f.Name;
 			try
 			{
 				File.Copy(pos,DestFile,true);
 			}
-			catch(Exception e2)
+			catch(Exception e)
 			{
-				e=e2;
 				myContext.Log.WriteWarning("Couldn't copy file "+pos+" to the bitmaps directory.",null,e.Message);
 			}
-			pos=AbsoluteToRelativePath(DestFile);
-			return pos;
+			return AbsoluteToRelativePath(DestFile);
 		}
 		void CopyAttribute(XmlDocument mdl,XmlNode node,XmlAttribute attr)
 		{
@@ -164,8 +158,7 @@ namespace WorkspaceEditorTool
 					iter3=rule.GetEnumerator();
 					while(iter3.MoveNext())
 					{
-						XmlNode r;
-						r=(XmlNode)iter3.Current;
+						XmlNode r=(XmlNode)iter3.Current;
 						a=mdl.ImportNode(r,false);
 						o.AppendChild(a);
 						a.Attributes.Remove(a.Attributes["ID"]);
@@ -178,8 +171,7 @@ namespace WorkspaceEditorTool
 					iter2=a.GetEnumerator();
 					while(iter2.MoveNext())
 					{
-						XmlNode r;
-						r=(XmlNode)iter2.Current;
+						XmlNode r=(XmlNode)iter2.Current;
 						BuildAttributeForModel(mdl,o,r);
 					}
 				}
@@ -189,8 +181,7 @@ namespace WorkspaceEditorTool
 					iter4=a.GetEnumerator();
 					while(iter4.MoveNext())
 					{
-						XmlNode r;
-						r=(XmlNode)iter4.Current;
+						XmlNode r=(XmlNode)iter4.Current;
 						BuildItemForModel(mdl,o,r);
 					}
 				}
@@ -371,8 +362,7 @@ namespace WorkspaceEditorTool
 							parent.AppendChild(prop);
 						}
 					}
-					ArrayList arr2=null;
-					arr2=myContext.DataContext.PerformSearch(node,"//PARAMETER");
+					ArrayList arr2=myContext.DataContext.PerformSearch(node,"//PARAMETER");
 					if(arr2!=null)
 					{
 						iter2=arr2.GetEnumerator();
@@ -507,16 +497,13 @@ namespace WorkspaceEditorTool
 		}
 		public virtual IParameter[] GetConfigSet()
 		{
-			IParameter[] ips=null;
-			
-			return ips;
+			return null;
 		}
 		public virtual IProcessContext RunAfter
 		{
 			get
 			{
-				IProcessContext ipc=null;
-				return ipc;
+				return null;
 			}
 		}
 	}
