@@ -71,8 +71,8 @@ namespace WorkspaceEditorTool
 			XmlNode prop=null;
 			XmlNode opt=null;
 			XmlNode grp=null;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
+			IEnumerator optionIter=null;
+			IEnumerator memberIter=null;
 			XmlNode o=mdl.ImportNode(itm,false);
 			parent.AppendChild(o);
 			o.Attributes.Remove(o.Attributes["ID"]);
@@ -81,10 +81,10 @@ namespace WorkspaceEditorTool
 				opt=itm.ChildNodes[0];
 				if(opt!=null)
 				{
-					iter=opt.GetEnumerator();
-					while(iter.MoveNext())
+					optionIter=opt.GetEnumerator();
+					while(optionIter.MoveNext())
 					{
-						prop=(XmlNode)iter.Current;
+						prop=(XmlNode)optionIter.Current;
 						a=mdl.CreateElement("ENUM");
 						o.AppendChild(a);
 						CopyAttribute(mdl,a,prop.Attributes["VALUE"]);
@@ -97,10 +97,10 @@ namespace WorkspaceEditorTool
 				grp=itm.ChildNodes[1];
 				if(grp!=null)
 				{
-					iter2=grp.GetEnumerator();
-					while(iter2.MoveNext())
+					memberIter=grp.GetEnumerator();
+					while(memberIter.MoveNext())
 					{
-						a=(XmlNode)iter2.Current;
+						a=(XmlNode)memberIter.Current;
 						BuildAttributeForModel(mdl,o,a);
 					}
 				}
@@ -114,10 +114,10 @@ namespace WorkspaceEditorTool
 			XmlNode act=null;
 			XmlNode rule =null;
 			string icon=null;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
-			IEnumerator iter3=null;
-			IEnumerator iter4=null;
+			IEnumerator actionIter=null;
+			IEnumerator attributeIter=null;
+			IEnumerator ruleIter=null;
+			IEnumerator childIter=null;
 			o=mdl.ImportNode(itm,false);
 			parent.AppendChild(o);
 			o.Attributes.Remove(o.Attributes["ID"]);
@@ -142,10 +142,10 @@ namespace WorkspaceEditorTool
 				act=itm.ChildNodes[1];
 				if(act!=null)
 				{
-					iter=act.GetEnumerator();
-					while(iter.MoveNext())
+					actionIter=act.GetEnumerator();
+					while(actionIter.MoveNext())
 					{
-						attr=(XmlNode)iter.Current;
+						attr=(XmlNode)actionIter.Current;
 						a=mdl.CreateElement("ACTION");
 						o.AppendChild(a);
 						CopyAttribute(mdl,a,attr.Attributes["NAME"]);
@@ -155,10 +155,10 @@ namespace WorkspaceEditorTool
 				rule=itm.ChildNodes[2];
 				if(rule!=null)
 				{
-					iter3=rule.GetEnumerator();
-					while(iter3.MoveNext())
+					ruleIter=rule.GetEnumerator();
+					while(ruleIter.MoveNext())
 					{
-						XmlNode r=(XmlNode)iter3.Current;
+						XmlNode r=(XmlNode)ruleIter.Current;
 						a=mdl.ImportNode(r,false);
 						o.AppendChild(a);
 						a.Attributes.Remove(a.Attributes["ID"]);
@@ -168,20 +168,20 @@ namespace WorkspaceEditorTool
 				a=itm.ChildNodes[0];
 				if(a!=null)
 				{
-					iter2=a.GetEnumerator();
-					while(iter2.MoveNext())
+					attributeIter=a.GetEnumerator();
+					while(attributeIter.MoveNext())
 					{
-						XmlNode r=(XmlNode)iter2.Current;
+						XmlNode r=(XmlNode)attributeIter.Current;
 						BuildAttributeForModel(mdl,o,r);
 					}
 				}
 				a=itm.ChildNodes[3];
 				if(a!=null)
 				{
-					iter4=a.GetEnumerator();
-					while(iter4.MoveNext())
+					childIter=a.GetEnumerator();
+					while(childIter.MoveNext())
 					{
-						XmlNode r=(XmlNode)iter4.Current;
+						XmlNode r=(XmlNode)childIter.Current;
 						BuildItemForModel(mdl,o,r);
 					}
 				}
@@ -304,21 +304,21 @@ namespace WorkspaceEditorTool
 			XmlAttribute attr;
 			XmlNode child=null;
 			string query;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
+			IEnumerator reportIter=null;
+			IEnumerator parameterIter=null;
 			string rptname=null;
 			string stylesheet=null;
 			string location=null;
 			XmlNode cur=null;
-			ArrayList arr=null;
+			ArrayList reports=null;
 			parent=(XmlNode)myContext.DataContext.Items[0];
-			arr=myContext.DataContext.PerformSearch(parent,"//REPORT");
-			if(arr!=null)
+			reports=myContext.DataContext.PerformSearch(parent,"//REPORT");
+			if(reports!=null)
 			{
-				iter=arr.GetEnumerator();
-				while(iter.MoveNext())
+				reportIter=reports.GetEnumerator();
+				while(reportIter.MoveNext())
 				{
-					node=(XmlNode)iter.Current;
+					node=(XmlNode)reportIter.Current;
 					x=new XmlDocument();
 					parent=x.CreateXmlDeclaration("1.0","UTF-8",null);
 					x.AppendChild(parent);
@@ -362,13 +362,13 @@ namespace WorkspaceEditorTool
 							parent.AppendChild(prop);
 						}
 					}
-					ArrayList arr2=myContext.DataContext.PerformSearch(node,"//PARAMETER");
-					if(arr2!=null)
+					ArrayList parameters=myContext.DataContext.PerformSearch(node,"//PARAMETER");
+					if(parameters!=null)
 					{
-						iter2=arr2.GetEnumerator();
-						while(iter2.MoveNext())
+						parameterIter=parameters.GetEnumerator();
+						while(parameterIter.MoveNext())
 						{
-							cur=(XmlNode)iter2.Current;
+							cur=(XmlNode)parameterIter.Current;
 							child=x.CreateElement("PARAMETER");
 							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["NAME"],false));
 							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["TYPE"],false));
@@ -388,21 +388,21 @@ namespace WorkspaceEditorTool
 			XmlDeclaration dec=null;
 			XmlNode node=null,parent=null;
 			XmlAttribute attr=null;
-			ArrayList arr=null;
+			ArrayList models=null;
 			XmlDocument x=null;
 			string icon=null;
 			string path=null;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
+			IEnumerator modelIter=null;
+			IEnumerator itemIter=null;
 			root=(XmlNode)myContext.DataContext.Items[0];
-			arr=myContext.DataContext.PerformSearch(root,"//MODEL");
+			models=myContext.DataContext.PerformSearch(root,"//MODEL");
 			string modelname=null;
-			if(arr!=null)
+			if(models!=null)
 			{
-				iter=arr.GetEnumerator();
-				while(iter.MoveNext())
+				modelIter=models.GetEnumerator();
+				while(modelIter.MoveNext())
 				{
-					node=(XmlNode)iter.Current;
+					node=(XmlNode)modelIter.Current;
 					x=new XmlDocument();
 					dec=x.CreateXmlDeclaration("1.0","UTF-8",null);
 					x.AppendChild(dec);
@@ -430,10 +430,10 @@ namespace WorkspaceEditorTool
 					node=node.ChildNodes[0];
 					if(node!=null)
 					{
-						iter2=node.GetEnumerator();
-						while(iter2.MoveNext())
+						itemIter=node.GetEnumerator();
+						while(itemIter.MoveNext())
 						{
-							XmlNode o=(XmlNode)iter2.Current;
+							XmlNode o=(XmlNode)itemIter.Current;
 							BuildItemForModel(x,parent,o);
 						}
 					}
