@@ -21,42 +21,42 @@ namespace WorkspaceEditorTool
 		IProcessContext myContext;
 		string AbsoluteToRelativePath(string p)
 		{
-			string pos;
+			string path;
 			if(p!=null && p.StartsWith(DestPath))
 			{
-				pos=p.Substring(DestPath.Length+1);
+				path=p.Substring(DestPath.Length+1);
 			}
 			else
 			{
-				pos=p;
+				path=p;
 			}
-			return pos;
+			return path;
 		}
 		string RelativeToAbsolutePath(string p)
 		{
-			string pos;
+			string path;
 			if(p!=null && !Path.IsPathRooted(p))
 			{
-				pos=DestPath+@"\"+p;
+				path=DestPath+@"\"+p;
 			}
 			else
 			{
-				pos=p;
+				path=p;
 			}
-			return pos;
+			return path;
 		}
 		string RegisterBitmap(string OriginalFile)
 		{
-			string pos=RelativeToAbsolutePath(OriginalFile);
-			FileInfo f=new FileInfo(pos);
+			string path=RelativeToAbsolutePath(OriginalFile);
+			FileInfo f=new FileInfo(path);
 			string DestFile=DestPath+@"\Bitmaps\"+f.Name;
 			try
 			{
-				File.Copy(pos,DestFile,true);
+				File.Copy(path,DestFile,true);
 			}
 			catch(Exception e)
 			{
-				myContext.Log.WriteWarning("Couldn't copy file "+pos+" to the bitmaps directory.",null,e.Message);
+				myContext.Log.WriteWarning("Couldn't copy file "+path+" to the bitmaps directory.",null,e.Message);
 			}
 			return AbsoluteToRelativePath(DestFile);
 		}
