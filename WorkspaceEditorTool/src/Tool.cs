@@ -110,9 +110,9 @@ namespace WorkspaceEditorTool
 		{
 			XmlNode o=null;
 			XmlNode a=null;
-			XmlNode attr=null;
-			XmlNode act=null;
-			XmlNode rule =null;
+			XmlNode action=null;
+			XmlNode actions=null;
+			XmlNode rules =null;
 			string icon=null;
 			IEnumerator actionIter=null;
 			IEnumerator attributeIter=null;
@@ -139,23 +139,23 @@ namespace WorkspaceEditorTool
 			}
 			if(o.Name=="ITEM" || o.Name=="FOLDER")
 			{
-				act=itm.ChildNodes[1];
-				if(act!=null)
+				actions=itm.ChildNodes[1];
+				if(actions!=null)
 				{
-					actionIter=act.GetEnumerator();
+					actionIter=actions.GetEnumerator();
 					while(actionIter.MoveNext())
 					{
-						attr=(XmlNode)actionIter.Current;
+						action=(XmlNode)actionIter.Current;
 						a=mdl.CreateElement("ACTION");
 						o.AppendChild(a);
-						CopyAttribute(mdl,a,attr.Attributes["NAME"]);
-						CopyAttribute(mdl,a,attr.Attributes["DESC"]);
+						CopyAttribute(mdl,a,action.Attributes["NAME"]);
+						CopyAttribute(mdl,a,action.Attributes["DESC"]);
 					}
 				}
-				rule=itm.ChildNodes[2];
-				if(rule!=null)
+				rules=itm.ChildNodes[2];
+				if(rules!=null)
 				{
-					ruleIter=rule.GetEnumerator();
+					ruleIter=rules.GetEnumerator();
 					while(ruleIter.MoveNext())
 					{
 						XmlNode r=(XmlNode)ruleIter.Current;
