@@ -21,50 +21,44 @@ namespace WorkspaceEditorTool
 		IProcessContext myContext;
 		string AbsoluteToRelativePath(string p)
 		{
-			string pos;
+			string path;
 			if(p!=null && p.StartsWith(DestPath))
 			{
-				pos=String.Copy(p).Substring(DestPath.Length+1);
+				path=p.Substring(DestPath.Length+1);
 			}
 			else
 			{
-				pos=p;
+				path=p;
 			}
-			return pos;
+			return path;
 		}
 		string RelativeToAbsolutePath(string p)
 		{
-			string pos;
+			string path;
 			if(p!=null && !Path.IsPathRooted(p))
 			{
-				pos=DestPath+@"\"+p;
+				path=DestPath+@"\"+p;
 			}
 			else
 			{
-				pos=p;
+				path=p;
 			}
-			return pos;
+			return path;
 		}
 		string RegisterBitmap(string OriginalFile)
 		{
-			string pos=null;
-			string DestFile=null;
-			Exception e=null;
-			FileInfo f=null;
-			pos=RelativeToAbsolutePath(OriginalFile);
-			f=new FileInfo(pos);
-			DestFile=DestPath+@"\Bitmaps\"+f.Name;
+			string path=RelativeToAbsolutePath(OriginalFile);
+			FileInfo f=new FileInfo(path);
+			string DestFile=DestPath+@"\Bitmaps\"+f.Name;
 			try
 			{
-				File.Copy(pos,DestFile,true);
+				File.Copy(path,DestFile,true);
 			}
-			catch(Exception e2)
+			catch(Exception e)
 			{
-				e=e2;
-				myContext.Log.WriteWarning("Couldn't copy file "+pos+" to the bitmaps directory.",null,e.Message);
+				myContext.Log.WriteWarning("Couldn't copy file "+path+" to the bitmaps directory.",null,e.Message);
 			}
-			pos=AbsoluteToRelativePath(DestFile);
-			return pos;
+			return AbsoluteToRelativePath(DestFile);
 		}
 		void CopyAttribute(XmlDocument mdl,XmlNode node,XmlAttribute attr)
 		{
@@ -77,8 +71,8 @@ namespace WorkspaceEditorTool
 			XmlNode prop=null;
 			XmlNode opt=null;
 			XmlNode grp=null;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
+			IEnumerator optionIter=null;
+			IEnumerator memberIter=null;
 			XmlNode o=mdl.ImportNode(itm,false);
 			parent.AppendChild(o);
 			o.Attributes.Remove(o.Attributes["ID"]);
@@ -87,10 +81,10 @@ namespace WorkspaceEditorTool
 				opt=itm.ChildNodes[0];
 				if(opt!=null)
 				{
-					iter=opt.GetEnumerator();
-					while(iter.MoveNext())
+					optionIter=opt.GetEnumerator();
+					while(optionIter.MoveNext())
 					{
-						prop=(XmlNode)iter.Current;
+						prop=(XmlNode)optionIter.Current;
 						a=mdl.CreateElement("ENUM");
 						o.AppendChild(a);
 						CopyAttribute(mdl,a,prop.Attributes["VALUE"]);
@@ -103,10 +97,10 @@ namespace WorkspaceEditorTool
 				grp=itm.ChildNodes[1];
 				if(grp!=null)
 				{
-					iter2=grp.GetEnumerator();
-					while(iter2.MoveNext())
+					memberIter=grp.GetEnumerator();
+					while(memberIter.MoveNext())
 					{
-						a=(XmlNode)iter2.Current;
+						a=(XmlNode)memberIter.Current;
 						BuildAttributeForModel(mdl,o,a);
 					}
 				}
@@ -116,14 +110,14 @@ namespace WorkspaceEditorTool
 		{
 			XmlNode o=null;
 			XmlNode a=null;
-			XmlNode attr=null;
-			XmlNode act=null;
-			XmlNode rule =null;
+			XmlNode action=null;
+			XmlNode actions=null;
+			XmlNode rules =null;
 			string icon=null;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
-			IEnumerator iter3=null;
-			IEnumerator iter4=null;
+			IEnumerator actionIter=null;
+			IEnumerator attributeIter=null;
+			IEnumerator ruleIter=null;
+			IEnumerator childIter=null;
 			o=mdl.ImportNode(itm,false);
 			parent.AppendChild(o);
 			o.Attributes.Remove(o.Attributes["ID"]);
@@ -145,27 +139,26 @@ namespace WorkspaceEditorTool
 			}
 			if(o.Name=="ITEM" || o.Name=="FOLDER")
 			{
-				act=itm.ChildNodes[1];
-				if(act!=null)
+				actions=itm.ChildNodes[1];
+				if(actions!=null)
 				{
-					iter=act.GetEnumerator();
-					while(iter.MoveNext())
+					actionIter=actions.GetEnumerator();
+					while(actionIter.MoveNext())
 					{
-						attr=(XmlNode)iter.Current;
+						action=(XmlNode)actionIter.Current;
 						a=mdl.CreateElement("ACTION");
 						o.AppendChild(a);
-						CopyAttribute(mdl,a,attr.Attributes["NAME"]);
-						CopyAttribute(mdl,a,attr.Attributes["DESC"]);
+						CopyAttribute(mdl,a,action.Attributes["NAME"]);
+						CopyAttribute(mdl,a,action.Attributes["DESC"]);
 					}
 				}
-				rule=itm.ChildNodes[2];
-				if(rule!=null)
+				rules=itm.ChildNodes[2];
+				if(rules!=null)
 				{
-					iter3=rule.GetEnumerator();
-					while(iter3.MoveNext())
+					ruleIter=rules.GetEnumerator();
+					while(ruleIter.MoveNext())
 					{
-						XmlNode r;
-						r=(XmlNode)iter3.Current;
+						XmlNode r=(XmlNode)ruleIter.Current;
 						a=mdl.ImportNode(r,false);
 						o.AppendChild(a);
 						a.Attributes.Remove(a.Attributes["ID"]);
@@ -175,22 +168,20 @@ namespace WorkspaceEditorTool
 				a=itm.ChildNodes[0];
 				if(a!=null)
 				{
-					iter2=a.GetEnumerator();
-					while(iter2.MoveNext())
+					attributeIter=a.GetEnumerator();
+					while(attributeIter.MoveNext())
 					{
-						XmlNode r;
-						r=(XmlNode)iter2.Current;
+						XmlNode r=(XmlNode)attributeIter.Current;
 						BuildAttributeForModel(mdl,o,r);
 					}
 				}
 				a=itm.ChildNodes[3];
 				if(a!=null)
 				{
-					iter4=a.GetEnumerator();
-					while(iter4.MoveNext())
+					childIter=a.GetEnumerator();
+					while(childIter.MoveNext())
 					{
-						XmlNode r;
-						r=(XmlNode)iter4.Current;
+						XmlNode r=(XmlNode)childIter.Current;
 						BuildItemForModel(mdl,o,r);
 					}
 				}
@@ -313,21 +304,21 @@ namespace WorkspaceEditorTool
 			XmlAttribute attr;
 			XmlNode child=null;
 			string query;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
+			IEnumerator reportIter=null;
+			IEnumerator parameterIter=null;
 			string rptname=null;
 			string stylesheet=null;
 			string location=null;
 			XmlNode cur=null;
-			ArrayList arr=null;
+			ArrayList reports=null;
 			parent=(XmlNode)myContext.DataContext.Items[0];
-			arr=myContext.DataContext.PerformSearch(parent,"//REPORT");
-			if(arr!=null)
+			reports=myContext.DataContext.PerformSearch(parent,"//REPORT");
+			if(reports!=null)
 			{
-				iter=arr.GetEnumerator();
-				while(iter.MoveNext())
+				reportIter=reports.GetEnumerator();
+				while(reportIter.MoveNext())
 				{
-					node=(XmlNode)iter.Current;
+					node=(XmlNode)reportIter.Current;
 					x=new XmlDocument();
 					parent=x.CreateXmlDeclaration("1.0","UTF-8",null);
 					x.AppendChild(parent);
@@ -371,14 +362,13 @@ namespace WorkspaceEditorTool
 							parent.AppendChild(prop);
 						}
 					}
-					ArrayList arr2=null;
-					arr2=myContext.DataContext.PerformSearch(node,"//PARAMETER");
-					if(arr2!=null)
+					ArrayList parameters=myContext.DataContext.PerformSearch(node,"//PARAMETER");
+					if(parameters!=null)
 					{
-						iter2=arr2.GetEnumerator();
-						while(iter2.MoveNext())
+						parameterIter=parameters.GetEnumerator();
+						while(parameterIter.MoveNext())
 						{
-							cur=(XmlNode)iter2.Current;
+							cur=(XmlNode)parameterIter.Current;
 							child=x.CreateElement("PARAMETER");
 							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["NAME"],false));
 							child.Attributes.Append((XmlAttribute)x.ImportNode(cur.Attributes["TYPE"],false));
@@ -398,21 +388,21 @@ namespace WorkspaceEditorTool
 			XmlDeclaration dec=null;
 			XmlNode node=null,parent=null;
 			XmlAttribute attr=null;
-			ArrayList arr=null;
+			ArrayList models=null;
 			XmlDocument x=null;
 			string icon=null;
 			string path=null;
-			IEnumerator iter=null;
-			IEnumerator iter2=null;
+			IEnumerator modelIter=null;
+			IEnumerator itemIter=null;
 			root=(XmlNode)myContext.DataContext.Items[0];
-			arr=myContext.DataContext.PerformSearch(root,"//MODEL");
+			models=myContext.DataContext.PerformSearch(root,"//MODEL");
 			string modelname=null;
-			if(arr!=null)
+			if(models!=null)
 			{
-				iter=arr.GetEnumerator();
-				while(iter.MoveNext())
+				modelIter=models.GetEnumerator();
+				while(modelIter.MoveNext())
 				{
-					node=(XmlNode)iter.Current;
+					node=(XmlNode)modelIter.Current;
 					x=new XmlDocument();
 					dec=x.CreateXmlDeclaration("1.0","UTF-8",null);
 					x.AppendChild(dec);
@@ -440,10 +430,10 @@ namespace WorkspaceEditorTool
 					node=node.ChildNodes[0];
 					if(node!=null)
 					{
-						iter2=node.GetEnumerator();
-						while(iter2.MoveNext())
+						itemIter=node.GetEnumerator();
+						while(itemIter.MoveNext())
 						{
-							XmlNode o=(XmlNode)iter2.Current;
+							XmlNode o=(XmlNode)itemIter.Current;
 							BuildItemForModel(x,parent,o);
 						}
 					}
@@ -507,16 +497,13 @@ namespace WorkspaceEditorTool
 		}
 		public virtual IParameter[] GetConfigSet()
 		{
-			IParameter[] ips=null;
-			
-			return ips;
+			return null;
 		}
 		public virtual IProcessContext RunAfter
 		{
 			get
 			{
-				IProcessContext ipc=null;
-				return ipc;
+				return null;
 			}
 		}
 	}
