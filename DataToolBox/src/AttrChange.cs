@@ -14,17 +14,17 @@ namespace DataToolBox
 		/// </summary>
 		public AttrChange(XmlDocument bl, String AttrName, String Bef, String Aft):base("","ATTRIBUTE","", bl)
 		{
-			System.Xml.XmlAttribute bl2 = null;
+			System.Xml.XmlAttribute attr = null;
 			if(bl == null) return;
-			bl2 =  bl.CreateAttribute("NAME");
-			bl2.Value = AttrName;
-			this.Attributes.Append(bl2);
-			bl2 =  bl.CreateAttribute("BEFORE");
-			bl2.Value = Bef;
-			this.Attributes.Append(bl2);
-			bl2 =  bl.CreateAttribute("AFTER");
-			bl2.Value = Aft;
-			this.Attributes.Append(bl2);	
+			attr =  bl.CreateAttribute("NAME");
+			attr.Value = AttrName;
+			this.Attributes.Append(attr);
+			attr =  bl.CreateAttribute("BEFORE");
+			attr.Value = Bef;
+			this.Attributes.Append(attr);
+			attr =  bl.CreateAttribute("AFTER");
+			attr.Value = Aft;
+			this.Attributes.Append(attr);	
 		}
 	}
 }

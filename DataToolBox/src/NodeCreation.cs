@@ -26,10 +26,10 @@ namespace DataToolBox
 				r.Value = NewNode.Name;
 				this.Attributes.Append(r);
 
-				IEnumerator toto = NewNode.Attributes.GetEnumerator();
-				while(toto.MoveNext())
+				IEnumerator attributes = NewNode.Attributes.GetEnumerator();
+				while(attributes.MoveNext())
 				{
-					r = (XmlAttribute)toto.Current;
+					r = (XmlAttribute)attributes.Current;
 					if(r.Name !="ID")
 					{
 						this.AppendChild(new AttrChange(bl, r.Name, "", r.Value));

@@ -29,10 +29,10 @@ namespace DataToolBox
 				r.Value = RootNode.Attributes["ID"].Value;
 				this.Attributes.Append(r);
 
-				IEnumerator toto = OldNode.Attributes.GetEnumerator();
-				while(toto.MoveNext())
+				IEnumerator attributes = OldNode.Attributes.GetEnumerator();
+				while(attributes.MoveNext())
 				{
-					r = (XmlAttribute)toto.Current;
+					r = (XmlAttribute)attributes.Current;
 					if(r.Name !="ID")
 					{
 						this.AppendChild(new AttrChange(bl, r.Name , r.Value, ""));
