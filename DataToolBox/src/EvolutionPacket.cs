@@ -14,11 +14,8 @@ namespace DataToolBox
 		/// </summary>
 		public 	EvolutionPacket(String Name, XmlDocument bl): base ("", Name,"", bl)
 		{
-			System.Xml.XmlAttribute d = null;
-			
-			d =   bl.CreateAttribute("DATE");
-			DateTime time1 = System.DateTime.Now;
-			d.Value = time1.ToString();
+			System.Xml.XmlAttribute d = bl.CreateAttribute("DATE");
+			d.Value = System.DateTime.Now.ToString();
 			this.Attributes.Append(d);
 		}
 	}
