@@ -58,8 +58,7 @@ namespace DataToolBox
 		
 		public virtual string ProjectPath {
 		  get {
-		    string result = this.myProjectPath;
-		    return result;
+		    return this.myProjectPath;
 		  }
 		  set {
 		     this.myProjectPath = value;
@@ -84,8 +83,7 @@ namespace DataToolBox
 		        ((System.IDisposable)(myEnum)).Dispose();
 		      }
 		    }
-		    IDataModel[] Expression = result;
-		    return Expression;
+		    return result;
 		  }
 		}
 		public GeneralManager (IWorkspace wrk, LogBook lgb)
@@ -116,8 +114,7 @@ namespace DataToolBox
 
 		private void LoadOneTool (string ToolDefFile)
 		{
-		  XmlDocument xParse = null;
-		  xParse = new XmlDocument();
+		  XmlDocument xParse = new XmlDocument();
 		  this.XmlIsValid = true;
 		  xParse.Load(ToolDefFile);
 		  xParse.Schemas = this.Schemas;
@@ -156,12 +153,11 @@ namespace DataToolBox
 		    string dm = null;
 		    DataManager result = null;
 		    if ((needs != null)) {
-		      string[] o = ((string[])(needs));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < needs.Length);
 		      i = (i + 1)) {
-		        dm = ((string)(o[i]));
+		        dm = needs[i];
 		        result = this.GetDataManagerByName(dm);
 		        if ((result == null)) {
 		          return false;
@@ -174,8 +170,7 @@ namespace DataToolBox
 
 		private void LoadOneRenderer (string DefFile)
 		{
-		  XmlDocument xParse = null;
-		  xParse = new XmlDocument();
+		  XmlDocument xParse = new XmlDocument();
 		  this.XmlIsValid = true;
 		  xParse.Load(DefFile);
 		  xParse.Schemas = this.Schemas;
@@ -199,8 +194,7 @@ namespace DataToolBox
 		}
 		private void LoadOneReport (string ReportDefFile)
 		{
-		  XmlDocument xParse = null;
-		  xParse = new XmlDocument();
+		  XmlDocument xParse = new XmlDocument();
 		  this.XmlIsValid = true;
 		  xParse.Load(ReportDefFile);
 		  xParse.Schemas = this.Schemas;
@@ -254,7 +248,6 @@ namespace DataToolBox
 		public virtual XmlNode ResolveDataLink (XmlNode Link)
 		{
 		  XmlNode result = null;
-		  result = null;
 		  if ((Link.Attributes == null)) {
 		    return result;
 		  }
@@ -297,11 +290,6 @@ namespace DataToolBox
 		  XmlNode Node = null;
 		  System.Collections.IEnumerator myEnum2 = null;
 		  DataManager fem = null;
-		  XNL = null;
-		  myEnum = null;
-		  Node = null;
-		  myEnum2 = null;
-		  result = null;
 		  if ((root != null)) {
 		    fem = this.GetItemSource(root);
 		    XNL = root.SelectNodes(XQuery);
@@ -354,31 +342,25 @@ namespace DataToolBox
 		      }
 		    }
 		  }
-		  System.Collections.ArrayList Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public virtual IDataModel GetModel (string SourceName)
 		{
-		  IDataModel result = this.GetDataManagerByName(SourceName);
-		  return result;
+		  return this.GetDataManagerByName(SourceName);
 		}
 		public virtual IDataModel GetModel (System.Xml.XmlNode Item)
 		{
-		  IDataModel result = this.GetItemSource(Item);
-		  return result;
+		  return this.GetItemSource(Item);
 		}
 		public virtual System.Xml.XmlNode CreateLink (System.Xml.XmlNode Parent, System.Xml.XmlNode Target)
 		{
-		  DataManager ems = null;
-		  ems = this.GetItemSource(Parent);
-		  System.Xml.XmlNode result = ems.AddLink(Parent, Target);
-		  return result;
+		  DataManager ems = this.GetItemSource(Parent);
+		  return ems.AddLink(Parent, Target);
 		}
 		public virtual System.Xml.XmlNode CreateItem (System.Xml.XmlNode Parent, string NodeName)
 		{
 		  System.Xml.XmlNode newNode = null;
 		  DataManager m = null;
-		  newNode = null;
 		  m = this.GetItemSource(Parent);
 		  newNode = Parent.OwnerDocument.CreateElement(NodeName);
 		  if ((newNode != null)) {
@@ -390,8 +372,7 @@ namespace DataToolBox
 		}
 		public virtual void EditItem (System.Xml.XmlNode NewItem, System.Xml.XmlNode OldItem)
 		{
-		  DataManager m = null;
-		  m = this.GetItemSource(OldItem);
+		  DataManager m = this.GetItemSource(OldItem);
 		  if ((m != null)) {
 		    m.SyncItemWithModel(NewItem);
 		    m.EditItem(NewItem, OldItem);
@@ -402,12 +383,11 @@ namespace DataToolBox
 		  if (!(ToolsPath is null)) {
 		    if (Directory.Exists(ToolsPath)) {
 		      string[] files = Directory.GetFiles(ToolsPath, ("*." + "xtl"));
-		      string[] o = ((string[])(files));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < files.Length);
 		      i = (i + 1)) {
-		        string f = ((string)(o[i]));
+		        string f = files[i];
 		        this.LoadOneTool(f);
 		      }
 		    }
@@ -417,12 +397,11 @@ namespace DataToolBox
 		{
 		  if (!(DataModelsPath is null)) {
 		    string[] paths = Directory.GetFiles(DataModelsPath, "*.xml");
-		    string[] o = ((string[])(paths));
 		    int i = 0;
 		    for (
-		    ; (i < o.Length);
+		    ; (i < paths.Length);
 		    i = (i + 1)) {
-		      string p = ((string)(o[i]));
+		      string p = paths[i];
 		      DataManager m = new DataManager(p);
 		      if (m.IsValid) {
 		        this.DataManagers.Add(m);
@@ -458,12 +437,11 @@ namespace DataToolBox
 		      return;
 		    }
 		    this.UnloadProject();
-		    string[] o = ((string[])(fList));
 		    int i = 0;
 		    for (
-		    ; (i < o.Length);
+		    ; (i < fList.Length);
 		    i = (i + 1)) {
-		      string f = ((string)(o[i]));
+		      string f = fList[i];
 		      DataSource db = new DataSource(f);
 		      DataManager fem = this.GetDataManagerByName(db.ModelName);
 		      if ((fem != null)) {
@@ -522,12 +500,11 @@ namespace DataToolBox
 		  if (!(RenderersPath is null)) {
 		    if (Directory.Exists(RenderersPath)) {
 		      string[] files = Directory.GetFiles(RenderersPath, ("*." + "xrd"));
-		      string[] o = ((string[])(files));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < files.Length);
 		      i = (i + 1)) {
-		        string f = ((string)(o[i]));
+		        string f = files[i];
 		        this.LoadOneRenderer(f);
 		      }
 		    }
@@ -540,12 +517,11 @@ namespace DataToolBox
 		  if (!(ReportsPath is null)) {
 		    if (Directory.Exists(ReportsPath)) {
 		      string[] files = Directory.GetFiles(ReportsPath, ("*." + "xpt"));
-		      string[] o = ((string[])(files));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < files.Length);
 		      i = (i + 1)) {
-		        string f = ((string)(o[i]));
+		        string f = files[i];
 		        this.LoadOneReport(f);
 		      }
 		    }
@@ -555,7 +531,6 @@ namespace DataToolBox
 		{
 		  DataManager dm = null;
 		  System.Collections.IEnumerator myEnum = null;
-		  dm = null;
 		  myEnum = this.DataManagers.GetEnumerator();
 		  try {
 		    while (myEnum.MoveNext()) {
@@ -710,15 +685,12 @@ namespace DataToolBox
 		{
 		  DataManager dm = null;
 		  System.Collections.IEnumerator myEnum = null;
-		  DataManager result = null;
-		  dm = null;
 		  myEnum = this.DataManagers.GetEnumerator();
 		  try {
 		    while (myEnum.MoveNext()) {
 		      dm = ((DataManager)(myEnum.Current));
 		      if ((string.Compare(dm.Name, Name) == 0)) {
-		        result = dm;
-		        return result;
+		        return dm;
 		      }
 		    }
 		  }
@@ -737,11 +709,6 @@ namespace DataToolBox
 		  System.Collections.IEnumerator myEnum2 = null;
 		  Tool xt = null;
 		  ITool xt2 = null;
-		  xDoc = null;
-		  myEnum = null;
-		  xt = null;
-		  xt2 = null;
-		  result = null;
 		  if (Item.StrItems is null) {
 		    Item.StrItems = new ArrayList();
 		  }
@@ -787,16 +754,12 @@ namespace DataToolBox
 		      }
 		    }
 		  }
-		  DataObject Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public DataPacket QueryToolsForDataPacket (System.Windows.Forms.DataObject o)
 		{
 		  DataPacket result = null;
-		  Type tp = null;
-		  result = null;
-		  tp = typeof(DataPacket);
-		  result = null;
+		  Type tp = typeof(DataPacket);
 		  if (o.GetDataPresent(tp)) {
 		    byte[] buf = ((byte[])(o.GetData(tp)));
 		    result = ((DataPacket)(DataPacket.ToObject(buf)));
@@ -837,8 +800,7 @@ namespace DataToolBox
 		        Item = new DataPacket(this, null);
 		        xt2.BuildDataPacket(Item, o);
 		        if ((Item.Items != null)) {
-		          result = Item;
-		          return result;
+		          return Item;
 		        }
 		      }
 		    }
@@ -855,8 +817,6 @@ namespace DataToolBox
 		  string xpAttrVal = null;
 		  string[] parts = null;
 		  DataManager result = null;
-		  xpAttrVal = null;
-		  result = null;
 		  if ((Link.Attributes["TARGETNODE"] != null)) {
 		    xpAttrVal = Link.Attributes["TARGETNODE"].Value;
 		    if ((xpAttrVal != null)) {
@@ -869,15 +829,12 @@ namespace DataToolBox
 		      }
 		    }
 		  }
-		  DataManager Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public DataManager GetItemSource(XmlNode Item)
 		{
 		  string[] parts = null;
 		  DataManager result = null;
-		  parts = null;
-		  result = null;
 		  if ((Item.Attributes["ID"] != null)) {
 		    char[] separators = {
 		      ',',
@@ -887,13 +844,11 @@ namespace DataToolBox
 		      result = this.GetDataManagerByName(parts[1]);
 		    }
 		  }
-		  DataManager Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public ImageList GetDataSourceImageList(System.Xml.XmlNode i)
 		{
-		  DataManager im = null;
-		  im = this.GetItemSource(i);
+		  DataManager im = this.GetItemSource(i);
 		  if ((im != null)) {
 		    return im.BigIcons;
 		  }
@@ -901,8 +856,7 @@ namespace DataToolBox
 		}
 		public System.Xml.XmlNodeList FindRelatedLinks(System.Xml.XmlNode Item)
 		{
-		  System.Xml.XmlNodeList result = null;
-		  return result;
+		  return null;
 		}
 		public RenderSettings GetRenderSettings(System.Xml.XmlNode Item)
 		{
@@ -911,7 +865,6 @@ namespace DataToolBox
 		  System.Xml.XmlNode n = null;
 		  result = new RenderSettings();
 		  dm = this.GetModel(Item);
-		  n = null;
 		  if ((dm != null)) {
 		    n = dm.GetModelNode(Item);
 		  }
@@ -926,8 +879,7 @@ namespace DataToolBox
 		      result.Options = n.Attributes["RENDEROPTIONS"].Value;
 		    }
 		  }
-		  RenderSettings Expression = result;
-		  return Expression;
+		  return result;
 		}
 
 		public void ExportItem (XmlDocument doc, XmlNode TargetNode, XmlNode SourceItem)
@@ -936,9 +888,6 @@ namespace DataToolBox
 		  XmlNode destNode = null;
 		  System.Collections.IEnumerator myEnum = null;
 		  XmlNode r = null;
-		  newNode = null;
-		  myEnum = null;
-		  destNode = null;
 		  XmlNode LinkTarget = this.ResolveDataLink(SourceItem);
 		  if ((LinkTarget != null)) {
 		    newNode = doc.ImportNode(LinkTarget, false);
@@ -987,13 +936,11 @@ namespace DataToolBox
 		  XmlNode newNode = null;
 		  XmlNode s = null;
 		  DataManager db2 = null;
-		  s = null;
 		  db = this.GetItemSource(TargetNode);
 		  if ((db == null)) {
 		    return null;
 		  }
 		  DragDropEffects eff = db.CanDropItem(TargetNode, Item);
-		  newNode = null;
 		  switch (eff) {
 		    case DragDropEffects.Move:
 		    case DragDropEffects.Copy:
@@ -1024,8 +971,6 @@ namespace DataToolBox
 		  DataPacket pL = null;
 		  System.Collections.IEnumerator myEnum = null;
 		  XmlNode Dt = null;
-		  pL = null;
-		  result = null;
 		  if ((!Act.MultiSelectAllowed && (DataContext.Items.Count > 1))) {
 		    myEnum = DataContext.Items.GetEnumerator();
 		    try {
@@ -1052,8 +997,7 @@ namespace DataToolBox
 		    result.DataContext = DataContext;
 		    ActionProcess.ScheduleProcess(result);
 		  }
-		  ActionProcess Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public ActionProcess PerformTrigger (string Trigger, System.Collections.Hashtable Parameters, DataPacket DataContext)
 		{
@@ -1061,10 +1005,6 @@ namespace DataToolBox
 		  System.Collections.IEnumerator myEnum2 = null;
 		  Tool t = null;
 		  Action a = null;
-		  myEnum = null;
-		  myEnum2 = null;
-		  t = null;
-		  a = null;
 		  myEnum2 = this.Tools.GetEnumerator();
 		  try {
 		    while (myEnum2.MoveNext()) {
