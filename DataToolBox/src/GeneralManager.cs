@@ -265,10 +265,10 @@ namespace DataToolBox
 		  if ((NodeID == null)) {
 		    return null;
 		  }
-		  char[] Expression = {
+		  char[] separators = {
 		    ',',
 		  };
-		  string[] parts = NodeID.Split(Expression);
+		  string[] parts = NodeID.Split(separators);
 		  if ((parts.Length == 2)) {
 		    DataManager dm = this.GetDataManagerByName(parts[1]);
 		    if ((dm != null)) {
@@ -708,7 +708,7 @@ namespace DataToolBox
 		  System.Collections.IEnumerator myEnum = null;
 		  System.Collections.IEnumerator myEnum2 = null;
 		  Tool xt = null;
-		  ITool xt2 = null;
+		  ITool ti = null;
 		  if (Item.StrItems is null) {
 		    Item.StrItems = new ArrayList();
 		  }
@@ -741,10 +741,10 @@ namespace DataToolBox
 		    try {
 		      while (myEnum.MoveNext()) {
 		        xt = ((Tool)(myEnum.Current));
-		        xt2 = xt.CreateInstance();
-		        xt2.FillDataObject(result, Item);
-		        if ((xt2 is System.IDisposable)) {
-		          ((System.IDisposable)(xt2)).Dispose();
+		        ti = xt.CreateInstance();
+		        ti.FillDataObject(result, Item);
+		        if ((ti is System.IDisposable)) {
+		          ((System.IDisposable)(ti)).Dispose();
 		        }
 		      }
 		    }
@@ -790,15 +790,15 @@ namespace DataToolBox
 		  else {
 		    System.Collections.IEnumerator myEnum2 = null;
 		    Tool xt = null;
-		    ITool xt2 = null;
+		    ITool ti = null;
 		    DataPacket Item = null;
 		    myEnum2 = this.Tools.GetEnumerator();
 		    try {
 		      while (myEnum2.MoveNext()) {
 		        xt = ((Tool)(myEnum2.Current));
-		        xt2 = xt.CreateInstance();
+		        ti = xt.CreateInstance();
 		        Item = new DataPacket(this, null);
-		        xt2.BuildDataPacket(Item, o);
+		        ti.BuildDataPacket(Item, o);
 		        if ((Item.Items != null)) {
 		          return Item;
 		        }
@@ -932,30 +932,30 @@ namespace DataToolBox
 		}
 		public XmlNode ImportItem (XmlNode TargetNode, XmlNode Item, bool forceCopyLinkTargets)
 		{
-		  DataManager db = null;
+		  DataManager targetManager = null;
 		  XmlNode newNode = null;
 		  XmlNode s = null;
-		  DataManager db2 = null;
-		  db = this.GetItemSource(TargetNode);
-		  if ((db == null)) {
+		  DataManager itemManager = null;
+		  targetManager = this.GetItemSource(TargetNode);
+		  if ((targetManager == null)) {
 		    return null;
 		  }
-		  DragDropEffects eff = db.CanDropItem(TargetNode, Item);
+		  DragDropEffects eff = targetManager.CanDropItem(TargetNode, Item);
 		  switch (eff) {
 		    case DragDropEffects.Move:
 		    case DragDropEffects.Copy:
-		      newNode = db.ImportItem(TargetNode, Item);
+		      newNode = targetManager.ImportItem(TargetNode, Item);
 		      break;
 		    case DragDropEffects.Link:
-		      db2 = this.GetItemSource(Item);
-		      if ((db2 != null)) {
+		      itemManager = this.GetItemSource(Item);
+		      if ((itemManager != null)) {
 		        if (forceCopyLinkTargets) {
-		          s = db2.FindANest(Item);
-		          s = db2.ImportItem(s, Item);
-		          newNode = db.AddLink(TargetNode, s);
+		          s = itemManager.FindANest(Item);
+		          s = itemManager.ImportItem(s, Item);
+		          newNode = targetManager.AddLink(TargetNode, s);
 		        }
 		        else {
-		          newNode = db.AddLink(TargetNode, Item);
+		          newNode = targetManager.AddLink(TargetNode, Item);
 		        }
 		      }
 		      break;
