@@ -117,11 +117,6 @@ namespace DataToolBox
 			IEnumerator ienum=null;
 
 			Name=null;
-			Type=null;
-			ienum=null;
-			scannod=null;
-			attr=null;
-			DefaultValue=null;
 
 			Doc=Item.OwnerDocument;
 			Name=DataSource.GetAttrValue(AttrDef,"NAME");
@@ -163,8 +158,7 @@ namespace DataToolBox
 			{
 			string sign=null;
 			string name=null;
-			ResourceManager manager=null;
-			manager=new System.Resources.ResourceManager("DataToolBox.Icons",System.Reflection.Assembly.GetExecutingAssembly());
+			ResourceManager manager=new System.Resources.ResourceManager("DataToolBox.Icons",System.Reflection.Assembly.GetExecutingAssembly());
 			IEnumerator ienum=null;
 			XmlNode scannod=null;
 			if (Node.Attributes!=null)
@@ -227,7 +221,6 @@ namespace DataToolBox
 			XmlAttribute attr=null;
 			XmlDocument Doc=null;
 
-			attr=null;
 			NewID=DB.GetLastID();
 			NewID++;
 			if (Item.Attributes["ID"]==null)
@@ -273,7 +266,6 @@ namespace DataToolBox
 			XmlNode Parent=null;
 			XmlNode Next=null;
 
-			Parent=null;
 
 			if (RootNode==null)
 				{
@@ -333,8 +325,6 @@ namespace DataToolBox
 			XmlNode Template=null;
 			XmlAttribute attr=null;
 
-			Template=null;
-			attr=null;
 			if (Model==null)
 				{
 				return null;
@@ -390,7 +380,6 @@ namespace DataToolBox
 			XmlDocument doc=null;
 			XmlNode parent=null;
 
-			found=null;
 			// dummy node for entry screens, at folder creation
 			if (Node.Name=="FOLDER")
 				{
@@ -419,9 +408,6 @@ namespace DataToolBox
 			string Name=null;
 			string Desc=null;
 
-			Name=null;
-			nod=null;
-			Desc=null;
 			Desc=GetNodeTypeDescription(Node);
 			Name=Node.Attributes["ID"].Value;
 			if (Desc!=null)
@@ -442,9 +428,6 @@ namespace DataToolBox
 			XmlNode model=null;
 			string Suffix=null;
 
-			short_name=null;
-			model=null;
-			Suffix=null;
 			if (Item.Name=="FOLDER")
 				{
 				short_name="__folder__";
@@ -492,8 +475,6 @@ namespace DataToolBox
 			string search=null;
 			XmlNode found=null;
 
-			search=null;
-			found=null;
 			if (Model==null)
 				{
 				return null;
@@ -521,8 +502,6 @@ namespace DataToolBox
 			XmlNode child=null;
 			IEnumerator ienum=null;
 
-			child=null;
-			ienum=null;
 			if (itm.NodeType!=XmlNodeType.Element)
 				return false;
 			if (itm.HasChildNodes)
@@ -565,9 +544,7 @@ namespace DataToolBox
 		public void LoadDataModel(string ModelName)
 			{
 			XmlElement Root=null;
-			Color myColor;
 
-			Root=null;
 			if ((ModelName!=null)&&(File.Exists(ModelName)))
 				{
 				ModelIsValid=true;
@@ -590,13 +567,11 @@ namespace DataToolBox
 						Title=Root.Attributes["TITLE"].Value;
 						if (Root.Attributes["COLOR"]!=null)
 							{
-							Color TheColor=BaseParameter.HTMLToColor(Root.Attributes["COLOR"].Value);
-							MyColor=TheColor;
+							MyColor=BaseParameter.HTMLToColor(Root.Attributes["COLOR"].Value);
 							}
 						else
 							{
-							myColor=Color.Transparent;
-							MyColor=myColor;
+							MyColor=Color.Transparent;
 							}
 						InitImages();
 						if (OnInit!=null)
@@ -627,8 +602,6 @@ namespace DataToolBox
 			IEnumerator ienum=null;
 			XmlNode scannod=null;
 
-			ienum=null;
-			scannod=null;
 			if (DB==null)
 				return;
 			if (DB.Data.DocumentElement==null)
@@ -654,9 +627,6 @@ namespace DataToolBox
 			XmlDocument Doc=null;
 			IEnumerator ienum=null;
 
-			ienum=null;
-			Definition=null;
-			attr=null;
 			Doc=Item.OwnerDocument;
 			ienum=Template.ChildNodes.GetEnumerator();
 			while(ienum.MoveNext())
@@ -686,8 +656,6 @@ namespace DataToolBox
 			IEnumerator ienum=null;
 			XmlNode Sub=null;
 
-			Definition=null;
-			Sub=null;
 			ienum=Template.ChildNodes.GetEnumerator();
 			while(ienum.MoveNext())
 				{
@@ -781,9 +749,6 @@ namespace DataToolBox
 			XmlAttribute attr=null;
 			XmlNode nod=null;
 
-			ienum=null;
-			nod=null;
-			attr=null;
 			list=Model.DocumentElement.SelectNodes("//zenrovex:" + "QUERY",NamespaceManager);
 			ienum=list.GetEnumerator();
 			while(ienum.MoveNext())
@@ -905,7 +870,6 @@ namespace DataToolBox
 			string model=null;
 			XmlNode Item=null;
 
-			Item=null;
 			if (Template!=null)
 				{
 				model=Template.Attributes["NODENAME"].Value;
@@ -924,8 +888,6 @@ namespace DataToolBox
 			XmlNode Template=null;
 			XmlNode stmp=null;
 
-			Template=null;
-			stmp=null;
 			if (Item==null)
 				return;
 			if (Parent==null)
@@ -962,8 +924,6 @@ namespace DataToolBox
 			XmlDocument Doc=null;
 			XmlAttribute attr=null;
 
-			newnode=null;
-			attr=null;
 			if (Parent!=null)
 				{
 				Doc=Parent.OwnerDocument;
@@ -1003,8 +963,7 @@ namespace DataToolBox
 
 		public XmlNode CopyItem(XmlNode Parent,XmlNode Item)
 			{
-			XmlNode newnode=null;
-			newnode=Item.Clone();
+			XmlNode newnode=Item.Clone();
 			if (newnode!=null)
 				{
 				SetID(newnode);
@@ -1027,8 +986,7 @@ namespace DataToolBox
 
 		public XmlNode MoveItem(XmlNode Parent,XmlNode Item)
 			{
-			XmlNode newnode=null;
-			newnode=Item.ParentNode;
+			XmlNode newnode=Item.ParentNode;
 			GetSource(Item).DataChanged=true;
 			newnode=newnode.RemoveChild(Item);
 			if (OnItemDeleted!=null)
@@ -1052,11 +1010,6 @@ namespace DataToolBox
 			IEnumerator ienum=null;
 			XmlNode nod=null;
 
-			linkTarget=null;
-			foreign=null;
-			insertPoint=null;
-			ienum=null;
-			nod=null;
 			if (Item.Attributes["__LINKID__"]!=null)
 			{
 				Item.Attributes.Remove(Item.Attributes["__LINKID__"]);
@@ -1123,9 +1076,6 @@ namespace DataToolBox
 			string Name=null;
 			XmlAttribute attr=null;
 
-			Model=null;
-			Name=null;
-			attr=null;
 			if (Parent!=null)
 				{
 				Doc=Parent.OwnerDocument;
@@ -1220,10 +1170,6 @@ namespace DataToolBox
 			ArrayList list=null;
 			XmlNodeList queries=null;
 
-			queryResult=null;
-			model=null;
-			list=null;
-			queries=null;
 			model=GetModelNode(Item);
 			if (model!=null)
 				{
@@ -1263,7 +1209,6 @@ namespace DataToolBox
 			{
 			string model=null;
 
-			model=null;
 			if (Template!=null)
 				{
 				if (Template.Name=="QUERY")
@@ -1288,10 +1233,9 @@ namespace DataToolBox
 			{
 			XmlAttribute attr=null;
 
-			attr=null;
 			if (Item.Attributes!=null)
 				{
-				attr=(XmlAttribute)(Item.Attributes[AttrName]);
+				attr=Item.Attributes[AttrName];
 				if (attr!=null)
 					{
 					attr.Value=String.Copy(Value);
@@ -1307,9 +1251,6 @@ namespace DataToolBox
 			IEnumerator ienum=null;
 			XmlNode itm=null;
 
-			list=null;
-			template=null;
-			ienum=null;
 			if (Item==null)
 				{
 				return null;
@@ -1472,8 +1413,6 @@ namespace DataToolBox
 			string[] parse=null;
 			string retour=null;
 
-			parse=null;
-			retour=null;
 			if (!String.IsNullOrEmpty(ItemID))
 			{
 				parse=ItemID.Split(new char[]{','});
@@ -1487,7 +1426,6 @@ namespace DataToolBox
 		{
 			string retour=null;
 
-			retour=null;
 			if (Item!=null)
 				retour=GetItemManagerName(Item.Attributes["ID"].Value);
 			return retour;
@@ -1495,8 +1433,7 @@ namespace DataToolBox
 
 		static public string GetFullPath(XmlNode Item)
 			{
-			string nodename;
-			nodename=null;
+			string nodename=null;
 			if (Item!=null && Item.Attributes!=null && Item.Attributes.Count>0 ) 
 				{
 				nodename=Item.Attributes[0].Value;
