@@ -819,9 +819,9 @@ namespace DataToolBox
 							if (Item.Attributes["__LINKID__"]!=null)
 							    {
 							    retour=DragDropEffects.Move;
-							    foreach(XmlNode test3 in TargetParent.ChildNodes)
+							    foreach(XmlNode child in TargetParent.ChildNodes)
 							       {
-								if (Item.Attributes["__LINKID__"].Value==test3.Attributes["ID"].Value)
+								if (Item.Attributes["__LINKID__"].Value==child.Attributes["ID"].Value)
 								   {
 						    		retour=DragDropEffects.Copy;
 								break;
@@ -840,9 +840,9 @@ namespace DataToolBox
 								&&(nodeName==Item.Name))
 								{
 								retour=DragDropEffects.Move;
-								foreach(XmlNode test2 in TargetParent.ChildNodes)
+								foreach(XmlNode child in TargetParent.ChildNodes)
 								{
-								if (Item.Attributes["ID"].Value==test2.Attributes["ID"].Value)
+								if (Item.Attributes["ID"].Value==child.Attributes["ID"].Value)
 									{
 									retour=DragDropEffects.Copy;
 									break;
