@@ -35,10 +35,8 @@ public class Baseline : ToolInterfaces.IBaseline
 	public virtual string Name {
 		set {
 			string NewPath, NewXmlFile;
-			IOException exc;
 			string msg;
 			
-			exc = null;
 			if (IsActivated) {
 				NewPath = ProjectPath + "\\" + value;
 				NewXmlFile = NewPath + "." + "xbl";
@@ -47,8 +45,7 @@ public class Baseline : ToolInterfaces.IBaseline
 					File.Move(XmlFile, NewXmlFile);
 				}
 				catch (IOException e) {
-					exc = e;
-					msg = System.String.Format("An error occured ({0}). Baseline can't be renamed. Maybe the new name is already in use.", exc.Message);
+					msg = System.String.Format("An error occured ({0}). Baseline can't be renamed. Maybe the new name is already in use.", e.Message);
 					MessageBox.Show(msg, "Baseline Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 					return;
 				}
@@ -275,7 +272,6 @@ public class Baseline : ToolInterfaces.IBaseline
 		XmlNode Attribute = null;
 		bool found;
 		XmlNodeList evolutions;
-		byte u;
 
 		Cur = null; Item = null; Attribute = null; evolutions = null;
 		Cur = evol.ParentNode;
@@ -320,9 +316,7 @@ public class Baseline : ToolInterfaces.IBaseline
 			msgres = DialogResult.No;
 			evolutions = evol.SelectNodes ("//DELETION[@LINKTO='" + evol.Attributes["ID"].Value + "']");
 			if (evolutions.Count > 0) msgres = MessageBox.Show ("Children have been deleted with this operation. Do you want to restore them too ?", "Cancel a deletion", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
-			if (msgres == DialogResult.Yes) u = 1;
-			else u = 0;
-			RestoreItem (evol, (u != 0 ? true : false));
+			RestoreItem (evol, msgres == DialogResult.Yes);
 		}
 		if (NotSavedItems.Contains (evol)) NotSavedItems.Remove (evol);
 		return true;
@@ -465,10 +459,6 @@ public class Baseline : ToolInterfaces.IBaseline
 		XmlNode evol;
 		IEnumerator evols;
 		IEnumerator attributes;
-		Color other_color;
-		Color creation_color;
-		Color attribute_color;
-		Color replace_color;
 		bool contained;
 		XmlAttribute att;
 		XmlNode current;
@@ -487,8 +477,7 @@ public class Baseline : ToolInterfaces.IBaseline
 				attributes = itm.Attributes.GetEnumerator ();
 				while (attributes.MoveNext ()) {
 					at = (XmlAttribute)attributes.Current;
-					replace_color = Color.LightGreen;
-					c[at.Name] = replace_color;
+					c[at.Name] = Color.LightGreen;
 				}
 			}
 			current = null;
@@ -498,8 +487,7 @@ public class Baseline : ToolInterfaces.IBaseline
 				attributes = itm.Attributes.GetEnumerator ();
 				while (attributes.MoveNext ()) {
 					at2 = (XmlAttribute)attributes.Current;
-					other_color = Color.LightPink;
-					c[at2.Name] = other_color;
+					c[at2.Name] = Color.LightPink;
 				}
 			}
 			else {
@@ -513,28 +501,23 @@ public class Baseline : ToolInterfaces.IBaseline
 							evol = (XmlNode)attributes.Current;
 							attr = evol.Attributes["NAME"].Value;
 							if (c[attr] != null) {
-								attribute_color = Color.LightPink;
-								if ((Color)c[attr] == attribute_color) {
-									other_color = Color.LightPink;
-									c[attr] = other_color;
+								if ((Color)c[attr] == Color.LightPink) {
+									c[attr] = Color.LightPink;
 									continue;
 								}
 							}
 							if (contained == true) {
-								other_color = Color.LightPink;
-								c[attr] = other_color;
+								c[attr] = Color.LightPink;
 							}
 							else {
-								other_color = Color.LightYellow;
-								c[attr] = other_color;
+								c[attr] = Color.LightYellow;
 							}
 						}
 					} else if (evolution.Name == "CREATION") {
 						attributes = itm.Attributes.GetEnumerator ();
 						while (attributes.MoveNext ()) {
 							att = (XmlAttribute)attributes.Current;
-							creation_color = Color.LightYellow;
-							c[att.Name] = creation_color;
+							c[att.Name] = Color.LightYellow;
 						}
 					}
 				}
@@ -554,15 +537,14 @@ public class Baseline : ToolInterfaces.IBaseline
 
 	public void InheritFromBaseline (Baseline Parent) {
 		string[] BLFiles;
-		string CurFile;
 		FileInfo Inf;
 
-		BLFiles = null; CurFile = null; Inf = null;
+		BLFiles = null; Inf = null;
 		this.Parent = Parent;
 		if (Load(Parent.ProjectPath) == false) Create();
 		Save(); // To be very secure
 		BLFiles = Directory.GetFiles (Parent.BLPath);
-		foreach (string CurFile2 in BLFiles) { CurFile = CurFile2;
+		foreach (string CurFile in BLFiles) {
 			Inf = new FileInfo(CurFile);
 			File.Copy(CurFile, BLPath + "\\" + Inf.Name);
 		}
