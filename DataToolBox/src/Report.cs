@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml.Xsl ;
 using System.Xml.XPath ;
 using Parameters;
-using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -49,7 +48,6 @@ namespace DataToolBox
 		}
 		public Report(XmlNode ReportDef)
 		{
-			XmlNode N=null;
 			myName = "noname";
 			Group = null;
 			myIcon = null;
@@ -68,15 +66,15 @@ namespace DataToolBox
 				SetIcon(DataSource.GetAttrValue(ReportDef,"ICON"));
 				if(ReportDef.HasChildNodes)
 				{
-					foreach(XmlNode N2 in ReportDef.ChildNodes)
+					foreach(XmlNode N in ReportDef.ChildNodes)
 					{
-						if(N2.Name == "QUERY")
-							XPath = N2.InnerText;
-						if(N2.Name == "STYLESHEET")
-							StyleSheet = WorkspaceDef.RelativeToAbsolutePath(N2.InnerText);
-						if(N2.Name == "PARAMETER")
+						if(N.Name == "QUERY")
+							XPath = N.InnerText;
+						if(N.Name == "STYLESHEET")
+							StyleSheet = WorkspaceDef.RelativeToAbsolutePath(N.InnerText);
+						if(N.Name == "PARAMETER")
 						{
-							P = ParametersManager.BuildParameter(N2);
+							P = ParametersManager.BuildParameter(N);
 
 							ParamList.Add(P);
 						}
@@ -154,7 +152,7 @@ namespace DataToolBox
 		{
 			SaveACopy(new Uri(FileName).LocalPath);
 		}
-		public static string Build(GeneralManager GMan, ArrayList Items, string DestFile, [MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
+		public static string Build(GeneralManager GMan, ArrayList Items, string DestFile, bool ShowXMLOnly)
 		{
 			string ss = null;
 			string ReturnedValue = null;
@@ -226,13 +224,12 @@ namespace DataToolBox
 		
 			
 		}
-		public static string Build(GeneralManager GMan, ArrayList Items, [MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
+		public static string Build(GeneralManager GMan, ArrayList Items, bool ShowXMLOnly)
 		{
 			return Report.Build(GMan,Items,null,ShowXMLOnly);
 		}
 		static private string MoveResult(string result_file, string DestFile)
 		{
-			Exception E = null;
 			if(result_file != null && DestFile != null)
 			{
 				if(File.Exists(DestFile))
@@ -259,8 +256,7 @@ namespace DataToolBox
 						"File error", 
 						MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);		
 				}
-				catch(Exception E_tmp) {
-					E = E_tmp;
+				catch(Exception E) {
 					System.Windows.Forms.MessageBox.Show(E.Message,"File error",
 						MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 				}
@@ -273,20 +269,18 @@ namespace DataToolBox
 			string TmpFile=null; 
 			Random r=null;
 			string Dir=null;
-			r = null;
 			TmpFile="";
 			Dir = Path.GetTempPath();
 			r = new Random((int) DateTime.Now.Ticks);
 			
 			do {
 				int rint = r.Next(100000);
-				int rr = (int) rint;
-				TmpFile = Path.Combine(Dir, "TMP" + rr.ToString());
+				TmpFile = Path.Combine(Dir, "TMP" + rint.ToString());
 			} while(File.Exists(TmpFile));
 			
 			return TmpFile;
 		}
-		public string Build(GeneralManager GMan, string DestFile, [MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
+		public string Build(GeneralManager GMan, string DestFile, bool ShowXMLOnly)
 		{
 		
 			XmlDocument TransformDoc = null, TmpDoc = null;
@@ -354,7 +348,7 @@ namespace DataToolBox
 				ResultFile = TmpFile;
 			return MoveResult(ResultFile,DestFile);
 		}
-		public string Build(GeneralManager GMan,[MarshalAs(UnmanagedType.U1)] bool ShowXMLOnly)
+		public string Build(GeneralManager GMan,bool ShowXMLOnly)
 		{	
 			return Build(GMan,(string)null,ShowXMLOnly);
 		}
