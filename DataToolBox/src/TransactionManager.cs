@@ -42,25 +42,25 @@ namespace DataToolBox {
 			TransactionsInfoList = new ArrayList();
 		}
 
-		protected void raise_ErrorOccured(TransactionErrorArgs value0) {
+		protected void raise_ErrorOccured(TransactionErrorArgs e) {
 			ErrorHandler handler = ErrorOccured;
 			if (handler != null) {
-				handler(value0);
+				handler(e);
 			}
 		}
 
-		protected bool raise_IsAccessGranted(string value0, string value1) {
+		protected bool raise_IsAccessGranted(string action, string param) {
 			AccessRightsHandler handler = IsAccessGranted;
 			if (handler != null) {
-				return handler(value0, value1);
+				return handler(action, param);
 			}
 			return false;
 		}
 
-		protected void raise_CommitedOneTransaction(int value0) {
+		protected void raise_CommitedOneTransaction(int nbTransactionDone) {
 			CommitProgressHandler handler = CommitedOneTransaction;
 			if (handler != null) {
-				handler(value0);
+				handler(nbTransactionDone);
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace DataToolBox {
 		  
 				list = docTrans.List;
 				for(int i = 0; i < list.Length; i++){
-					XmlNodeChangedEventArgs nodeArg = list[i] as XmlNodeChangedEventArgs;
+					XmlNodeChangedEventArgs nodeArg = list[i];
 					switch ( nodeArg.Action ){
 						case XmlNodeChangedAction.Insert:
 							Insert(nodeArg);
