@@ -86,16 +86,13 @@ namespace DataToolBox {
     }
 
     public string BuildPath(XmlNode Item, string Path) {
-      string NewPath = null;
-
-      NewPath = Item.Name + "/" + Path;
+      string NewPath = Item.Name + "/" + Path;
       if (Item.ParentNode != null) return (BuildPath(Item.ParentNode, NewPath));
       else return (NewPath);
     }
 
     public string GetNodePath(XmlNode Item) {
-      string Path = null;
-      Path = "";
+      string Path = "";
       return BuildPath(Item, Path);
     }
 
@@ -114,7 +111,6 @@ namespace DataToolBox {
       XmlNode fNode = null;
       string Query = null;
 
-      fNode = null;
       if (Data == null) return null;
       Query = "//*[@" + "ID" + "='" + ID + "']";
       fNode = Data.DocumentElement.SelectSingleNode(Query);
@@ -125,7 +121,6 @@ namespace DataToolBox {
       XmlNode fNode = null;
       string Query = null;
 
-      fNode = null;
       if (Data == null) return null;
       Query = "//" + Name;
       fNode = Data.DocumentElement.SelectSingleNode(Query);
@@ -135,15 +130,13 @@ namespace DataToolBox {
     public UInt32 GetLastID() {
       string Last = null;
       uint L = 0xFFFFFFFF;
-      uint LastID=0xffffffff;
 
       if (Data == null || Data.DocumentElement==null) return L;
       Last = GetAttrValue(Data.DocumentElement, "LASTID");
       if (Last != null) {
         uint.TryParse(Last, out L);
       }
-      LastID = L;
-      return (LastID);
+      return (L);
     }
   }
 }
