@@ -194,7 +194,6 @@ Term:
 
     public void ReadWorkspaceFile(string WrkSpcFile)
     {
-        XmlNode WrkspcValue = null;
         string StrVal = null;
         string align = null;
         FileInfo FileInfo = null;
@@ -261,9 +260,8 @@ Term:
             this.TypesPath = RelativeToAbsolutePath("Types");
             this.ProjectsDataPath.Clear();
 
-            foreach(XmlNode node in FileData.DocumentElement.ChildNodes)
+            foreach(XmlNode WrkspcValue in FileData.DocumentElement.ChildNodes)
             {
-                WrkspcValue = node;
                 StrVal = WrkspcValue.InnerText.Trim(ws_nl);
 
                 if(WrkspcValue.Name == "MODELSPATH")
@@ -368,16 +366,14 @@ EndFunc:
 
     public void SaveWorkspaceFile()
     {
-        XmlNode WrkspcValue = null;
         XmlElement Src = null;
 
         if(this.FileData != null && this.FileData.DocumentElement != null)
         {
             foreach(XmlNode node in FileData.DocumentElement.SelectNodes("*[local-name()='DATASOURCE']"))
                 FileData.DocumentElement.RemoveChild(node);
-            foreach(XmlNode node in FileData.DocumentElement.ChildNodes)
+            foreach(XmlNode WrkspcValue in FileData.DocumentElement.ChildNodes)
             {
-                WrkspcValue = node;
                 if(WrkspcValue.Name == "BASELINE")
                     WrkspcValue.InnerText = this.BaselineName;
             }
