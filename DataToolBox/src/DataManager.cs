@@ -404,7 +404,6 @@ namespace DataToolBox
 		public virtual string GetNodeDescription(XmlNode Node)
 		// describe type of Node
 			{
-			XmlNode nod=null;
 			string Name=null;
 			string Desc=null;
 

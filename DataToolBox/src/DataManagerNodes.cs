@@ -93,9 +93,7 @@ namespace DataToolBox
 
 		public XmlNode AddSeries(XmlNode Parent,XmlNode Template)
 			{
-			XmlNode Series=null;
-
-			Series=InitItem(Template,GetSource(Parent));
+			XmlNode Series=InitItem(Template,GetSource(Parent));
 			AddItem(Parent,Series);
 			return Series;
 			}

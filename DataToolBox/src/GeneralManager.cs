@@ -121,7 +121,7 @@ namespace DataToolBox
 		  try {
 		    xParse.Validate(this.myXMLValidationHandler);
 		  }
-		  catch (System.InvalidOperationException Ex) {
+		  catch (System.InvalidOperationException) {
 		    this.XmlIsValid = false;
 		  }
 		  if (this.XmlIsValid) {
@@ -177,7 +177,7 @@ namespace DataToolBox
 		  try {
 		    xParse.Validate(this.myXMLValidationHandler);
 		  }
-		  catch (System.InvalidOperationException Ex) {
+		  catch (System.InvalidOperationException) {
 		    this.XmlIsValid = false;
 		  }
 		  if (this.XmlIsValid & (xParse.DocumentElement != null)) {
@@ -201,7 +201,7 @@ namespace DataToolBox
 		  try {
 		    xParse.Validate(this.myXMLValidationHandler);
 		  }
-		  catch (System.InvalidOperationException Ex) {
+		  catch (System.InvalidOperationException) {
 		    this.XmlIsValid = false;
 		  }
 		  if (this.XmlIsValid & (xParse.DocumentElement != null)) {
