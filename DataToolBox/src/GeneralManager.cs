@@ -68,13 +68,11 @@ namespace DataToolBox
 		  get {
 		    System.Collections.IEnumerator myEnum = null;
 		    int i = 0;
-		    IDataModel[] result = null;
-		    result = new IDataModel[(this.DataManagers.Count-1) + 1];
+		    IDataModel[] result = new IDataModel[this.DataManagers.Count];
 		    myEnum = this.DataManagers.GetEnumerator();
 		    try {
 		      while (myEnum.MoveNext()) {
-		        IDataModel source = ((IDataModel)(myEnum.Current));
-		        result[i] = source;
+		        result[i] = ((IDataModel)(myEnum.Current));
 		        i = (i + 1);
 		      }
 		    }
