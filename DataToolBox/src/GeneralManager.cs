@@ -58,8 +58,7 @@ namespace DataToolBox
 		
 		public virtual string ProjectPath {
 		  get {
-		    string result = this.myProjectPath;
-		    return result;
+		    return this.myProjectPath;
 		  }
 		  set {
 		     this.myProjectPath = value;
@@ -69,13 +68,11 @@ namespace DataToolBox
 		  get {
 		    System.Collections.IEnumerator myEnum = null;
 		    int i = 0;
-		    IDataModel[] result = null;
-		    result = new IDataModel[(this.DataManagers.Count-1) + 1];
+		    IDataModel[] result = new IDataModel[this.DataManagers.Count];
 		    myEnum = this.DataManagers.GetEnumerator();
 		    try {
 		      while (myEnum.MoveNext()) {
-		        IDataModel source = ((IDataModel)(myEnum.Current));
-		        result[i] = source;
+		        result[i] = ((IDataModel)(myEnum.Current));
 		        i = (i + 1);
 		      }
 		    }
@@ -84,8 +81,7 @@ namespace DataToolBox
 		        ((System.IDisposable)(myEnum)).Dispose();
 		      }
 		    }
-		    IDataModel[] Expression = result;
-		    return Expression;
+		    return result;
 		  }
 		}
 		public GeneralManager (IWorkspace wrk, LogBook lgb)
@@ -116,15 +112,14 @@ namespace DataToolBox
 
 		private void LoadOneTool (string ToolDefFile)
 		{
-		  XmlDocument xParse = null;
-		  xParse = new XmlDocument();
+		  XmlDocument xParse = new XmlDocument();
 		  this.XmlIsValid = true;
 		  xParse.Load(ToolDefFile);
 		  xParse.Schemas = this.Schemas;
 		  try {
 		    xParse.Validate(this.myXMLValidationHandler);
 		  }
-		  catch (System.InvalidOperationException Ex) {
+		  catch (System.InvalidOperationException) {
 		    this.XmlIsValid = false;
 		  }
 		  if (this.XmlIsValid) {
@@ -156,12 +151,11 @@ namespace DataToolBox
 		    string dm = null;
 		    DataManager result = null;
 		    if ((needs != null)) {
-		      string[] o = ((string[])(needs));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < needs.Length);
 		      i = (i + 1)) {
-		        dm = ((string)(o[i]));
+		        dm = needs[i];
 		        result = this.GetDataManagerByName(dm);
 		        if ((result == null)) {
 		          return false;
@@ -174,15 +168,14 @@ namespace DataToolBox
 
 		private void LoadOneRenderer (string DefFile)
 		{
-		  XmlDocument xParse = null;
-		  xParse = new XmlDocument();
+		  XmlDocument xParse = new XmlDocument();
 		  this.XmlIsValid = true;
 		  xParse.Load(DefFile);
 		  xParse.Schemas = this.Schemas;
 		  try {
 		    xParse.Validate(this.myXMLValidationHandler);
 		  }
-		  catch (System.InvalidOperationException Ex) {
+		  catch (System.InvalidOperationException) {
 		    this.XmlIsValid = false;
 		  }
 		  if (this.XmlIsValid & (xParse.DocumentElement != null)) {
@@ -199,15 +192,14 @@ namespace DataToolBox
 		}
 		private void LoadOneReport (string ReportDefFile)
 		{
-		  XmlDocument xParse = null;
-		  xParse = new XmlDocument();
+		  XmlDocument xParse = new XmlDocument();
 		  this.XmlIsValid = true;
 		  xParse.Load(ReportDefFile);
 		  xParse.Schemas = this.Schemas;
 		  try {
 		    xParse.Validate(this.myXMLValidationHandler);
 		  }
-		  catch (System.InvalidOperationException Ex) {
+		  catch (System.InvalidOperationException) {
 		    this.XmlIsValid = false;
 		  }
 		  if (this.XmlIsValid & (xParse.DocumentElement != null)) {
@@ -254,7 +246,6 @@ namespace DataToolBox
 		public virtual XmlNode ResolveDataLink (XmlNode Link)
 		{
 		  XmlNode result = null;
-		  result = null;
 		  if ((Link.Attributes == null)) {
 		    return result;
 		  }
@@ -272,10 +263,10 @@ namespace DataToolBox
 		  if ((NodeID == null)) {
 		    return null;
 		  }
-		  char[] Expression = {
+		  char[] separators = {
 		    ',',
 		  };
-		  string[] parts = NodeID.Split(Expression);
+		  string[] parts = NodeID.Split(separators);
 		  if ((parts.Length == 2)) {
 		    DataManager dm = this.GetDataManagerByName(parts[1]);
 		    if ((dm != null)) {
@@ -297,11 +288,6 @@ namespace DataToolBox
 		  XmlNode Node = null;
 		  System.Collections.IEnumerator myEnum2 = null;
 		  DataManager fem = null;
-		  XNL = null;
-		  myEnum = null;
-		  Node = null;
-		  myEnum2 = null;
-		  result = null;
 		  if ((root != null)) {
 		    fem = this.GetItemSource(root);
 		    XNL = root.SelectNodes(XQuery);
@@ -354,31 +340,25 @@ namespace DataToolBox
 		      }
 		    }
 		  }
-		  System.Collections.ArrayList Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public virtual IDataModel GetModel (string SourceName)
 		{
-		  IDataModel result = this.GetDataManagerByName(SourceName);
-		  return result;
+		  return this.GetDataManagerByName(SourceName);
 		}
 		public virtual IDataModel GetModel (System.Xml.XmlNode Item)
 		{
-		  IDataModel result = this.GetItemSource(Item);
-		  return result;
+		  return this.GetItemSource(Item);
 		}
 		public virtual System.Xml.XmlNode CreateLink (System.Xml.XmlNode Parent, System.Xml.XmlNode Target)
 		{
-		  DataManager ems = null;
-		  ems = this.GetItemSource(Parent);
-		  System.Xml.XmlNode result = ems.AddLink(Parent, Target);
-		  return result;
+		  DataManager ems = this.GetItemSource(Parent);
+		  return ems.AddLink(Parent, Target);
 		}
 		public virtual System.Xml.XmlNode CreateItem (System.Xml.XmlNode Parent, string NodeName)
 		{
 		  System.Xml.XmlNode newNode = null;
 		  DataManager m = null;
-		  newNode = null;
 		  m = this.GetItemSource(Parent);
 		  newNode = Parent.OwnerDocument.CreateElement(NodeName);
 		  if ((newNode != null)) {
@@ -390,8 +370,7 @@ namespace DataToolBox
 		}
 		public virtual void EditItem (System.Xml.XmlNode NewItem, System.Xml.XmlNode OldItem)
 		{
-		  DataManager m = null;
-		  m = this.GetItemSource(OldItem);
+		  DataManager m = this.GetItemSource(OldItem);
 		  if ((m != null)) {
 		    m.SyncItemWithModel(NewItem);
 		    m.EditItem(NewItem, OldItem);
@@ -402,12 +381,11 @@ namespace DataToolBox
 		  if (!(ToolsPath is null)) {
 		    if (Directory.Exists(ToolsPath)) {
 		      string[] files = Directory.GetFiles(ToolsPath, ("*." + "xtl"));
-		      string[] o = ((string[])(files));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < files.Length);
 		      i = (i + 1)) {
-		        string f = ((string)(o[i]));
+		        string f = files[i];
 		        this.LoadOneTool(f);
 		      }
 		    }
@@ -417,12 +395,11 @@ namespace DataToolBox
 		{
 		  if (!(DataModelsPath is null)) {
 		    string[] paths = Directory.GetFiles(DataModelsPath, "*.xml");
-		    string[] o = ((string[])(paths));
 		    int i = 0;
 		    for (
-		    ; (i < o.Length);
+		    ; (i < paths.Length);
 		    i = (i + 1)) {
-		      string p = ((string)(o[i]));
+		      string p = paths[i];
 		      DataManager m = new DataManager(p);
 		      if (m.IsValid) {
 		        this.DataManagers.Add(m);
@@ -458,12 +435,11 @@ namespace DataToolBox
 		      return;
 		    }
 		    this.UnloadProject();
-		    string[] o = ((string[])(fList));
 		    int i = 0;
 		    for (
-		    ; (i < o.Length);
+		    ; (i < fList.Length);
 		    i = (i + 1)) {
-		      string f = ((string)(o[i]));
+		      string f = fList[i];
 		      DataSource db = new DataSource(f);
 		      DataManager fem = this.GetDataManagerByName(db.ModelName);
 		      if ((fem != null)) {
@@ -522,12 +498,11 @@ namespace DataToolBox
 		  if (!(RenderersPath is null)) {
 		    if (Directory.Exists(RenderersPath)) {
 		      string[] files = Directory.GetFiles(RenderersPath, ("*." + "xrd"));
-		      string[] o = ((string[])(files));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < files.Length);
 		      i = (i + 1)) {
-		        string f = ((string)(o[i]));
+		        string f = files[i];
 		        this.LoadOneRenderer(f);
 		      }
 		    }
@@ -540,12 +515,11 @@ namespace DataToolBox
 		  if (!(ReportsPath is null)) {
 		    if (Directory.Exists(ReportsPath)) {
 		      string[] files = Directory.GetFiles(ReportsPath, ("*." + "xpt"));
-		      string[] o = ((string[])(files));
 		      int i = 0;
 		      for (
-		      ; (i < o.Length);
+		      ; (i < files.Length);
 		      i = (i + 1)) {
-		        string f = ((string)(o[i]));
+		        string f = files[i];
 		        this.LoadOneReport(f);
 		      }
 		    }
@@ -555,7 +529,6 @@ namespace DataToolBox
 		{
 		  DataManager dm = null;
 		  System.Collections.IEnumerator myEnum = null;
-		  dm = null;
 		  myEnum = this.DataManagers.GetEnumerator();
 		  try {
 		    while (myEnum.MoveNext()) {
@@ -710,15 +683,12 @@ namespace DataToolBox
 		{
 		  DataManager dm = null;
 		  System.Collections.IEnumerator myEnum = null;
-		  DataManager result = null;
-		  dm = null;
 		  myEnum = this.DataManagers.GetEnumerator();
 		  try {
 		    while (myEnum.MoveNext()) {
 		      dm = ((DataManager)(myEnum.Current));
 		      if ((string.Compare(dm.Name, Name) == 0)) {
-		        result = dm;
-		        return result;
+		        return dm;
 		      }
 		    }
 		  }
@@ -736,12 +706,7 @@ namespace DataToolBox
 		  System.Collections.IEnumerator myEnum = null;
 		  System.Collections.IEnumerator myEnum2 = null;
 		  Tool xt = null;
-		  ITool xt2 = null;
-		  xDoc = null;
-		  myEnum = null;
-		  xt = null;
-		  xt2 = null;
-		  result = null;
+		  ITool ti = null;
 		  if (Item.StrItems is null) {
 		    Item.StrItems = new ArrayList();
 		  }
@@ -774,10 +739,10 @@ namespace DataToolBox
 		    try {
 		      while (myEnum.MoveNext()) {
 		        xt = ((Tool)(myEnum.Current));
-		        xt2 = xt.CreateInstance();
-		        xt2.FillDataObject(result, Item);
-		        if ((xt2 is System.IDisposable)) {
-		          ((System.IDisposable)(xt2)).Dispose();
+		        ti = xt.CreateInstance();
+		        ti.FillDataObject(result, Item);
+		        if ((ti is System.IDisposable)) {
+		          ((System.IDisposable)(ti)).Dispose();
 		        }
 		      }
 		    }
@@ -787,16 +752,12 @@ namespace DataToolBox
 		      }
 		    }
 		  }
-		  DataObject Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public DataPacket QueryToolsForDataPacket (System.Windows.Forms.DataObject o)
 		{
 		  DataPacket result = null;
-		  Type tp = null;
-		  result = null;
-		  tp = typeof(DataPacket);
-		  result = null;
+		  Type tp = typeof(DataPacket);
 		  if (o.GetDataPresent(tp)) {
 		    byte[] buf = ((byte[])(o.GetData(tp)));
 		    result = ((DataPacket)(DataPacket.ToObject(buf)));
@@ -827,18 +788,17 @@ namespace DataToolBox
 		  else {
 		    System.Collections.IEnumerator myEnum2 = null;
 		    Tool xt = null;
-		    ITool xt2 = null;
+		    ITool ti = null;
 		    DataPacket Item = null;
 		    myEnum2 = this.Tools.GetEnumerator();
 		    try {
 		      while (myEnum2.MoveNext()) {
 		        xt = ((Tool)(myEnum2.Current));
-		        xt2 = xt.CreateInstance();
+		        ti = xt.CreateInstance();
 		        Item = new DataPacket(this, null);
-		        xt2.BuildDataPacket(Item, o);
+		        ti.BuildDataPacket(Item, o);
 		        if ((Item.Items != null)) {
-		          result = Item;
-		          return result;
+		          return Item;
 		        }
 		      }
 		    }
@@ -855,8 +815,6 @@ namespace DataToolBox
 		  string xpAttrVal = null;
 		  string[] parts = null;
 		  DataManager result = null;
-		  xpAttrVal = null;
-		  result = null;
 		  if ((Link.Attributes["TARGETNODE"] != null)) {
 		    xpAttrVal = Link.Attributes["TARGETNODE"].Value;
 		    if ((xpAttrVal != null)) {
@@ -869,15 +827,12 @@ namespace DataToolBox
 		      }
 		    }
 		  }
-		  DataManager Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public DataManager GetItemSource(XmlNode Item)
 		{
 		  string[] parts = null;
 		  DataManager result = null;
-		  parts = null;
-		  result = null;
 		  if ((Item.Attributes["ID"] != null)) {
 		    char[] separators = {
 		      ',',
@@ -887,13 +842,11 @@ namespace DataToolBox
 		      result = this.GetDataManagerByName(parts[1]);
 		    }
 		  }
-		  DataManager Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public ImageList GetDataSourceImageList(System.Xml.XmlNode i)
 		{
-		  DataManager im = null;
-		  im = this.GetItemSource(i);
+		  DataManager im = this.GetItemSource(i);
 		  if ((im != null)) {
 		    return im.BigIcons;
 		  }
@@ -901,8 +854,7 @@ namespace DataToolBox
 		}
 		public System.Xml.XmlNodeList FindRelatedLinks(System.Xml.XmlNode Item)
 		{
-		  System.Xml.XmlNodeList result = null;
-		  return result;
+		  return null;
 		}
 		public RenderSettings GetRenderSettings(System.Xml.XmlNode Item)
 		{
@@ -911,7 +863,6 @@ namespace DataToolBox
 		  System.Xml.XmlNode n = null;
 		  result = new RenderSettings();
 		  dm = this.GetModel(Item);
-		  n = null;
 		  if ((dm != null)) {
 		    n = dm.GetModelNode(Item);
 		  }
@@ -926,8 +877,7 @@ namespace DataToolBox
 		      result.Options = n.Attributes["RENDEROPTIONS"].Value;
 		    }
 		  }
-		  RenderSettings Expression = result;
-		  return Expression;
+		  return result;
 		}
 
 		public void ExportItem (XmlDocument doc, XmlNode TargetNode, XmlNode SourceItem)
@@ -936,9 +886,6 @@ namespace DataToolBox
 		  XmlNode destNode = null;
 		  System.Collections.IEnumerator myEnum = null;
 		  XmlNode r = null;
-		  newNode = null;
-		  myEnum = null;
-		  destNode = null;
 		  XmlNode LinkTarget = this.ResolveDataLink(SourceItem);
 		  if ((LinkTarget != null)) {
 		    newNode = doc.ImportNode(LinkTarget, false);
@@ -983,32 +930,30 @@ namespace DataToolBox
 		}
 		public XmlNode ImportItem (XmlNode TargetNode, XmlNode Item, bool forceCopyLinkTargets)
 		{
-		  DataManager db = null;
+		  DataManager targetManager = null;
 		  XmlNode newNode = null;
 		  XmlNode s = null;
-		  DataManager db2 = null;
-		  s = null;
-		  db = this.GetItemSource(TargetNode);
-		  if ((db == null)) {
+		  DataManager itemManager = null;
+		  targetManager = this.GetItemSource(TargetNode);
+		  if ((targetManager == null)) {
 		    return null;
 		  }
-		  DragDropEffects eff = db.CanDropItem(TargetNode, Item);
-		  newNode = null;
+		  DragDropEffects eff = targetManager.CanDropItem(TargetNode, Item);
 		  switch (eff) {
 		    case DragDropEffects.Move:
 		    case DragDropEffects.Copy:
-		      newNode = db.ImportItem(TargetNode, Item);
+		      newNode = targetManager.ImportItem(TargetNode, Item);
 		      break;
 		    case DragDropEffects.Link:
-		      db2 = this.GetItemSource(Item);
-		      if ((db2 != null)) {
+		      itemManager = this.GetItemSource(Item);
+		      if ((itemManager != null)) {
 		        if (forceCopyLinkTargets) {
-		          s = db2.FindANest(Item);
-		          s = db2.ImportItem(s, Item);
-		          newNode = db.AddLink(TargetNode, s);
+		          s = itemManager.FindANest(Item);
+		          s = itemManager.ImportItem(s, Item);
+		          newNode = targetManager.AddLink(TargetNode, s);
 		        }
 		        else {
-		          newNode = db.AddLink(TargetNode, Item);
+		          newNode = targetManager.AddLink(TargetNode, Item);
 		        }
 		      }
 		      break;
@@ -1024,8 +969,6 @@ namespace DataToolBox
 		  DataPacket pL = null;
 		  System.Collections.IEnumerator myEnum = null;
 		  XmlNode Dt = null;
-		  pL = null;
-		  result = null;
 		  if ((!Act.MultiSelectAllowed && (DataContext.Items.Count > 1))) {
 		    myEnum = DataContext.Items.GetEnumerator();
 		    try {
@@ -1052,8 +995,7 @@ namespace DataToolBox
 		    result.DataContext = DataContext;
 		    ActionProcess.ScheduleProcess(result);
 		  }
-		  ActionProcess Expression = result;
-		  return Expression;
+		  return result;
 		}
 		public ActionProcess PerformTrigger (string Trigger, System.Collections.Hashtable Parameters, DataPacket DataContext)
 		{
@@ -1061,10 +1003,6 @@ namespace DataToolBox
 		  System.Collections.IEnumerator myEnum2 = null;
 		  Tool t = null;
 		  Action a = null;
-		  myEnum = null;
-		  myEnum2 = null;
-		  t = null;
-		  a = null;
 		  myEnum2 = this.Tools.GetEnumerator();
 		  try {
 		    while (myEnum2.MoveNext()) {
