@@ -942,25 +942,19 @@ namespace Parameters {
 
             set {
 
-                int pb_s = 0, pb_M = 10, pb_m = 1, pb_d = 2;
+                int noStep = 0, ten = 10, defaultIncrement = 1, two = 2;
 
-                string pb_type;
+                string showas;
                 ResourceManager rm = null;
                 string key = null;
 
-                pb_type = null;
+                showas = null;
                 decimal dt;
-                string pb_path, cursor;
-                string pb_pad = null, pb_gauge = null, pb_r255 = null;
-                string pb_withcursor = null, pb_hor = null, pb_height = null;
+                string gaugetype, cursor;
+                string redzone = null, colors = null;
+                string withcursor = null, orientation = null, height = null;
             
                 cursor = null;
-                pb_withcursor = null;
-                pb_r255 = null;
-                pb_pad = null;
-                pb_gauge = null;
-                pb_hor = null;
-                pb_height = null;
 
                 rm = new ResourceManager("Parameters.Resources", Assembly.GetExecutingAssembly());
 
@@ -978,26 +972,26 @@ namespace Parameters {
                     DisplayOnly = (key == "yes");
                 }
                 if (value["showas"] != null) {
-                    pb_type = (string)value["showas"];
+                    showas = (string)value["showas"];
 
-                    if (pb_type == "slider") {
+                    if (showas == "slider") {
                         myDisplay = NumericDisplay.Slider;
-                    } else if (pb_type == "hexadecimal") {
+                    } else if (showas == "hexadecimal") {
                         myDisplay = NumericDisplay.Hexadecimal;
-                    } else if (pb_type == "button") {
+                    } else if (showas == "button") {
                         myDisplay = NumericDisplay.Button;
                         this.img_bg = (Image)rm.GetObject("rotary_button_bg");
-                    } else if (pb_type == "metalbutton") {
+                    } else if (showas == "metalbutton") {
                         myDisplay = NumericDisplay.Button;
                         this.img_bg = (Image)rm.GetObject("rotary_button_bg_metal");
-                    } else if (pb_type == "gauge") {
+                    } else if (showas == "gauge") {
                         myDisplay = NumericDisplay.Gauge;
                         if (value["gaugetype"] != null) {
-                            pb_path = (string)value["gaugetype"];
-                            if (pb_path == "circular") {
+                            gaugetype = (string)value["gaugetype"];
+                            if (gaugetype == "circular") {
                                 gauge = GaugeType.Circular;
                                 this.img_bg = new Bitmap(48, 48);
-                            } else if (pb_path == "gradientlinear") {
+                            } else if (gaugetype == "gradientlinear") {
                                 gauge = GaugeType.GradientLinear;
                             } else {
                                 gauge = GaugeType.Linear;
@@ -1005,17 +999,17 @@ namespace Parameters {
                         }
                         if (gauge != GaugeType.Circular) {
                             if (value["withcursor"] != null) {
-                                pb_withcursor = (string)value["withcursor"];
-                                show_cursor = (pb_withcursor.ToLower() == "yes");
+                                withcursor = (string)value["withcursor"];
+                                show_cursor = (withcursor.ToLower() == "yes");
                             }
                             if (value["orientation"] != null) {
-                                pb_hor = (string)value["orientation"];
-                                is_horizontal = (pb_hor.ToLower() == "horizontal");
+                                orientation = (string)value["orientation"];
+                                is_horizontal = (orientation.ToLower() == "horizontal");
                             }
                             if (value["height"] != null) {
-                                pb_height = (string)value["height"];
+                                height = (string)value["height"];
                                 try {
-                                    this.gauge_height = Int32.Parse(pb_height);
+                                    this.gauge_height = Int32.Parse(height);
                                 } catch (Exception) {
                                     this.gauge_height = 100;
                                 }
@@ -1057,8 +1051,8 @@ namespace Parameters {
                     if (gauge == GaugeType.GradientLinear) {
                         gaugeblend = null;
                         if (value["colors"] != null) {
-                            pb_r255 = (string)value["colors"];
-                            BuildGradient(pb_r255);
+                            colors = (string)value["colors"];
+                            BuildGradient(colors);
                         }
                         if (gaugeblend == null) {
                             gaugeblend = new ColorBlend(2);
@@ -1071,9 +1065,9 @@ namespace Parameters {
                         red_pen = new SolidBrush(Color.Red);
                         normal_pen = new SolidBrush(Color.Green);
                         if (value["redzone"] != null) {
-                            pb_gauge = (string)value["redzone"];
+                            redzone = (string)value["redzone"];
                             try {
-                                redzone_angle = (float)((270 * ((double)float.Parse(pb_gauge) - (float)minVal)) / ((float)maxVal - (float)minVal));
+                                redzone_angle = (float)((270 * ((double)float.Parse(redzone) - (float)minVal)) / ((float)maxVal - (float)minVal));
                             } catch (FormatException) {
                                 redzone_angle = 0;
                             }
@@ -1094,25 +1088,21 @@ namespace Parameters {
                     decimal nxtVal = Decimal.Parse((string)value["step"], NumericInput.FormatInfo);
                     step = nxtVal;
 
-                    if (step > pb_s) {
+                    if (step > noStep) {
                         updw.Increment = step;
                         dt = 1;
                         p = 0;
                         while (step % dt != 0) {
-                            decimal power = pb_M;
-                            dt = dt / power;
+                            dt = dt / ten;
                             p++;
                         }
                         precision = p;
                     } else {
-                        decimal m = pb_m;
-                        updw.Increment = m;
+                        updw.Increment = defaultIncrement;
                     }
-                    decimal b = pb_d;
-                    decimal pgap = updw.Increment * b;
+                    decimal pgap = updw.Increment * two;
                     updw.Accelerations.Add(new NumericUpDownAcceleration(3, pgap));
-                    decimal M = pb_M;
-                    decimal Mgap = updw.Increment * M;
+                    decimal Mgap = updw.Increment * ten;
                     updw.Accelerations.Add(new NumericUpDownAcceleration(10, Mgap));
                 }
                 this.RefreshControl();
