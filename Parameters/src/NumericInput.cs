@@ -220,14 +220,14 @@ namespace Parameters {
         /// <param name="h">image height</param>
         /// <returns>bitmap object</returns>
         private Image GenerateBitmap(int w, int h) {
-            Graphics myImage;
+            Graphics graphics;
             RectangleF myRect;
             LinearGradientBrush myGradient, myGradientBorder;
             float x;
             SolidBrush sbr;
             Bitmap img = null;
 
-            myImage = null;
+            graphics = null;
             myGradientBorder = null;
             myGradient = null;
             sbr = null;
@@ -236,7 +236,7 @@ namespace Parameters {
                 return null;
             }
             img = new Bitmap(w, h);
-            myImage = Graphics.FromImage(img);
+            graphics = Graphics.FromImage(img);
         
             myRect = new RectangleF(0, 0, w, h);
 
@@ -244,15 +244,15 @@ namespace Parameters {
                 if (redzone_angle > 0) {
                     if (is_horizontal) {
                         x = (float)((double)redzone_angle * (double)myRect.Width / 270);
-                        myImage.FillRectangle(normal_pen, 0, 0, x, myRect.Height);
-                        myImage.FillRectangle(red_pen, x, 0, (float)((double)myRect.Width - (double)x), myRect.Height);
+                        graphics.FillRectangle(normal_pen, 0, 0, x, myRect.Height);
+                        graphics.FillRectangle(red_pen, x, 0, (float)((double)myRect.Width - (double)x), myRect.Height);
                     } else {
                         float y = (float)((double)redzone_angle * (double)myRect.Height / 270);
-                        myImage.FillRectangle(red_pen, 0, 0, myRect.Width, (float)((double)myRect.Height - (double)y));
-                        myImage.FillRectangle(normal_pen, 0, (float)((double)myRect.Height - (double)y), myRect.Width, myRect.Height);
+                        graphics.FillRectangle(red_pen, 0, 0, myRect.Width, (float)((double)myRect.Height - (double)y));
+                        graphics.FillRectangle(normal_pen, 0, (float)((double)myRect.Height - (double)y), myRect.Width, myRect.Height);
                     }
                 } else {
-                    myImage.FillRectangle(normal_pen, 0, 0, (float)((double)myRect.Width), (float)((double)myRect.Height));
+                    graphics.FillRectangle(normal_pen, 0, 0, (float)((double)myRect.Width), (float)((double)myRect.Height));
                 }
             } else {
                 if (is_horizontal) {
@@ -261,7 +261,7 @@ namespace Parameters {
                     myGradient = new LinearGradientBrush(myRect, Color.Green, Color.Red, LinearGradientMode.Vertical);
                 }
                 myGradient.InterpolationColors = gaugeblend;
-                myImage.FillRectangle(myGradient, myRect);
+                graphics.FillRectangle(myGradient, myRect);
             }
 
             if (is_horizontal) {
@@ -270,10 +270,10 @@ namespace Parameters {
                 myGradientBorder = new LinearGradientBrush(myRect, Color.Transparent, Color.Black, LinearGradientMode.Horizontal);
             }
             myGradientBorder.InterpolationColors = shadoweffect;
-            myImage.FillRectangle(myGradientBorder, myRect);
+            graphics.FillRectangle(myGradientBorder, myRect);
 
-            myImage.DrawString(curVal.ToString(), myFont, white_pen, 3, 2);
-            myImage.DrawString(curVal.ToString(), myFont, black_pen, 2, 1);
+            graphics.DrawString(curVal.ToString(), myFont, white_pen, 3, 2);
+            graphics.DrawString(curVal.ToString(), myFont, black_pen, 2, 1);
 
             if (show_cursor) {
                 if (is_horizontal) {
@@ -283,7 +283,7 @@ namespace Parameters {
                     wid = maxVal - minVal;    // value range
                     phi = (decimal)((float)myRect.Width - (float)gaugecursor.Width - 4);   // cursor display area
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    myImage.DrawImage(gaugecursor, pwidth, 0, gaugecursor.Width, (int)(double)myRect.Height);
+                    graphics.DrawImage(gaugecursor, pwidth, 0, gaugecursor.Width, (int)(double)myRect.Height);
                 } else {
                     decimal wid, phi;
                     int pwidth;
@@ -291,7 +291,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)((float)myRect.Height - (float)verticalgaugecursor.Height - 4);
                     pwidth = Decimal.ToInt32(((maxVal - curVal) * phi) / wid);
-                    myImage.DrawImage(verticalgaugecursor, 0, pwidth, (int)(double)myRect.Width, verticalgaugecursor.Height);
+                    graphics.DrawImage(verticalgaugecursor, 0, pwidth, (int)(double)myRect.Width, verticalgaugecursor.Height);
                 }
             } else {
                 sbr = new SolidBrush(Color.FromArgb(200, 255, 255, 255));
@@ -302,7 +302,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)myRect.Width;
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    myImage.FillRectangle(sbr, pwidth, 0, (int)(double)myRect.Width - pwidth, (int)(double)myRect.Height);
+                    graphics.FillRectangle(sbr, pwidth, 0, (int)(double)myRect.Width - pwidth, (int)(double)myRect.Height);
                 } else {
                     decimal wid, phi;
                     int pwidth;
@@ -310,7 +310,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)myRect.Height;
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    myImage.FillRectangle(sbr, 0, 0, (int)(double)myRect.Width, (int)(double)myRect.Height - pwidth);
+                    graphics.FillRectangle(sbr, 0, 0, (int)(double)myRect.Width, (int)(double)myRect.Height - pwidth);
                 }
             }
             return img;
@@ -441,12 +441,12 @@ namespace Parameters {
         /// Rotates the widget over a 270° angle range
         /// </summary>
         private void RotateCursor() {
-            int totalSteps = 135;
-            int minPoint = 2;
-            int startPoint = 0;
+            int maxAngle = 135;
+            int halves = 2;
+            int restAngle = 0;
 
             int width, height;
-            Graphics myImage = null;
+            Graphics graphics = null;
             Bitmap img;
             decimal angle;
             decimal ratio;
@@ -457,24 +457,24 @@ namespace Parameters {
             if (minVal < maxVal) {
                 decimal mid, base_val;
 
-                mid = (maxVal + minVal) / minPoint;
+                mid = (maxVal + minVal) / halves;
                 base_val = maxVal - mid;
                 ratio = (curVal - mid) / base_val;
-                angle = totalSteps * ratio;
+                angle = maxAngle * ratio;
             } else {
-                angle = startPoint;
+                angle = restAngle;
             }
 
-            myImage = Graphics.FromImage(img);
-            myImage.SmoothingMode = SmoothingMode.AntiAlias;
+            graphics = Graphics.FromImage(img);
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
             width = img_cursor.Width;
             height = img_cursor.Height;
 
-            myImage.TranslateTransform((float)((float)width / 2), (float)((float)height / 2));
-            myImage.RotateTransform((float)angle);
-            myImage.TranslateTransform((float)((float)-width / 2), (float)((float)-height / 2));
-            myImage.DrawImage(img_cursor, 0, 0, (float)width, (float)height);
+            graphics.TranslateTransform((float)((float)width / 2), (float)((float)height / 2));
+            graphics.RotateTransform((float)angle);
+            graphics.TranslateTransform((float)((float)-width / 2), (float)((float)-height / 2));
+            graphics.DrawImage(img_cursor, 0, 0, (float)width, (float)height);
 
             rotary.Image = img;
         }
@@ -504,19 +504,19 @@ namespace Parameters {
         /// Draws a circular gauge
         /// </summary>
         private void DrawCircularGauge() {
-            Graphics myImage = null;
+            Graphics graphics = null;
 
-            myImage = Graphics.FromImage(img_bg);
+            graphics = Graphics.FromImage(img_bg);
             Rectangle rect = new Rectangle(0, 0, img_bg.Width - 2, img_bg.Height - 2);
-            myImage.SmoothingMode = SmoothingMode.AntiAlias;
-            myImage.DrawPie(new Pen(Color.Black), rect, 135, 270);
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
+            graphics.DrawPie(new Pen(Color.Black), rect, 135, 270);
             if (redzone_angle > 0) {
-                myImage.FillPie(normal_pen, rect, 135, redzone_angle);
-                myImage.FillPie(red_pen, rect, (float)(135 + redzone_angle), (float)(270 - redzone_angle));
+                graphics.FillPie(normal_pen, rect, 135, redzone_angle);
+                graphics.FillPie(red_pen, rect, (float)(135 + redzone_angle), (float)(270 - redzone_angle));
             } else {
-                myImage.FillPie(normal_pen, rect, 135, 270);
+                graphics.FillPie(normal_pen, rect, 135, 270);
             }
-            myImage.FillPie(new SolidBrush(Color.FromKnownColor(KnownColor.Control)), rect.Left + 10, rect.Top + 10, rect.Width - 20, rect.Height - 20, 0, 360);
+            graphics.FillPie(new SolidBrush(Color.FromKnownColor(KnownColor.Control)), rect.Left + 10, rect.Top + 10, rect.Width - 20, rect.Height - 20, 0, 360);
         }
 
         /// <summary>
@@ -527,12 +527,12 @@ namespace Parameters {
             decimal mid;
             decimal newval;
             decimal phi;
-            decimal leecher = new decimal(4);
+            decimal margin = new decimal(4);
 
             if (this.is_horizontal) {
                 decimal wid, offset;
 
-                wid = (decimal)lineargauge.Width - (decimal)gaugecursor.Width - leecher;
+                wid = (decimal)lineargauge.Width - (decimal)gaugecursor.Width - margin;
                 phi = maxVal - minVal;
                 offset = ((v * phi) / wid);
                 mid = minVal + offset;
@@ -540,7 +540,7 @@ namespace Parameters {
             } else {
                 decimal hgt, rmax, offset;
 
-                rmax = (decimal)lineargauge.Height - (decimal)gaugecursor.Height - leecher;
+                rmax = (decimal)lineargauge.Height - (decimal)gaugecursor.Height - margin;
                 hgt = maxVal - minVal;
                 offset = ((v * hgt) / rmax);
                 newval = minVal + offset;
