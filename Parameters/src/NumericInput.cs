@@ -252,7 +252,7 @@ namespace Parameters {
                         graphics.FillRectangle(normal_pen, 0, (float)((double)myRect.Height - (double)y), myRect.Width, myRect.Height);
                     }
                 } else {
-                    graphics.FillRectangle(normal_pen, 0, 0, (float)((double)myRect.Width), (float)((double)myRect.Height));
+                    graphics.FillRectangle(normal_pen, 0, 0, myRect.Width, myRect.Height);
                 }
             } else {
                 if (is_horizontal) {
@@ -283,7 +283,7 @@ namespace Parameters {
                     wid = maxVal - minVal;    // value range
                     phi = (decimal)((float)myRect.Width - (float)gaugecursor.Width - 4);   // cursor display area
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    graphics.DrawImage(gaugecursor, pwidth, 0, gaugecursor.Width, (int)(double)myRect.Height);
+                    graphics.DrawImage(gaugecursor, pwidth, 0, gaugecursor.Width, (int)myRect.Height);
                 } else {
                     decimal wid, phi;
                     int pwidth;
@@ -291,7 +291,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)((float)myRect.Height - (float)verticalgaugecursor.Height - 4);
                     pwidth = Decimal.ToInt32(((maxVal - curVal) * phi) / wid);
-                    graphics.DrawImage(verticalgaugecursor, 0, pwidth, (int)(double)myRect.Width, verticalgaugecursor.Height);
+                    graphics.DrawImage(verticalgaugecursor, 0, pwidth, (int)myRect.Width, verticalgaugecursor.Height);
                 }
             } else {
                 sbr = new SolidBrush(Color.FromArgb(200, 255, 255, 255));
@@ -302,7 +302,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)myRect.Width;
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    graphics.FillRectangle(sbr, pwidth, 0, (int)(double)myRect.Width - pwidth, (int)(double)myRect.Height);
+                    graphics.FillRectangle(sbr, pwidth, 0, (int)myRect.Width - pwidth, (int)myRect.Height);
                 } else {
                     decimal wid, phi;
                     int pwidth;
@@ -310,7 +310,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)myRect.Height;
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    graphics.FillRectangle(sbr, 0, 0, (int)(double)myRect.Width, (int)(double)myRect.Height - pwidth);
+                    graphics.FillRectangle(sbr, 0, 0, (int)myRect.Width, (int)myRect.Height - pwidth);
                 }
             }
             return img;
@@ -406,7 +406,7 @@ namespace Parameters {
                     pnl.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 24));
                     pnl.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 80));
                     pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, 20));
-                    pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, (float)gauge_height));
+                    pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, gauge_height));
                     pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, 20));
 
                     lbl_max.TextAlign = ContentAlignment.BottomLeft;
@@ -471,9 +471,9 @@ namespace Parameters {
             width = img_cursor.Width;
             height = img_cursor.Height;
 
-            graphics.TranslateTransform((float)((float)width / 2), (float)((float)height / 2));
+            graphics.TranslateTransform((float)width / 2, (float)height / 2);
             graphics.RotateTransform((float)angle);
-            graphics.TranslateTransform((float)((float)-width / 2), (float)((float)-height / 2));
+            graphics.TranslateTransform((float)-width / 2, (float)-height / 2);
             graphics.DrawImage(img_cursor, 0, 0, (float)width, (float)height);
 
             rotary.Image = img;
@@ -512,7 +512,7 @@ namespace Parameters {
             graphics.DrawPie(new Pen(Color.Black), rect, 135, 270);
             if (redzone_angle > 0) {
                 graphics.FillPie(normal_pen, rect, 135, redzone_angle);
-                graphics.FillPie(red_pen, rect, (float)(135 + redzone_angle), (float)(270 - redzone_angle));
+                graphics.FillPie(red_pen, rect, 135 + redzone_angle, 270 - redzone_angle);
             } else {
                 graphics.FillPie(normal_pen, rect, 135, 270);
             }
@@ -636,10 +636,10 @@ namespace Parameters {
             decimal pos;
 
             if (is_horizontal) {
-                pos = (decimal)e.X;
+                pos = e.X;
                 ComputeVal(pos);
             } else {
-                pos = (decimal)(lineargauge.Height - e.Y);
+                pos = lineargauge.Height - e.Y;
                 this.ComputeVal(pos);
             }
             this.BarRenderer(null, null);
@@ -656,7 +656,7 @@ namespace Parameters {
             if (!rotate) return;
             if (this.is_horizontal) {
                 if ((e.X >= 0) && (e.X <= lineargauge.Width)) {
-                    pos = (decimal)e.X;
+                    pos = e.X;
                     ComputeVal(pos);
                 } else if (e.X < 0) {
                     curVal = minVal;
@@ -664,7 +664,7 @@ namespace Parameters {
                     curVal = maxVal;
                 }
             } else if ((e.Y >= 0) && (e.Y <= lineargauge.Height)) {
-                pos = (decimal)(lineargauge.Height - e.Y);
+                pos = lineargauge.Height - e.Y;
                 this.ComputeVal(pos);
             } else if (e.Y < 0) {
                 this.curVal = maxVal;
@@ -695,7 +695,7 @@ namespace Parameters {
         /// </summary>
         private void BarValueChanged(object sender, EventArgs e) {
             if (!userchange) return;
-            int v = (int)bar.Value;
+            int v = bar.Value;
             Value = v.ToString(FormatInfo);
         }
 
@@ -738,12 +738,12 @@ namespace Parameters {
 
             myDisplay = NumericDisplay.Field;
 
-            step = (decimal)s;
+            step = s;
             precision = 0;
             gauge = GaugeType.Linear;
 
-            minVal = (decimal)im;
-            maxVal = (decimal)iM;
+            minVal = im;
+            maxVal = iM;
 
             my_hdl = new BitmapHandler(BitmapMaker);
 
@@ -777,8 +777,8 @@ namespace Parameters {
             updw = new NumericUpDown();
             updw.Dock = DockStyle.Fill;
             updw.ValueChanged += new EventHandler(UpDwnValueChanged);
-            updw.Minimum = (decimal)im;
-            updw.Maximum = (decimal)iM;
+            updw.Minimum = im;
+            updw.Maximum = iM;
 
             myField.TextAlign = HorizontalAlignment.Center;
             myField.Enter += new EventHandler(this.EnterFld);
@@ -1034,15 +1034,13 @@ namespace Parameters {
                 LimitsOn = false;
 
                 if (value["mini"] != null) {
-                    decimal nxtVal = Decimal.Parse((string)value["mini"], NumericInput.FormatInfo);
-                    minVal = nxtVal;
+                    minVal = Decimal.Parse((string)value["mini"], NumericInput.FormatInfo);
                     bar.Minimum = Decimal.ToInt32(minVal);
                     updw.Minimum = minVal;
                     if (value["maxi"] != null) LimitsOn = true;
                 }
                 if (value["maxi"] != null) {
-                    decimal nxtVal = Decimal.Parse((string)value["maxi"], NumericInput.FormatInfo);
-                    maxVal = nxtVal;
+                    maxVal = Decimal.Parse((string)value["maxi"], NumericInput.FormatInfo);
                     bar.Maximum = Decimal.ToInt32(maxVal);
                     updw.Maximum = maxVal;
                 }
@@ -1085,8 +1083,7 @@ namespace Parameters {
                 if (value["step"] != null) {
                     int p;
 
-                    decimal nxtVal = Decimal.Parse((string)value["step"], NumericInput.FormatInfo);
-                    step = nxtVal;
+                    step = Decimal.Parse((string)value["step"], NumericInput.FormatInfo);
 
                     if (step > noStep) {
                         updw.Increment = step;
@@ -1144,7 +1141,7 @@ namespace Parameters {
                 try {
                     if (myDisplay == NumericDisplay.Hexadecimal) {
                         if (value.StartsWith("0x")) value = value.Substring(2);
-                        dt = (decimal)Int32.Parse(value, System.Globalization.NumberStyles.HexNumber);
+                        dt = Int32.Parse(value, System.Globalization.NumberStyles.HexNumber);
                     } else {
                         dt = Decimal.Parse(value, NumericInput.FormatInfo);
                     }
@@ -1202,8 +1199,7 @@ namespace Parameters {
         /// </summary>
         public override BitmapHandler DrawHandler {
             get {
-                BitmapHandler bmh = my_hdl;
-                return bmh;
+                return my_hdl;
             }
         }
 
@@ -1211,9 +1207,7 @@ namespace Parameters {
         /// Duplicates a given object
         /// </summary>
         public override Object Clone() {
-            NumericInput pb = null;
-
-            pb = new NumericInput();
+            NumericInput pb = new NumericInput();
             pb.maxVal = maxVal;
             pb.minVal = minVal;
             pb.curVal = curVal;
