@@ -24,7 +24,6 @@ namespace Parameters {
 		private static IParameter BuildExternalParameter(string TypeName) {
 			Assembly ass = null;
 			Type[] types = null;
-			Type t = null;
 			IParameter param = null;
 
 			if (ExternalTypes != null && ExternalTypes[TypeName] != null) {
@@ -47,7 +46,6 @@ namespace Parameters {
 		private static IFilter GetExternalFilter(string TypeName) {
 			Assembly ass = null;
 			Type[] types = null;
-			Type t = null;
 			IFilter param = null;
 
 			if (ExternalTypes != null && ExternalTypes[TypeName] != null) {
@@ -70,7 +68,6 @@ namespace Parameters {
 		private static IComparer GetExternalSorter(string TypeName) {
 			Assembly  ass = null;
 			Type[] types = null;
-			Type t = null;
 			IComparer param = null;
 
 			if (ExternalTypes != null && ExternalTypes[TypeName] != null) {
@@ -97,7 +94,6 @@ namespace Parameters {
 		public static IParameter BuildParameter(XmlNode Attr) {
 			IParameter Param = null;
 			string t = null;
-			Param = null;
 
 			if (Attr.Attributes == null)
 				return null;
@@ -182,7 +178,6 @@ namespace Parameters {
 		public static IFilter GetFilter(string TypeName) {
 			string filtertype = null;
 			IFilter flt = null;
-			flt = null;
 
 			filtertype = TypeName.ToUpper();
 			switch (filtertype) {
@@ -239,12 +234,11 @@ namespace Parameters {
 		/// <param name="TypeName">The name (type) of the the parameter sorter to return</param>
 		/// <returns>An IComparer interface object for the sorter.</returns>
 		public static IComparer GetSorter(string TypeName) {
-			string sftertype = null;
+			string sortertype = null;
 			IComparer srt = null;
-			srt = null;
 
-			sftertype = TypeName.ToUpper();
-			switch (sftertype) {
+			sortertype = TypeName.ToUpper();
+			switch (sortertype) {
 				case "TXT" :
 					srt = new Comparer(Application.CurrentCulture);
 					break;
@@ -280,7 +274,7 @@ namespace Parameters {
 			}
 
 			if (srt == null) {
-				srt = GetExternalSorter(sftertype);
+				srt = GetExternalSorter(sortertype);
 			}
 			return srt;
 		}
@@ -311,7 +305,6 @@ namespace Parameters {
 
 				if (i == 0) {
 					par = null;
-					par = null;
 				}
 				else {
 					Array.Resize(ref par, i);
@@ -321,10 +314,8 @@ namespace Parameters {
 		}
 
 		public static void SetParameterOptions(IParameter Param, string options) {
-			int			i;
 			string[]    sarr;
 			Hashtable   opts;
-			string      s;
 			string[]    transl;
 			sarr        = options.Split(',');
 
@@ -338,8 +329,7 @@ namespace Parameters {
 			opts        = new Hashtable();
 
 			foreach (string ss in sarr) {
-				s           = ss;
-				transl      = s.Split('=');
+				transl      = ss.Split('=');
 				if (transl.Length == 2) {
 					opts[transl[0]] = transl[1];
 				}
@@ -351,13 +341,10 @@ namespace Parameters {
 		/// Load all external DLLs found in Path
 		/// </summary>
 		public static void LoadExternalTypes(string Path) {
-			int i;
 			string filename;
-			string[] fliste;
 			FileInfo f;
 			Assembly ass;
 			string[] liste = null;
-			fliste = null;
 			ass = null;
 			f = null;
 			filename = null;
