@@ -106,7 +106,7 @@ namespace Parameters {
 				SavedPanelHeight       = mainPanel.Height;
 				mainPanel.Dock         = DockStyle.Top;
 				rs.SizeType            = SizeType.Absolute;
-				mainPanel.Height       = (int)(double)mainPanel.RowStyles[0].Height;
+				mainPanel.Height       = (int)mainPanel.RowStyles[0].Height;
 				lbl.Height             = mainPanel.Height;
 			}
 
@@ -120,10 +120,7 @@ namespace Parameters {
 		}
 
 		private IParameter BuildParameter(XmlNode Attr) {
-			IParameter Param = null;
-			Param = null;
-			Param = ParametersManager.BuildParameter(Attr);
-			return Param;
+			return ParametersManager.BuildParameter(Attr);
 		}
 
 		/// <summary>
@@ -233,8 +230,7 @@ namespace Parameters {
 					lbl.AutoSize    = false;
 					lbl.Dock        = docs;
 					if (par.IsMandatory) {
-						Color c = Color.Red;
-						lbl.ForeColor = c;
+						lbl.ForeColor = Color.Red;
 					}
 
 					if (myTip != null)
@@ -425,7 +421,6 @@ namespace Parameters {
 				IParameter par;
 				IParameter[] parr;
 				par       = null;
-				internvalue  = null;
 				parr      = myParameters;
 
 				for (i = 0 ; i < parr.Length ; i++ ) {
@@ -456,8 +451,7 @@ namespace Parameters {
 		/// </summary>
 		public override bool IsMandatory {
 			get {
-				bool mandatory = false;
-				return mandatory;
+				return false;
 			}
 		}
 		/// <summary>
@@ -465,8 +459,7 @@ namespace Parameters {
 		/// </summary>
 		public override bool IsUndefined {
 			get {
-				bool undefined = false;
-				return undefined;
+				return false;
 			}
 		}
 
@@ -483,8 +476,7 @@ namespace Parameters {
 		/// </summary>
 		public override Control FormControl {
 			get {
-				Control ret = (Control)mainPanel;
-				return ret;
+				return mainPanel;
 			}
 		}
 
@@ -497,24 +489,21 @@ namespace Parameters {
 		/// <returns>label of the group</returns>
 		public override Control BuildLabel(string TypeFace, FontStyle Style, ushort Size) {
 			lbl = (Label)base.BuildLabel(TypeFace,Style,Size);
-			Control ret = (Control)lbl;
-			return ret;
+			return lbl;
 		}
 
 		/// <summary>
 		/// Not yet implemented
 		/// </summary>
 		public override string BuildHTMLString() {
-			string ret = "";
-			return ret;
+			return "";
 		}
 
 		/// <summary>
 		/// Clone the parameter group.
 		/// </summary>
 		public override object Clone() {		
-			GroupOfFields newParameter = null;
-			newParameter = new GroupOfFields();
+			GroupOfFields newParameter = new GroupOfFields();
 			newParameter.Expandable = this.Expandable;
 			newParameter.Horizontal = this.Horizontal;
 			newParameter.Parameters = Array.ConvertAll(this.myParameters, p => (IParameter)p.Clone());
