@@ -63,10 +63,9 @@ namespace Parameters
         {
             int i;
             bool test;
-            Control o2 = null;
+            Control ctl = (Control)o;
 
-            o2 = (Control)o;
-            i = (int)o2.Tag;
+            i = (int)ctl.Tag;
 
             if (MultiSelect)
             {
@@ -90,8 +89,7 @@ namespace Parameters
 		string StringMaker (String val)
 		{
 			Value=val;
-			string ret = display_txt;
-			return ret;
+			return display_txt;
 		}
 		///<summary>
 		/// Standard Constructor.
@@ -127,7 +125,7 @@ namespace Parameters
 		/// </summary>
 		public ArrayList ValuesCollection
 		{
-			get {ArrayList val = Values;return val;}
+			get {return Values;}
 		}
 		/// <summary>
 		/// A flag is set only by the exact text "yes"; any other text turns it off, and an absent
@@ -140,7 +138,7 @@ namespace Parameters
 				string att = null;
 				RadioButton radio;
 				CheckBox cb=null;
-                EnumValue ev; EnumValue ev2 = null;
+                EnumValue ev;
                 cb = null; ev = null; radio = null;
                 if (value == null)
                     return;
@@ -210,12 +208,12 @@ namespace Parameters
                             // each control with Values[i] whatever the order of adding.
                             for (int i = Values.Count - 1; i >= 0; i--)
                             {
-                                ev2 = (EnumValue)Values[i];
+                                ev = (EnumValue)Values[i];
 
                                 cb = new CheckBox();
                                 cb.Appearance = appear;
                                 cb.Checked = lst.GetItemChecked(i);
-                                cb.Text = ev2.Label;
+                                cb.Text = ev.Label;
                                 cb.Tag = i;
                                 cb.Anchor=(AnchorStyles.Left | AnchorStyles.Right);
 								offset=pnl.Padding;
@@ -278,10 +276,10 @@ namespace Parameters
 					if (value == null) return;
 					if (value.HasChildNodes)
 					{
-						IEnumerator myEnum2 = value.ChildNodes.GetEnumerator();
-						while ( myEnum2.MoveNext() )
+						IEnumerator children = value.ChildNodes.GetEnumerator();
+						while ( children.MoveNext() )
 						{
-							child = (XmlNode)myEnum2.Current;
+							child = (XmlNode)children.Current;
 							if (child.Name != "ENUM") continue;             //only ENUM nodes
 							if (child.Attributes["VALUE"] == null) continue;// the node is not valid
 							
@@ -494,8 +492,7 @@ namespace Parameters
 		}
 		public override string BuildHTMLString()
 		{
-			string ret="";
-            return ret;
+            return "";
 		}
 		/// <summary>
 		/// Rebuilds the copy from the same XML definition, so its items and options are applied
@@ -504,8 +501,7 @@ namespace Parameters
 		/// </summary>
 		public override Object Clone()
 		{
-			EnumInput my_copy=null;
-			my_copy = new EnumInput();
+			EnumInput my_copy = new EnumInput();
 			my_copy.XmlDefinition=this.myDef;
 			my_copy.Undefined=this.Undefined;
 			my_copy.DisplayOnly=this.IsReadOnly;
@@ -514,7 +510,6 @@ namespace Parameters
 			if (this.myName != null) my_copy.myName=(string)this.myName.Clone();
 			if (this.myDescr != null) my_copy.myDescr=(string)this.myDescr.Clone();
 			if (this.myHint != null) my_copy.myHint=(string)this.myHint.Clone();
-			if (this.myName != null) my_copy.myName=(string)this.myName.Clone();		
 			my_copy.myType=this.myType;
 			my_copy.myMenu=this.myMenu;
 			my_copy.myDef=this.myDef;				
@@ -896,8 +891,7 @@ namespace Parameters
         {
             get
             {
-                ArrayList ret = myParams.Values;
-                return ret;
+                return myParams.Values;
             }
             set
             {
@@ -919,9 +913,7 @@ namespace Parameters
             get
             {
                 // No XPath condition is produced; the result is always null.
-                string ret = null;
-
-                return ret;
+                return null;
             }
            
 		}
@@ -932,8 +924,7 @@ namespace Parameters
 		{
             get
             {
-                object ret = (object)myParams;
-                return ret;
+                return myParams;
             }
             // Replaces the args object and drops a form already built with the previous one.
             set
@@ -956,8 +947,7 @@ namespace Parameters
                 // until Args or Values is set.
                 if (myForm == null) myForm = new EnumFilterForm(myParams);
 
-                Control ret = (Control)myForm;
-                return ret;
+                return myForm;
 
             }
             
@@ -972,8 +962,7 @@ namespace Parameters
 		{
             get
             {
-                DataToolTypes ret = myType;
-                return ret;
+                return myType;
             }
             
 		}
@@ -986,8 +975,7 @@ namespace Parameters
             get
             {
                 // Active in either Inclusive or Exclusive mode.
-                bool ret = (myParams.Mode != EnumFilterMode.Deactivated);
-                return ret;
+                return (myParams.Mode != EnumFilterMode.Deactivated);
             }
             
 		}
