@@ -28,9 +28,9 @@ namespace Parameters
     private int zoomFactor;
     public BitmapDisplayForm()
     {
-      // mustFree becomes true only after InitializeComponent succeeds. If that call throws, the
+      // initialized becomes true only after InitializeComponent succeeds. If that call throws, the
       // finally block disposes the half-built form before the exception propagates.
-      Boolean mustFree = false;
+      Boolean initialized = false;
       try {
       //
       // Required for Windows Form Designer support
@@ -39,11 +39,11 @@ namespace Parameters
       //
       // Fenetre BITMAP
       zoomFactor = 100;
-      mustFree = true;
+      initialized = true;
       }
       finally 
       {
-      if (mustFree == false)
+      if (initialized == false)
         this.Dispose(true);
       }
 }
@@ -84,7 +84,7 @@ namespace Parameters
         // and the AutoScroll panel scrolls once the box outgrows it.
         if (value>500) this.zoomFactor = 500;
         else if (value<0) this.zoomFactor = 0;
-        else this.zoomFactor = (int) value;
+        else this.zoomFactor = value;
         if (this.imgField.Image == null) return;
         this.imgField.Width = (this.imgField.Image.Width * this.zoomFactor)/100;
         this.imgField.Height = (this.imgField.Image.Height * this.zoomFactor )/100;
@@ -92,8 +92,7 @@ namespace Parameters
     }
     public void InitializeComponent()
     { 
-      System.ComponentModel.ComponentResourceManager resources = null;
-      resources = new System.ComponentModel.ComponentResourceManager(typeof(BitmapDisplayForm));
+      System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BitmapDisplayForm));
       this.imgField = new PictureBox();
       this.strip = new ToolStrip();
       this.btnPrint = new ToolStripButton();
