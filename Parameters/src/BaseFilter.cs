@@ -126,7 +126,7 @@ namespace Parameters
         /// <param name="value">The value to check</param>
 		public virtual bool IsMatch (string value)
 		{
-			bool flag;
+			bool matches;
 			string val = null;
 			// Modes are checked before the condition: Deactivated passes everything, while Empty
 			// and NotEmpty test only for null or empty text.
@@ -146,25 +146,25 @@ namespace Parameters
 			{
 				// use a regular expression to match
 				if (myParams.MatchCase)
-					flag = Regex.IsMatch(value, myParams.Condition);
+					matches = Regex.IsMatch(value, myParams.Condition);
 				else
-					flag = Regex.IsMatch(value, myParams.Condition, RegexOptions.IgnoreCase);
+					matches = Regex.IsMatch(value, myParams.Condition, RegexOptions.IgnoreCase);
 			}
 			else
 			{
 				// without regex, we just check if condition
 				// is in the value
 				if (myParams.MatchCase)
-					flag = value.Contains(myParams.Condition);
+					matches = value.Contains(myParams.Condition);
 				else
 				{
 					// Case is ignored by upper-casing both sides. For example, condition "abc" and
 					// value "xABCx" become "ABC" and "XABCX", which matches.
 					val = value.ToUpper();
-					flag = val.Contains(myParams.Condition.ToUpper());
+					matches = val.Contains(myParams.Condition.ToUpper());
 				}
 			}
-			return flag;
+			return matches;
 		}
         /// <summary>
         /// If the type has specific filtering options, should add them here
