@@ -40,10 +40,8 @@ public class BooleanFilter : Parameters.IFilter
 	  {
 		get
 		{
-			string result=null;
-
 			// Always null, so this filter provides no XPath condition.
-			return result;
+			return null;
 		}
 	  }
 	  /***************************************************
@@ -54,7 +52,7 @@ public class BooleanFilter : Parameters.IFilter
 	{
 		get
 		{
-			return (object)myParams;
+			return myParams;
 		}
 		set
 		{
@@ -73,7 +71,7 @@ public class BooleanFilter : Parameters.IFilter
 			// The form keeps the args object it was given, so assigning Args drops it and the
 			// next call builds one for the new args.
 			if (myForm==null) myForm=new BooleanFilterForm(this.myParams);
-			return ((Control)myForm);
+			return myForm;
 		}
 	}
 	/**********************************************
@@ -93,8 +91,7 @@ public class BooleanFilter : Parameters.IFilter
 	{
 		get
 		{
-			bool result=myParams.Activated;
-			return result;
+			return myParams.Activated;
 		}
 	}
 	/**********************************************

@@ -77,7 +77,6 @@ public class BooleanInput: Parameters.BaseParameter
 		Bitmap bmp=null;
 		Graphics g=null;
 		float percentage;
-		Image result;
 		if (w==0||h==0) return null;
 	
 		this.Value=val;
@@ -102,16 +101,14 @@ public class BooleanInput: Parameters.BaseParameter
 			}
 			else my_bmp=bmp;
 		}
-		result=my_bmp;
-		return result;
+		return my_bmp;
 	}
 	/**************************************************
 	 * constructor 
 	 **************************************************/
 	public BooleanInput()
 	{
-		ResourceManager rm=null;
-		rm=new ResourceManager("Parameters.Resources",System.Reflection.Assembly.GetExecutingAssembly());
+		ResourceManager rm=new ResourceManager("Parameters.Resources",System.Reflection.Assembly.GetExecutingAssembly());
 		
 		chk=new CheckBox();
 		chk.Dock=DockStyle.Fill;
@@ -283,8 +280,7 @@ public class BooleanInput: Parameters.BaseParameter
 	{
 		get
 		{
-			object o=this.chk.Tag;
-			return o;
+			return this.chk.Tag;
 		}
 		set
 		{
@@ -298,8 +294,7 @@ public class BooleanInput: Parameters.BaseParameter
 	{
 		get
 		{
-			DataToolTypes result=DataToolTypes.CMN_Boolean;
-			return result;
+			return DataToolTypes.CMN_Boolean;
 		}
 	}
 	/*************************************************
@@ -311,8 +306,7 @@ public class BooleanInput: Parameters.BaseParameter
 		get
 		{
 			// Reads only the checkbox; the setter keeps the picture's Enabled in step.
-			bool result=chk.Enabled==false;
-			return result;
+			return chk.Enabled==false;
 		}
 		set
 		{
@@ -356,8 +350,7 @@ public class BooleanInput: Parameters.BaseParameter
 		// are then applied again and the live state is copied last, so the copy ends up with this
 		// object's current value rather than the default. Text fields are copied, while myMenu and
 		// myDef are shared references.
-		BooleanInput obj=null;
-		obj=new BooleanInput();
+		BooleanInput obj=new BooleanInput();
 		obj.XmlDefinition=this.myDef;
 		obj.Undefined=this.Undefined;
 		obj.DisplayOnly=this.IsReadOnly;
@@ -372,7 +365,7 @@ public class BooleanInput: Parameters.BaseParameter
 		obj.myMenu=this.myMenu;
 		obj.myDef=this.myDef;
 
-		return ((Object)obj);
+		return obj;
 	}
 
 }//BooleanInput
