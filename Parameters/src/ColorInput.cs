@@ -29,37 +29,35 @@ namespace Parameters
     /// </summary>
     Image BitmapMaker (string val, int w, int h)
     {
-    Bitmap myfuture_bmp;
+    Bitmap bmp;
     Graphics g;
     if ((w == 0)||(h == 0))
       {
       return null;
     }
     // Dessin ....
-    myfuture_bmp = new Bitmap(w, h);
-    g = Graphics.FromImage(myfuture_bmp);
+    bmp = new Bitmap(w, h);
+    g = Graphics.FromImage(bmp);
     // remplir le rectangle de la couleur du mot
     Value = val;
     g.FillRectangle(new SolidBrush(lbl.BackColor),0,0,w,h);
-    return myfuture_bmp;
+    return bmp;
     }
 
     void ColorFieldClick(object sender, System.EventArgs e)
     {
       ColorDialog frm;
-      Color hex;
+      Color color;
       DialogResult dr;
-      Label fld;
 
       // Read-only parameters ignore clicks, and a cancelled dialog leaves the value unchanged.
       if (this.IsReadOnly) return;
       frm = new ColorDialog();
       dr = frm.ShowDialog();
-      fld = (Label)sender;
       if (dr == DialogResult.OK) 
       {
-        hex = frm.Color;
-        this.Value = ColorToHTML(hex);
+        color = frm.Color;
+        this.Value = ColorToHTML(color);
       }
 
     }
@@ -160,8 +158,7 @@ namespace Parameters
     }
     public override object Clone() 
     {
-      ColorInput tmp = null;
-      tmp = new ColorInput();
+      ColorInput tmp = new ColorInput();
       // Setting XmlDefinition reapplies the default value and options, so the current value is
       // copied afterwards to override them.
       tmp.XmlDefinition = myDef;
@@ -218,7 +215,6 @@ namespace Parameters
       byte j=0;
       ASCIIEncoding encode=null;
       byte[] tmparray = null;
-      encode = null;
 
       // Each of the six low nibbles of the ARGB value indexes hexa, with alpha ignored, giving one
       // uppercase digit per nibble; for example, red 255 yields "FF".
@@ -238,8 +234,7 @@ namespace Parameters
       tmparray[5] = hexa[k];
       tmparray[6] = hexa[j];
       encode = new System.Text.ASCIIEncoding();
-      string aa = encode.GetString(tmparray,0,7);
-      return aa;
+      return encode.GetString(tmparray,0,7);
     }
     static private bool IsDark(Color col)
     {
@@ -247,9 +242,6 @@ namespace Parameters
       byte r=0;
       byte g=0;
       byte b=0;
-      r = 0;
-      g = 0;
-      b = 0;
 
       argb = col.ToArgb();
       // Uses only the high nibble of each channel, each from 0 to 15. The colour is dark when the
