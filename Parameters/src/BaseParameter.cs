@@ -215,8 +215,7 @@ namespace Parameters
         {
             get
             {
-                int result = this.myNumberOfLines;
-                return result;
+                return this.myNumberOfLines;
             }
             set
             {
@@ -247,8 +246,7 @@ namespace Parameters
         {
             get
             {
-                int result = myMaxNumberOfChars;
-                return result;
+                return myMaxNumberOfChars;
             }
             set
             {
@@ -275,12 +273,11 @@ namespace Parameters
         {
             get
             {
-                Hashtable result = myOptions;
-                return result;
+                return myOptions;
             }
             set
             {
-                string value2 = null;
+                string option = null;
                 this.myOptions = value;
                 if (value == null)
                 {
@@ -288,21 +285,21 @@ namespace Parameters
                 }
                 if (value["mandatory"] != null)
                 {
-                    value2 = (string)value["mandatory"];
-                    Mandatory = (value2 == "yes");
+                    option = (string)value["mandatory"];
+                    Mandatory = (option == "yes");
                 }
 
                 if (value["readonly"] != null)
                 {
-                    value2 = (string)value["readonly"];
-                    this.DisplayOnly = (value2 == "yes");
+                    option = (string)value["readonly"];
+                    this.DisplayOnly = (option == "yes");
                 }
                 if (value["lines"] != null)
                 {
-                    value2 = (string)value["lines"];
+                    option = (string)value["lines"];
                     try
                     {
-                        this.NumberOfLines = Int32.Parse(value2);
+                        this.NumberOfLines = Int32.Parse(option);
                     }
                     catch (Exception)
                     {
@@ -312,10 +309,10 @@ namespace Parameters
 
                 if (value["length"] != null)
                 {
-                    value2 = (string)value["length"];
+                    option = (string)value["length"];
                     try
                     {
-                        this.MaxNumberOfChars = Int32.Parse(value2);
+                        this.MaxNumberOfChars = Int32.Parse(option);
                     }
                     catch (Exception)
                     {
@@ -333,8 +330,7 @@ namespace Parameters
         {
             get
             {
-                XmlNode result = myDef;
-                return result;
+                return myDef;
             }
             set
             {
@@ -383,8 +379,7 @@ namespace Parameters
         {
             get
             {
-                string result = myName;
-                return result;
+                return myName;
             }
             set
             {
@@ -401,8 +396,7 @@ namespace Parameters
         {
             get
             {
-                string result = myDescr;
-                return result;
+                return myDescr;
             }
             set
             {
@@ -418,8 +412,7 @@ namespace Parameters
         {
             get
             {
-                string result = myHint;
-                return result;
+                return myHint;
             }
             set
             {
@@ -435,13 +428,12 @@ namespace Parameters
         {
             get
             {
-                DataToolTypes result = myType;
-                return result;
+                return myType;
             }
         }
         public virtual string TypeName
         {
-            get { string result = type_name; return result; }
+            get { return type_name; }
         }
         /// <summary>
         /// Property: <c>Value</c>  A representation of the value of the parameter.
@@ -452,8 +444,7 @@ namespace Parameters
         {
             get
             {
-                string result = myField.Text;
-                return result;
+                return myField.Text;
             }
             set
             {
@@ -478,8 +469,7 @@ namespace Parameters
         {
             get
             {
-                ToolTip result = myTip;
-                return result;
+                return myTip;
             }
             set
             {
@@ -503,8 +493,7 @@ namespace Parameters
         {
             get
             {
-                bool result = Mandatory;
-                return result;
+                return Mandatory;
             }
             set
             {
@@ -520,8 +509,7 @@ namespace Parameters
         {
             get
             {
-                bool result = Undefined;
-                return result;
+                return Undefined;
             }
         }
         /// <summary>
@@ -533,8 +521,7 @@ namespace Parameters
         {
             get
             {
-                bool result = this.InitValue != this.Value;
-                return result;
+                return this.InitValue != this.Value;
             }
         }
         /// <summary>
@@ -546,8 +533,7 @@ namespace Parameters
         {
             get
             {
-                object result = null;
-                return result;
+                return null;
             }
             set
             {
@@ -562,8 +548,7 @@ namespace Parameters
         {
             get
             {
-                object result = myField.Tag;
-                return result;
+                return myField.Tag;
             }
             set
             {
@@ -579,8 +564,7 @@ namespace Parameters
         {
             get
             {
-                bool result = IsReadOnly;
-                return result;
+                return IsReadOnly;
             }
             set
             {
@@ -597,8 +581,7 @@ namespace Parameters
         {
             get
             {
-                ContextMenuStrip result = myMenu;
-                return result;
+                return myMenu;
             }
         }
         /// <summary>
@@ -616,8 +599,7 @@ namespace Parameters
         {
             get
             {
-                Control result = myField;
-                return result;
+                return myField;
             }
         }
         /// <summary>
@@ -629,8 +611,7 @@ namespace Parameters
         {
             get
             {
-                BitmapHandler result = null;
-                return result;
+                return null;
             }
         }
         /// <summary>
@@ -642,8 +623,7 @@ namespace Parameters
         {
             get
             {
-                StringHandler result = null;
-                return result;
+                return null;
             }
         }
         /// <summary>
@@ -655,8 +635,7 @@ namespace Parameters
         {
             get
             {
-                XmlHandler result = null;
-                return result;
+                return null;
             }
         }
         #endregion
@@ -703,7 +682,6 @@ namespace Parameters
             Label label = null;
             ResourceManager images = null;
 
-            label = null;
             images = new ResourceManager("Parameters.Resources", System.Reflection.Assembly.GetExecutingAssembly());
             label = new Label();
             label.Font = new Font(TypeFace, Size, Style);
@@ -732,8 +710,7 @@ namespace Parameters
         /// \remarks none
         public virtual string BuildHTMLString()
         {
-            string str = String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", myField.Name, System.Net.WebUtility.HtmlEncode(myField.Text));
-            return str;
+            return String.Format("<INPUT TYPE='TEXT' NAME='{0}' VALUE='{1}'>", myField.Name, System.Net.WebUtility.HtmlEncode(myField.Text));
         }
         /// \brief Stores the value of the control in an attribute item of a node.
         ///
@@ -802,8 +779,7 @@ namespace Parameters
         /// </summary>
         public virtual object Clone()
         {
-            BaseParameter result = null;
-            result = new BaseParameter();
+            BaseParameter result = new BaseParameter();
             result.myMaxNumberOfChars = this.myMaxNumberOfChars;
             result.myNumberOfLines = this.myNumberOfLines;
             result.XmlDefinition = this.myDef;
