@@ -106,7 +106,7 @@ namespace Parameters
                 }
                 if ( value.Attributes["OPTIONS"] != null)
                 {
-                    ParametersManager.SetParameterOptions(this,(string)value.Attributes["OPTIONS"].Value);
+                    ParametersManager.SetParameterOptions(this,value.Attributes["OPTIONS"].Value);
                 }
                 if ( value.Attributes["DESC"] != null)
                 {
@@ -115,7 +115,7 @@ namespace Parameters
                 }
                 if ( value.Attributes["DEFAULT_VALUE"] != null)
                 {
-                    this.Value = (string)value.Attributes["DEFAULT_VALUE"].Value;
+                    this.Value = value.Attributes["DEFAULT_VALUE"].Value;
                 }
                 if ( value.Attributes["HELP"] != null)
                 {
@@ -217,7 +217,7 @@ namespace Parameters
             if ( item.Attributes != null && item.Attributes[myName] != null )
             {
                 // set the parameter value from the value in the XML field
-                myField.Text = (string)item.Attributes[myName].Value;
+                myField.Text = item.Attributes[myName].Value;
             }
         }
     }

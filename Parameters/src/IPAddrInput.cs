@@ -117,7 +117,7 @@ namespace Parameters
                 }
                 if ( value.Attributes["OPTIONS"] != null)
                 {
-                    ParametersManager.SetParameterOptions(this,(string)value.Attributes["OPTIONS"].Value);
+                    ParametersManager.SetParameterOptions(this,value.Attributes["OPTIONS"].Value);
                 }
                 if ( value.Attributes["DESC"] != null)
                 {
@@ -125,7 +125,7 @@ namespace Parameters
                 }
                 if ( value.Attributes["DEFAULT_VALUE"] != null)
                 {
-                    this.Value = (string)value.Attributes["DEFAULT_VALUE"].Value;
+                    this.Value = value.Attributes["DEFAULT_VALUE"].Value;
                 }
                 if ( value.Attributes["HELP"] != null)
                 {

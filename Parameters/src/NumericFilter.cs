@@ -219,11 +219,11 @@ namespace Parameters
 
     public NumericFilterArgs()
     {
-      Minimum = (decimal)int.MinValue;
-      Maximum = (decimal)int.MaxValue;
-      Step = (decimal)1;
-      RangeStart = (decimal)0;
-      RangeEnd = (decimal)0;
+      Minimum = int.MinValue;
+      Maximum = int.MaxValue;
+      Step = 1;
+      RangeStart = 0;
+      RangeEnd = 0;
       Mode = NumericFilterMode.Deactivated;
     }
   }
@@ -622,7 +622,7 @@ namespace Parameters
 
     public virtual int Compare(Object x, Object y) 
     {
-      decimal decx = (decimal)0, decy= (decimal)0;
+      decimal decx = 0, decy= 0;
       try 
       {
         decx = decimal.Parse((string)x, decimaldef);
