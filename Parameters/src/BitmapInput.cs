@@ -69,8 +69,7 @@ namespace Parameters
 		public BitmapInput()
 			: base() 
 		{
-			ResourceManager manager = null;
-			manager = new ResourceManager("Parameters.Resources", Assembly.GetExecutingAssembly());
+			ResourceManager manager = new ResourceManager("Parameters.Resources", Assembly.GetExecutingAssembly());
 
 			myField.Location = new Point(0, 0);
 			myField.Dock = DockStyle.Fill;
@@ -268,8 +267,7 @@ namespace Parameters
 		{
 			get 
 			{
-				string s = FileInput.RelativeToAbsolutePath(myField.Text);
-				return s;
+				return FileInput.RelativeToAbsolutePath(myField.Text);
 			}
 			set 
 			{
@@ -328,9 +326,7 @@ namespace Parameters
 		/// </summary>
 		public override object Clone()
 		{
-			BitmapInput cl = null;
-
-			cl = new BitmapInput();
+			BitmapInput cl = new BitmapInput();
 			cl.XmlDefinition = this.myDef;
 			cl.Undefined = this.Undefined;
 			cl.DisplayOnly = this.IsReadOnly;

@@ -90,8 +90,7 @@ namespace Parameters
 		{
 			get
 			{
-				bool ro = ! this.dtpick.Enabled;
-				return ro;
+				return ! this.dtpick.Enabled;
 			}
 			set
 			{
@@ -158,9 +157,7 @@ namespace Parameters
 		/// </summary>
 		public override object Clone()
 		{
-			DateInput cl = null;
-
-			cl = new DateInput();
+			DateInput cl = new DateInput();
 			cl.XmlDefinition = this.myDef;
 			cl.Undefined = this.Undefined;
 			cl.DisplayOnly = this.IsReadOnly;

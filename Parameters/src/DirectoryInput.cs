@@ -149,8 +149,7 @@ namespace Parameters
         
         public override object Clone()
         {
-            DirectoryInput ret=null;
-            ret = new DirectoryInput();
+            DirectoryInput ret = new DirectoryInput();
             ret.XmlDefinition = myDef;
             ret.Undefined = this.Undefined;
             ret.DisplayOnly = IsReadOnly;

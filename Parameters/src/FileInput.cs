@@ -215,16 +215,14 @@ namespace Parameters
         {
             get 
             { 
-                string ret = RelativeToAbsolutePath(myField.Text);
-                return ret; 
+                return RelativeToAbsolutePath(myField.Text);
             }
             set { myField.Text = AbsoluteToRelativePath(value); }
         }
         
         public override object Clone()
         {
-            FileInput ret=null;
-            ret = new FileInput();
+            FileInput ret = new FileInput();
             ret.myDefExt = this.myDefExt;
             ret.myFilters = this.myFilters;
             ret.ForOut = this.ForOut;

@@ -17,8 +17,7 @@ namespace Parameters
             int max = 255;
             int min = 0;
 
-            NumericUpDown ret=null;
-            ret = new NumericUpDown();
+            NumericUpDown ret = new NumericUpDown();
             ret.Maximum = max;
             ret.Minimum = min;
             ret.Dock = DockStyle.Fill;
@@ -30,8 +29,7 @@ namespace Parameters
         
         private void KeyHandler( object sender, KeyPressEventArgs e)
         {
-            NumericUpDown src = null;
-            src = (NumericUpDown)sender;
+            NumericUpDown src = (NumericUpDown)sender;
             
             // allows to navigate in the components using space or tabulation
             if ( e.KeyChar == ' ' || e.KeyChar == '\t' )
@@ -50,8 +48,7 @@ namespace Parameters
         
         private void FocusHandler( object sender, EventArgs e)
         {
-            NumericUpDown src = null;
-            src = (NumericUpDown)sender;
+            NumericUpDown src = (NumericUpDown)sender;
             src.Select(0, 3);
         }
         
@@ -165,8 +162,7 @@ namespace Parameters
         {
             get 
             { 
-                string ret = string.Format("{0}.{1}.{2}.{3}", flds[0].Text, flds[1].Text, flds[2].Text, flds[3].Text);
-                return ret; 
+                return string.Format("{0}.{1}.{2}.{3}", flds[0].Text, flds[1].Text, flds[2].Text, flds[3].Text);
             }
             set
             { 
@@ -206,8 +202,7 @@ namespace Parameters
         
         public override object Clone()
         {
-            IPAddrInput ret=null;
-            ret = new IPAddrInput();
+            IPAddrInput ret = new IPAddrInput();
             ret.XmlDefinition = myDef;
             ret.Undefined = this.Undefined;
             ret.DisplayOnly = IsReadOnly;
