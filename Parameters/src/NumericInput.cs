@@ -220,14 +220,14 @@ namespace Parameters {
         /// <param name="h">image height</param>
         /// <returns>bitmap object</returns>
         private Image GenerateBitmap(int w, int h) {
-            Graphics myImage;
+            Graphics graphics;
             RectangleF myRect;
             LinearGradientBrush myGradient, myGradientBorder;
             float x;
             SolidBrush sbr;
             Bitmap img = null;
 
-            myImage = null;
+            graphics = null;
             myGradientBorder = null;
             myGradient = null;
             sbr = null;
@@ -236,7 +236,7 @@ namespace Parameters {
                 return null;
             }
             img = new Bitmap(w, h);
-            myImage = Graphics.FromImage(img);
+            graphics = Graphics.FromImage(img);
         
             myRect = new RectangleF(0, 0, w, h);
 
@@ -244,15 +244,15 @@ namespace Parameters {
                 if (redzone_angle > 0) {
                     if (is_horizontal) {
                         x = (float)((double)redzone_angle * (double)myRect.Width / 270);
-                        myImage.FillRectangle(normal_pen, 0, 0, x, myRect.Height);
-                        myImage.FillRectangle(red_pen, x, 0, (float)((double)myRect.Width - (double)x), myRect.Height);
+                        graphics.FillRectangle(normal_pen, 0, 0, x, myRect.Height);
+                        graphics.FillRectangle(red_pen, x, 0, (float)((double)myRect.Width - (double)x), myRect.Height);
                     } else {
                         float y = (float)((double)redzone_angle * (double)myRect.Height / 270);
-                        myImage.FillRectangle(red_pen, 0, 0, myRect.Width, (float)((double)myRect.Height - (double)y));
-                        myImage.FillRectangle(normal_pen, 0, (float)((double)myRect.Height - (double)y), myRect.Width, myRect.Height);
+                        graphics.FillRectangle(red_pen, 0, 0, myRect.Width, (float)((double)myRect.Height - (double)y));
+                        graphics.FillRectangle(normal_pen, 0, (float)((double)myRect.Height - (double)y), myRect.Width, myRect.Height);
                     }
                 } else {
-                    myImage.FillRectangle(normal_pen, 0, 0, (float)((double)myRect.Width), (float)((double)myRect.Height));
+                    graphics.FillRectangle(normal_pen, 0, 0, myRect.Width, myRect.Height);
                 }
             } else {
                 if (is_horizontal) {
@@ -261,7 +261,7 @@ namespace Parameters {
                     myGradient = new LinearGradientBrush(myRect, Color.Green, Color.Red, LinearGradientMode.Vertical);
                 }
                 myGradient.InterpolationColors = gaugeblend;
-                myImage.FillRectangle(myGradient, myRect);
+                graphics.FillRectangle(myGradient, myRect);
             }
 
             if (is_horizontal) {
@@ -270,10 +270,10 @@ namespace Parameters {
                 myGradientBorder = new LinearGradientBrush(myRect, Color.Transparent, Color.Black, LinearGradientMode.Horizontal);
             }
             myGradientBorder.InterpolationColors = shadoweffect;
-            myImage.FillRectangle(myGradientBorder, myRect);
+            graphics.FillRectangle(myGradientBorder, myRect);
 
-            myImage.DrawString(curVal.ToString(), myFont, white_pen, 3, 2);
-            myImage.DrawString(curVal.ToString(), myFont, black_pen, 2, 1);
+            graphics.DrawString(curVal.ToString(), myFont, white_pen, 3, 2);
+            graphics.DrawString(curVal.ToString(), myFont, black_pen, 2, 1);
 
             if (show_cursor) {
                 if (is_horizontal) {
@@ -283,7 +283,7 @@ namespace Parameters {
                     wid = maxVal - minVal;    // value range
                     phi = (decimal)((float)myRect.Width - (float)gaugecursor.Width - 4);   // cursor display area
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    myImage.DrawImage(gaugecursor, pwidth, 0, gaugecursor.Width, (int)(double)myRect.Height);
+                    graphics.DrawImage(gaugecursor, pwidth, 0, gaugecursor.Width, (int)myRect.Height);
                 } else {
                     decimal wid, phi;
                     int pwidth;
@@ -291,7 +291,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)((float)myRect.Height - (float)verticalgaugecursor.Height - 4);
                     pwidth = Decimal.ToInt32(((maxVal - curVal) * phi) / wid);
-                    myImage.DrawImage(verticalgaugecursor, 0, pwidth, (int)(double)myRect.Width, verticalgaugecursor.Height);
+                    graphics.DrawImage(verticalgaugecursor, 0, pwidth, (int)myRect.Width, verticalgaugecursor.Height);
                 }
             } else {
                 sbr = new SolidBrush(Color.FromArgb(200, 255, 255, 255));
@@ -302,7 +302,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)myRect.Width;
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    myImage.FillRectangle(sbr, pwidth, 0, (int)(double)myRect.Width - pwidth, (int)(double)myRect.Height);
+                    graphics.FillRectangle(sbr, pwidth, 0, (int)myRect.Width - pwidth, (int)myRect.Height);
                 } else {
                     decimal wid, phi;
                     int pwidth;
@@ -310,7 +310,7 @@ namespace Parameters {
                     wid = maxVal - minVal;
                     phi = (decimal)myRect.Height;
                     pwidth = Decimal.ToInt32(((curVal - minVal) * phi) / wid);
-                    myImage.FillRectangle(sbr, 0, 0, (int)(double)myRect.Width, (int)(double)myRect.Height - pwidth);
+                    graphics.FillRectangle(sbr, 0, 0, (int)myRect.Width, (int)myRect.Height - pwidth);
                 }
             }
             return img;
@@ -406,7 +406,7 @@ namespace Parameters {
                     pnl.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 24));
                     pnl.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 80));
                     pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, 20));
-                    pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, (float)gauge_height));
+                    pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, gauge_height));
                     pnl.RowStyles.Add(new RowStyle(SizeType.Absolute, 20));
 
                     lbl_max.TextAlign = ContentAlignment.BottomLeft;
@@ -441,12 +441,12 @@ namespace Parameters {
         /// Rotates the widget over a 270° angle range
         /// </summary>
         private void RotateCursor() {
-            int totalSteps = 135;
-            int minPoint = 2;
-            int startPoint = 0;
+            int maxAngle = 135;
+            int halves = 2;
+            int restAngle = 0;
 
             int width, height;
-            Graphics myImage = null;
+            Graphics graphics = null;
             Bitmap img;
             decimal angle;
             decimal ratio;
@@ -457,24 +457,24 @@ namespace Parameters {
             if (minVal < maxVal) {
                 decimal mid, base_val;
 
-                mid = (maxVal + minVal) / minPoint;
+                mid = (maxVal + minVal) / halves;
                 base_val = maxVal - mid;
                 ratio = (curVal - mid) / base_val;
-                angle = totalSteps * ratio;
+                angle = maxAngle * ratio;
             } else {
-                angle = startPoint;
+                angle = restAngle;
             }
 
-            myImage = Graphics.FromImage(img);
-            myImage.SmoothingMode = SmoothingMode.AntiAlias;
+            graphics = Graphics.FromImage(img);
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
             width = img_cursor.Width;
             height = img_cursor.Height;
 
-            myImage.TranslateTransform((float)((float)width / 2), (float)((float)height / 2));
-            myImage.RotateTransform((float)angle);
-            myImage.TranslateTransform((float)((float)-width / 2), (float)((float)-height / 2));
-            myImage.DrawImage(img_cursor, 0, 0, (float)width, (float)height);
+            graphics.TranslateTransform((float)width / 2, (float)height / 2);
+            graphics.RotateTransform((float)angle);
+            graphics.TranslateTransform((float)-width / 2, (float)-height / 2);
+            graphics.DrawImage(img_cursor, 0, 0, (float)width, (float)height);
 
             rotary.Image = img;
         }
@@ -504,19 +504,19 @@ namespace Parameters {
         /// Draws a circular gauge
         /// </summary>
         private void DrawCircularGauge() {
-            Graphics myImage = null;
+            Graphics graphics = null;
 
-            myImage = Graphics.FromImage(img_bg);
+            graphics = Graphics.FromImage(img_bg);
             Rectangle rect = new Rectangle(0, 0, img_bg.Width - 2, img_bg.Height - 2);
-            myImage.SmoothingMode = SmoothingMode.AntiAlias;
-            myImage.DrawPie(new Pen(Color.Black), rect, 135, 270);
+            graphics.SmoothingMode = SmoothingMode.AntiAlias;
+            graphics.DrawPie(new Pen(Color.Black), rect, 135, 270);
             if (redzone_angle > 0) {
-                myImage.FillPie(normal_pen, rect, 135, redzone_angle);
-                myImage.FillPie(red_pen, rect, (float)(135 + redzone_angle), (float)(270 - redzone_angle));
+                graphics.FillPie(normal_pen, rect, 135, redzone_angle);
+                graphics.FillPie(red_pen, rect, 135 + redzone_angle, 270 - redzone_angle);
             } else {
-                myImage.FillPie(normal_pen, rect, 135, 270);
+                graphics.FillPie(normal_pen, rect, 135, 270);
             }
-            myImage.FillPie(new SolidBrush(Color.FromKnownColor(KnownColor.Control)), rect.Left + 10, rect.Top + 10, rect.Width - 20, rect.Height - 20, 0, 360);
+            graphics.FillPie(new SolidBrush(Color.FromKnownColor(KnownColor.Control)), rect.Left + 10, rect.Top + 10, rect.Width - 20, rect.Height - 20, 0, 360);
         }
 
         /// <summary>
@@ -527,12 +527,12 @@ namespace Parameters {
             decimal mid;
             decimal newval;
             decimal phi;
-            decimal leecher = new decimal(4);
+            decimal margin = new decimal(4);
 
             if (this.is_horizontal) {
                 decimal wid, offset;
 
-                wid = (decimal)lineargauge.Width - (decimal)gaugecursor.Width - leecher;
+                wid = (decimal)lineargauge.Width - (decimal)gaugecursor.Width - margin;
                 phi = maxVal - minVal;
                 offset = ((v * phi) / wid);
                 mid = minVal + offset;
@@ -540,7 +540,7 @@ namespace Parameters {
             } else {
                 decimal hgt, rmax, offset;
 
-                rmax = (decimal)lineargauge.Height - (decimal)gaugecursor.Height - leecher;
+                rmax = (decimal)lineargauge.Height - (decimal)gaugecursor.Height - margin;
                 hgt = maxVal - minVal;
                 offset = ((v * hgt) / rmax);
                 newval = minVal + offset;
@@ -636,10 +636,10 @@ namespace Parameters {
             decimal pos;
 
             if (is_horizontal) {
-                pos = (decimal)e.X;
+                pos = e.X;
                 ComputeVal(pos);
             } else {
-                pos = (decimal)(lineargauge.Height - e.Y);
+                pos = lineargauge.Height - e.Y;
                 this.ComputeVal(pos);
             }
             this.BarRenderer(null, null);
@@ -656,7 +656,7 @@ namespace Parameters {
             if (!rotate) return;
             if (this.is_horizontal) {
                 if ((e.X >= 0) && (e.X <= lineargauge.Width)) {
-                    pos = (decimal)e.X;
+                    pos = e.X;
                     ComputeVal(pos);
                 } else if (e.X < 0) {
                     curVal = minVal;
@@ -664,7 +664,7 @@ namespace Parameters {
                     curVal = maxVal;
                 }
             } else if ((e.Y >= 0) && (e.Y <= lineargauge.Height)) {
-                pos = (decimal)(lineargauge.Height - e.Y);
+                pos = lineargauge.Height - e.Y;
                 this.ComputeVal(pos);
             } else if (e.Y < 0) {
                 this.curVal = maxVal;
@@ -695,7 +695,7 @@ namespace Parameters {
         /// </summary>
         private void BarValueChanged(object sender, EventArgs e) {
             if (!userchange) return;
-            int v = (int)bar.Value;
+            int v = bar.Value;
             Value = v.ToString(FormatInfo);
         }
 
@@ -738,12 +738,12 @@ namespace Parameters {
 
             myDisplay = NumericDisplay.Field;
 
-            step = (decimal)s;
+            step = s;
             precision = 0;
             gauge = GaugeType.Linear;
 
-            minVal = (decimal)im;
-            maxVal = (decimal)iM;
+            minVal = im;
+            maxVal = iM;
 
             my_hdl = new BitmapHandler(BitmapMaker);
 
@@ -777,8 +777,8 @@ namespace Parameters {
             updw = new NumericUpDown();
             updw.Dock = DockStyle.Fill;
             updw.ValueChanged += new EventHandler(UpDwnValueChanged);
-            updw.Minimum = (decimal)im;
-            updw.Maximum = (decimal)iM;
+            updw.Minimum = im;
+            updw.Maximum = iM;
 
             myField.TextAlign = HorizontalAlignment.Center;
             myField.Enter += new EventHandler(this.EnterFld);
@@ -942,25 +942,19 @@ namespace Parameters {
 
             set {
 
-                int pb_s = 0, pb_M = 10, pb_m = 1, pb_d = 2;
+                int noStep = 0, ten = 10, defaultIncrement = 1, two = 2;
 
-                string pb_type;
+                string showas;
                 ResourceManager rm = null;
                 string key = null;
 
-                pb_type = null;
+                showas = null;
                 decimal dt;
-                string pb_path, cursor;
-                string pb_pad = null, pb_gauge = null, pb_r255 = null;
-                string pb_withcursor = null, pb_hor = null, pb_height = null;
+                string gaugetype, cursor;
+                string redzone = null, colors = null;
+                string withcursor = null, orientation = null, height = null;
             
                 cursor = null;
-                pb_withcursor = null;
-                pb_r255 = null;
-                pb_pad = null;
-                pb_gauge = null;
-                pb_hor = null;
-                pb_height = null;
 
                 rm = new ResourceManager("Parameters.Resources", Assembly.GetExecutingAssembly());
 
@@ -978,26 +972,26 @@ namespace Parameters {
                     DisplayOnly = (key == "yes");
                 }
                 if (value["showas"] != null) {
-                    pb_type = (string)value["showas"];
+                    showas = (string)value["showas"];
 
-                    if (pb_type == "slider") {
+                    if (showas == "slider") {
                         myDisplay = NumericDisplay.Slider;
-                    } else if (pb_type == "hexadecimal") {
+                    } else if (showas == "hexadecimal") {
                         myDisplay = NumericDisplay.Hexadecimal;
-                    } else if (pb_type == "button") {
+                    } else if (showas == "button") {
                         myDisplay = NumericDisplay.Button;
                         this.img_bg = (Image)rm.GetObject("rotary_button_bg");
-                    } else if (pb_type == "metalbutton") {
+                    } else if (showas == "metalbutton") {
                         myDisplay = NumericDisplay.Button;
                         this.img_bg = (Image)rm.GetObject("rotary_button_bg_metal");
-                    } else if (pb_type == "gauge") {
+                    } else if (showas == "gauge") {
                         myDisplay = NumericDisplay.Gauge;
                         if (value["gaugetype"] != null) {
-                            pb_path = (string)value["gaugetype"];
-                            if (pb_path == "circular") {
+                            gaugetype = (string)value["gaugetype"];
+                            if (gaugetype == "circular") {
                                 gauge = GaugeType.Circular;
                                 this.img_bg = new Bitmap(48, 48);
-                            } else if (pb_path == "gradientlinear") {
+                            } else if (gaugetype == "gradientlinear") {
                                 gauge = GaugeType.GradientLinear;
                             } else {
                                 gauge = GaugeType.Linear;
@@ -1005,17 +999,17 @@ namespace Parameters {
                         }
                         if (gauge != GaugeType.Circular) {
                             if (value["withcursor"] != null) {
-                                pb_withcursor = (string)value["withcursor"];
-                                show_cursor = (pb_withcursor.ToLower() == "yes");
+                                withcursor = (string)value["withcursor"];
+                                show_cursor = (withcursor.ToLower() == "yes");
                             }
                             if (value["orientation"] != null) {
-                                pb_hor = (string)value["orientation"];
-                                is_horizontal = (pb_hor.ToLower() == "horizontal");
+                                orientation = (string)value["orientation"];
+                                is_horizontal = (orientation.ToLower() == "horizontal");
                             }
                             if (value["height"] != null) {
-                                pb_height = (string)value["height"];
+                                height = (string)value["height"];
                                 try {
-                                    this.gauge_height = Int32.Parse(pb_height);
+                                    this.gauge_height = Int32.Parse(height);
                                 } catch (Exception) {
                                     this.gauge_height = 100;
                                 }
@@ -1040,15 +1034,13 @@ namespace Parameters {
                 LimitsOn = false;
 
                 if (value["mini"] != null) {
-                    decimal nxtVal = Decimal.Parse((string)value["mini"], NumericInput.FormatInfo);
-                    minVal = nxtVal;
+                    minVal = Decimal.Parse((string)value["mini"], NumericInput.FormatInfo);
                     bar.Minimum = Decimal.ToInt32(minVal);
                     updw.Minimum = minVal;
                     if (value["maxi"] != null) LimitsOn = true;
                 }
                 if (value["maxi"] != null) {
-                    decimal nxtVal = Decimal.Parse((string)value["maxi"], NumericInput.FormatInfo);
-                    maxVal = nxtVal;
+                    maxVal = Decimal.Parse((string)value["maxi"], NumericInput.FormatInfo);
                     bar.Maximum = Decimal.ToInt32(maxVal);
                     updw.Maximum = maxVal;
                 }
@@ -1057,8 +1049,8 @@ namespace Parameters {
                     if (gauge == GaugeType.GradientLinear) {
                         gaugeblend = null;
                         if (value["colors"] != null) {
-                            pb_r255 = (string)value["colors"];
-                            BuildGradient(pb_r255);
+                            colors = (string)value["colors"];
+                            BuildGradient(colors);
                         }
                         if (gaugeblend == null) {
                             gaugeblend = new ColorBlend(2);
@@ -1071,9 +1063,9 @@ namespace Parameters {
                         red_pen = new SolidBrush(Color.Red);
                         normal_pen = new SolidBrush(Color.Green);
                         if (value["redzone"] != null) {
-                            pb_gauge = (string)value["redzone"];
+                            redzone = (string)value["redzone"];
                             try {
-                                redzone_angle = (float)((270 * ((double)float.Parse(pb_gauge) - (float)minVal)) / ((float)maxVal - (float)minVal));
+                                redzone_angle = (float)((270 * ((double)float.Parse(redzone) - (float)minVal)) / ((float)maxVal - (float)minVal));
                             } catch (FormatException) {
                                 redzone_angle = 0;
                             }
@@ -1091,28 +1083,23 @@ namespace Parameters {
                 if (value["step"] != null) {
                     int p;
 
-                    decimal nxtVal = Decimal.Parse((string)value["step"], NumericInput.FormatInfo);
-                    step = nxtVal;
+                    step = Decimal.Parse((string)value["step"], NumericInput.FormatInfo);
 
-                    if (step > pb_s) {
+                    if (step > noStep) {
                         updw.Increment = step;
                         dt = 1;
                         p = 0;
                         while (step % dt != 0) {
-                            decimal power = pb_M;
-                            dt = dt / power;
+                            dt = dt / ten;
                             p++;
                         }
                         precision = p;
                     } else {
-                        decimal m = pb_m;
-                        updw.Increment = m;
+                        updw.Increment = defaultIncrement;
                     }
-                    decimal b = pb_d;
-                    decimal pgap = updw.Increment * b;
+                    decimal pgap = updw.Increment * two;
                     updw.Accelerations.Add(new NumericUpDownAcceleration(3, pgap));
-                    decimal M = pb_M;
-                    decimal Mgap = updw.Increment * M;
+                    decimal Mgap = updw.Increment * ten;
                     updw.Accelerations.Add(new NumericUpDownAcceleration(10, Mgap));
                 }
                 this.RefreshControl();
@@ -1154,7 +1141,7 @@ namespace Parameters {
                 try {
                     if (myDisplay == NumericDisplay.Hexadecimal) {
                         if (value.StartsWith("0x")) value = value.Substring(2);
-                        dt = (decimal)Int32.Parse(value, System.Globalization.NumberStyles.HexNumber);
+                        dt = Int32.Parse(value, System.Globalization.NumberStyles.HexNumber);
                     } else {
                         dt = Decimal.Parse(value, NumericInput.FormatInfo);
                     }
@@ -1212,8 +1199,7 @@ namespace Parameters {
         /// </summary>
         public override BitmapHandler DrawHandler {
             get {
-                BitmapHandler bmh = my_hdl;
-                return bmh;
+                return my_hdl;
             }
         }
 
@@ -1221,9 +1207,7 @@ namespace Parameters {
         /// Duplicates a given object
         /// </summary>
         public override Object Clone() {
-            NumericInput pb = null;
-
-            pb = new NumericInput();
+            NumericInput pb = new NumericInput();
             pb.maxVal = maxVal;
             pb.minVal = minVal;
             pb.curVal = curVal;
