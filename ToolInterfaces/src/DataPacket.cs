@@ -94,7 +94,6 @@ namespace ToolInterfaces
         /// <param name="Parent">The parentnode for which we execute the check</param>
         /// <param name="Item">The node under study. If Parent is located in the child arbore of this node, this routine will return True</param>
         /// <returns>True if node, item is located bene</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] 
         private bool HasDescendant(System.Xml.XmlNode Parent, System.Xml.XmlNode Item)
         {
 
@@ -580,7 +579,6 @@ namespace ToolInterfaces
         /// Switches the items in the packet to a given baseline
         /// </summary>
         /// <param name="BaselineName">The nam eof the baseline to which the data contained per item should be switched</param>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] 
         public virtual bool SwitchToBaseline(string BaselineName)
         {
 
@@ -680,7 +678,6 @@ namespace ToolInterfaces
         /// When a baseline is switch afterwards the packet can switch back to the current baseline
         /// </summary>
         /// <returns>True if the switch to the current baseline is succesfull</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public virtual bool SwitchToCurrentBaseline()
         {
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using Microsoft.VisualC;
 using System.Collections;
 using LogManager;
 
