@@ -14,7 +14,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
@@ -2080,7 +2079,7 @@ namespace DataFrontEnd
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             // The disposing path releases the designer components, ends the workspace and disposes
             // AccessRights when it implements IDisposable. base.Dispose runs in the finally block
